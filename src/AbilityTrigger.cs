@@ -1,0 +1,8 @@
+/// <summary>
+/// Input condition that fires an ability.
+/// </summary>
+public enum AbilityTrigger
+{
+  Normal,
+  DoubleJump,
+}

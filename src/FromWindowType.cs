@@ -1,0 +1,9 @@
+public enum FromWindowType
+{
+	/// <summary>
+	/// Normal is 0 and is the default.
+	/// </summary>
+	Normal,
+	ReferenceInfo,
+	DeveloperHijinx
+}

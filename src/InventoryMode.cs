@@ -1,0 +1,8 @@
+/// <summary>
+/// Usables is 0 and the default.
+/// </summary>
+public enum InventoryMode
+{
+    Usables,
+    Enchants
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Off is 0 and the default.
+/// </summary>
+public enum MessageLogScale
+{
+    Off,
+    Normal,
+    Full,
+}

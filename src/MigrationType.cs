@@ -1,0 +1,9 @@
+/// <summary>
+/// Normal is 0 and the default.
+/// </summary>
+public enum MigrationType
+{
+    Normal,
+    SeedFromRegionTypeOnContinentThatIsFromTheLocalTimePeriod,
+    SeedFromRegionTypesOnContinentThatIsNotFromTheLocalTimePeriod
+}

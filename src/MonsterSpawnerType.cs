@@ -1,0 +1,9 @@
+/// <summary>
+/// None is 0 and the default.
+/// </summary>
+public enum MonsterSpawnerType
+{
+    None,
+    StandardForChunk,
+    SpecializedIndividual,
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Wraps an int in a class so that several holders share one value and all see each other's
+/// changes.
+/// </summary>
+public class RefInt
+{
+    public int i;
+    public RefInt(int value)
+    {
+        this.i = value;
+    }
+}

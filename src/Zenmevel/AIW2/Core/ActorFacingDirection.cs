@@ -1,0 +1,17 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum ActorFacingDirection
+    {
+        /// <summary>
+        /// Explicit values keep a stored facing stable if the members are reordered.
+        /// </summary>
+        East = 0,
+        West = 1,
+        /// <summary>
+        /// Count of the facings, for sizing per-facing arrays.
+        /// </summary>
+        Length = 2
+    }
+}

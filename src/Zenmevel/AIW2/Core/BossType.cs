@@ -1,0 +1,20 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    /// <summary>
+    /// None is 0; other values follow by position.
+    /// </summary>
+    public enum BossType
+    {
+        None,
+        MicroBoss, //BC microbosses
+        Miniboss,
+        Lieutenant,
+        Overlord,
+        /// <summary>
+        /// A miniboss that is treated the way a MicroBoss is.
+        /// </summary>
+        MinibossThatActsLikeMicroBoss //joker behemoth/lintel
+    }
+}

@@ -1,0 +1,13 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum Brightness
+    {
+        /// <summary>
+        /// Fog is 0, so a default-initialized Brightness is Fog, not None.
+        /// </summary>
+        Fog,
+        None
+    }
+}

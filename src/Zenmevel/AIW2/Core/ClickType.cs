@@ -1,0 +1,15 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum ClickType
+    {
+        /// <summary>
+        /// Unrecognized is 0, so an unset click type counts as unrecognized.
+        /// </summary>
+        Unrecognized,
+        Left,
+        Right,
+        Middle
+    }
+}

@@ -1,0 +1,14 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum ControlMode
+    {
+        /// <summary>
+        /// Explicit values, starting at 0 for keyboard and mouse.
+        /// </summary>
+        KeyboardAndMouseAction=0,
+        KeyboardAction=1,
+        GamepadAction=2,
+    }
+}

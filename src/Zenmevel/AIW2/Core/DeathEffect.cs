@@ -1,0 +1,13 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum DeathEffect
+    {
+        /// <summary>
+        /// Shrink is 0 and the default death effect.
+        /// </summary>
+        Shrink,
+        DieImmediately
+    }
+}

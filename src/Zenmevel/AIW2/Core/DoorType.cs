@@ -1,0 +1,16 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum DoorType
+    {
+        /// <summary>
+        /// None is 0, meaning no door.
+        /// </summary>
+        None,
+        InterDungeon,
+        IntraDungeon,
+        SideLink,
+        WorldMapExit
+    }
+}

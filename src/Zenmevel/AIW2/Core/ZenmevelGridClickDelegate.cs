@@ -1,0 +1,13 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    /// <summary>
+    /// Row first, then column.
+    /// </summary>
+    public delegate void ZenmevelGridClickDelegate( int RowIndex, int ColumnIndex );
+    /// <summary>
+    /// Arguments are in the same row-then-column order as the click delegate.
+    /// </summary>
+    public delegate void ZenmevelGridMouseoverDelegate( int RowIndex, int ColumnIndex );
+}

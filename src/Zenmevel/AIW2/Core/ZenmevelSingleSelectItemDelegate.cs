@@ -1,0 +1,14 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    /// <summary>
+    /// Returns an object for the item, which may be any type.
+    /// </summary>
+    public delegate object ZenmevelSingleSelectItemDelegate<ItemType>( ItemType Item );
+    public delegate void ZenmevelSingleSelectItemMouseoverDelegate<ItemType>(ItemType Item);
+    /// <summary>
+    /// Receives the newly selected item.
+    /// </summary>
+    public delegate void ZenmevelSingleSelectSelectionChangedDelegate<ItemType>(ItemType NewSelection);
+}

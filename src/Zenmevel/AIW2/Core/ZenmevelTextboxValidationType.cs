@@ -1,0 +1,18 @@
+using Zenmevel.Universal;
+
+namespace Zenmevel.AIW2.Core
+{
+    public enum ZenmevelTextboxValidationType
+    {
+        /// <summary>
+        /// Zero means no validation is applied to the input.
+        /// </summary>
+        NONE = 0,
+
+        INTEGER = 1,
+        /// <summary>
+        /// Limits input to text fit for serialization.
+        /// </summary>
+        SERIALIZATION_SAFE_TEXT = 2
+    }
+}
