@@ -1,8 +1,6 @@
 using System;
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Members have no explicit numbers, so each value is its position: None is 0 and
     /// KillOverlord_1 is 1. Inserting, removing or reordering a member renumbers everything after
@@ -147,4 +145,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

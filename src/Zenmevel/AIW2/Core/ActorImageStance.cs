@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ActorImageStance
     {
         Standing = 0,
@@ -15,4 +13,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length = 6
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Implicit numbering: None is 0, and the order of every command fixes its value.
     /// </summary>
@@ -46,4 +44,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum AllyScale
     {
         /// <summary>
@@ -11,4 +9,3 @@ namespace Zenmevel.AIW2.Core
         Normal = 1,
         Large = 2
     }
-}

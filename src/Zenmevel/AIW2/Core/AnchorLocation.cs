@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum AnchorLocation
     {
         /// <summary>
@@ -27,4 +25,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum AnimatorDict
     {
         /// <summary>
@@ -22,4 +20,3 @@ namespace Zenmevel.AIW2.Core
          d1024_2PerRow
 
     }
-}

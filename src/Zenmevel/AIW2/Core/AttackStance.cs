@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum AttackStance
     {
         /// <summary>
@@ -16,4 +14,3 @@ namespace Zenmevel.AIW2.Core
         HatesEveryone = 3,
         LovesEveryone = 4
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum BindingDisplayPurpose
     {
         /// <summary>
@@ -17,4 +15,3 @@ namespace Zenmevel.AIW2.Core
         SecondaryKeyboardDisplay, // this is the second support keyboard binding
 
     }
-}

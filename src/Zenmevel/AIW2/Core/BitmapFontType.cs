@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum BitmapFontType
     {
         /// <summary>
@@ -23,4 +21,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

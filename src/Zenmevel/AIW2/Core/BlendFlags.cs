@@ -1,8 +1,6 @@
 using System;
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Bit flags, so values combine with bitwise OR; None must stay 0.
     /// </summary>
@@ -15,4 +13,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         BlendAdditively = 1 //changes it from default alpha blending to adding onto the brightness if set
     }
-}

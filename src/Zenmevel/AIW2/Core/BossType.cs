@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// None is 0; other values follow by position.
     /// </summary>
@@ -17,4 +15,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         MinibossThatActsLikeMicroBoss //joker behemoth/lintel
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ButtonPanel
     {
         /// <summary>
@@ -12,4 +10,3 @@ namespace Zenmevel.AIW2.Core
         Top,
         Bottom
     }
-}

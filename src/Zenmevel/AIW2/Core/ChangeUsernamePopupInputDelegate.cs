@@ -1,9 +1,6 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// The pair holds an ID and the requested username; returns whether the input was accepted.
     /// </summary>
     public delegate bool ChangeUsernamePopupInputDelegate( Pair<int,string> IDUsernamePair );
-}

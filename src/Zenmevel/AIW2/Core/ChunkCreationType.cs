@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ChunkCreationType
     {
         /// <summary>
@@ -10,4 +8,3 @@ namespace Zenmevel.AIW2.Core
         Normal,
         MainMenuBackground
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// None is 0 and means no task.
     /// </summary>
@@ -19,4 +17,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

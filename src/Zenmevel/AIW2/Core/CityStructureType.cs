@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Values are explicit so that stored structure numbers keep their meaning.
     /// </summary>
@@ -82,4 +80,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

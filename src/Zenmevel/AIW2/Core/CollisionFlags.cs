@@ -1,6 +1,4 @@
 using System;
-namespace Zenmevel.AIW2.Core
-{
 	/// <summary>
 	/// Different kinds of collision checks you can pass in
 	/// </summary>
@@ -34,4 +32,3 @@ namespace Zenmevel.AIW2.Core
         //note that this has nothing to do with the collisionFlavor attribute
 		//This could change behavior enormously, and result in some weird performance stuff, so be careful enabling this
 	}
-}

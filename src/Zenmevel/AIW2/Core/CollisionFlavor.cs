@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CollisionFlavor
     {
         /// <summary>
@@ -10,4 +8,3 @@ namespace Zenmevel.AIW2.Core
         Regular,
         EitherPartyIsASpell
     }
-}

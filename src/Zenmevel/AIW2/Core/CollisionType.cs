@@ -1,5 +1,3 @@
-namespace Zenmevel.AIW2.Core
-{
 	/// <summary>
 	/// Types of collisions we can have
 	/// </summary>
@@ -25,4 +23,3 @@ namespace Zenmevel.AIW2.Core
 		/// </summary>
 		SlowingWhenInContactWithType = 6 //like withWorldFlexible, but if 2 entities come in contact with it, it returns MOVE_OKAY but adds a speed halver so that the passer through slows down
 	}
-}

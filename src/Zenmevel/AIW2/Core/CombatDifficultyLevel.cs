@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Starts at 1, so there is no named zero; a default-initialized value matches no member.
     /// </summary>
@@ -15,4 +13,3 @@ namespace Zenmevel.AIW2.Core
         d6_MasterHero = 6,
         d7_TheChosenOne = 7
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CompressionType
     {
         /// <summary>
@@ -16,4 +14,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         OptionalCompressed = 2
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ContinentEventClass
     {
         /// <summary>
@@ -11,4 +9,3 @@ namespace Zenmevel.AIW2.Core
         KilledEntity, //killed a lieutenant/overlord/character
         MissionCompletion //a region was completed
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ContinentEventType
     {
         /// <summary>
@@ -30,4 +28,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ControlMode
     {
         /// <summary>
@@ -11,4 +9,3 @@ namespace Zenmevel.AIW2.Core
         KeyboardAction=1,
         GamepadAction=2,
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CooldownType
     {
         /// <summary>
@@ -39,4 +37,3 @@ namespace Zenmevel.AIW2.Core
         OffensiveLongRangeSpell = 18,
         HitByEnvironmentAbility = 19, //was for when a particul ability hits you...but this actually proved messy and is incompletely implemented.  Recommend against using it.
     }
-}

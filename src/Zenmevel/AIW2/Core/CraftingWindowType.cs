@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CraftingWindowType
     {
         //order corresponds with the order of tabs, left to right
@@ -9,4 +7,3 @@ namespace Zenmevel.AIW2.Core
         LearnNew,
         Reference
     }
-}

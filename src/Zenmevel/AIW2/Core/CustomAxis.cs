@@ -3,8 +3,6 @@ using SysIO = System.IO;
 using SysTasks = System.Threading.Tasks;
 using UnityEngine;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CustomAxis
     {
         /// <summary>
@@ -39,4 +37,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum CustomAxisInternal
     {
         /// <summary>
@@ -27,4 +25,3 @@ namespace Zenmevel.AIW2.Core
         Length
 
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum DialogueCondition
     {
         /// <summary>
@@ -20,4 +18,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum DialogueTopic
     {
         /// <summary>
@@ -16,4 +14,3 @@ namespace Zenmevel.AIW2.Core
         WasOnceAGlyphBearer,
         ImprisonedNPC
     }
-}

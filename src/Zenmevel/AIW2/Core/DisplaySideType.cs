@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum DisplaySideType
     {
         /// <summary>
@@ -36,4 +34,3 @@ namespace Zenmevel.AIW2.Core
         SWAngled,
         SEAngled
     }
-}

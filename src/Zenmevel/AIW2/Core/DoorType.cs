@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum DoorType
     {
         /// <summary>
@@ -13,4 +11,3 @@ namespace Zenmevel.AIW2.Core
         SideLink,
         WorldMapExit
     }
-}

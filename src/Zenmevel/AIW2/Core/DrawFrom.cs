@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum DrawFrom
     {
         /// <summary>
@@ -14,4 +12,3 @@ namespace Zenmevel.AIW2.Core
         BottomCenterGameUnits,
         BottomCenterScreen
     }
-}

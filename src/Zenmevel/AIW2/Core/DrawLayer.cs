@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Values are implicit, so the order here is the layer order from back to front. The first
     /// member, 0, is the bottommost, and MouseCursorOnly is topmost.
@@ -160,4 +158,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

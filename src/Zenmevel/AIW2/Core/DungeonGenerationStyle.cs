@@ -1,5 +1,3 @@
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Values are implicit, so new styles go above Length and existing ones must not be reordered.
     /// </summary>
@@ -70,4 +68,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         Length
     }
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// A button click with no arguments.
     /// </summary>
@@ -15,4 +13,3 @@ namespace Zenmevel.AIW2.Core
     /// Maps an item to its displayed content.
     /// </summary>
     public delegate ZenmevelGUIContent ZenmevelButtonSetItemToGUIContentDelegate<ItemType>(ItemType Item);
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Row first, then column.
     /// </summary>
@@ -10,4 +8,3 @@ namespace Zenmevel.AIW2.Core
     /// Arguments are in the same row-then-column order as the click delegate.
     /// </summary>
     public delegate void ZenmevelGridMouseoverDelegate( int RowIndex, int ColumnIndex );
-}

@@ -1,9 +1,6 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Receives the response body of a web service call as a string.
     /// </summary>
     public delegate void ZenmevelHandleWebServiceResultDelegate( string ResultData );
-}

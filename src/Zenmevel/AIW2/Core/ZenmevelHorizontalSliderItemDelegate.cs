@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Returns the text shown for an item on the slider.
     /// </summary>
@@ -10,4 +8,3 @@ namespace Zenmevel.AIW2.Core
     /// Receives the newly selected item.
     /// </summary>
     public delegate void ZenmevelHorizontalSliderSelectionChangedDelegate<ItemType>(ItemType NewSelection);
-}

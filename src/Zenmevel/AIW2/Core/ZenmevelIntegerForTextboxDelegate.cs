@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Supplies the integer for the textbox that asks for it.
     /// </summary>
@@ -10,4 +8,3 @@ namespace Zenmevel.AIW2.Core
     /// The bool result reports whether the input was accepted.
     /// </summary>
     public delegate bool ZenmevelProcessStringInputDelegate( string Input );
-}

@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     /// <summary>
     /// Returns an object for the item, which may be any type.
     /// </summary>
@@ -11,4 +9,3 @@ namespace Zenmevel.AIW2.Core
     /// Receives the newly selected item.
     /// </summary>
     public delegate void ZenmevelSingleSelectSelectionChangedDelegate<ItemType>(ItemType NewSelection);
-}

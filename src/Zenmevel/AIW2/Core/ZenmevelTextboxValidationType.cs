@@ -1,7 +1,5 @@
 using Zenmevel.Universal;
 
-namespace Zenmevel.AIW2.Core
-{
     public enum ZenmevelTextboxValidationType
     {
         /// <summary>
@@ -15,4 +13,3 @@ namespace Zenmevel.AIW2.Core
         /// </summary>
         SERIALIZATION_SAFE_TEXT = 2
     }
-}
