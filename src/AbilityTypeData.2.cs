@@ -3128,7 +3128,7 @@ public partial class AbilityTypeData {
           "  DPSPerMana: " + dpsPerMana +
           "  Atk: " + BaseAttack +
           "  Mana: " + BaseManaCost +
-          "  Cool: " + cooldown, false
+          "  Cool: " + cooldown
           );
       }
     }

@@ -604,7 +604,7 @@ public partial class AbilityTypeData
         GameEntity testEntity = null;
         // No entity is used on a multiplayer server or when not running, so cost and cooldown fall
         // back to their unmodified values.
-        if ( Game.Instance.RunStatus != RunStatus.NotRunning && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null )
+        if ( Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null )
             testEntity = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
 
         int manaCost = this.GetManaCost( ForTier, true, testEntity );

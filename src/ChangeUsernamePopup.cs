@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-public delegate bool ChangeUsernamePopupInputDelegate( Pair<int, string> LocalCustomer_And_Username );
-
 public class ChangeUsernamePopup : AbstractZenmevelWindow
 {
     //should only be one instance

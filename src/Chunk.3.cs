@@ -1,7 +1,6 @@
 using System;
 using Zenmevel.Universal;
 using UnityEngine;
-using Zenmevel.Front.Unity;
 
 public partial class Chunk
 {
@@ -42,7 +41,7 @@ public partial class Chunk
             else
             {
                 ZenmevelGUIManager.Instance.AddLocalMessage( Language.Current.GetValue("InvalidChunk"), ColorMath.LightRed );
-                Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.TryToUseChunkTransitionAbility( AbilityType.ExitToWorldMapChunk, null );
+                Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.TryToUseChunkTransitionAbility( AbilityType.ExitToWorldMapChunk, null, -1, -1, false, false, true );
             }
 
             this.NeedToPerformChunkLoadInitialization = false;

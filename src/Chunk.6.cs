@@ -108,19 +108,19 @@ public partial class Chunk {
 
    /// <summary>
    /// These overloads pick the world collision type from the type data: types without ActorSubData
-   /// test WithOuterWorld, actors test WithActor. They default to skipping no entity and to scale 1
+   /// test WithWorldNoOverlap, actors test WithActor. They default to skipping no entity and to scale 1
    /// where none is given.
    /// </summary>
    public bool GetIsValidLocationForNewEntity(GameEntityTypeData TypeData, ZenmevelPoint ProposedLocation, bool CanBeSeededOnInacessible, CollisionType Collision, float ScaleToCheck) {
-      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithOuterWorld : CollisionType.WithActor;
+      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithWorldNoOverlap : CollisionType.WithActor;
       return GetIsValidLocationForNewEntity(TypeData, ProposedLocation, CanBeSeededOnInacessible, Collision, null, true, WithWorldType, true, ScaleToCheck);
    }
    public bool GetIsValidLocationForNewEntity(GameEntityTypeData TypeData, ZenmevelPoint ProposedLocation, bool CanBeSeededOnInacessible, CollisionType Collision) {
-      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithOuterWorld : CollisionType.WithActor;
+      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithWorldNoOverlap : CollisionType.WithActor;
       return GetIsValidLocationForNewEntity(TypeData, ProposedLocation, CanBeSeededOnInacessible, Collision, null, true, WithWorldType, true, 1f);
    }
    public bool GetIsValidLocationForNewEntity(GameEntityTypeData TypeData, ZenmevelPoint ProposedLocation, bool CanBeSeededOnInacessible, CollisionType Collision, GameEntity EntityToSkipCollisionsWith, bool CollidesWithEntitiesCreatedByEntityToSkip) {
-      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithOuterWorld : CollisionType.WithActor;
+      CollisionType WithWorldType = TypeData.ActorSubData == null ? CollisionType.WithWorldNoOverlap : CollisionType.WithActor;
       return GetIsValidLocationForNewEntity(TypeData, ProposedLocation, CanBeSeededOnInacessible, Collision, EntityToSkipCollisionsWith, CollidesWithEntitiesCreatedByEntityToSkip, WithWorldType, true, 1f);
    }
 
@@ -351,7 +351,7 @@ public partial class Chunk {
          // An entity qualifies if it has any of the three: an interaction interface, a placeable
          // building slot, or a transform-on-interaction type.
          if (Entity.TypeData.PlayerInteractionInterfaceType == PlayerInteractionInterfaceType.None)
-            if (Entity.TypeData.CanReceivePlaceableBuilding == PlaceableBuildingType.None)
+            if (Entity.TypeData.CanReceivePlaceableBuilding == GameEntityType.None)
                if (Entity.TypeData.TransformsIntoUponPlayerInteraction == GameEntityType.None)
                   continue;
          if (Entity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) || Entity == EntityToExclude)

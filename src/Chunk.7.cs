@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExcelLibrary.BinaryFileFormat;
 using UnityEngine;
 
 public partial class Chunk {
@@ -442,7 +441,7 @@ public partial class Chunk {
         if ( this.Region != null ) {
             // Weather is updated only for the chunk the local player occupies outside the main
             // macro UI, or for the menu background chunk.
-            if ( Game.Instance.RunStatus != RunStatus.MainMacroUI && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == this )
+            if ( Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == this )
                 this.Region.WeatherTypeData.UpdateNonSim( this );
             else if ( Game.Instance.MenuBackgroundChunk == this )
                 this.Region.WeatherTypeData.UpdateNonSim( this );

@@ -695,7 +695,7 @@ public partial class Chunk
         if (this.Region != null && this.Region.GetIsHavingWindEvent() && this.GetIsGroundLevelChunk())
         {
             //apply a difficulty spike for every tier in wind
-            if (World.Instance.CombatDifficulty < CombatDifficulty.AncientFoe)
+            if (World.Instance.CombatDifficulty < CombatDifficultyLevel.d6_MasterHero)
                 ToReturn += 1;
             else
                 ToReturn += 2;
@@ -841,7 +841,7 @@ public partial class Chunk
                 G.TypeData.ActorSubData.IsGuardianStone)
                 continue; //we'll assume any monster scale could hurt settlements and prevent them from respawning.. so we're done if we find one
 
-            if (G.TypeData.ActorSubData.MonsterScale > MonsterScale.Zero)
+            if (G.TypeData.ActorSubData.MonsterScale > MonsterScale.None)
                 return false;
 
             if (G.TypeData.ActorSubData.GetCanBeNPC(true, true))

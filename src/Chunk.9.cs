@@ -380,7 +380,7 @@ public partial class Chunk {
         }
         /// <summary>
         /// Adds up the costs of non-boss actors that are on the monster team or hate everyone, with
-        /// a positive cost and at least Scale2Large. Stances not listed fall through and are
+        /// a positive cost and at least Normal scale. Stances not listed fall through and are
         /// counted.
         /// </summary>
         public int GetCurrentlyConsumedPopulationBudget() {
@@ -400,7 +400,7 @@ public partial class Chunk {
                         continue;
                 }
 
-                if (entity.TypeData.ActorSubData.MonsterScale < ActorScale.Scale2Large) continue;
+                if (entity.TypeData.ActorSubData.MonsterScale < MonsterScale.Normal) continue;
 
                 Output += entity.TypeData.ActorSubData.PopulationBudgetCost;
             }

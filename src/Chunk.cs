@@ -27,9 +27,9 @@ public partial class Chunk
 	private static int EntityCollisionCheckCycleNonSim = 0;
     private static MersenneTwister workingPopulationRandom = new MersenneTwister();
     
-	public static GameEntityType[] LandMonsterNestTypes = new GameEntityType[] { GameEntityType.MeepleSpawnerNest, GameEntityType.AliveGoblinMound1, GameEntityType.AliveGoblinMound2, GameEntityType.Crypt1, GameEntityType.RatBurrow1 };
-	public static GameEntityType[] InvincibleLandMonsterNestTypes = new GameEntityType[] { GameEntityType.AliveGoblinMound1, GameEntityType.AliveGoblinMound2, GameEntityType.Crypt1 };
-	public static GameEntityType[] UnderwaterMonsterNestTypes = new GameEntityType[] { GameEntityType.TidalPararhizomare1 };
+	public static GameEntityType[] LandMonsterNestTypes = new GameEntityType[] { GameEntityType.MonsterNest, GameEntityType.MonsterNest2, GameEntityType.MonsterNestBird };
+	public static GameEntityType[] InvincibleLandMonsterNestTypes = new GameEntityType[] { GameEntityType.InvincibleMonsterNest };
+	public static GameEntityType[] UnderwaterMonsterNestTypes = new GameEntityType[] { GameEntityType.UnderwaterMonsterNest };
 	
 	public List<Tile> GetTilesToSeedOnForSeedingType(EntitySeedingType SeedingType)
 	{
@@ -896,10 +896,10 @@ public partial class Chunk
             switch (Metadata.DungeonNode.NodeType)
             {
                 case DungeonNodeType.InteriorOverlordBoss:
-                    MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.BossOverlord];
+                    MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.OverlordBossBattle];
                     break;
                 case DungeonNodeType.InteriorLieutenantBoss:
-                    MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.BossLieutenant];
+                    MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.LieutenantBattleTheme];
                     break;
                 default:
                     if (Metadata.DungeonNode.Dungeon.IsUnderground)
@@ -923,16 +923,16 @@ public partial class Chunk
             // Any missing link in the Region chain falls back to Settlement.
             if (Region != null && Region.SuperRegion != null && Region.SuperRegion.Continent != null && Region.SuperRegion.Continent.GetNameOfEvilOverlordOrNull() == null)
             {
-                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.Sanctuary];
+                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.EasyRockTheme];
             }
             else
             {
-                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.Settlement];
+                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.SettlementTheme];
             }
         }
         else if (Metadata.DungeonNode.NodeType == DungeonNodeType.GroundLevelMutualBaseAttackBattleground)
         {
-            MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.BattlegroundMutualBase];
+            MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.BattlefieldTheme];
         }
         else if (GetIsGroundLevelChunk())
         {
@@ -942,14 +942,14 @@ public partial class Chunk
             }
             else
             {
-                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.HomeWorld];
+                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.Wilderness];
             }
         }
         else if (Metadata.DungeonNode.Dungeon.IsInterior)
         {
             if (Metadata.DungeonNode.HasBeenDestroyed)
             {
-                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.Ruined];
+                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.InteriorQuiet];
             }
             else
             {
@@ -959,11 +959,11 @@ public partial class Chunk
                 switch (Metadata.DungeonNode.Dungeon.Style)
                 {
                     case DungeonGenerationStyle.InteriorEvilOverlordMazeWithMultipleWings:
-                        MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.EvilOverlord2];
+                        MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.OverlordLairTheme2];
                         FoundValue = true;
                         break;
                     case DungeonGenerationStyle.InteriorEvilLieutenantMazeWithMultipleWings:
-                        MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.EvilLieutenant2];
+                        MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.OverlordLairTheme1];
                         FoundValue = true;
                         break;
                 }
@@ -988,11 +988,11 @@ public partial class Chunk
         }
         // Tutorial music replaces the choice when nothing usable was picked or when the chunk is
         // ground level with no parent mission. Non-tutorial chunks keep their earlier choice.
-        if (MusicFromDungeon == null || MusicFromDungeon.Type == MusicTypes.None || (Metadata.DungeonNode.Dungeon.IsGroundLevel && Metadata.DungeonNode.Dungeon.ParentMissionTypeID < 0))
+        if (MusicFromDungeon == null || MusicFromDungeon.Type == MusicType.None || (Metadata.DungeonNode.Dungeon.IsGroundLevel && Metadata.DungeonNode.Dungeon.ParentMissionTypeID < 0))
         {
             if (Metadata.DungeonNode.IsTutorialChunk)
             {
-                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicTypes.Tutorial];
+                MusicFromDungeon = MusicTypeData.Lookup[(int)MusicType.IntroMission];
             }
         }
     }

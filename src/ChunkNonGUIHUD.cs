@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zenmevel.Universal;
-using Zenmevel.Universal.Diragnostics;
-using Zenmevel.Front.Unity;
-using Zenmevel.Front;
-using Zenmevel.Front.Unity.GUIs;
-using Zenmevel.Front.Unity.GUIs.Drawers;
-using Zenmevel.Front.Unity.GUIs.Controls;
 
 /// <summary>
 /// Draws the in-play HUD and routes its mouse input. All state is static, so there is a single HUD
@@ -471,7 +465,7 @@ public class ChunkNonGUIHUD
                     {
                         image = Game.imgMapLocationIndicatorBoss;
                     }
-                    else if (isSpecialEvenAtNight4 && en.TypeData.ActorSubData.MonsterScale >= MonsterScaleType.MediumWeak)
+                    else if (isSpecialEvenAtNight4 && en.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal)
                     {
                         image = Game.imgMapLocationIndicatorEnemy;
                     }
@@ -479,7 +473,7 @@ public class ChunkNonGUIHUD
                     {
                         image = Game.imgMapLocationIndicatorBoss;
                     }
-                    else if (isTestChunk && en.TypeData.ActorSubData.MonsterScale >= MonsterScaleType.MediumWeak)
+                    else if (isTestChunk && en.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal)
                     {
                         image = Game.imgMapLocationIndicatorEnemy;
                     }
@@ -1950,7 +1944,7 @@ public class ChunkNonGUIHUD
                 return; //this case shouldn't ever happen, but just in case.
         }
 
-        QueuedAbilityUse qau = QueuedAbilityUse.Create(Entity.PrimaryKeyID, Ability.Create(wasShiftClicked ? AbilityType.DropItemFromInventory : AbilityType.SwapInventorySlots));
+        QueuedAbilityUse qau = QueuedAbilityUse.Create(Entity.PrimaryKeyID, Ability.Create(wasShiftClicked ? AbilityType.DropItemFromSlot : AbilityType.SwapItemsInSlots));
         qau.OriginPoint = ActualOriginPoint;
         qau.TargetPoint = ActualTargetPoint;
         qau.InventoryMode = ChunkNonGUIHUD.InventoryMode;
@@ -1970,7 +1964,7 @@ public class ChunkNonGUIHUD
             qau.Magnitude = sourceSlot.NumberOfItems;
             // A stack is dropped one item at a time unless the mass-drop key is bound.
             if (wasShiftClicked && qau.Magnitude > 1
-                && Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_DropItemsInMassNotIndividually] == InputSource.None)
+                && Game.Instance.ActiveKeyBinds[(int)KeyBind.ForceDropQuantityToAll] == InputSource.None)
                 qau.Magnitude = 1;
         }
         if (targetSlot != null)
@@ -2041,7 +2035,7 @@ public class ChunkNonGUIHUD
                 return; //can't swap into this slot
         }
 
-        QueuedAbilityUse qau = QueuedAbilityUse.Create(Entity.PrimaryKeyID, Ability.Create(wasShiftClicked ? AbilityType.DropEquippedItem : AbilityType.SwapEquipmentWithInventorySlot));
+        QueuedAbilityUse qau = QueuedAbilityUse.Create(Entity.PrimaryKeyID, Ability.Create(wasShiftClicked ? AbilityType.DropItemFromEquipmentSlot : AbilityType.SwapItemFromEquipmentSlotToOrFromInventorySlot));
         qau.TargetEquipmentSlot = ActualEquipmentSlot;
         qau.TargetPoint = ActualTargetPoint;
         qau.InventoryMode = ChunkNonGUIHUD.InventoryMode;

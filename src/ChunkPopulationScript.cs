@@ -15,7 +15,7 @@ public class ChunkPopulationScript : ChunkScript
     protected override void ProcessLoadedXml(Region Region, DungeonMetadata Dungeon, XmlElement Root)
 	{
         // Shared per-chunk steps load before this file's own steps, so they always run first.
-        ChunkScriptInclude foregroundSteps = LoadFromFilename<ChunkScriptInclude>(Region, Dungeon, "", "", "StepsToPerformBeforeGeneratingEachChunk");
+        ChunkScriptInclude foregroundSteps = (ChunkScriptInclude)LoadFromFilename<ChunkScriptInclude>(Region, Dungeon, "", "", "StepsToPerformBeforeGeneratingEachChunk");
         this.Steps.AddRange(foregroundSteps.Steps);
 
 		XmlNode node;

@@ -1089,8 +1089,8 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                         // of the two limits.
                         for (int seedX = startX; seedX < endX; seedX += stepX) {
                             // NextInclus picks a defender type from the inclusive enum range.
-                            type = (GameEntityType)Random.NextInclus((int)GameEntityType._BattlegroundDefendersStart,
-                                                                     (int)GameEntityType._BattlegroundDefendersEnd);
+                            type = (GameEntityType)Random.NextInclus((int)GameEntityType.EnemyMissionTower_RedFire,
+                                                                     (int)GameEntityType.EnemyMissionTower_PurpleEntropy);
                             ZenmevelPoint focalPoint = ZenmevelPoint.Create(seedX, enemyBaseLocation.Y);
                             // Fills TilesNearFocalPoint with seed-ready tiles near the column at
                             // the enemy base's height. An empty set skips that column instead of
@@ -1116,8 +1116,8 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                 continue;
                             // Next's upper bound is exclusive, so the 1 + makes the last normal
                             // element possible.
-                            MagicElement element = (MagicElement)Random.Next((int)MagicElement._NormalElementsStart,
-                                                                             1 + (int)MagicElement._NormalElementsEnd);
+                            MagicElement element = (MagicElement)Random.Next((int)MagicElement.RedFire,
+                                                                             1 + (int)MagicElement.PurpleEntropy);
                             // Each defender gets a random element with a +50 modifier.
                             entity.CharacterInstanceSubData.AddToExtraElementalModifier(element, 50);
                         }
@@ -1192,11 +1192,11 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                         useStrictRangesForModifiedCharacators = true;
                         break;
                     case DungeonNodeType.UndergroundUmbraVortexChamber:
-                        // The seed count grows with the highest unlocked crowding mechanic: 10,
+                        // The seed count grows with the highest unlocked umbra vortex enemy-count mechanic: 10,
                         // then 8, 5, or 3 when none is unlocked.
-                        if (GameMechanicTypeData.Lookup[(int)GameMechanicType.CrowdedSpawning_VeryHard].IsUnlockedCalculated) pickXAsSeedsCount = 10;
-                        else if (GameMechanicTypeData.Lookup[(int)GameMechanicType.CrowdedSpawning_Hard].IsUnlockedCalculated) pickXAsSeedsCount = 8;
-                        else if (GameMechanicTypeData.Lookup[(int)GameMechanicType.CrowdedSpawning_Normal].IsUnlockedCalculated) pickXAsSeedsCount = 5;
+                        if (GameMechanicTypeData.Lookup[(int)GameMechanicType.UmbraVortex_TenEnemiesPer].IsUnlockedCalculated) pickXAsSeedsCount = 10;
+                        else if (GameMechanicTypeData.Lookup[(int)GameMechanicType.UmbraVortex_EightEnemiesPer].IsUnlockedCalculated) pickXAsSeedsCount = 8;
+                        else if (GameMechanicTypeData.Lookup[(int)GameMechanicType.UmbraVortex_FiveEnemiesPer].IsUnlockedCalculated) pickXAsSeedsCount = 5;
                         else pickXAsSeedsCount = 3;
                         useStrictRangesForModifiedCharacators = true;
                         useMicroboss = true;
@@ -1262,7 +1262,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                 }
                 // Without a boss, seeds may go to any kind of location; otherwise they avoid spots
                 // reserved for bosses and NPCs.
-                FindLocationType typeThatCanBeAnyLocation = bossType == BossType.None ? FindLocationType.ForAbsolutelyAnything : FindLocationType.NonBossORNPC;
+                FindLocationType typeThatCanBeAnyLocation = bossType == BossType.None ? FindLocationType.NonBossORNPC : FindLocationType.NonBossORNPC;
                 //first generate the regular enemies
                 if (pickXAsSeedsCount > 0)
                 {
@@ -2436,8 +2436,8 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                     // half to a physical equipment slot.
                                     if (Random.NextBool())//bias a bit away from the seekers that belong to the player
                                     {
-                                        switch ((MagicElement)Random.Next((int)MagicElement._NormalElementsStart,
-                                                                          1 + (int)MagicElement._NormalElementsEnd)) {
+                                        switch ((MagicElement)Random.Next((int)MagicElement.RedFire,
+                                                                          1 + (int)MagicElement.PurpleEntropy)) {
                                             case MagicElement.RedFire:
                                                 AddEnchantPickup(Chunk, Random, InventoryItemType.RedFireSeekerEnchant);
                                                 break;
@@ -2458,8 +2458,8 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                 break;
                                         }
                                     } else {
-                                        switch ((EquipmentSlotType)Random.Next((int)EquipmentSlotType._PhysicalSlotsStart,
-                                                                               1 + (int)EquipmentSlotType._PhysicalSlotsEnd)) {
+                                        switch ((EquipmentSlotType)Random.Next((int)EquipmentSlotType.Legs,
+                                                                               1 + (int)EquipmentSlotType.Head)) {
                                             case EquipmentSlotType.Torso:
                                             // Head rolls also give the torso seeker, so torso
                                             // comes up twice as often.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using XRL.Core;
-using XRL;
 
 public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 {

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using XNAInterface;
 #endregion
 
 #region ChunkScriptStep_InteriorGeneration
@@ -132,10 +131,10 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 						next = null;
 					}
 					
-					// The direction cycles North..West and wraps at WestEnd. This relies on the
-					// enum order North, then South, East and West below WestEnd.
+					// The direction cycles North..West and wraps at Length. This relies on the
+					// enum order North, then South, East and West below Length.
 					dir = (FourDirection)( dir + 1 );
-					if( dir >= FourDirection.WestEnd )
+					if( dir >= FourDirection.Length )
 						dir = FourDirection.North;
 					
 				}
@@ -191,7 +190,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 							}
 							
 							dir = (FourDirection)( dir + 1 );
-							if( dir >= FourDirection.WestEnd )
+							if( dir >= FourDirection.Length )
 								dir = FourDirection.North;
 							
 						}
@@ -330,7 +329,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					}
 					
 					dir = (FourDirection)( dir + 1 );
-					if( dir >= FourDirection.WestEnd )
+					if( dir >= FourDirection.Length )
 						dir = FourDirection.North;
 					
 				}
@@ -387,7 +386,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 							}
 							
 							dir = (FourDirection)( dir + 1 );
-							if( dir >= FourDirection.WestEnd )
+							if( dir >= FourDirection.Length )
 								dir = FourDirection.North;
 							
 						}
@@ -597,7 +596,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 				{
 					if( !TileMatchesByIndex( tempX, tempY, Ground, GroundNotToDig ) )
 					{
-						SetTileByIndex( tempX, tempY, Ground, Replace:true );
+						SetTileByIndex( tempX, tempY, Ground, true );
 						numberDug++;
 					}
 				}
@@ -624,7 +623,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					{
 						if( !TileMatchesByIndex( tempX, tempY, Ground, GroundNotToDig ) )
 						{
-							SetTileByIndex( tempX, tempY, Ground, Replace:true );
+							SetTileByIndex( tempX, tempY, Ground, true );
 							numberDug++;
 						}
 					}
@@ -651,7 +650,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 				{
 					if( !TileMatchesByIndex( tempX, tempY, Ground, GroundNotToDig ) )
 					{
-						SetTileByIndex( tempX, tempY, Ground, Replace:true );
+						SetTileByIndex( tempX, tempY, Ground, true );
 						numberDug++;
 					}
 				}
@@ -676,7 +675,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					{
 						if( !TileMatchesByIndex( tempX, tempY, Ground, GroundNotToDig ) )
 						{
-							SetTileByIndex( tempX, tempY, Ground, Replace:true );
+							SetTileByIndex( tempX, tempY, Ground, true );
 							numberDug++;
 						}
 					}

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using EvsaRa;
-
 /// <summary>
 /// Instructions to the ChunkScriptInterpreter for performing a step of
 /// interior dungeon generation
@@ -596,8 +594,8 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             // open above, undiggable below.
             for (int i = cell1.X; i >= 0; i--)
             {
-                SetColumnAboveRow(i, cell1.Y, NotYetDefined);
-                SetColumnBelowRow(i, cell1.Y, GroundNotToDig);
+                SetColumnAboveRow(i, cell1.Y, NotYetDefined, true);
+                SetColumnBelowRow(i, cell1.Y, GroundNotToDig, true);
             }
 
             if (SealEntranceToParent)
@@ -642,8 +640,8 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             {
                 for (int i = cell2.X; i < CurrentWidth; i++)
                 {
-                    SetColumnAboveRow(i, cell2.Y, NotYetDefined);
-                    SetColumnBelowRow(i, cell2.Y, GroundNotToDig);
+                    SetColumnAboveRow(i, cell2.Y, NotYetDefined, true);
+                    SetColumnBelowRow(i, cell2.Y, GroundNotToDig, true);
                 }
                 // The marker goes one row above the topmost surface tile.
                 SetTile(cell2, 0, -1, OutdoorCrossChunkInward);
@@ -660,8 +658,8 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
             for (int i = cell1.X; i < CurrentWidth ; i++)
             {
-                SetColumnAboveRow(i, cell1.Y, NotYetDefined);
-                SetColumnBelowRow(i, cell1.Y, GroundNotToDig);
+                SetColumnAboveRow(i, cell1.Y, NotYetDefined, true);
+                SetColumnBelowRow(i, cell1.Y, GroundNotToDig, true);
             }
 
             if (SealEntranceToParent)
@@ -698,8 +696,8 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             {
                 for (int i = cell2.X; i >= 0; i--)
                 {
-                    SetColumnAboveRow(i, cell2.Y, NotYetDefined);
-                    SetColumnBelowRow(i, cell2.Y, GroundNotToDig);
+                    SetColumnAboveRow(i, cell2.Y, NotYetDefined, true);
+                    SetColumnBelowRow(i, cell2.Y, GroundNotToDig, true);
                 }
                 SetTile(cell2, 0, -1, OutdoorCrossChunkInward);
                 return;

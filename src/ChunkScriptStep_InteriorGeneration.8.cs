@@ -1,32 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-public class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
+public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 {
-    public ChunkScriptVariable NotYetDefined;
-    public ChunkScriptVariable Crates;
-    public ChunkScriptVariable Ground;
-    public ChunkScriptVariable GroundWithPlants;
-    public ChunkScriptVariable GroundBackground;
-    public ChunkScriptVariable GroundBackgroundBlockedToBosses;
-    public ChunkScriptVariable GroundBackgroundWithCavernEdge;
-    public ChunkScriptVariable GroundNotToDig;
-    public ChunkScriptVariable UndergroundPassageIntraUp;
-    public ChunkScriptVariable UndergroundPassageIntraDown;
-    public ChunkScriptVariable UndergroundPassageInterOutward;
-    public ChunkScriptVariable UndergroundPassageInterInward;
-    public ChunkScriptVariable UndergroundGoodieLocation;
-    public ChunkScriptVariable WaterOrLava;
-    public ChunkScriptVariable UndergroundTopSolidPlatform;
-    public ChunkScriptVariable WaterOrLavaTopSolidPlatform;
-    public ChunkScriptVariable SkyTopSolidPlatform;
-    public ChunkScriptVariable SkyBlockedToBosses;
-
-    private bool FloodWaterOrLava;
-    private int LowOverheadDistanceToClear;
-
-    public List<ChunkScriptStampCell> MapGrid;
-
     /// <summary>
     /// ForceClearInsteadOfFlood overrides FloodWaterOrLava, so a caller can drain water even when
     /// flooding is on for this generator.

@@ -113,7 +113,7 @@ public class ChunkScriptStep_SeedBuilding : ChunkScriptStep
 		{
 			// A type that is skipped by rule returns true, so it does not set the size threshold
 			// that blocks narrower buildings.
-			if ( (TypeDataToSeed.ActorSubData != null && TypeDataToSeed.ActorSubData.MonsterScale != MonsterScale.Standard) ||
+			if ( (TypeDataToSeed.ActorSubData != null && TypeDataToSeed.ActorSubData.MonsterScale != MonsterScale.None) ||
 				(TypeDataToSeed.StaticObjectSubData != null && TypeDataToSeed.StaticObjectSubData.TouchingPlayersUseThisOnThemselves != AbilityType.None ) )
 			{
 				//care about whether we are supposed to seed enemies in this particular chunk

@@ -121,7 +121,7 @@ public class ChunkScriptStep_SeedClusterOfEntities : ChunkScriptStep
                 if (EntityTypeData.StaticObjectSubData != null && !EntityTypeData.StaticObjectSubData.MayBeSeededInSmallishChunks && !Chunk.GetMaySeedEntitiesThatMayNotBeSeededInSmallishChunks())
                     continue;
 
-                if(EntityTypeData.EntityDrawDepth >= EntityDrawDepth.Abyssal && Chunk.Metadata != null && Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode())
+                if(EntityTypeData.EntityDrawDepth >= GameEntityDepth.DeepBackground1 && Chunk.Metadata != null && Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode())
                     continue;
 
                 // The working tile lists are rebuilt for each entity because the fill depends on

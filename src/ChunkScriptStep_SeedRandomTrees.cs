@@ -28,7 +28,7 @@ public class ChunkScriptStep_SeedRandomTrees : ChunkScriptStep {
     }
 
     protected override void Execute( Chunk Chunk, ChunkScriptContext Context, MersenneTwister Random ) {
-        CollisionProfile forestCollisionType = GameEntityTypeData.Lookup[ (int) GameEntityType.Tree_01 ].CollisionProfile;
+        CollisionProfile forestCollisionType = GameEntityTypeData.Lookup[ (int) GameEntityType.Cedar ].CollisionProfile;
         // Possibilities are parsed on the first execution, using the tier of that chunk, and then
         // reused by later executions.
         if ( this.EntityPossibilities != null && this.EntityPossibilities.Count == 0 ) {
@@ -55,9 +55,9 @@ public class ChunkScriptStep_SeedRandomTrees : ChunkScriptStep {
 
 
                 GameEntityTypeData typeData = GameEntityTypeData.Lookup[ (int) theType ];
-                // Only types drawn deeper than trees are blocked from staging areas; trees
+                // Only types drawn nearer than trees are blocked from staging areas; trees
                 // themselves still go in.
-                if ( typeData.EntityDrawDepth > EntityDrawDepth.Trees && Chunk.Metadata != null && Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() )
+                if ( typeData.EntityDrawDepth > GameEntityDepth.DeepBackground1 && Chunk.Metadata != null && Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() )
                     continue; //nothing tall can go into a staging area chunk
 
                 ZenmevelPoint trueCentralSeedSpot = thisTile.CalculateEntityLowerCentralSeedSpot( 1 );

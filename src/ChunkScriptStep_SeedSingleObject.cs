@@ -79,7 +79,7 @@ public class ChunkScriptStep_SeedSingleObject : ChunkScriptStep
 		GameEntityTypeData typeData = GameEntityTypeData.Lookup[(int)type];
 		// Non-standard monsters and touch-ability objects count as enemies and obey the chunk's
 		// enemy-seeding switch.
-		if ( (typeData.ActorSubData != null && typeData.ActorSubData.MonsterScale != MonsterScale.Standard) ||
+		if ( (typeData.ActorSubData != null && typeData.ActorSubData.MonsterScale != MonsterScale.None) ||
 			(typeData.StaticObjectSubData != null && typeData.StaticObjectSubData.TouchingPlayersUseThisOnThemselves != AbilityType.None ) )
 		{
 			//care about whether we are supposed to seed enemies in this chunk
@@ -93,9 +93,9 @@ public class ChunkScriptStep_SeedSingleObject : ChunkScriptStep
 				return;
 		}
 
-		// Draw depths at or above SpecialContinentIndicator are never placed in mission staging
+		// Foreground draw depths are never placed in mission staging
 		// area chunks.
-		if ( typeData.EntityDrawDepth >= EntityDrawDepth.SpecialContinentIndicator)
+		if ( typeData.EntityDrawDepth >= GameEntityDepth.Foreground)
 		{
 			if ( Chunk.Metadata != null && Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() )
 				return;

@@ -103,7 +103,7 @@ public class CityStructureTypeDataConfigurationWindow : AbstractZenmevelWindow
     Dictionary<CityStructureTypeData, bool> cityStructureTypeDatas = new Dictionary<CityStructureTypeData, bool>();
     // Outside a run, or with no controlled entity or chunk, the list stays empty and the selection
     // is left as it was.
-    if (Game.Instance.RunStatus != RunStatus.NotInRun &&
+    if (Game.Instance.RunStatus != RunStatus.GameStart &&
         Game.Instance.LocalPlayerAccount != null &&
         Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null &&
         Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null)

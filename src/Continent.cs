@@ -175,8 +175,8 @@ public class Continent
 			{
 				int langID = InputBuffer.ReadInt32();
 				// Out-of-range ability IDs are skipped because they would index past the
-				// per-player tier array sized to UNUSED_LAST_ITEM.
-				if ( langID < 0 || langID >= (int)AbilityType.UNUSED_LAST_ITEM )
+				// per-player tier array sized to Length.
+				if ( langID < 0 || langID >= (int)AbilityType.Length )
 					continue;
 				for ( int j = 0; j < World.Instance.AllPlayerAccounts.Count; j++ )
 					result.SetAvailableTierForAbilityType( World.Instance.AllPlayerAccounts[j], (AbilityType)langID, 1 );
@@ -220,7 +220,7 @@ public class Continent
 				// Both values are read before the range check so a skipped entry still advances
 				// the buffer by two ints.
 				int tier = InputBuffer.ReadInt32();
-				if ( langID < 0 || langID >= (int)AbilityType.UNUSED_LAST_ITEM )
+				if ( langID < 0 || langID >= (int)AbilityType.Length )
 					continue;
 				for ( int j = 0; j < World.Instance.AllPlayerAccounts.Count; j++ )
 					result.SetAvailableTierForAbilityType( World.Instance.AllPlayerAccounts[j], (AbilityType)langID, tier );
@@ -239,7 +239,7 @@ public class Continent
 				{
 					int langID = InputBuffer.ReadInt32();
 					int tier = InputBuffer.ReadInt32();
-					if ( langID < 0 || langID >= (int)AbilityType.UNUSED_LAST_ITEM )
+					if ( langID < 0 || langID >= (int)AbilityType.Length )
 						continue;
 					// The tier is stored under whatever account the lookup returns for the saved
 					// player ID.
@@ -857,41 +857,41 @@ public class Continent
 	public void GenerateNewMissionsIfNeeded( AbilityUseResult Result )
 	{
 		int wantedCount = 2;
-		if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter9].IsUnlockedCalculated )
+		if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_20].IsUnlockedCalculated )
 			wantedCount = 20;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter8].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_19].IsUnlockedCalculated )
 			wantedCount = 19;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter7].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_18].IsUnlockedCalculated )
 			wantedCount = 18;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter6].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_17].IsUnlockedCalculated )
 			wantedCount = 17;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter5].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_16].IsUnlockedCalculated )
 			wantedCount = 16;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter4].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_15].IsUnlockedCalculated )
 			wantedCount = 15;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter3].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_14].IsUnlockedCalculated )
 			wantedCount = 14;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter2].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_13].IsUnlockedCalculated )
 			wantedCount = 13;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockWorldMapMissionStarter1].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_12].IsUnlockedCalculated )
 			wantedCount = 12;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs6].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_11].IsUnlockedCalculated )
 			wantedCount = 11;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs5].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_10].IsUnlockedCalculated )
 			wantedCount = 10;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs4].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_9].IsUnlockedCalculated )
 			wantedCount = 9;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs3].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_8].IsUnlockedCalculated )
 			wantedCount = 8;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs2].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_7].IsUnlockedCalculated )
 			wantedCount = 7;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockSpecialJobs1].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_6].IsUnlockedCalculated )
 			wantedCount = 6;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockJobs5].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_5].IsUnlockedCalculated )
 			wantedCount = 5;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockJobs4].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_4].IsUnlockedCalculated )
 			wantedCount = 4;
-		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockJobs3].IsUnlockedCalculated )
+		else if ( GameMechanicTypeData.Lookup[(int)GameMechanicType.MissionsPerContinent_3].IsUnlockedCalculated )
 			wantedCount = 3;
 		// The generating process creates missions itself; any other process only accepts missions
 		// sent in the result.
@@ -1007,12 +1007,12 @@ public class Continent
 			isWorldMapWithLandAnchorPreference = false;
 		else
 			isWorldMapWithLandAnchorPreference = Configuration.PermanentRandom.Next( 0, 100 ) < 50 ||
-				!GameMechanicTypeData.Lookup[(int)GameMechanicType.UnlockDeepSeaPort].IsUnlockedCalculated;
+				!GameMechanicTypeData.Lookup[(int)GameMechanicType.WorldMapMissionsInOceanShallows].IsUnlockedCalculated;
 
 		List<MissionTypeData> potentialMissionTypes = new List<MissionTypeData>();
 		MissionTypeData missionType = null;
 		//add in eligible mission types
-		for ( MissionType missionTypeType = MissionType.Deprecated_DoNotSeed_RareCommodity_BossTower; missionTypeType < MissionType.UNUSED_LAST_ITEM; missionTypeType++ )
+		for ( MissionType missionTypeType = MissionType.Deprecated_DoNotSeed_RareCommodity_BossTower; missionTypeType < MissionType.Length; missionTypeType++ )
 		{
 			missionType = MissionTypeData.Lookup[(int)missionTypeType];
 			switch ( LocationType )
@@ -1098,7 +1098,7 @@ public class Continent
 		potentialMissionTypes.Clear();
 		missionType = null;
 		//add in eligible mission types
-		for ( MissionType missionTypeType = MissionType.Deprecated_DoNotSeed_RareCommodity_BossTower; missionTypeType < MissionType.UNUSED_LAST_ITEM; missionTypeType++ )
+		for ( MissionType missionTypeType = MissionType.Deprecated_DoNotSeed_RareCommodity_BossTower; missionTypeType < MissionType.Length; missionTypeType++ )
 		{
 			missionType = MissionTypeData.Lookup[(int)missionTypeType];
 			switch ( LocationType )
@@ -1348,7 +1348,7 @@ public class Continent
 	{
 		if ( World.Instance.AllSuperRegions == null )
 			return;
-		if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.ProcessMacrogameEnvironmentalThreats].IsUnlockedCalculated )
+		if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.EnvironmentalThreats].IsUnlockedCalculated )
 			return;
 
 		for ( int i = 0; i < World.Instance.AllSuperRegions.Count; i++ )
@@ -1358,7 +1358,7 @@ public class Continent
 				continue;
 			if ( superRegion.TypeData.Type == SuperRegionType.DeepSeaPort )
 				continue;
-			for ( MacrogameEnvironmentalThreatType mgetType = MacrogameEnvironmentalThreatType.IcePiratePatrolShip; mgetType < MacrogameEnvironmentalThreatType.UNUSED_LAST_ITEM; mgetType++ )
+			for ( MacrogameEnvironmentalThreatType mgetType = MacrogameEnvironmentalThreatType.IcePiratePatrolShip; mgetType < MacrogameEnvironmentalThreatType.Length; mgetType++ )
 			{
 				MacrogameEnvironmentalThreatTypeData typeData = MacrogameEnvironmentalThreatTypeData.Lookup[(int)mgetType];
 				if ( typeData.AllowedSuperRegionTypes == null )
@@ -1471,7 +1471,7 @@ public class Continent
 		// at 0.
 		if ( !this.AvailableTiersByAbilityTypeByPlayerID.GetHasKey( ForPlayerAccount.PlayerPrimaryKeyID ) )
 			this.AvailableTiersByAbilityTypeByPlayerID.SetItemForKey( ForPlayerAccount.PlayerPrimaryKeyID,
-				new int[ (int)AbilityType.UNUSED_LAST_ITEM ] );
+				new int[ (int)AbilityType.Length ] );
 		this.AvailableTiersByAbilityTypeByPlayerID.GetItemForKey( ForPlayerAccount.PlayerPrimaryKeyID )[ (int)AbilityType ] = NewTier;
 	}
 
@@ -1589,9 +1589,9 @@ public class Continent
 	{
 		int value = World.Instance.AllContinents.IndexOf( this );
 		int continentNumber = value + 1;
-		// Game start types from FreeGame upward number continents one higher, so the first
+		// Game start types from Expert_SecondContinent upward number continents one higher, so the first
 		// continent shows as 2.
-		if ( World.Instance.GameStartType >= GameStartType.FreeGame )
+		if ( World.Instance.GameStartType >= GameStartType.Expert_SecondContinent )
 			continentNumber += 1;
 		return continentNumber;
 	}

@@ -784,7 +784,7 @@ public class CraftingCategoryMenu : AbstractZenmevelWindow
         // The menu is hidden while the server is processing or a multi-stage process is running,
         // so it cannot be used then.
         bool HandlingServerMessageFromMatchInfo = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ||
-              Game.Instance.RunStatus == RunStatus.AfterCommandProcessing;
+              Game.Instance.RunStatus == RunStatus.GameStart;
         bool atResultsOrBeyond = Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
 
         if (atResultsOrBeyond || HandlingServerMessageFromMatchInfo)

@@ -179,7 +179,7 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
                     // Known status needs a loaded run, a client process and a controlled entity.
                     // Otherwise every recipe shows as unknown, which also keeps the entity
                     // dereference below from running without an entity.
-                    if ((Game.Instance.RunStatus != RunStatus.NoRunLoaded && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer) && 
+                    if ((Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer) && 
                         Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null){
                         isKnown = data.GetIsAnyTierKnownOnContinent(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity);
                     }else{
@@ -208,7 +208,7 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
                     // Captured in a per-iteration local so each button's click shows its own
                     // recipe and not the last one assigned to data.
                     AbilityTypeData dataForMouseover = data;
-                    button.SetClickDelegate((Zenmevel.Universal.ZenmevelButtonClickDelegate)(() => {
+                    button.SetClickDelegate((ZenmevelButtonClickDelegate)(() => {
                         CraftingItemDescriptionWindow.Instance.Show(CraftingWindowType.EquipKnown, dataForMouseover);
                     }));
 
@@ -385,15 +385,15 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
             this.BeginRow();
 
             
-            btnPageBack = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageBack"), (Zenmevel.Universal.ZenmevelButtonClickDelegate)(() => {
+            btnPageBack = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageBack"), (ZenmevelButtonClickDelegate)(() => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingEquipKnownMenu.Instance.SetCurrentPage(CraftingEquipKnownMenu.Instance.currentPage - 1);
             }));
-            btnPageForward = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageForward"), (Zenmevel.Universal.ZenmevelButtonClickDelegate)(() => {
+            btnPageForward = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageForward"), (ZenmevelButtonClickDelegate)(() => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingEquipKnownMenu.Instance.SetCurrentPage(CraftingEquipKnownMenu.Instance.currentPage + 1);
             }));            
-            btnUpLevel = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnUpLevel"), (Zenmevel.Universal.ZenmevelButtonClickDelegate)(() => {
+            btnUpLevel = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnUpLevel"), (ZenmevelButtonClickDelegate)(() => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingCategoryMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
                 CraftingCategoryMenu.Instance.NeedsPreShow = false;
@@ -401,7 +401,7 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
                 CraftingCategoryMenu.Instance.SetSectionDisplayButKeepCurrentPage(CraftingEquipKnownMenu.Instance.ParentCategory);
                 CraftingEquipKnownMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
             }));
-            btnClose = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnClose"), (Zenmevel.Universal.ZenmevelButtonClickDelegate)(() => {
+            btnClose = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnClose"), (ZenmevelButtonClickDelegate)(() => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 this.ShouldBeDrawnNextGUIFrame = false;
             }));
@@ -419,7 +419,7 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
     public override void PerformPreGUILogic(){
         // True for any non-server process with a run loaded, which covers single-player as well.
         // The window closes itself whenever that fails or a multi-stage process is active.
-        bool isMPClient = (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.NoRunLoaded);
+        bool isMPClient = (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart);
         bool isInGame = isMPClient && Game.Instance.CurrentMultiStageProcess == MultiStageProcessType.None;
 
         if (!isInGame)

@@ -3,14 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 
-public enum CraftingWindowType
-{
-    Reference,
-    EquipKnown,
-    LearnNew,
-    None
-}
-
 /// <summary>
 /// A singleton popup: Show stores the choice and marks it for rebuilding, and the layout is rebuilt
 /// lazily in SubclassPreRender.

@@ -26,10 +26,10 @@ public class CustomAxisData
     private bool ShouldBeCompletelyIgnoredIfMouseCursorIsOutsideGameWindow = false;
 
     /// <summary>
-    /// Indexed by CustomAxis and sized to Scrollwheel_EXTERNAL_ONLY, so that value and anything
+    /// Indexed by CustomAxis and sized to Length, so that value and anything
     /// past it have no slot here.
     /// </summary>
-    public static CustomAxisData[] Lookup = new CustomAxisData[(int)CustomAxis.Scrollwheel_EXTERNAL_ONLY];
+    public static CustomAxisData[] Lookup = new CustomAxisData[(int)CustomAxis.Length];
 
     public CustomAxisData(CustomAxis Type)
     {
@@ -168,7 +168,7 @@ public class CustomAxisData
         // Guards the Lookup index; None and values at or beyond its size are dropped without
         // error.
         if (Type <= CustomAxis.None
-            || Type >= CustomAxis.Scrollwheel_EXTERNAL_ONLY)
+            || Type >= CustomAxis.Length)
             return;
 
         Lookup[(int)Type].CheckStatusForKeyBind(Bind, AxisNoiseCancelingIndex);
@@ -235,7 +235,7 @@ public class CustomAxisData
     }
 
     /// <summary>
-    /// Builds every entry from None up to the one before Scrollwheel_EXTERNAL_ONLY, filling Lookup
+    /// Builds every entry from None up to the one before Length, filling Lookup
     /// completely. It must run after CustomAxisInternalData.Initialize.
     /// </summary>
     public static void Initialize()
@@ -243,7 +243,7 @@ public class CustomAxisData
         CustomAxisData Target;
 
         //make all the data objects up front
-        for (CustomAxis Type = CustomAxis.None; (int)Type < (int)CustomAxis.Scrollwheel_EXTERNAL_ONLY; Type++)
+        for (CustomAxis Type = CustomAxis.None; (int)Type < (int)CustomAxis.Length; Type++)
         {
             Target = new CustomAxisData(Type);
             Lookup[(int)Type] = Target;

@@ -16,7 +16,7 @@ public class CustomAxisInternalData
     public float PriorValue = 0f, CurrentValue = 0f;
 
     /// <summary>
-    /// Fixed at 19 slots; Initialize writes up to CustomAxisInternal.Max, so Max must never go
+    /// Fixed at 19 slots; Initialize writes up to CustomAxisInternal.Length, so Max must never go
     /// above 19.
     /// </summary>
     public static CustomAxisInternalData[] Lookup = new CustomAxisInternalData[19];
@@ -80,7 +80,7 @@ public class CustomAxisInternalData
         CustomAxisInternalData Target;
 
         //make all the data objects up front
-        for (CustomAxisInternal Type = CustomAxisInternal.None; (int)Type < (int)CustomAxisInternal.Max; Type++)
+        for (CustomAxisInternal Type = CustomAxisInternal.None; (int)Type < (int)CustomAxisInternal.Length; Type++)
         {
             Target = new CustomAxisInternalData(Type);
             Lookup[(int)Type] = Target;
@@ -94,7 +94,7 @@ public class CustomAxisInternalData
     public static void CheckAllAxes()
     {
         CustomAxisInternalData Data;
-        for (CustomAxisInternal Type = CustomAxisInternal.Horizontal; (int)Type < (int)CustomAxisInternal.Max; Type++)
+        for (CustomAxisInternal Type = CustomAxisInternal.Horizontal; (int)Type < (int)CustomAxisInternal.Length; Type++)
         {
             Data = Lookup[(int)Type];
             if (Data != null)

@@ -116,7 +116,7 @@ public class DelayedRenderer {
   }
 
   /// <summary>
-  /// Clears the cursor and ProcessMode_Battle layers before the cursor is queued again, so the
+  /// Clears the cursor and cursor underlay layers before the cursor is queued again, so the
   /// cursor is drawn only once per frame.
   /// </summary>
   public static void RepositionMouseCursor() {
@@ -125,7 +125,7 @@ public class DelayedRenderer {
     if ( d == null ) return;
     d.Reset();
 
-    d = listsByDrawLayer[(int)DrawLayer.ProcessMode_Battle];
+    d = listsByDrawLayer[(int)DrawLayer.MouseCursorUnderlayOnly];
     if ( d != null ) d.Reset();
 
     if ( Game.Instance.GameSettings == null ) return;
@@ -142,7 +142,7 @@ public class DelayedRenderer {
 
       if ( Game.animMouseCursorUnderlay != null )
         underlay = Game.animMouseCursorUnderlay.Image;
-      if ( Game.Instance.RunStatus == RunStatus.NotStartedYet || Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
+      if ( Game.Instance.RunStatus == RunStatus.GameStart || Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
         underlay = null;//no wormhole at the main menu
       else if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null ) {
         if ( Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == null ||

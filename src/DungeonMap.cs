@@ -211,25 +211,25 @@ public class DungeonMap
 		// Each pan key moves the line batch and the click zones by the same amount and adds it to
 		// the running offset. These three must stay in step, or clicks will stop matching what is
 		// drawn.
-		if ( Game.Instance.ActiveKeyBinds[(int)ZenmevelInputForBindingType.DungeonMap_CameraLeft] != InputSource.None )
+		if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftWest_UKB1] != InputSource.None )
 		{
 			vectorLineBatch.MoveAllPointsBy( -moveAmount, 0 );
 			ShiftAllScreenZones( -moveAmount, 0 );
 			totalDungeonScreenOffsetX -= moveAmount;
 		}
-		if ( Game.Instance.ActiveKeyBinds[(int)ZenmevelInputForBindingType.DungeonMap_CameraRight] != InputSource.None )
+		if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftEast_UKB1] != InputSource.None )
 		{
 			vectorLineBatch.MoveAllPointsBy( moveAmount, 0 );
 			ShiftAllScreenZones( moveAmount, 0 );
 			totalDungeonScreenOffsetX += moveAmount;
 		}
-		if ( Game.Instance.ActiveKeyBinds[(int)ZenmevelInputForBindingType.DungeonMap_CameraDown] != InputSource.None )
+		if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftDown_UKB1] != InputSource.None )
 		{
 			vectorLineBatch.MoveAllPointsBy( 0, moveAmount );
 			ShiftAllScreenZones( 0, moveAmount );
 			totalDungeonScreenOffsetY += moveAmount;
 		}
-		if ( Game.Instance.ActiveKeyBinds[(int)ZenmevelInputForBindingType.DungeonMap_CameraUp] != InputSource.None )
+		if ( Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftUp_UKB1] != InputSource.None )
 		{
 			vectorLineBatch.MoveAllPointsBy( 0, -moveAmount );
 			ShiftAllScreenZones( 0, -moveAmount );

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using ExcelLibrary.BinaryFileFormat;
 using Zenmevel.Universal;
-using Zenmevel.FactionBuilding;
 
 public class DungeonNode
 {

@@ -1,6 +1,3 @@
-using ZenmevelTypes;
-using ZenmevelTypes.Map;
-
 public class DungeonNodeDescriptionWindow : AbstractZenmevelWindow
 {
 	public static DungeonNodeDescriptionWindow Instance = new DungeonNodeDescriptionWindow();

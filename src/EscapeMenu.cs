@@ -230,7 +230,7 @@ public class EscapeMenu : AbstractZenmevelWindow
         // The menu is allowed only in a running game that is not a multiplayer server, and only
         // while no multi-stage process is active. Every entry point checks this, and
         // PerformPreGUILogic closes the window when the condition stops holding.
-        return !( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != GameRunStatus.None )
+        return !( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart )
                 || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
     }
 
@@ -515,7 +515,7 @@ public class EscapeMenu : AbstractZenmevelWindow
                 // so the quit or exit ability is the only one waiting to run.
                 NetworkClientWrapper.Instance.ShutDown( false );
                 NetworkServerWrapper.Instance.ShutDown( false );
-                QueuedAbilityUse NewMovement = QueuedAbilityUse.Create( Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create( extO ? AbilityType.Exit : AbilityType.Quit ) );
+                QueuedAbilityUse NewMovement = QueuedAbilityUse.Create( Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create( extO ? AbilityType.QuitGameAndExitToOS : AbilityType.QuitGame ) );
                 Game.Instance.CancelAllQueuedAbilityUses();
                 Game.Instance.QueueAbilityUse( NewMovement );
             },

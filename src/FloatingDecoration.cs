@@ -1,6 +1,5 @@
 using System;
 using Zenmevel.Universal;
-using Zenmevel.HotM.ExternalVis;
 using UnityEngine;
 
 /// <summary>
@@ -106,7 +105,7 @@ public class FloatingDecoration {
         GameImage Image = this.TypeData.Image;
         // Skips drawing while the image is still loading rather than drawing a blank frame.
         if ( Image.CheckIfNeedsToLoad() ) return;
-        R.DrawImageScaled( Image, this.CurrentLocation.X, this.CurrentLocation.Y, ColorMath.White, this.TypeData.Shader, this.CurrentRotationDegrees, 0f, this.TypeData.DrawScale, this.MirrorOnXAxis, this.MirrorOnYAxis, false, this.TypeData.ExistsInScreenCoordinates ? DrawFrom.UpperLeftScreen : DrawFrom.UpperLeftGame, this.TypeData.AnchorType, this.TypeData.IsBackgroundFloatingDecoration ? DrawLayer.BehindDecorations : DrawLayer.BeforeVeryTopParticleShadows );
+        R.DrawImageScaled( Image, this.CurrentLocation.X, this.CurrentLocation.Y, ColorMath.White, this.TypeData.Shader, this.CurrentRotationDegrees, 0f, this.TypeData.DrawScale, this.MirrorOnXAxis, this.MirrorOnYAxis, false, this.TypeData.ExistsInScreenCoordinates ? DrawFrom.UpperLeftScreen : DrawFrom.UpperLeftGameUnits, this.TypeData.AnchorType, this.TypeData.IsBackgroundFloatingDecoration ? DrawLayer.Weather_Background : DrawLayer.Weather_Foreground );
     }
 
     /// <summary>

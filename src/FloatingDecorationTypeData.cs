@@ -1,21 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The numeric values are saved; append new types before Length and keep Unused slots so existing
-/// saves still parse.
-/// </summary>
-public enum FloatingDecorationType //serializes, do not change order without providing a compat path
-{
-  None = 0,
-  Unused = 1,
-  Unused2 = 2,
-  CloudsLava = 3,
-  CloudsLavaGroundLevel = 4,
-  CloudsVortex = 5,
-  Length
-}
-
 //all these primitives are per-FloatingDecorationType
 //it is up to individual doodads to actually do stuff with these primitives though
 public class FloatingDecorationTypeData

@@ -126,25 +126,25 @@ public partial class Game {
 		
 		// Contexts are rebuilt from scratch every frame, so a context stays active only while its
 		// condition holds this frame.
-		for ( int i = 0; i < (int)InputContexts.Total; i++ ) {
+		for ( int i = 0; i < (int)InputContext.Length; i++ ) {
 			InputBindings.ActiveInputContexts[i] = false;
 		}
-		InputBindings.ActiveInputContexts[(int)InputContexts.Tactical] = true;
-		InputBindings.ActiveInputContexts[(int)InputContexts.TextBox] = ZenmevelGUIManager.Instance.WindowTakingKeyboardInput != null;
+		InputBindings.ActiveInputContexts[(int)InputContext.UtilityAnytime] = true;
+		InputBindings.ActiveInputContexts[(int)InputContext.OnKeyboardNavigableMenu] = ZenmevelGUIManager.Instance.WindowTakingKeyboardInput != null;
 		
 		if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ) {
 			//MP SERVER
-			InputBindings.ActiveInputContexts[(int)InputContexts.ServerOnly] = true;
+			InputBindings.ActiveInputContexts[(int)InputContext.InGameOrOnMultiplayerServer] = true;
 		}
 		else {
 			//MP/SP CLIENT
 			if(Game.Instance.RunStatus != RunStatus.GameStart) {
-				InputBindings.ActiveInputContexts[(int)InputContexts.DirectControl] = LocalPlayerAccount != null && LocalPlayerAccount.CurrentlyControlledEntity != null;
-				// Interface depends on DirectControl, and GeneralPurpose copies Interface, so this
+				InputBindings.ActiveInputContexts[(int)InputContext.InGameEvenWhileOnKeyboardNavigableMenu] = LocalPlayerAccount != null && LocalPlayerAccount.CurrentlyControlledEntity != null;
+				// InGame depends on InGameEvenWhileOnKeyboardNavigableMenu and InGameOrOnMultiplayerServer copies InGame, so this
 				// order must be kept.
-				InputBindings.ActiveInputContexts[(int)InputContexts.Interface] = InputBindings.ActiveInputContexts[(int)InputContexts.DirectControl] && !InputBindings.ActiveInputContexts[(int)InputContexts.TextBox];
-				InputBindings.ActiveInputContexts[(int)InputContexts.ClientOnly_GeneralPurpose] = InputBindings.ActiveInputContexts[(int)InputContexts.Interface];
-				InputBindings.ActiveInputContexts[(int)InputContexts.ClientOnly_ModalMenus] = (DungeonMap.Instance.IsVisible && DungeonMap.Instance.NodeActiveScreenZones.Count > 0) || (RegionMap.Instance.IsVisible && RegionMap.Instance.NodeActiveScreenZones.Count > 0);
+				InputBindings.ActiveInputContexts[(int)InputContext.InGame] = InputBindings.ActiveInputContexts[(int)InputContext.InGameEvenWhileOnKeyboardNavigableMenu] && !InputBindings.ActiveInputContexts[(int)InputContext.OnKeyboardNavigableMenu];
+				InputBindings.ActiveInputContexts[(int)InputContext.InGameOrOnMultiplayerServer] = InputBindings.ActiveInputContexts[(int)InputContext.InGame];
+				InputBindings.ActiveInputContexts[(int)InputContext.InVisualizerMode] = (DungeonMap.Instance.IsVisible && DungeonMap.Instance.NodeActiveScreenZones.Count > 0) || (RegionMap.Instance.IsVisible && RegionMap.Instance.NodeActiveScreenZones.Count > 0);
 			}
 		}
 		
@@ -156,7 +156,7 @@ public partial class Game {
 		//Mouse input is not cleared here.
 
 		//Clear the input contexts
-		for ( int i = 0; i < (int)InputContexts.Total; i++ ) {
+		for ( int i = 0; i < (int)InputContext.Length; i++ ) {
 			InputBindings.ActiveInputContexts[i] = false;
 		}
 		//clear all key bind actions
@@ -205,7 +205,7 @@ public partial class Game {
 		}
 		if ( ZenmevelMouseInput.Instance.ExtendedUseEvent.isMouse && ZenmevelMouseInput.Instance.ExtendedUseEvent.type == EventType.mouseUp ) {
 			// Mouse-up listeners run only for a known click type that no zone already consumed.
-			if (ZenmevelMouseInput.Instance.ForGUI_GetClickType() != ClickType.Unknown && !zoneProcessedMouseInput) {
+			if (ZenmevelMouseInput.Instance.ForGUI_GetClickType() != ClickType.Unrecognized && !zoneProcessedMouseInput) {
 				if (ZenmevelRawGUIManager.Instance.LetNextMouseUpListenersProcessMouseUp(ZenmevelMouseInput.Instance) ) { 
 					return;
 				}

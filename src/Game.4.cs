@@ -202,7 +202,7 @@ public partial class Game {
           }
           using ( ZenmevelDeserializationBuffer buffer = ZenmevelDeserializationBuffer.AcquireTemporaryBuffer() ) {
             buffer.ClearAndSwitchTo( Message );
-            ActorFacingDirection incomingFacing = ( buffer.ReadBool() ? ActorFacingDirection.Right : ActorFacingDirection.Left );
+            ActorFacingDirection incomingFacing = ( buffer.ReadBool() ? ActorFacingDirection.East : ActorFacingDirection.West );
             int responseID = buffer.ReadInt32();
             int attemptedLocationCorrectionX = buffer.ReadInt32();
             int attemptedLocationCorrectionY = buffer.ReadInt32();
@@ -448,7 +448,7 @@ public partial class Game {
               float latency = 0f;
               for ( int i = 0; i < count; i++ ) {
                 long entityID = buffer.ReadInt64();
-                ActorFacingDirection facing = ( buffer.ReadBool() ? ActorFacingDirection.Right : ActorFacingDirection.Left );
+                ActorFacingDirection facing = ( buffer.ReadBool() ? ActorFacingDirection.East : ActorFacingDirection.West );
                 int updatedGraphicalOffsetY = buffer.ReadInt32();
 
                 int attemptedLocationCorrectionX = buffer.ReadInt32();

@@ -41,7 +41,7 @@ public partial class Game
                         {
                             string commandName = parameters[0];
                             AdminCommandType adminCommandType = AdminCommandType.None;
-                            for (AdminCommandType e = AdminCommandType.None; e < AdminCommandType._LAST; e++)
+                            for (AdminCommandType e = AdminCommandType.None; e < AdminCommandType.Length; e++)
                             {
                                 if (commandName.Equals(e.ToString()))
                                 {
@@ -619,7 +619,7 @@ public partial class Game
                 {
                     NPCStateDescriptor desc = World.Instance.NPCStateDescriptors[i];
                     if (desc.Entity.CurrentChunk == null || 
-                        (desc.Entity.TypeData.ActorSubData != null && desc.Entity.TypeData.ActorSubData.MonsterScale != MonsterScaleType.None)
+                        (desc.Entity.TypeData.ActorSubData != null && desc.Entity.TypeData.ActorSubData.MonsterScale != MonsterScale.None)
                          )
                         desc.Entity.UpdateNonSim(true);
                 }

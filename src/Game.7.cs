@@ -384,7 +384,7 @@ public partial class Game
                 bool allowScrollingBackground = this.IsAnySkyTileVisible && chunkToRender.Metadata.DungeonNode.Floor == 0 && Instance.GameSettings.DisableParallaxBackgrounds == false && skyTypeData != null;
                 // Screen Y of one tile below the lowest sky tile. The backdrops' bottom edges sit
                 // on this line.
-                int lastHighestSkyTileScreenY = this.PointToCursor(0, chunkToRender.LastHighestSkyTileY + this.TileCullingDistance).Y;
+                int lastHighestSkyTileScreenY = this.PointToCursor(0, chunkToRender.LastHighestSkyTileY + TileCullingDistance).Y;
 
                 if (allowScrollingBackground && chunkToRender.Region.TypeData.Backdrop2 != null)
                 {
@@ -454,9 +454,9 @@ public partial class Game
                     bool doLeftSide = true;
                     int offset = 0;
                     int offsetPos;
-                    // Sorts the structure list in place by SettlementLocationY every frame. This
+                    // Sorts the structure list in place by ParallaxDistance every frame. This
                     // reorders the settlement's own list.
-                    settlement.CitySubData.Structures.Sort(delegate(CityStructure a, CityStructure b) { return a.TypeData.SettlementLocationY.CompareTo(b.TypeData.SettlementLocationY); });
+                    settlement.CitySubData.Structures.Sort(delegate(CityStructure a, CityStructure b) { return a.TypeData.ParallaxDistance.CompareTo(b.TypeData.ParallaxDistance); });
 
                     for (int i = 0; i < settlement.CitySubData.Structures.Count; i++)
                     {
@@ -596,7 +596,7 @@ public partial class Game
                         Tile t = tileRow[c];
 
                         // Only tiles inside the culling window are drawn.
-                        t.RenderAllTileLayers(renderer, this.drawCycleNonSim, currentChunkHeightInPixels, viewportArea);
+                        t.RenderAllTileLayers(renderer, drawCycleNonSim, currentChunkHeightInPixels, viewportArea);
 
                         if (isAnySkyTileVisible == false)
                             if (t.GetIsEmptyForSkyPurposes())
@@ -1094,8 +1094,8 @@ public partial class Game
                                     else if (tile.GameEntitiesWithCollisionFootprintOnThisTile.Count > 1)
                                         color = ColorMath.Purple;
                                 }
-                                int right = tile.LeftInWorldCoordinates + this.TileCullingDistance;
-                                int bottom = tile.TopInWorldCoordinates + this.TileCullingDistance;
+                                int right = tile.LeftInWorldCoordinates + TileCullingDistance;
+                                int bottom = tile.TopInWorldCoordinates + TileCullingDistance;
                                 renderer.DrawLineHorizontal(tile.LeftInWorldCoordinates, right, tile.TopInWorldCoordinates, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                 renderer.DrawLineHorizontal(tile.LeftInWorldCoordinates, right, bottom, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                 renderer.DrawLineVertical(tile.LeftInWorldCoordinates, tile.TopInWorldCoordinates, bottom, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
@@ -1185,7 +1185,7 @@ public partial class Game
                 }
 
                 #region Keyboard Cursor
-                if (this.imgKeyboardCursor != null && Instance.RunStatus != RunStatus.GameStart)
+                if (imgKeyboardCursor != null && Instance.RunStatus != RunStatus.GameStart)
                 {
                     if ((Instance.NonSim_DirectlyTargetedAimingReticleRelativePoint.X != 0 || Instance.NonSim_DirectlyTargetedAimingReticleRelativePoint.Y != 0)
                         && Instance.NonSim_DirectlyTargettedEntity == null
@@ -1196,7 +1196,7 @@ public partial class Game
                         ZenmevelPoint myCenter = PointToCursor(Instance.LocalPlayerAccount.CurrentlyControlledEntity.CalculateCenterOfMass(0));
                         myCenter.X += Instance.NonSim_DirectlyTargetedAimingReticleRelativePoint.X;
                         myCenter.Y += Instance.NonSim_DirectlyTargetedAimingReticleRelativePoint.Y;
-                        renderer.DrawImage(this.imgKeyboardCursor, myCenter.X - (this.imgKeyboardCursor.Texture.width >> 1), myCenter.Y - (this.imgKeyboardCursor.Texture.height >> 1), DrawFrom.UpperLeftScreen, DrawLayer.PreGUI_InterfaceLinesUnsorted);
+                        renderer.DrawImage(imgKeyboardCursor, myCenter.X - (imgKeyboardCursor.Texture.width >> 1), myCenter.Y - (imgKeyboardCursor.Texture.height >> 1), DrawFrom.UpperLeftScreen, DrawLayer.PreGUI_InterfaceLinesUnsorted);
                     }
                 }
                 #endregion Keyboard Cursor

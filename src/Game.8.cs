@@ -14,7 +14,7 @@ public partial class Game
     }
     public ZenmevelRectangle GetWorldMapViewport()
     {
-        if( RunStatus == RunStatus.NotRunning
+        if( RunStatus == RunStatus.GameStart
             || LocalPlayerAccount == null
             || LocalPlayerAccount.CurrentlyControlledEntity == null
             || LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData == null )
@@ -36,7 +36,7 @@ public partial class Game
     }
     private void DrawWorldMap()
     {
-        if( RunStatus == RunStatus.NotRunning
+        if( RunStatus == RunStatus.GameStart
             || LocalPlayerAccount == null
             || LocalPlayerAccount.CurrentlyControlledEntity == null
             || LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData == null )
@@ -240,7 +240,7 @@ public partial class Game
                             }
                             if( e.TypeData.ActorSubData != null )
                             {
-                                if( e.TypeData.ActorSubData.MonsterScale > MonsterScale.NotAMonster )
+                                if( e.TypeData.ActorSubData.MonsterScale > MonsterScale.None )
                                     monsters++;
                                 if( e.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.StandardForChunk )
                                     nests++;
@@ -355,7 +355,7 @@ public partial class Game
         // when not running, and for the menu background chunk. The bounds clamp below still
         // applies in those cases.
         if ( this.ProcessMode != ProcessMode.MultiplayerServer
-            && RunStatus != RunStatus.NotRunning
+            && RunStatus != RunStatus.GameStart
             && ViewingChunk != this.MenuBackgroundChunk )
         {
             GameEntity character = LocalPlayerAccount.CurrentlyControlledEntity;
@@ -398,12 +398,12 @@ public partial class Game
                 // Step speed follows the player's last horizontal speed, with a floor of 250 px/s,
                 // so the camera keeps up with fast movement but still moves when the player stands
                 // still. It is multiplied by delta time to give this frame's step.
-                float moveX = Mathf.Abs( character.ActorInstanceSubData.LastNonZeroMovedX );
+                float moveX = Mathf.Abs( (float)character.ActorInstanceSubData.LastNonZeroMovedX );
                 if (moveX < 250f)
                     moveX = 250f;
                 moveX *= (isGoingToMove ? 6 : 3) * Instance.GameDeltaTime;
 
-                float moveY = Mathf.Abs( character.ActorInstanceSubData.LastNonZeroMovedY );
+                float moveY = Mathf.Abs( (float)character.ActorInstanceSubData.LastNonZeroMovedY );
                 if (moveY < 150f)
                     moveY = 150f;
                 moveY *= (isGoingToMove ? 3 : 1) * Instance.GameDeltaTime;
@@ -450,7 +450,7 @@ public partial class Game
                 int leftBuffer = isGoingToMove ? viewportWidth * 7 / 8 : viewportWidth * 2 / 5;
                 int rightBuffer = isGoingToMove ? viewportWidth * 7 / 8 : viewportWidth * 7 / 10;
 
-                float moveX = Mathf.Abs( character.ActorInstanceSubData.LastNonZeroMovedX );
+                float moveX = Mathf.Abs( (float)character.ActorInstanceSubData.LastNonZeroMovedX );
                 if (moveX < 250f)
                     moveX = 250f;
                 moveX *= isGoingToMove ? 8 : 3;
@@ -519,7 +519,7 @@ public partial class Game
                 yCenter = ( character.GetEffectiveCanFly(true) ) ? ( character.CurrentLocation.Y - ( character.TypeData.BaseCollisionWithActorHeight >> 1 ) ) :
                     ( character.CurrentLocation.Y - ( this.viewportHeight >> 3 ) );
 
-                float moveY = Mathf.Abs( character.ActorInstanceSubData.LastNonZeroMovedY );
+                float moveY = Mathf.Abs( (float)character.ActorInstanceSubData.LastNonZeroMovedY );
                 moveY *= .1f;
                 if (moveY < 50f)
                     moveY = 50f;
@@ -644,7 +644,7 @@ public partial class Game
     }
     public bool GetIsBottomOfViewportClearerThanTopForWindowPlacement()
     {
-        if( RunStatus == RunStatus.NotRunning
+        if( RunStatus == RunStatus.GameStart
                    || LocalPlayerAccount == null
                    || LocalPlayerAccount.CurrentlyControlledEntity == null
                    )
@@ -805,7 +805,7 @@ public partial class Game
         // chunk-switch processing, and unprocessed uses. Anything else is queued without these
         // checks.
         if( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient
-            && Game.Instance.RunStatus != RunStatus.NotRunning
+            && Game.Instance.RunStatus != RunStatus.GameStart
             && QueuedAbilityUse.UsingEntityID == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID
             && QueuedAbilityUse.Ability.GetEffectiveTypeData().CanQueueProcessChunkSwitchAbilityUse
             && !QueuedAbilityUse.HasAlreadyBeenProcessed )

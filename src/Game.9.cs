@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
-using ZenmevelCharacters;
 using System.Text;
 using System.Threading;
 
@@ -85,7 +84,7 @@ public partial class Game {
     public void InitializeCharacterWithBasicLoadout( GameEntity Entity ) {
         if ( Entity.PlayerCharacterInstanceSubData == null )
             Entity.PlayerCharacterInstanceSubData = new GameEntityInstancePlayerCharacterSubData();
-        World.Instance.CalculateDistancesFromLocalCharacter( Entity.PlayerCharacterInstanceSubData.WorldMapLocationSim.X, Entity.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y, WorldFogOfWarCalculatePresetType.ExploreFromOrigin );
+        World.Instance.CalculateDistancesFromLocalCharacter( Entity.PlayerCharacterInstanceSubData.WorldMapLocationSim.X, Entity.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y, 1 );
 
         if ( Entity.Inventory != null && Entity.Inventory.GetHasAnyItems() )
             return;
@@ -186,7 +185,7 @@ public partial class Game {
         if ( this.LocalPlayerAccount == null || this.LocalPlayerAccount.CurrentlyControlledEntity == null || this.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == null )
             return;
 
-        ZenmevelPoint playerPoint = this.LocalPlayerAccount.CurrentlyControlledEntity.CalculateCenterOfMass( CollisionType.WithStaticNonActorSolid );
+        ZenmevelPoint playerPoint = this.LocalPlayerAccount.CurrentlyControlledEntity.CalculateCenterOfMass( 0 );
         ZenmevelRectangle viewportRectangle = this.GetViewportRectangle();
         
         // Chunk.workingEntities is a shared scratch list, so it is cleared before use and again in
@@ -214,7 +213,7 @@ public partial class Game {
                 // The approximate distance is cached on the entity's WorkingInt so the sort
                 // comparer below can read it. This assumes every actor that reaches here has
                 // ActorInstanceSubData set.
-                entity.ActorInstanceSubData.WorkingInt = Mat.ApproxDistanceBetweenPointsFast( playerPoint, entity.CalculateCenterOfMass( CollisionType.WithStaticNonActorSolid ) );
+                entity.ActorInstanceSubData.WorkingInt = Mat.ApproxDistanceBetweenPointsFast( playerPoint, entity.CalculateCenterOfMass( 0 ) );
                 Chunk.workingEntities.Add( entity );
             }
 
@@ -314,6 +313,8 @@ public partial class Game {
 
     public List<VersionData> UpdatesToDownload = new List<VersionData>();
     public List<VersionData> DownloadedUpdates = new List<VersionData>();
+    public VersionData CurrentUpdateData = null;
+    public bool HasCurrentUpdateData = false;
 
     public WWW UpdateWWW = null;
     public bool HasStartedInit = false;
@@ -627,6 +628,14 @@ public partial class Game {
     private DateTime nextToLastButtonDownFirstTime = DateTime.Now;
     #endregion
     public int LocalCustomerID = -1;
+
+    /// <summary>
+    /// No licence key is issued or accepted by this build, so every key leaves LocalCustomerID at
+    /// -1 and the game runs as the trial.
+    /// </summary>
+    public void CheckLicenseKey( string LicenseKey ) {
+        this.LocalCustomerID = -1;
+    }
     public bool HadButtonMouseOver = false;
     public int PlanetPriorityLevel = -1;
     public bool IsFindByShipShipType = false;

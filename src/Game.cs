@@ -160,6 +160,24 @@ public partial class Game {
 	}
 	#endregion AnimationLists
 
+	/// <summary>
+	/// Applies the saved display mode: the chosen fullscreen resolution, the chosen window size, or
+	/// simply windowed. Platforms without in-game resolution changes only switch fullscreen.
+	/// </summary>
+	public static void SetScreenResolution() {
+		GameSettings settings = Instance.GameSettings;
+		if ( !Instance.PlatformSupportsInGameResolutionChanges ) {
+			Screen.fullScreen = settings.IsFullscreen;
+			return;
+		}
+		if ( settings.IsFullscreen )
+			Screen.SetResolution( settings.FullscreenWidth, settings.FullscreenHeight, true, settings.FullscreenPreferredRefreshRate );
+		else if ( settings.SizeWindow )
+			Screen.SetResolution( settings.WindowWidth, settings.WindowHeight, false );
+		else
+			Screen.fullScreen = false;
+	}
+
 	public bool PlatformSupportsInGameResolutionChanges {
 		get {
 			if ( this.haveCalculated_platformSupportsInGameResolutionChanges == false ) {
@@ -170,6 +188,9 @@ public partial class Game {
 			}
 			return this.platformSupportsInGameResolutionChanges;
 		}
+	}
+	public GameImage LoadImage( string TextureLookupName, int DesiredImageSize, CompressionType Compression, TextureWrapMode WrapMode ) {
+		return LoadImage( TextureLookupName, DesiredImageSize, Compression, WrapMode, false, false );
 	}
 	public GameImage LoadImage( string TextureLookupName, int DesiredImageSize, CompressionType Compression, TextureWrapMode WrapMode, bool LoadImmediately ) {
 		return LoadImage( TextureLookupName, DesiredImageSize, Compression, WrapMode, LoadImmediately, false );
@@ -194,6 +215,14 @@ public partial class Game {
 
 		if ( LoadImmediately ) img.QueueForLoading();
 		return img;
+	}
+	/// <summary>
+	/// Registers the frames of an animation at the size wanted, before an animator asks for them.
+	/// Frames are named Base, Base2, Base3 and so on, with no number on the first.
+	/// </summary>
+	public void LoadImageListUsingNewNamingConvention( string BaseName, int FirstNumber, int Count, int DesiredImageSize, bool LoadImmediately, CompressionType Compression, TextureWrapMode WrapMode ) {
+		for ( int i = FirstNumber; i < FirstNumber + Count; i++ )
+			this.LoadImage( i <= 1 ? BaseName : BaseName + i, DesiredImageSize, Compression, WrapMode, LoadImmediately );
 	}
 	public GameImage GetGameImage( string TextureLookupName, TextureWrapMode WrapMode ) {
 		if ( WrapMode == TextureWrapMode.Clamp ) {
@@ -558,7 +587,7 @@ public partial class Game {
 				if ( Game.Instance.HasCanceledUpdate ) yield break;
 
 				Debug.Log( "Error downloading update: " + www.error );
-				Instance.ShowInternalPopup( Language.Current.GetValue( "UpdateDownloadFailed" ), Language.Current.GetValue( "Err_UpdateCheckFailed1", www.error, RestOfURL ) );
+				Instance.ShowInternalPopup( Language.Current.GetValue( "UpdateDownloadFailed" ), string.Format( Language.Current.GetValue( "Err_UpdateCheckFailed1" ), www.error, RestOfURL ) );
 			}
 		}
 
@@ -567,6 +596,66 @@ public partial class Game {
 	public void InitializeGame() {
 		this.StartMultiStageProcess( MultiStageProcessType.GameInit );
 		this.HasStartedInit = true;
+	}
+
+	/// <summary>
+	/// The second half of start-up, after LoadFirstCriticalData: one step per call, so the loading
+	/// window shows each step. The type tables are built in dependency order, since constructors
+	/// read the tables built before them. Returns false once start-up is complete.
+	/// </summary>
+	public bool ContinueInitializeGame() {
+		switch ( this.CurrentMultiStageProcessStep ) {
+		case 0:
+			ParticlePatternData.Initialize();
+			NonSimEffectTypeData.Initialize();
+			OngoingConditionTypeData.Initialize();
+			return true;
+		case 1:
+			MissionTypeData.Initialize();
+			GuardianPowerProfessionTypeData.Initialize();
+			CityStructureTypeData.Initialize();
+			CityManagementTaskTypeData.Initialize();
+			MacrogameLocationTypeData.Initialize();
+			MacrogameEnvironmentalThreatTypeData.Initialize();
+			StrategyMapTaskTypeData.Initialize();
+			return true;
+		case 2:
+			InventoryItemTypeData.Initialize();
+			GuardianPowerTypeData.Initialize();
+			RegionTypeData.Initialize();
+			MaterialTypeData.Initialize();
+			return true;
+		case 3:
+			AbilityTypeData.Initialize();
+			return true;
+		case 4:
+			GameEntityTypeData.Initialize();
+			return true;
+		case 5:
+			SuperRegionTypeData.Initialize();
+			UnlockConditionTypeData.Initialize();
+			ContinentEventTypeData.Initialize();
+			Achievement.Initialize();
+			FloatingDecorationTypeData.Initialize();
+			TileLayerTypeData.Initialize();
+			MusicTypeData.Initialize();
+			DialogueTypeData.Initialize();
+			WeakspotTypeData.Initialize();
+			GameMechanicTypeData.Initialize();
+			return true;
+		case 6:
+			KeyBindData.Initialize();
+			CustomAxisInternalData.Initialize();
+			CustomAxisData.Initialize();
+			ScreenResolutionData.Initialize();
+			CraftingCategoryMenu.CraftingCategoryData.Initialize();
+			MysteryTypeMenu.MysteryTypeData.Initialize();
+			ReferenceMenu.ReferenceSectionData.Initialize();
+			return true;
+		default:
+			this.HasFinishedInit = true;
+			return false;
+		}
 	}
 
 	public void StretchTheGC( int MegabytesToAllocate ) { System.GC.Collect();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenmevel.Universal;
-using Zenmevel.Universal.Serialization;
-using Zenmevel.Universal.Networking;
 using ExcelLibrary;
 
 /// <summary>
@@ -302,7 +300,7 @@ public partial class GameEntity {
             // The primary simulating process creates the event log entry and stores it in Result.
             // Other processes replay that stored entry, so the logs match.
             if ( World.Instance.GetShouldMacrogrameBePrimarySimmedByThisProcess() ) {
-                ContinentEvent eventLog = ContinentEvent.CreateKilledEntity( continent.ContinentPrimaryKeyID, this.PlayerCharacterInstanceSubData == null ? ContinentEventType.GenericKilled : ContinentEventType.PlayerKilled, World.Instance.WorldSecondForDateTimePurposes, this.GetEffectiveEntityName() );
+                ContinentEvent eventLog = ContinentEvent.CreateKilledEntity( continent.ContinentPrimaryKeyID, this.PlayerCharacterInstanceSubData == null ? ContinentEventType.NPCKilled : ContinentEventType.PlayerCharacterKilled, World.Instance.WorldSecondForDateTimePurposes, this.GetEffectiveEntityName() );
                 Result.AddNewEventLogEntryResult( eventLog );
 
                 continent.AddContinentEvent( eventLog, false );

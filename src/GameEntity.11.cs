@@ -50,32 +50,32 @@ public partial class GameEntity
       float rate = GetEffectiveBaseMaximumMovementRate(); //get our actual correct rate first
       // Holding the "faster" binding divides the rate by 4, so the rate is quartered rather than
       // increased. For example, a base rate of 8 becomes 2 per axis.
-      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementFaster] != InputSource.None)
+      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Walk] != InputSource.None)
         rate /= 4f;
 
       // East and west both add to XPoint, so holding both cancels to 0 instead of one direction
       // winning.
-      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementEast] != InputSource.None)
+      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Right] != InputSource.None)
         XPoint += rate;
-      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementWest] != InputSource.None)
+      if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Left] != InputSource.None)
         XPoint += -rate;
 
       // Y grows downward here: north and jump subtract from YPoint, and south adds to it.
       if (GetEffectiveCanFly(false))
       {
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementNorth] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Up] != InputSource.None)
           YPoint += -rate;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementSouth] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down] != InputSource.None)
           YPoint += rate;
       }
       else //don't have fly, but can jump
       {
         // A jump uses the jump rate instead of the movement rate, and it applies for as long as
         // the binding is held, not only on the first press.
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementJump] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Jump] != InputSource.None)
           YPoint += -GetEffectiveMaximumJumpRate();
 
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementSouth] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down] != InputSource.None)
           //really we could do nothing here and use the resting speed
           YPoint += rate;
       }
@@ -103,7 +103,7 @@ public partial class GameEntity
       }
       // This is the press-edge buffer rather than the held state, so each physical jump press is
       // handled once. It is cleared at the end of this block.
-      if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_MovementJump] != InputSource.None)
+      if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_Jump] != InputSource.None)
       {
         bool currentJumpDisabled = GetIsCurrentJumpDisabled();
         // When the current jump is disabled but more jumps remain, the jump counter advances and
@@ -126,7 +126,7 @@ public partial class GameEntity
           TryToUseAbilityDirectlyFromInventoryItem(item);
         }
 
-        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_MovementJump] = InputSource.None;
+        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_Jump] = InputSource.None;
       }
 
       //we check these bits first and set the flag in order to ensure hard collision checks can only really occur once for any of these
@@ -144,12 +144,12 @@ public partial class GameEntity
       }
 
       //Clean moment: We need to check these bits last, to try to get the same result, do really eventually we only process one of these things
-      if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_HandleCollidable] != InputSource.None)
+      if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_ConfirmOrAction2] != InputSource.None)
       {
         // The press is consumed before anything else runs, so one press triggers at most one of
         // the actions below, chosen in a fixed priority order: respawn, chunk recreation, loot
         // bag, door, NPC rescue, then other interactions.
-        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_HandleCollidable] = InputSource.None;
+        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_ConfirmOrAction2] = InputSource.None;
 
         //now see which of these things we should be doing
 
@@ -312,7 +312,7 @@ public partial class GameEntity
                 //must be in a city
                 if (CurrentChunk.GetSettlement() == null) break;
                 //tools must be unlocked
-                if (!GameMechanicTypeData.Lookup[(int)GameMechanicType.GuardianTools].IsUnlockedCalculated) break;
+                if (!GameMechanicTypeData.Lookup[(int)GameMechanicType.GuardianPowerScrolls].IsUnlockedCalculated) break;
 
                 doneAlready = true;
                 GuardianPowerInterface.Instance.Show(false, true, FromWindowType.Normal);
@@ -342,7 +342,7 @@ public partial class GameEntity
                   ConfirmPopup.Instance.Show(
                     "",
                     Language.Current.GetValue("ExitingOngoingMissionConfirmPrompt"),
-                    delegate (string param1, object param2)
+                    delegate ()
                     {
                       TryToUseChunkTransitionAbility(AbilityType.ExitToParentDungeonFromMission, null, -1, -1, false, false);
                     },
@@ -448,7 +448,7 @@ public partial class GameEntity
           {
             // This swaps which mouse button uses column 0 and which uses column 1. Both then get
             // shifted by FirstMouseAbilityOffset in the helper.
-            if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MouseHand_UseKeyboardBindSetOne] != InputSource.None)
+            if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SwapLeftAndRightMouseButtons] != InputSource.None)
             {
               if (ZenmevelMouseInput.Instance.IsUnhandledRightMouseDownOngoingEvent)
                 ProcessChangesFromDirectControlsHelper(KeyBind.Ingame_MouseAbility2_UKB1, 0, 0, InputSource.Mouse);
@@ -479,11 +479,11 @@ public partial class GameEntity
 
       if (World.Instance.IsTestWorld || Game.Instance.IsDeveloperMode)
       {
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_SwitchToGhostMode] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SwitchToGhostMode_UKB1] != InputSource.None)
         {
           TryToUseAbility(Ability.Create(AbilityType.SwitchToGhostMode), null);
         }
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_SwitchToNonGhostMode] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SwitchToNonGhostMode_UKB1] != InputSource.None)
         {
           TryToUseAbility(Ability.Create(AbilityType.SwitchToNonGhostMode), null);
         }
@@ -743,14 +743,14 @@ public partial class GameEntity
       else if (Game.Instance.GameSettings.CurrentControlMode.GetShouldUseMovementDirectedAiming() && !ability.TypeData.ShouldIgnoreDirectTargetingAndDirectionalTargeting)
       {
         int dx = 0;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementWest] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Left] != InputSource.None)
           dx--;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementEast] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Right] != InputSource.None)
           dx++;
         int dy = 0;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementSouth] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down] != InputSource.None)
           dy--;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_MovementNorth] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Up] != InputSource.None)
           dy++;
 
         // With no direction held, the aim follows facing: west faces 180°, anything else 0°.

@@ -75,38 +75,38 @@ public partial class GameEntity
         PlayerCharacterInstanceSubData.WorldMapMovementSpeedXNonSim = 0;
         // Up wins over down, and right over left, when both are held. Diagonal movement sets both
         // axes to magnitude 4.
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBindMode.DirectControlGoUp] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Up] != InputSource.None)
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedYNonSim = -4;
-        else if (Game.Instance.ActiveKeyBinds[(int)KeyBindMode.DirectControlGoDown] != InputSource.None)
+        else if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down] != InputSource.None)
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedYNonSim = 4;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBindMode.DirectControlMoveRight] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Right] != InputSource.None)
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedXNonSim = 4;
-        else if (Game.Instance.ActiveKeyBinds[(int)KeyBindMode.DirectControlMoveLeft] != InputSource.None)
+        else if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Left] != InputSource.None)
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedXNonSim = -4;
 
 
         //now see what the player may be asking for with one-time abilities
-        if ( Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlGhostModeOn] != InputSource.None)
+        if ( Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToGhostMode_UKB1] != InputSource.None)
         {
             //just spam ignored errors, I guess
             TryToUseAbility(Ability.Create(AbilityType.SwitchToGhostMode), null);
         }
-        if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlGhostModeOff] != InputSource.None)
+        if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToNonGhostMode_UKB1] != InputSource.None)
         {
             //just spam ignored errors, I guess
             TryToUseAbility(Ability.Create(AbilityType.SwitchToNonGhostMode), null);
         }
         // Ghost presses are cleared every valid frame after the attempt, so each press fires once,
         // even if the ability was refused.
-        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlGhostModeOn] = InputSource.None;
-        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlGhostModeOff] = InputSource.None;
+        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToGhostMode_UKB1] = InputSource.None;
+        Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToNonGhostMode_UKB1] = InputSource.None;
 
         //not any continuous abilities, so go ahead and handle entering/exiting
-        if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlUseElevator] != InputSource.None)
+        if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_ConfirmOrAction2] != InputSource.None)
         {
             // The press is consumed before the checks, so a press while moving is discarded rather
             // than held until the player stops.
-            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBindMode.DirectControlUseElevator] = InputSource.None;
+            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Ingame_ConfirmOrAction2] = InputSource.None;
 
             //if we're not moving, attempt to auto-enter a chunk
             if (PlayerCharacterInstanceSubData.WorldMapMovementSpeedXNonSim == 0
@@ -152,7 +152,7 @@ public partial class GameEntity
 
         // && binds tighter than ||, so this reads as "already pursuing, or (damaged and at least
         // Large)". Damage alone does not exempt a smaller monster.
-        if (isAlreadyPursuing || isDamaged && TypeData.ActorSubData.MonsterScale >= ActorMonsterScale.Large)
+        if (isAlreadyPursuing || isDamaged && TypeData.ActorSubData.MonsterScale >= MonsterScale.Large)
             return 1; //no modifier
 
         //Boss maintain their usual potency, to discourage abusing bosses as bait

@@ -17,7 +17,7 @@ public partial class GameEntity {
         if ( ActorInstanceSubData == null ) return;
 
         if ( TypeData.ActorSubData.HasNoBehaviorPatterns ) return;
-        if ( TypeData.ActorSubData.UsesEitherWhitelistOrBlacklistForPickup && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.NoRun && GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist( Game.Instance.LocalPlayerAccount.PlayerPrimaryKeyID ) ) {
+        if ( TypeData.ActorSubData.UsesEitherWhitelistOrBlacklistForPickup && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart && GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist( Game.Instance.LocalPlayerAccount.PlayerPrimaryKeyID ) ) {
             //if you're excluded from picking this up, don't act like it can do whatever else it wants
             return;
         }
@@ -34,7 +34,7 @@ public partial class GameEntity {
 
         bool isBoss = false;
         bool isTrueBoss = false;
-        bool entityCanFly = GetEffectiveCanFly();
+        bool entityCanFly = GetEffectiveCanFly( false );
 
         if ( this.CharacterInstanceSubData != null &&
                     this.CharacterInstanceSubData.BossType != BossType.None ) {
@@ -96,7 +96,7 @@ public partial class GameEntity {
             }
         } else if ( this.CurrentChunk.Metadata.DungeonNode.NodeType == DungeonNodeType.GroundLevelMutualBaseAttackBattleground ) {
             //don't do mice and the like, just big things
-            if ( this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Major &&
+            if ( this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal &&
                     !this.TypeData.ActorSubData.IsVengefulGhost &&
                 TypeData.ActorSubData.MonsterAllyType <= MonsterAllyType.None &&
                 (   this.CharacterInstanceSubData == null ||
@@ -493,7 +493,7 @@ public partial class GameEntity {
                         break;
                 }
 
-                ZenmevelPoint centerOfMassHere = this.CalculateCenterOfMass();
+                ZenmevelPoint centerOfMassHere = this.CalculateCenterOfMass( 0 );
                 int rangeToUse = this.ActorInstanceSubData.aiCurrentBehavior.RangedFiringRange;
                 // Any stamina lost, once rounded to a whole number, switches to the damaged firing
                 // range; for example 0.4 lost rounds to 0 and keeps the normal range.
@@ -523,7 +523,7 @@ public partial class GameEntity {
                     // The range is passed as a cap, and a distance equal to the range counts as
                     // out of range.
                     if ( Mat.ApproxDistanceBetweenPointsFast( centerOfMassHere,
-                        target.CalculateCenterOfMass(), rangeToUseWithScale ) >= rangeToUseWithScale )
+                        target.CalculateCenterOfMass( 0 ), rangeToUseWithScale ) >= rangeToUseWithScale )
                         continue;
 
                     this.workingPotentialFiringTargets.Add( target );
@@ -799,7 +799,7 @@ public partial class GameEntity {
 
                 bool shouldStopCausePursuingMissionBaseAndNoEnemyNearby = distanceToChaseTarget <= rangeBeforeThisShouldMove;
 
-                int ourCenterOfMassYPosition = this.CalculateCenterOfMass().Y;
+                int ourCenterOfMassYPosition = this.CalculateCenterOfMass( 0 ).Y;
                 bool thereAreEnemiesCloseToMe = false;
                 if ( !shouldStopCausePursuingMissionBaseAndNoEnemyNearby ) {
                     for ( int i = 0; i < this.CurrentChunk.GameEntities.Count; i++ ) {
@@ -816,7 +816,7 @@ public partial class GameEntity {
                         // Only vertical gaps of more than 400 upward are skipped; targets far
                         // below still count because the difference is not taken as an absolute
                         // value.
-                        if ( Mathf.RoundToInt( target.CalculateCenterOfMass().Y - this.CalculateCenterOfMass().Y ) > 400 )
+                        if ( Mathf.RoundToInt( target.CalculateCenterOfMass( 0 ).Y - this.CalculateCenterOfMass( 0 ).Y ) > 400 )
                             continue; //if too high up or down, ignore
 
                         if ( !target.GetIsHostileTo( forwardAttackStance ) )
@@ -879,8 +879,8 @@ public partial class GameEntity {
                     this.ActorInstanceSubData.PursuingTarget != null ) {
                     //Need to pathfind
                     ActorInstanceSubData.TimeSinceLastPathToTargetEntityCheck = 1f;
-                    ZenmevelPoint myPoint = CalculateCenterOfMass();
-                    ZenmevelPoint targetPoint = ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass();
+                    ZenmevelPoint myPoint = CalculateCenterOfMass( 0 );
+                    ZenmevelPoint targetPoint = ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass( 0 );
                     switch ( aiType ) {
                         case MonsterAIType.NPCPathingFollower:
                             //Don't go all the way to their chest. this will have them end up "touching" them.
@@ -915,7 +915,7 @@ public partial class GameEntity {
                     int nextTileLeft = nextTile.LeftInWorldCoordinates + 32;
                     int nextTileTop = nextTile.TopInWorldCoordinates + 32;
 
-                    ZenmevelPoint ourCenterOfMass = this.CalculateCenterOfMass();
+                    ZenmevelPoint ourCenterOfMass = this.CalculateCenterOfMass( 0 );
 
                     // The last waypoint needs to be reached within 10 pixels, earlier ones within
                     // 30, so the entity does not stop short at the end.
@@ -1029,7 +1029,7 @@ public partial class GameEntity {
                 float chaseSpeed;
                 if ( this.ActorInstanceSubData.PursuingTarget != null ) {
                     
-                    targetPoint = this.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass();
+                    targetPoint = this.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass( 0 );
                     chaseSpeed = speed;
                     if ( mustHomeOnTarget ) {
                         ActorInstanceSubData.IsCurrentlyHoming = true;

@@ -87,7 +87,7 @@ public partial class GameEntity {
         // Platforms you can only stand on top of are never fired at, whatever the team.
         if (this.TypeData.CollisionProfile.IsTopSolidOnly) return false; //don't target platforms!
 		// Monster-team shots skip monster-team and LovesEveryone targets. Non-monster shots skip
-		// their own side and team-colour targets but may hit LovesEveryone. Team-colour shooters
+		// their own side and stanceless targets but may hit LovesEveryone. Stanceless shooters
 		// never get a target here.
 		switch (OtherAttackStance) {
 			case AttackStance.IAmOnTheMonsterTeam: //for projectiles this is the attack stance ( = see this.TypeData.CollisionProfile.AttackStance handling below = check basically what team I am on, not what team the USER is on)
@@ -98,20 +98,20 @@ public partial class GameEntity {
 						return false;
                 }
 				break;
-			case AttackStance.IAmNotOnTheMonsterTeam:
+			case AttackStance.IAmOnThePlayerTeam:
                 switch (this.TypeData.CollisionProfile.AttackStance) {
-					case AttackStance.IAmNotOnTheMonsterTeam: //both not on monster team
+					case AttackStance.IAmOnThePlayerTeam: //both not on monster team
 						return false;
 					case AttackStance.LovesEveryone:
 						break;
-					case AttackStance.CaresAboutTeamColor:
+					case AttackStance.None:
 						return false;
 				}
 				break;
 			case AttackStance.LovesEveryone:
 			//should never hit this, but this behavior may be wanted
 				break;
-			case AttackStance.CaresAboutTeamColor:
+			case AttackStance.None:
 				return false;
 		}
 		// Skybound targets are only fliers or entities with RideTheLightning. Everything else is

@@ -34,7 +34,7 @@ public partial class GameEntity
         ZenmevelRect rect = this.GetCollisionRectangle(CollisionType.SmallExtraBorder, CollisionFlavor.EitherPartyIsASpell);
         if (rect.ContainsPoint(ZenmevelMouseInput.Instance.WorldPoint))
         {
-            float maxStamina = this.GetEffectiveMaxStamina();
+            float maxStamina = this.GetEffectiveMaxStamina(HealthMaxType.Normal);
             float stamina = this.CurrentStamina;
 
             // Several hovered entities share one buffer; a blank line separates each entry.
@@ -97,7 +97,7 @@ public partial class GameEntity
                 float attackStrength;
                 if ((this.TypeData.ActorSubData != null && this.TypeData.ActorSubData.GetCanBeNPC(true, true)) || (this.CharacterInstanceSubData != null && this.CharacterInstanceSubData.BossType != BossType.None))
                 {
-                    attackStrength = this.GetEffectiveAttackStrengthPercentage();
+                    attackStrength = this.GetEffectiveAttackStrengthPercentage(0);
                     PausedMenuBuffer.Add("\n[#999999]").Add(Language.Current.GetValue("CharacterStats_Attack")).Add(": [#ffffff]");
                     PausedMenuBuffer.Add((attackStrength * 100f).ToString("0")).Add("%");
                 }
@@ -114,7 +114,7 @@ public partial class GameEntity
                         BehaviorPattern bp = this.TypeData.ActorSubData.BehaviorPatterns[i];
                         if (bp.MeleeAttackPower > 0 && bp.MeleeAttack != null)
                         {
-                            attackStrength = bp.MeleeAttack.GetEffectiveAttackStrengthForEntity(this);
+                            attackStrength = bp.MeleeAttack.GetEffectiveAttackStrengthForEntity(this, -1);
                             if (meleeLow < 0 || attackStrength < meleeLow)
                                 meleeLow = attackStrength;
                             if (attackStrength > meleeHigh)
@@ -122,7 +122,7 @@ public partial class GameEntity
                         }
                         if (bp.RangedAttackPower > 0 && bp.RangedAttack != null)
                         {
-                            attackStrength = bp.RangedAttack.GetEffectiveAttackStrengthForEntity(this);
+                            attackStrength = bp.RangedAttack.GetEffectiveAttackStrengthForEntity(this, -1);
                             if (rangedLow < 0 || attackStrength < rangedLow)
                                 rangedLow = attackStrength;
                             if (attackStrength > rangedHigh)
@@ -219,7 +219,7 @@ public partial class GameEntity
             
             // The controlled entity gets 0.6 extra resistance to diffuse offset so it stays
             // visible in the dark; the total is capped at 1.
-            if (Game.Instance.RunStatus != GameRunStatus.Failed && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this)
+            if (Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this)
                 R.DiffuseOffsetResistance = 0.6f + this.CurrentLightAmount;
             else
                 R.DiffuseOffsetResistance = this.CurrentLightAmount;
@@ -232,7 +232,7 @@ public partial class GameEntity
                 if (!this.CalculateIsBeingSuppressed())
                     R.DrawImage(this.TypeData.ScrollingUnderlay, this.CurrentLocation.X, this.CurrentLocation.Y, ColorMath.White,
                         ShaderType.Normal, 0, 0, false, false, this.TypeData.ScrollingUnderlayUVX, this.TypeData.ScrollingUnderlayUVY, this.TypeData.ScrollingUnderlayWidth, this.TypeData.ScrollingUnderlayHeight, false,UVUseType.ExtendedTiled, 
-                        DrawFrom.BottomCenterGameUnits, AnchorLocation.Down, ZenmevelPoint.ZeroZeroPoint, null, TileType.XY, this.TypeData.ScrollingUnderlayFadeType, this.GetDrawLayer(true));
+                        DrawFrom.BottomCenterGameUnits, AnchorLocation.Down, ZenmevelPoint.ZeroZeroPoint, null, TileType.XY, this.TypeData.ScrollingUnderlayFadeType, this.GetDrawLayer(true, false));
             }
             #endregion Scrolling Floor or whatever
             switch (this.TypeData.Category)
@@ -303,14 +303,14 @@ public partial class GameEntity
                             {
                                 // A door whose linked dungeon node is destroyed switches to its
                                 // destroyed image.
-                                DungeonNode node = this.GetLinkedDungeonNodeBehindDoorNonSim();
+                                DungeonNode node = this.GetLinkedDungeonNodeBehindDoorNonSim(0, false);
                                 if (node != null && node.HasBeenDestroyed)
                                     imageToDraw = this.TypeData.StaticObjectSubData.DestroyedDoorImage;
                             }
                             this.TypeData.StaticObjectSubData.SetHSVIfNeeded(R);
                             R.DrawImageScaled(imageToDraw, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.LastExtraOffsetY + additionalOffset + this.GetMainImageOffsetY(), diffuse,
                                 shader, rotationDegrees, 0, this.CurrentScaleSim, inst.MirrorOnXAxis, inst.MirrorOnYAxis, false, this.TypeData.DrawFrom,
-                                this.GetEffectiveRotationAnchorType(), this.GetDrawLayer());
+                                this.GetEffectiveRotationAnchorType(), this.GetDrawLayer(false, false));
                             if (this.FlashAmount > 0)
                             {
                                 R.DrawImageScaled(imageToDraw, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.LastExtraOffsetY + additionalOffset + this.GetMainImageOffsetY(), this.GetEntityFlashColor(),
@@ -323,7 +323,7 @@ public partial class GameEntity
                             }
                             else if (this.TypeData.StaticObjectSubData.ShouldDrawEntranceIconBasedOnNodeType)
                             {
-                                DungeonNode node = this.GetLinkedDungeonNodeBehindDoorNonSim();
+                                DungeonNode node = this.GetLinkedDungeonNodeBehindDoorNonSim(0, false);
                                 if (node != null)
                                 {
                                     DungeonNodeTypeData nodeType = DungeonNodeTypeData.Lookup[(int)node.NodeType];
@@ -390,7 +390,7 @@ public partial class GameEntity
                                 IGameImage activeImage = animatorsToUse[i].Image;
                                 this.TypeData.StaticObjectSubData.SetHSVIfNeeded(R);
                                 #region StandardMultiTilesDraw
-                                R.DrawImage(activeImage, currentX - activeImage.SpriteWidth, startingY + this.LastExtraOffsetY - activeImage.SpriteHeight, diffuse, shader, 0, 0, inst.MirrorOnXAxis, inst.MirrorOnYAxis, false, DrawFrom.UpperLeftGameUnits, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer());
+                                R.DrawImage(activeImage, currentX - activeImage.SpriteWidth, startingY + this.LastExtraOffsetY - activeImage.SpriteHeight, diffuse, shader, 0, 0, inst.MirrorOnXAxis, inst.MirrorOnYAxis, false, DrawFrom.UpperLeftGameUnits, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer(false, false));
                                 #endregion
                                 count++;
                                 // yInc is the tile count per row; an unknown AnimatorDict leaves
@@ -561,11 +561,11 @@ public partial class GameEntity
                                     // background image is drawn in place of the main image.
                                     if (hasItem)
                                         drewMainImage = false;
-                                    R.DrawImageScaled(backgroundImage, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY + additionalOffset, diffuse, this.TypeData.ActorSubData.ImageSet.Shader, currentRotation, 0, extraScaleToUse, flip, false, false, this.TypeData.DrawFrom, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer(true));
+                                    R.DrawImageScaled(backgroundImage, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY + additionalOffset, diffuse, this.TypeData.ActorSubData.ImageSet.Shader, currentRotation, 0, extraScaleToUse, flip, false, false, this.TypeData.DrawFrom, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer(true, false));
                                 }
                                 #region Glyph Bearer
                                 if (this.PlayerCharacterInstanceSubData != null
-                                    && Game.Instance.RunStatus != GameRunStatus.Failed
+                                    && Game.Instance.RunStatus != RunStatus.GameStart
                                     && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this
                                     && Game.animGlyphBearer != null
                                     && Game.animGlyphBearer.Image != null
@@ -579,13 +579,13 @@ public partial class GameEntity
                                     // scaled by overall and height-only scale.
                                     pointToUse.Y -= Mathf.RoundToInt((this.TypeData.BaseCollisionWithActorHeight - 40) * this.CurrentScaleSim * this.CurrentHeightOnlyScaleSim);
                                     pointToUse.X += Mathf.RoundToInt(this.PlayerCharacterInstanceSubData.LastOffsetXOfGlyphBearer);
-                                    R.DrawImageScaled(Game.animGlyphBearer.Image, pointToUse.X, pointToUse.Y, this.PlayerCharacterInstanceSubData.RemainingTimeToShowGlyphAsDamaged > 0 ? ColorMath.Red : ColorMath.White, ShaderType.Normal, 0, 0, this.CurrentScaleSim, DrawFrom.BottomCenterGameUnits, this.GetDrawLayer(true));
+                                    R.DrawImageScaled(Game.animGlyphBearer.Image, pointToUse.X, pointToUse.Y, this.PlayerCharacterInstanceSubData.RemainingTimeToShowGlyphAsDamaged > 0 ? ColorMath.Red : ColorMath.White, ShaderType.Normal, 0, 0, this.CurrentScaleSim, DrawFrom.BottomCenterGameUnits, this.GetDrawLayer(true, false));
                                 }
                                 #endregion
                                 if (drewMainImage)
                                 {
                                     shader = this.TypeData.ActorSubData.ImageSet.Shader;
-                                    R.DrawImageScaled(image, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY + additionalOffset, diffuse, shader, currentRotation, 0, extraScaleToUse, flip, false, false, this.TypeData.DrawFrom, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer());
+                                    R.DrawImageScaled(image, this.CurrentLocation.X + this.GetMainImageOffsetX(), this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY + additionalOffset, diffuse, shader, currentRotation, 0, extraScaleToUse, flip, false, false, this.TypeData.DrawFrom, this.GetEffectiveRotationAnchorType(), this.GetDrawLayer(false, false));
                                 }
                                 // Entities drawn fully black, such as silhouettes, get no outline
                                 // or flash.

@@ -1,14 +1,8 @@
 using System;
 using Zenmevel;
 using Zenmevel.Universal;
-using Zenmevel.Cosmos;
-using Zenmevel.Core;
-using Zenmevel.Images;
-using Zenmevel.Types;
-using Zenmevel.Renderers;
 using Lidgren.Network;
 using System.Xml.Serialization;
-using Zenmevel.Languages;
 using UnityEngine;
 
 public partial class GameEntity
@@ -451,7 +445,7 @@ public partial class GameEntity
                                 break;
                             // The guardian power prompt also requires the game mechanic to be
                             // unlocked, in addition to being in a settlement.
-                            if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.GuardianPowerInterface].IsUnlockedCalculated )
+                            if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.GuardianPowerScrolls].IsUnlockedCalculated )
                                 break;
                             doNotRunMoreMessages = true;
                             R.DrawSpriteTextAutosized( string.Format( Language.Current.GetValue( "PressConfirmToOpenGuardianPowerInterface" ), Game.Instance.GameSettings.GetHumanReadableBindingDescription( KeyBind.Ingame_ConfirmOrAction2 ) ), inPoint.X, inPoint.Y, Game.Instance.ActualWidth - 80, 0, 0, AnchorLocation.Down, ColorMath.White, BitmapFontType.SommetBlackSmallPlain, 15f, DrawIn.ScreenUnits, NonWindowFadeDisplayType.MessageNPC, true, Game.defPanelTextWhite, DrawLayer.PreGUI_Popups );

@@ -647,7 +647,7 @@ public partial class GameEntity
     {
         if (!GetShouldShowTier())
             return "";
-        return (TypeData.ActorSubData.MonsterAllyType != AllyType.None ? Language.EnemyHealth_TierWithGreen :
+        return (TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None ? Language.EnemyHealth_TierWithGreen :
             ((CharacterInstanceSubData == null
                     || CharacterInstanceSubData.BossType == BossType.None)
                     && !TypeData.ActorSubData.IsVengefulGhost) ?

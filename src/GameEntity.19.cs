@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZenmevelDoubleCharacterBuffers;
 using Lidgren.Network;
 using UnityEngine;
 
@@ -279,6 +278,12 @@ public partial class GameEntity
 		// Reached when neither position check is asked for, or when the checks pass. Being in the
 		// same chunk is then enough.
 		return true;
+	}
+
+	public enum StatisticsOutputMode
+	{
+		Normal,
+		ForRescuableNPCTooltip
 	}
 
 	/// <summary>

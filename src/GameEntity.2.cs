@@ -162,6 +162,11 @@ public partial class GameEntity
     #endregion
 
     #region Resend Thresholds
+    public struct ResendThresholdEntry
+    {
+        public Ability Ability;
+        public float RemainingTimeUntilResendIsAllowed;
+    }
     public bool GetHasRemainingResendThresholdGreaterThanZero( Ability Ability )
     {
         if ( ResendThresholds == null ) return false;

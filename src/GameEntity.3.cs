@@ -88,7 +88,7 @@ public partial class GameEntity //note that this class uses a custom-written ser
                 this.ActorInstanceSubData = new GameEntityInstanceActorSubData(this);
 				// Character data is created for NPC-capable types and for monsters of any scale,
 				// which matches the condition in the field comment above.
-				if (TypeData.ActorSubData.GetCanBeNPC(false, false) || TypeData.ActorSubData.MonsterScale > Monster_Scale.None)
+				if (TypeData.ActorSubData.GetCanBeNPC(false, false) || TypeData.ActorSubData.MonsterScale > MonsterScale.None)
 					this.CharacterInstanceSubData = new GameEntityInstanceCharacterSubData();
 				if (TypeData.ActorSubData.StartingTimeToLive > 0)
 					this.ActorInstanceSubData.TimeToLive = CalculateStartingTimeToLive(Chunk);

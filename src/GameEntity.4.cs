@@ -306,7 +306,7 @@ public partial class GameEntity
                         if ( entityToReturn.TypeData.ActorSubData != null && ( entityToReturn.CharacterInstanceSubData.DialogueType == DialogueType.None || serializationVersion < 27 ) )
                         {
                             DialogueType[] dialogueOptions = entityToReturn.TypeData.ActorSubData.AvailableDialogueTypes;
-                            if ( entityToReturn.CharacterInstanceSubData.TypeAsUntransformedCharacter != GameEntityType.Unset && entityToReturn.CharacterInstanceSubData.TypeAsUntransformedCharacter != entityToReturn.TypeData.Type )
+                            if ( entityToReturn.CharacterInstanceSubData.TypeAsUntransformedCharacter != GameEntityType.None && entityToReturn.CharacterInstanceSubData.TypeAsUntransformedCharacter != entityToReturn.TypeData.Type )
                             {
                                 dialogueOptions = GameEntityTypeData.Lookup[(int)entityToReturn.CharacterInstanceSubData.TypeAsUntransformedCharacter].ActorSubData.AvailableDialogueTypes;
                             }
@@ -741,7 +741,7 @@ public partial class GameEntity
 
             if ( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer )
             {
-                if ( CanCenterCamera && Game.Instance.RunStatus != RunStatus.SelectingStartingTile && this == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity && this.CurrentChunk != null )
+                if ( CanCenterCamera && Game.Instance.RunStatus != RunStatus.GameStart && this == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity && this.CurrentChunk != null )
                     Game.Instance.CenterOnDirectlyControlledEntity();
             }
         }

@@ -314,14 +314,14 @@ public partial class GameEntity
 					if (this.CurrentChunk != null && this.CurrentChunk.GameEntities != null)
 					{
 						GameEntity gameEntity2 = null;
-						InvalidLocationTypeFlags invalidLocationTypeFlags = InvalidLocationTypeFlags.None;
+						int lowestTopSolidY = 0;
 						for (int k = 0; k < this.CurrentChunk.GameEntities.Count; k++)
 						{
 							gameEntity2 = this.CurrentChunk.GameEntities[k];
 							if (gameEntity2 != this)
 							{
 								ZenmevelRectangle collisionIntersectionWithEntity = this.GetCollisionIntersectionWithEntity(this.CurrentLocation, CollisionType.WithActor, 4, gameEntity2);
-								if (collisionIntersectionWithEntity.Width > 0 && collisionIntersectionWithEntity.Height > 0 && this.IsValidToCollideWithOtherEntity(gameEntity2, this.CurrentLocation, false, CollisionType.WithActor, CollisionFlags.IgnoreGhostlyConstraints, ref invalidLocationTypeFlags))
+								if (collisionIntersectionWithEntity.Width > 0 && collisionIntersectionWithEntity.Height > 0 && this.IsValidToCollideWithOtherEntity(gameEntity2, this.CurrentLocation, false, CollisionType.WithActor, CollisionFlags.IgnoreGhostlyConstraints, ref lowestTopSolidY))
 								{
 									// Melee is tried in both directions for every overlapping
 									// pair.
@@ -741,7 +741,7 @@ public partial class GameEntity
 							// Ambient cold and heat apply only in unprotected chunks, to
 							// regular-size monsters that are not spawners. The magnitude is the
 							// severity minus the resistance.
-							if (!this.CurrentChunk.IsUnderIlariProtection && this.TypeData.ActorSubData.MonsterScale <= MonsterScale.Regular && this.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None)
+							if (!this.CurrentChunk.IsUnderIlariProtection && this.TypeData.ActorSubData.MonsterScale <= MonsterScale.Normal && this.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None)
 							{
 								if (this.CurrentChunk != null && this.TypeData.CanBeDestroyed && this.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions && this.CurrentChunk.ColdSeverity > this.TypeData.ActorSubData.ColdResistance && (this.CharacterInstanceSubData == null || this.CharacterInstanceSubData.BossType == BossType.None))
 								{
@@ -837,7 +837,7 @@ public partial class GameEntity
 								GameEntity collidingHealer = this.GetCollidingHealer();
 								if (collidingHealer != null && collidingHealer.TypeData.ActorSubData != null && collidingHealer.TypeData.ActorSubData.HealingAbilityAppliedToCollidingPlayers != AbilityType.None)
 								{
-									this.TryToUseAbility(QueuedAbilityUse.Create(this, collidingHealer, Ability.Create(collidingHealer.TypeData.ActorSubData.HealingAbilityAppliedToCollidingPlayers)), null);
+									this.TryToUseAbility(QueuedAbilityUse.Create(this, collidingHealer, Ability.Create(collidingHealer.TypeData.ActorSubData.HealingAbilityAppliedToCollidingPlayers)));
 								}
 							}
 						}

@@ -132,7 +132,7 @@ public partial class GameEntity
             while ( checkCount > 0 )
             {
                 if ( this.CurrentChunk.GetIsValidLocationForExistingEntity( this, forwardCheckPoint, true, CollisionType.WithActor,
-                    CollisionFlags.IgnoreCharactersWhenWeAreBothCharactersOrMonsters | CollisionFlags.IgnoreMonstersWhenWeAreBothCharactersOrMonsters )
+                    CollisionFlags.IgnoreCharactersWhenWeAreBothCharactersOrMonsters | CollisionFlags.IgnoreMonstersWhenWeAreBothCharactersOrMonsters, false )
                 >  InvalidLocationTypeFlags.None ) //just needs to detect any collision at all: important is that this WILL detect walls, even in the default case
                 {
                     return true;
@@ -531,7 +531,7 @@ public partial class GameEntity
             // Standing above fails on any collision, so a wall in any of the tiles above rejects
             // the space.
             if ( this.CurrentChunk.GetIsValidLocationForExistingEntity( this, checkPoint, true, CollisionType.WithActor,
-                CollisionFlags.IgnoreCharactersWhenWeAreBothCharactersOrMonsters | CollisionFlags.IgnoreMonstersWhenWeAreBothCharactersOrMonsters ) //note that neither of these ignore players, but they DO ignore other terms, so it's basically only checking for walls
+                CollisionFlags.IgnoreCharactersWhenWeAreBothCharactersOrMonsters | CollisionFlags.IgnoreMonstersWhenWeAreBothCharactersOrMonsters, false ) //note that neither of these ignore players, but they DO ignore other terms, so it's basically only checking for walls
                 > InvalidLocationTypeFlags.None )
                 return false;
         }
@@ -691,7 +691,7 @@ public partial class GameEntity
                     {
                         // A weakspot tied to an element is only triggered by abilities of that
                         // element; weakspots with no element accept any hit.
-                        if ( weakspot.TypeData.TriggeredByElement != HotspotType.None
+                        if ( weakspot.TypeData.TriggeredByElement != MagicElement.None
                             && Ability.TypeData.Element != weakspot.TypeData.TriggeredByElement )
                             weakspot = null;
                     }
@@ -758,7 +758,7 @@ public partial class GameEntity
                             // continent; if none exists magnitude stays 0 and is then raised to
                             // the 0.01 floor.
                             if ( EntityUsingAbility != null )
-                                magnitude = Ability.TypeData.GetEffectiveAttackStrengthForEntity( EntityUsingAbility );
+                                magnitude = Ability.TypeData.GetEffectiveAttackStrengthForEntity( EntityUsingAbility, -1 );
                             else if ( this.CurrentChunk != null )
                                 magnitude = Ability.TypeData.GetEffectiveAttackStrengthForChunk( this.CurrentChunk );
                             else if (this.GetContinentIAmOnEvenIfNotInChunk() != null)//we're in the secret continent or something
@@ -934,7 +934,7 @@ public partial class GameEntity
                         && this.TypeData.ActorSubData != null
                         && this.GetIsHostileTo( AttackStance.IAmOnThePlayerTeam )
                         && this.TypeData.ActorSubData != null
-                        && this.TypeData.ActorSubData.MonsterScale >= GameEntityTypeDataActorSubData.MonsterScaleType.Small_Rank1 //exclude special mon and global boss
+                        && this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor //exclude special mon and global boss
                         && this.CurrentChunk != null && this.CurrentChunk.GetIsPartOfIntroMission() )
                     {
                         Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PopUpOptOutDoNotWorryMessageIfLocalPlayer( OptOutType.PlayerJustHitAMonsterWithSomethingItHadResistanceAgainstInIntroMission );
@@ -966,7 +966,7 @@ public partial class GameEntity
                     && this.CurrentChunk.GameEntitiesByID.ContainsKey(EntityUsingAbility.CreatedByEntityWithID))
                     pawnControllingAttack = this.CurrentChunk.GameEntitiesByID[ EntityUsingAbility.CreatedByEntityWithID ];
                 if ( this.TypeData.ActorSubData != null
-                    && this.TypeData.ActorSubData.MonsterScale > GameEntityTypeDataActorSubData.MonsterScaleType.Unspecified_Rank0 //do not play for smallfries
+                    && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None //do not play for smallfries
                     && pawnControllingAttack != null
                     && pawnControllingAttack.TypeData.ActorSubData != null
                     && pawnControllingAttack.TypeData.ActorSubData.GetCanBeNPC( true, true )//forcibly treat NPC statuses as NPCs, otherwise mobs that come from them don't play the sound

@@ -77,11 +77,11 @@ public partial class GameEntity
     }
     /// <summary>
     /// Returns false for anything without actor data, any ally, anything without character data, or
-    /// an individual non-spawner; only larger monsters or spawners count.
+    /// an actor with no monster scale that is no spawner.
     /// </summary>
     public bool CalculateIsMonster() //Use to decide on anything BUT the combat log, because the combat log uses a set list of monster "types", burned in from the start, to tailor it
     {
-        if (TypeData.ActorSubData == null || TypeData.ActorSubData.MonsterAllyType > 0 || CharacterInstanceSubData == null || (TypeData.ActorSubData.MonsterScale <= MonsterScale.IndividualMonster && TypeData.ActorSubData.MonsterSpawnerType <= MonsterSpawner.NotASpawner)) //note: this is intentionally similar to the logic in ShouldBecomeAllied, on MBCharacterEntityShared
+        if (TypeData.ActorSubData == null || TypeData.ActorSubData.MonsterAllyType > 0 || CharacterInstanceSubData == null || (TypeData.ActorSubData.MonsterScale <= MonsterScale.None && TypeData.ActorSubData.MonsterSpawnerType <= MonsterSpawnerType.None)) //note: this is intentionally similar to the logic in ShouldBecomeAllied, on MBCharacterEntityShared
             return false;
 
         return true;
@@ -230,7 +230,7 @@ public partial class GameEntity
 
         // The pickup hints are only for the locally controlled character, in a run, off the
         // dedicated server.
-        if (Game.Instance.RunStatus != RunStatus.NotInRun && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null
+        if (Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null
             && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID == this.PrimaryKeyID
             && CurrentChunk != null)
         {

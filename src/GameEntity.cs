@@ -447,7 +447,7 @@ public partial class GameEntity
 				// intercepts the hit that reaches zero stamina. The out-of-control case takes
 				// priority when both are set.
 				if ( this.TypeData.Category == GameEntityCategory.Actor
-				&& ( this.TypeData.ActorSubData.OutOfControlCondition != OngoingConditionType.None || ( this.TypeData.ActorSubData.MetamorphosesIntoOnDeath != GameEntityTypeDataId.None  && ! this.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer ) )
+				&& ( this.TypeData.ActorSubData.OutOfControlCondition != OngoingConditionType.None || ( this.TypeData.ActorSubData.MetamorphosesIntoOnDeath != GameEntityType.None  && ! this.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer ) )
 				&& this.CurrentStamina <= 0 )
 				{
 					if ( this.TypeData.ActorSubData.OutOfControlCondition != OngoingConditionType.None )
@@ -460,7 +460,7 @@ public partial class GameEntity
 						if ( ! this.GetHasCondition( this.TypeData.ActorSubData.OutOfControlCondition ) )
 							this.AddOngoingCondition( OngoingCondition.Create( this.TypeData.ActorSubData.OutOfControlCondition ) );
 					}
-					else if ( this.TypeData.ActorSubData.MetamorphosesIntoOnDeath != GameEntityTypeDataId.None && ! this.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer )
+					else if ( this.TypeData.ActorSubData.MetamorphosesIntoOnDeath != GameEntityType.None && ! this.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer )
 					{
 						this.NonPlayerActorEntityOnly_MetamorphoseOnDeath( this.TypeData.ActorSubData.MetamorphosesIntoOnDeath );
 					}
@@ -724,7 +724,7 @@ public partial class GameEntity
 	{
 		GameEntity.workingMagicElements.Clear();
 		int amt;
-		for ( MagicElement element = MagicElement.RedFire; element < MagicElement.CountExcludingNone; element++ )
+		for ( MagicElement element = MagicElement.RedFire; element < MagicElement.Length; element++ )
 		{
 			amt = this.GetEffectiveElementalDamageMultiplier( element, false );
 			if ( amt == 0 )

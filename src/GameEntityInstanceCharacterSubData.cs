@@ -39,7 +39,7 @@ public class GameEntityInstanceCharacterSubData
     public float MaximumScaleSimFromOngoingConditions = 1f;
     public int TotalJumpModifierPercentFromOngoingConditions = 0;
     public int TotalOutgoingDamageModifierPercentFromOngoingConditions = 0;
-    public int[] TotalOutgoingDamageModifierPercentByElementFromOngoingConditions = new int[(int)MagicElement.Max];
+    public int[] TotalOutgoingDamageModifierPercentByElementFromOngoingConditions = new int[(int)MagicElement.Length];
     public int TotalManaCostModifierPercentFromOngoingConditions = 0;
     public int TotalShotSpeedModifierPercentFromOngoingConditions = 0;
     public int TotalCooldownModifierPercentFromOngoingConditions = 0;
@@ -82,14 +82,14 @@ public class GameEntityInstanceCharacterSubData
     {
         if (ExtraCharacterElementalModifiers == null)
             return 0;
-        // Indexed by element; the array is created lazily with MagicElement.Max slots by
+        // Indexed by element; the array is created lazily with MagicElement.Length slots by
         // AddToExtraElementalModifier.
         return ExtraCharacterElementalModifiers[(int)Element];
     }
     public void AddToExtraElementalModifier(MagicElement Element, int Value)
     {
         if (ExtraCharacterElementalModifiers == null)
-            ExtraCharacterElementalModifiers = new int[(int)MagicElement.Max];
+            ExtraCharacterElementalModifiers = new int[(int)MagicElement.Length];
         ExtraCharacterElementalModifiers[(int)Element] += Value;
     }
 
@@ -203,7 +203,7 @@ public class GameEntityInstanceCharacterSubData
                 }
             }
             if (element == MagicElement.None)
-                element = (MagicElement)workingRandom.Next(1, 7); // range is on (1, 7) so the max value rolled is 6 which is the index of the Max MagicElement index value (not the actual MagicElement.Max)
+                element = (MagicElement)workingRandom.Next(1, 7); // range is on (1, 7) so the max value rolled is 6 which is the index of the Max MagicElement index value (not the actual MagicElement.Length)
 
             for (int i = 0; i < numToProcess; i++)
             {

@@ -1044,7 +1044,7 @@ public class GameEntityTypeData {
         "  d6_2: " + health6_2 +
         "  d7_2: " + health7_2 +
         "\r\n"
-        , false );
+        );
     }
   }
 

@@ -146,21 +146,21 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.Cedar:
 						Path = "Trees/Cedar/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d512;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.CedarLogs ) );
 					break;
 
 					case GameEntityType.CedarWinter:
 						Path = "Trees/Cedar/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d512;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.CedarLogs ) );
 					break;
 
 					case GameEntityType.CedarWinterTall:
 						Path = "Trees/Cedar/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d512;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.CedarLogs ) );
 					break;
 
@@ -168,7 +168,7 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.CherrySnowy:
 						Path = "Trees/Cherry/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Cherry ) );
 					break;
 					case GameEntityType.Maple:
@@ -249,19 +249,19 @@ public class GameEntityTypeStaticObjectSubData {
 						// Both plum variants use fixed paths rather than the type name.
 						Path = "Trees/Plum/Plum";
 						AnimatorDict = AnimatorDict.d256;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Plum ) );
 					break;
 					case GameEntityType.PlumTree2:
 						Path = "Trees/Plum/Plum2";
 						AnimatorDict = AnimatorDict.d256;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Plum ) );
 					break;
 					case GameEntityType.WalnutAutumn:
 						Path = "Trees/Walnut/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d512;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Walnut ) );
 					break;
 					case GameEntityType.DeadTree:
@@ -832,7 +832,7 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground1;
 						// Keeps this large tank out of smallish chunks.
 						this.MayBeSeededInSmallishChunks = false;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.CopperIngot ) );
 						TypeData.InherentMaxStamina *= 6;
 					break;
@@ -850,7 +850,7 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.CountsAsLightShadingOnMinimap = true;
 						Path = "Objects/ShippingContainers/" + TypeData.Type;
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground1;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.IronIngot ) );
 						// Containers opt back out of the acid and lava collision that the group
 						// enables.
@@ -892,7 +892,7 @@ public class GameEntityTypeStaticObjectSubData {
 						Path = "Objects/Barrels/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d128;
 						TypeData.EntityCollisionDepth = GameEntityDepth.NearCentral;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Lumber ) );
 					break;
 					#endregion
@@ -960,7 +960,7 @@ public class GameEntityTypeStaticObjectSubData {
 						// AbsolutelyAnywhere also turns off the ground self-destruct flag once the
 						// switch is done.
 						TypeData.CollisionProfile.SeedingType = EntitySeedingType.AbsolutelyAnywhere;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Linen ) );
 					break;
 					#endregion
@@ -1009,7 +1009,7 @@ public class GameEntityTypeStaticObjectSubData {
 						AnimatorDict = AnimatorDict.d256;
 						TypeData.EntityCollisionDepth = GameEntityDepth.NearBackground1;
 						TypeData.CollisionProfile.SeedingType = EntitySeedingType.AnyEntitySurfaceSeedSpot;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Lumber ) );
 					break;
 					#endregion
@@ -1021,7 +1021,7 @@ public class GameEntityTypeStaticObjectSubData {
 						AnimatorDict = AnimatorDict.d256;
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground2;
 						TypeData.CollisionProfile.SeedingType = EntitySeedingType.AnyEntitySurfaceSeedSpot;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Lumber ) );
 					break;
 					#endregion
@@ -1032,7 +1032,7 @@ public class GameEntityTypeStaticObjectSubData {
 						Path = "Objects/ModernEquipment/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground2;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Lumber ) );
 					break;
 					#endregion
@@ -1056,7 +1056,7 @@ public class GameEntityTypeStaticObjectSubData {
 						Path = "Objects/Vases/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d64;
 						TypeData.EntityCollisionDepth = GameEntityDepth.NearBackground1;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Clay ) );
 					break;
 					#endregion
@@ -1091,7 +1091,7 @@ public class GameEntityTypeStaticObjectSubData {
 						Path = "Objects/Statues/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d128;
 						TypeData.EntityCollisionDepth = GameEntityDepth.NearBackground1;
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Lumber ) );
 					break;
 					#endregion
@@ -1555,47 +1555,47 @@ public class GameEntityTypeStaticObjectSubData {
 				// raw gems, while ore and stone outcrops drop 1 commodity.
 				switch ( TypeData.Type ) {
 					case GameEntityType.BlueSapphireVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.BlueSapphire ) );
 					break;
 					case GameEntityType.GreenJadeVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.GreenJade ) );
 					break;
 					case GameEntityType.PurpleDispersiaVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.PurpleDispersia ) );
 					break;
 					case GameEntityType.RedRubyVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.RedRuby ) );
 					break;
 					case GameEntityType.WhiteOpalVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.WhiteOpal ) );
 					break;
 					case GameEntityType.YellowCitrineVein:
-						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 2, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.RawGem, MaterialType.YellowCitrine ) );
 					break;
 					case GameEntityType.CopperVein:
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.CopperOre ) );
 					break;
 					case GameEntityType.CoralOutcrop:
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Coral ) );
 					break;
 					case GameEntityType.GraniteOutcrop:
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.Granite ) );
 					break;
 					case GameEntityType.IronVein:
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.IronOre ) );
 					break;
 					case GameEntityType.QuartzRockOutcrop:
-						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.CommodityItemSpawner,
+						TypeData.AddAlwaysDropsOnDeath( 1, GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
 															InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.QuartzRock ) );
 					break;
 				}

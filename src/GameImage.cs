@@ -402,7 +402,7 @@ public class GameImage: IGameImage
         if ( Game.Instance.GameSettings != null &&
              Game.Instance.GameSettings.ShowImagesLoadingDuringGameplayInChatLog &&
              !LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame &&
-             Game.Instance.RunStatus != RunStatus.MainMenu &&
+             Game.Instance.RunStatus != RunStatus.GameStart &&
              this.Filename != "" &&
              Game.Instance.ProcessMode != ProcessMode.MultiplayerServer &&             
              Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null &&

@@ -1048,7 +1048,7 @@ public class InputBindings {
             switch ( CurrentMappingType ) {
                 case KeyBindMappingType.Axis:
                     CustomAxisInternalData.CheckAllAxes();
-                    for ( CustomAxis i = CustomAxis.Left; i <= CustomAxis.NegativeVertical; i++ ) {
+                    for ( CustomAxis i = CustomAxis.Left; i <= CustomAxis.Down; i++ ) {
                         // An axis is captured once it passes 0.5, and the first axis in enum order
                         // wins. A small drift below half deflection is therefore not picked up.
                         if ( CustomAxisData.Lookup[(int)i].GetIsCurrentlyActivated( 0.5f ) ) {

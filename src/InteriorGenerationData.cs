@@ -8,7 +8,7 @@ public class InteriorGenerationData
     DungeonGeneration = DungeonGenData;
     this.InteriorChunkScriptType = InteriorChunkScriptType;
 
-    // The table has a fixed size of 146, so every InteriorMapType value cast to int must be below
+    // The table has a fixed size of 146, so every DungeonNodeType value cast to int must be below
     // 146 or the assignments below throw IndexOutOfRangeException.
     InteriorStyleTypes = new InteriorGenerationStyle[146];
     // Every slot starts as GenericSmallishRoom, so any map type not listed below falls back to
@@ -18,73 +18,73 @@ public class InteriorGenerationData
 
     // Several map types share one style here, for example all the BossRecovery entries and several
     // challenge rooms; if a key appears twice, the later assignment wins.
-    InteriorStyleTypes[(int)InteriorMapType.LowAtriumKIND] = InteriorGenerationStyle.LowAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.Hallway] = InteriorGenerationStyle.Hallway;
-    InteriorStyleTypes[(int)InteriorMapType.MinorLoreCenter] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.FundingCache] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.BasementKIND] = InteriorGenerationStyle.Basement;
-    InteriorStyleTypes[(int)InteriorMapType.Attic] = InteriorGenerationStyle.Attic;
-    InteriorStyleTypes[(int)InteriorMapType.SingleFloorStaircaseUp] = InteriorGenerationStyle.SingleFloorStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.HugeStaircase] = InteriorGenerationStyle.HugeStaircaseDown;
-    InteriorStyleTypes[(int)InteriorMapType.EvilRoom] = InteriorGenerationStyle.EvilRoom;
-    InteriorStyleTypes[(int)InteriorMapType.MissionDispatcher] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorAtrium] = InteriorGenerationStyle.LowAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorHallway] = InteriorGenerationStyle.Hallway;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorHomeLibrary] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorHomeStudy] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBasement] = InteriorGenerationStyle.Basement;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorAttic] = InteriorGenerationStyle.Attic;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorStairwellUp] = InteriorGenerationStyle.SingleFloorStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorStairwellDown] = InteriorGenerationStyle.HugeStaircaseDown;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralEvilRoom] = InteriorGenerationStyle.EvilRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorOffice] = InteriorGenerationStyle.FunkyInteriorWalls;
 
-    InteriorStyleTypes[(int)InteriorMapType.BossGeneric] = InteriorGenerationStyle.GeneralBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.MedBossObj] = InteriorGenerationStyle.GeneralBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.MultiMedBossObj] = InteriorGenerationStyle.MultiBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.InteriorForAnachronism] = InteriorGenerationStyle.InteriorForAnachronism;
-    InteriorStyleTypes[(int)InteriorMapType.JourneyToPerfectionInterior] = InteriorGenerationStyle.InteriorJourneyToPerfection;
-    InteriorStyleTypes[(int)InteriorMapType.JourneyToPerfectionIntroInterior] = InteriorGenerationStyle.InteriorJourneyToPerfection;
-    InteriorStyleTypes[(int)InteriorMapType.LargeAtriumKIND] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralBoss] = InteriorGenerationStyle.GeneralBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLieutenantBoss] = InteriorGenerationStyle.GeneralBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBossGangRoom] = InteriorGenerationStyle.MultiBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorFixTheAnachronismsRoom] = InteriorGenerationStyle.InteriorForAnachronism;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorJourneyToPerfection] = InteriorGenerationStyle.InteriorJourneyToPerfection;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorJourneyToPerfection] = InteriorGenerationStyle.InteriorJourneyToPerfection;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralPublicRoom] = InteriorGenerationStyle.LargeAtrium;
 
-    InteriorStyleTypes[(int)InteriorMapType.BossRecoveryB] = InteriorGenerationStyle.GeneralBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.BossRecoveryC] = InteriorGenerationStyle.GeneralBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.BossRecoveryD] = InteriorGenerationStyle.GeneralBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.OverlordBossObj] = InteriorGenerationStyle.OverlordBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.MultiOverlordBossObj] = InteriorGenerationStyle.OverlordBossRoom;
-    InteriorStyleTypes[(int)InteriorMapType.BossBridge] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom1] = InteriorGenerationStyle.SwitchRoom;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom2] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom3] = InteriorGenerationStyle.SwitchRoom;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoomShrineA] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom4] = InteriorGenerationStyle.SwitchRoom;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoomShrineB] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom5] = InteriorGenerationStyle.SwitchRoom;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoomShrineC] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom6] = InteriorGenerationStyle.SwitchRoom;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoom7] = InteriorGenerationStyle.LargeAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.ChallengeRoomShrineAA] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.MinorLoreCenterB] = InteriorGenerationStyle.FunkyInteriorWalls;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionSwitchRoom] = InteriorGenerationStyle.EvilRoom;
-    InteriorStyleTypes[(int)InteriorMapType.EvilMazeKIND] = InteriorGenerationStyle.EvilMaze;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionSmallerMaze] = InteriorGenerationStyle.EvilMaze;
-    InteriorStyleTypes[(int)InteriorMapType.HugeStaircaseB] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.HugeStaircaseC] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionMazeStairA] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionMazeStairB] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionMazeStairC] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.ObsessionMazeStairD] = InteriorGenerationStyle.HugeStaircaseUp;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialFirstFloor] = InteriorGenerationStyle.ZTutorialAtriumTutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialSecondFloorBathroom] = InteriorGenerationStyle.ZTutorialLivingRoom1TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialSecondFloorDiningLivingRoom] = InteriorGenerationStyle.ZTutorialLivingRoom2TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialSecondFloorHallway] = InteriorGenerationStyle.ZTutorialLivingRoom3TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorBedroomA] = InteriorGenerationStyle.ZTutorialBedroom1TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorHallway] = InteriorGenerationStyle.ZTutorialBedroom2TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorLoft] = InteriorGenerationStyle.ZTutorialBedroom3TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorSmallBedroom] = InteriorGenerationStyle.ZTutorialBedroom4TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorSmallBedroom2] = InteriorGenerationStyle.ZTutorialBedroom5TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.ZTutorialThirdFloorSmallBedroom3] = InteriorGenerationStyle.ZTutorialBedroom6TutorialBuildingA;
-    InteriorStyleTypes[(int)InteriorMapType.InteriorNPCRescue] = InteriorGenerationStyle.InteriorNPCRescue;
-    InteriorStyleTypes[(int)InteriorMapType.InteriorLavaEscape] = InteriorGenerationStyle.InteriorLavaEscape;
-    InteriorStyleTypes[(int)InteriorMapType.LargeAtriumOutwards1] = InteriorGenerationStyle.LargeAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.LargeRoomsMiscellaneous] = InteriorGenerationStyle.LargeRoomsMiscellaneous;
-    InteriorStyleTypes[(int)InteriorMapType.InteriorHomebase] = InteriorGenerationStyle.LargeAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.LargeAtriumOutwards2] = InteriorGenerationStyle.LargeAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.LargeAtriumOutwards3] = InteriorGenerationStyle.LargeAtrium;
-    InteriorStyleTypes[(int)InteriorMapType.InvulnarMystery1] = InteriorGenerationStyle.MysteryPuzzleRoom;
-    InteriorStyleTypes[(int)InteriorMapType.InvulnarMystery2] = InteriorGenerationStyle.MysteryPuzzleRoom;
-    InteriorStyleTypes[(int)InteriorMapType.InvulnarMystery3] = InteriorGenerationStyle.MysteryPuzzleRoom;
-    InteriorStyleTypes[(int)InteriorMapType.InteriorWarpConsole] = InteriorGenerationStyle.ZInteriorWarpGate;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralDestroyedBoss] = InteriorGenerationStyle.GeneralBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLieutenantDestroyedBoss] = InteriorGenerationStyle.GeneralBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorOverlordDestroyedBoss] = InteriorGenerationStyle.GeneralBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorOverlordBoss] = InteriorGenerationStyle.OverlordBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorStealthBoss] = InteriorGenerationStyle.OverlordBossRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorFormerLockedRoom] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom1] = InteriorGenerationStyle.SwitchRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom1] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom2] = InteriorGenerationStyle.SwitchRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom2] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom3] = InteriorGenerationStyle.SwitchRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom3] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom4] = InteriorGenerationStyle.SwitchRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom4] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom5] = InteriorGenerationStyle.SwitchRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorSwitchRoom6] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom5] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedDoorRoom6] = InteriorGenerationStyle.FunkyInteriorWalls;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGiantEvilRoom] = InteriorGenerationStyle.EvilRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralMazeRoom] = InteriorGenerationStyle.EvilMaze;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorGeneralMazeRoom] = InteriorGenerationStyle.EvilMaze;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp1] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp2] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp3] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp4] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp5] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLockedStairwellUp6] = InteriorGenerationStyle.HugeStaircaseUp;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorAtriumTutorialBuildingA] = InteriorGenerationStyle.ZTutorialAtriumTutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLivingRoom1TutorialBuildingA] = InteriorGenerationStyle.ZTutorialLivingRoom1TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLivingRoom2TutorialBuildingA] = InteriorGenerationStyle.ZTutorialLivingRoom2TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLivingRoom3TutorialBuildingA] = InteriorGenerationStyle.ZTutorialLivingRoom3TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom1TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom1TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom2TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom2TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom3TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom3TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom4TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom4TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom5TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom5TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorBedroom6TutorialBuildingA] = InteriorGenerationStyle.ZTutorialBedroom6TutorialBuildingA;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorNPCRescueMission] = InteriorGenerationStyle.InteriorNPCRescue;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLavaEscapeRoom] = InteriorGenerationStyle.InteriorLavaEscape;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorCafeteria] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorLargeRoomsMiscellaneous] = InteriorGenerationStyle.LargeRoomsMiscellaneous;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorMissionStagingArea] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorConferenceRoom] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorCubicleArea] = InteriorGenerationStyle.LargeAtrium;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorMysteryPuzzleRoomIncomplete] = InteriorGenerationStyle.MysteryPuzzleRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorMysteryPuzzleRoomComplete] = InteriorGenerationStyle.MysteryPuzzleRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorMysteryPuzzleRoomEmpty] = InteriorGenerationStyle.MysteryPuzzleRoom;
+    InteriorStyleTypes[(int)DungeonNodeType.InteriorWarpGate] = InteriorGenerationStyle.ZInteriorWarpGate;
   }
   
   //this let's us add a stamp onto the given chunk script, specifically for interiors, so add some steps to activate the interior generation

@@ -9,7 +9,7 @@ public class ItemNameOnlyWindow : AbstractZenmevelWindow
 {
     public static ItemNameOnlyWindow Instance = new ItemNameOnlyWindow();
 
-    const float elementWidth = 200f, elementHeight = 20f;
+    const int elementWidth = 200, elementHeight = 20;
 
     private ZenmevelLabel label = null;
     private ZenmevelLabel elementIconLabel = null;

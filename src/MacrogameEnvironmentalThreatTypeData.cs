@@ -1,7 +1,6 @@
 using System;
 using Zenmevel.Universal;
 using UnityEngine;
-using Zenmevel.HotM.ExternalVis;
 
 /// <summary>
 /// Static definition of each environmental threat type, built once per type by Initialize.
@@ -39,8 +38,8 @@ public class MacrogameEnvironmentalThreatTypeData {
             HasName = false;
             break;
         case MacrogameEnvironmentalThreatType.IcePiratePatrolShip:
-            this.Animator = OtherAnimator.Create( Game.Instance.LoadImage( "Monsters/"+this.Type+"/"+this.Type ) );
-            this.WorldMapIcon = Game.Instance.LoadImage( "MacrogameLocationIcons/" + this.Type, 64 );
+            this.Animator = OtherAnimator.Create( Game.Instance.LoadImage( "Monsters/"+this.Type+"/"+this.Type, 0, CompressionType.OptionalCompressed, TextureWrapMode.Clamp ) );
+            this.WorldMapIcon = Game.Instance.LoadImage( "MacrogameLocationIcons/" + this.Type, 64, CompressionType.None, TextureWrapMode.Clamp );
             this.ShouldBeDrawnInChunkBackdrop = true;
             this.HasBobbingMotion = true;
 

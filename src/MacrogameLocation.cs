@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Lidgren.Network;
-using ExcelLibrary.CompoundDocumentFormat;
 using ExcelLibrary.SpreadSheet;
 using System.IO;
 using Ionic.Zip;
 using UnityEngine;
-using ZenmevelTypes;
 
 /// <summary>
 /// One point of interest on the world map. It is found by MacrogameLocationID within its Region,

@@ -1,10 +1,8 @@
 using System;
 using Lidgren.Network;
-using ExcelLibrary.CompoundDocumentFormat;
 using ExcelLibrary.SpreadSheet;
 using Ionic.Zip;
 using UnityEngine;
-using ZenmevelTypes;
 
 /// <summary>
 /// Static catalogue of the fixed data for each MacrogameLocationType, built once by Initialize and

@@ -343,7 +343,7 @@ public class MainMenu : AbstractZenmevelWindow
                 Game.Instance.GameSettings.SaveToDisk();
                 StartGameButton_HandleClick(FolderName, GameStartType, CombatDifficulty, PlatformingDifficulty, false);
                 return true;
-            });
+            }, null);
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.SinglePlayerMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnLoadWorld"), delegate()
         {
@@ -377,7 +377,7 @@ public class MainMenu : AbstractZenmevelWindow
             // instead.
             if (Game.Instance.IsTrialModeEffective)
             {
-                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"));
+                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"), false, OptOutType.None);
                 return;
             }
             this.ShouldBeDrawnNextGUIFrame = false;
@@ -387,7 +387,7 @@ public class MainMenu : AbstractZenmevelWindow
         {
             if (Game.Instance.IsTrialModeEffective)
             {
-                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"));
+                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"), false, OptOutType.None);
                 return;
             }
             this.ShouldBeDrawnNextGUIFrame = false;
@@ -397,7 +397,7 @@ public class MainMenu : AbstractZenmevelWindow
         {
             if (Game.Instance.IsTrialModeEffective)
             {
-                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"));
+                Popup.Instance.Show(Language.Current.GetValue("NoMultiplayerInTrialMode_Header"), Language.Current.GetValue("NoMultiplayerInTrialMode_Explanation"), false, OptOutType.None);
                 return;
             }
             this.ShouldBeDrawnNextGUIFrame = false;
@@ -664,7 +664,7 @@ public class MainMenu : AbstractZenmevelWindow
         else if (!World.Instance.ClaimFilesystemLock(WorldFilename))
         {
             Popup.Instance.Show(Language.Current.GetValue("UnableToLoadWorldDueToFilesystemLock_Header"),
-                string.Format(Language.Current.GetValue("UnableToLoadWorldDueToFilesystemLock_Explanation"), World.Instance.GetWhatTheLockPathWouldBe(WorldFilename)));
+                string.Format(Language.Current.GetValue("UnableToLoadWorldDueToFilesystemLock_Explanation"), World.Instance.GetWhatTheLockPathWouldBe(WorldFilename)), false, OptOutType.None);
             return;
         }
 
@@ -775,7 +775,7 @@ public class MainMenu : AbstractZenmevelWindow
             if (Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData != null)
             {
                 World.Instance.CalculateDistancesFromLocalCharacter(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.WorldMapLocationSim.X,
-                    Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y);
+                    Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y, 1);
             }
         }
         // Old cross-chunk effects are dropped so effects from an earlier session do not play on
@@ -794,7 +794,7 @@ public class MainMenu : AbstractZenmevelWindow
             {
                 UnityEngine.Debug.Log("Loading saved chunk: " + Game.Instance.LocalPlayerAccount.SavedChunkID);
                 //go back to the chunk we last left
-                QueuedAbilityUse queuedAbilityUse = QueuedAbilityUse.Create(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create(DoTransitions ? AbilityType.PlayEnterCrossChunkEffectFromMainMenu : AbilityType.MoveToChunkWithMapAndTargetInstantly));
+                QueuedAbilityUse queuedAbilityUse = QueuedAbilityUse.Create(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create(DoTransitions ? AbilityType.SpawnInChunkFromMainMenu : AbilityType.SpawnInChunkWithoutTransitions));
                 queuedAbilityUse.TargetChunkID = Game.Instance.LocalPlayerAccount.SavedChunkID;
                 queuedAbilityUse.TargetRegionID = Game.Instance.LocalPlayerAccount.SavedRegionID;
                 queuedAbilityUse.TargetPoint.X = Game.Instance.LocalPlayerAccount.deserializedCurrentlyControlledEntityLocation.X;
@@ -836,7 +836,7 @@ public class MainMenu : AbstractZenmevelWindow
     {
         bool ShouldBeActive = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer
              && Game.Instance.RunStatus == RunStatus.Running
-             && Game.Instance.CurrentMultiStageProcess == MultiStageProcess.None
+             && Game.Instance.CurrentMultiStageProcess == MultiStageProcessType.None
              && Game.Instance.LoadingItems <= 0
              && !LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame) || !Game.Instance.HasStartedInit;
         // This is always false here, so the scan of other windows always runs.
@@ -1032,7 +1032,7 @@ public class MainMenu : AbstractZenmevelWindow
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.OpenInventory_Enchants2),
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.OpenInventory_Commodities)
                     );
-            case ControlMode.KeyboardAndMouse:
+            case ControlMode.KeyboardAndMouseAction:
             default:
                 return string.Format(Language.Current.GetValue("MainMen_KeyboardPlusMouseControls"),
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.Ingame_Up) +
@@ -1051,8 +1051,8 @@ public class MainMenu : AbstractZenmevelWindow
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.Ingame_UseAbility8) +
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.Ingame_UseAbility9) +
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.Ingame_UseAbility0),
-                    gameSettings.GetHumanReadableMouseBindingDescription(KeyBind.Ingame_MouseAbility1_UKB1),
-                    gameSettings.GetHumanReadableMouseBindingDescription(KeyBind.Ingame_MouseAbility2_UKB1),
+                    gameSettings.GetHumanReadableMouseBindingDescription(KeyBind.Ingame_MouseAbility1_UKB1, false, BindingDisplayPurpose.None),
+                    gameSettings.GetHumanReadableMouseBindingDescription(KeyBind.Ingame_MouseAbility2_UKB1, false, BindingDisplayPurpose.None),
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.SwitchActiveAbilityBar),
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.OpenMenu_System),
                     gameSettings.GetHumanReadableBindingDescription(KeyBind.PauseLocalChunk),

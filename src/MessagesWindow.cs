@@ -90,7 +90,7 @@ public class MessagesWindow : AbstractZenmevelWindow
             if (remainingTimeToPlayLine == null)
                 remainingTimeToPlayLine = new TextLine("", BitmapFontType.SommetLight, 14, ColorMath.White);
 
-            remainingTimeToPlayLine.SetDrawnText(string.Format(Zenmevel.Universal.Language.Current.GetValue("RemainingTimeToPlay"), Configuration.ToMinutesString(remainingSeconds)));
+            remainingTimeToPlayLine.SetDrawnText(string.Format(Language.Current.GetValue("RemainingTimeToPlay"), Configuration.ToMinutesString(remainingSeconds)));
 
             messageTextLines.Add(remainingTimeToPlayLine);
         }
@@ -107,7 +107,7 @@ public class MessagesWindow : AbstractZenmevelWindow
 
         // The controlled entity is only looked at after a game has started and outside the server
         // process.
-        if (Game.Instance.RunStatus != RunStatus.NotEverStarted
+        if (Game.Instance.RunStatus != RunStatus.GameStart
             && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer)
         {
             if (Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null)
@@ -142,7 +142,7 @@ public class MessagesWindow : AbstractZenmevelWindow
         if (Game.Instance.HasLoggedUnhandledException)
         {
 	        if (errorLine == null)
-                errorLine = new TextLine(Zenmevel.Universal.Language.Current.GetValue("HasHadFatalError"), BitmapFontType.SommetLight, 14, Zenmevel.Universal.ColorMath.LightRed);
+                errorLine = new TextLine(Language.Current.GetValue("HasHadFatalError"), BitmapFontType.SommetLight, 14, ColorMath.LightRed);
 	        messageTextLines.Add(errorLine);
         }
         if (Game.Instance.HasLoggedServerUnhandledException)
@@ -150,25 +150,25 @@ public class MessagesWindow : AbstractZenmevelWindow
             // Both error cases share one line object. Whichever flag is seen first fixes its
             // wording for good, and if both flags are set the same line is added twice.
             if (errorLine == null)
-                errorLine = new TextLine(Zenmevel.Universal.Language.Current.GetValue("ServerHasHadAFatalError"), BitmapFontType.SommetLight, 14, Zenmevel.Universal.ColorMath.LightRed);
+                errorLine = new TextLine(Language.Current.GetValue("ServerHasHadAFatalError"), BitmapFontType.SommetLight, 14, ColorMath.LightRed);
             messageTextLines.Add(errorLine);
         }
         if (Configuration.SimulateLatancy)
         {
 	        if (latencySimLine == null)
-		        latencySimLine = new TextLine("Network latency simulation is on!  If you're seeing this in a release build, the developers really messed up.", BitmapFontType.SommetLight, 14, Zenmevel.Universal.ColorMath.LightRed);
+		        latencySimLine = new TextLine("Network latency simulation is on!  If you're seeing this in a release build, the developers really messed up.", BitmapFontType.SommetLight, 14, ColorMath.LightRed);
 	        messageTextLines.Add(latencySimLine);
         }
         if (localChunkHasBeenPaused)
         {
 	        if (pausedChunkLine == null)
-		        pausedChunkLine = new TextLine(Zenmevel.Universal.Language.Current.GetValue("LocalChunkPaused"), BitmapFontType.SommetLight, 14, ColorMath.Yellow);
+		        pausedChunkLine = new TextLine(Language.Current.GetValue("LocalChunkPaused"), BitmapFontType.SommetLight, 14, ColorMath.Yellow);
 	        messageTextLines.Add(pausedChunkLine);
         }
         if (worldMapHasBeenPaused)
         {
 	        if (pausedWorldMapLine == null)
-		        pausedWorldMapLine = new TextLine(Zenmevel.Universal.Language.Current.GetValue("WorldMapPaused"), BitmapFontType.SommetLight, 14, ColorMath.Yellow);
+		        pausedWorldMapLine = new TextLine(Language.Current.GetValue("WorldMapPaused"), BitmapFontType.SommetLight, 14, ColorMath.Yellow);
 	        messageTextLines.Add(pausedWorldMapLine);
         }
         if (Game.Instance.GameSettings != null
@@ -177,7 +177,7 @@ public class MessagesWindow : AbstractZenmevelWindow
             if (fpsDisplayLine == null)
                 fpsDisplayLine = new TextLine("", BitmapFontType.SommetLight, 14, ColorMath.White);
 
-            fpsDisplayLine.SetDrawnText(string.Format(Zenmevel.Universal.Language.FPS, Game.AverageFramesPerSecond.ToString("0.0"), DelayedRenderer.LastIndirect_RendererCount + DelayedRenderer.LastIndirect_TextCount + DelayedRenderer.LastExtraDrawCallCount, DelayedRenderer.LastDirect_RendererCount + DelayedRenderer.LastDirect_TextCount, DelayedRenderer.LastDirect_MaterialSetCount));
+            fpsDisplayLine.SetDrawnText(string.Format(Language.FPS, Game.AverageFramesPerSecond.ToString("0.0"), DelayedRenderer.LastIndirect_RendererCount + DelayedRenderer.LastIndirect_TextCount + DelayedRenderer.LastExtraDrawCallCount, DelayedRenderer.LastDirect_RendererCount + DelayedRenderer.LastDirect_TextCount, DelayedRenderer.LastDirect_MaterialSetCount));
 
             messageTextLines.Add(fpsDisplayLine);
         }
@@ -220,13 +220,13 @@ public class MessagesWindow : AbstractZenmevelWindow
                 case DungeonNodeType.InteriorMysteryPuzzleRoomIncomplete:
                     puzzleChunk.CalculateCountOfPuzzlePlanets(out planetsIncomplete, out planetsComplete);
                     // The format gets the completed count first and the incomplete count second.
-                    newDetails = string.Format(Zenmevel.Universal.Language.Current.GetValue("MysteryPuzzleRoomIncomplete"), planetsComplete, planetsIncomplete);
+                    newDetails = string.Format(Language.Current.GetValue("MysteryPuzzleRoomIncomplete"), planetsComplete, planetsIncomplete);
                     break;
                 case DungeonNodeType.InteriorMysteryPuzzleRoomComplete:
-                    newDetails = Zenmevel.Universal.Language.Current.GetValue("MysteryPuzzleRoomComplete");
+                    newDetails = Language.Current.GetValue("MysteryPuzzleRoomComplete");
                     break;
                 case DungeonNodeType.InteriorMysteryPuzzleRoomEmpty:
-                    newDetails = Zenmevel.Universal.Language.Current.GetValue("MysteryPuzzleRoomEmpty");
+                    newDetails = Language.Current.GetValue("MysteryPuzzleRoomEmpty");
                     break;
             }
             if (newDetails != "")
@@ -298,13 +298,13 @@ public class MessagesWindow : AbstractZenmevelWindow
                 if (maxMessageHeight > Game.Instance.ActualHeight - 40)
                     maxMessageHeight = Game.Instance.ActualHeight - 40;
 
-                header.SetText(string.Format(Zenmevel.Universal.Language.Current.GetValue("FullMessageLog"), Game.Instance.GameSettings.GetHumanReadableBindingDescription(KeyBind.MarkAllLocalMessagesAsNew)));
+                header.SetText(string.Format(Language.Current.GetValue("FullMessageLog"), Game.Instance.GameSettings.GetHumanReadableBindingDescription(KeyBind.MarkAllLocalMessagesAsNew)));
                 break;
             case MessageLogScale.Normal:
                 if (maxMessageHeight > 115)
                     maxMessageHeight = 115;
 
-                header.SetText(string.Format(Zenmevel.Universal.Language.Current.GetValue("NormalMessageLog"), Game.Instance.GameSettings.GetHumanReadableBindingDescription(KeyBind.MarkAllLocalMessagesAsNew)));
+                header.SetText(string.Format(Language.Current.GetValue("NormalMessageLog"), Game.Instance.GameSettings.GetHumanReadableBindingDescription(KeyBind.MarkAllLocalMessagesAsNew)));
                 break;
         }
 

@@ -267,9 +267,9 @@ public class MissionDetailWindow : CustomPositioningWindow
                         {
                             CustomPositioning_Justification justification;
                             if ( hitAtLeastOneReward_SoTurnOnOverlay )
-                                justification = CustomPositioning_Justification.AgainstLeftSideOfLastControlCenteredVertically;
+                                justification = CustomPositioning_Justification.LeftJustifiedAgainstLastControlCenterVertically;
                             else
-                                justification = CustomPositioning_Justification.AgainstLeftSideOfLastControlCenteredVertically;
+                                justification = CustomPositioning_Justification.LeftJustifiedAgainstLastControlCenterVertically;
 
                             ZenmevelLabel rewardLabel = this.CustomPositioning_GetNextIconLabel();
                             rewardLabel.Image = icon;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenmevel.Universal;
-using Zenmevel.Universal.Unity;
-using Zenmevel.HotM.External;
-using Zenmevel.HotM.Core;
 
 /// <summary>
 /// This holds the per-MissionType settings for generation, seeding location, unlocking, in-mission
@@ -521,10 +518,10 @@ public class MissionTypeData {
 		// regions with a wind event are excluded. While undersea regions are locked, ocean
 		// shallows are excluded.
 		if ( CreationType == MissionCreationType.WorldMap ) {
-			if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.Weather].IsUnlockedCalculated &&
+			if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.WorldMapMissionsInWindstorms].IsUnlockedCalculated &&
 				 Region.GetIsHavingWindEvent() )
 				return AbilityUseResultType.FailedDueToTargetRegionNotBeingEligibleForWorldMapMissionsUntilRelevantGameplayMechanicUnlocked;
-			if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.UnderseaRegions].IsUnlockedCalculated &&
+			if ( !GameMechanicTypeData.Lookup[(int)GameMechanicType.WorldMapMissionsInOceanShallows].IsUnlockedCalculated &&
 				 Region.TypeData.Type == RegionType.OceanShallows )
 				return AbilityUseResultType.FailedDueToTargetRegionNotBeingEligibleForWorldMapMissionsUntilRelevantGameplayMechanicUnlocked;
 		}

@@ -409,7 +409,7 @@ public class NPCStateDescriptor
         ChunkID = Chunk.ChunkPrimaryKeyID;
         SetRegionID(Chunk.Region.RegionPrimaryKeyID);
         Entity.SetCurrentChunk(Chunk, false, false);
-        Entity.SetCurrentLocation(NewLocation, SkipCollision ? CollisionType.Skip : CollisionType.MoveAlongClear, false);
+        Entity.SetCurrentLocation(NewLocation, SkipCollision ? CollisionType.SkipCollision : CollisionType.WithActor, false);
         Entity.RefreshSpatialPartitioning();
         LocationWithinChunk = Entity.CurrentLocation;
         LocationType = NPCLocationType.InChunk;

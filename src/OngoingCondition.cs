@@ -196,7 +196,7 @@ public class OngoingCondition
             //which would be like calling  a whole slew of different methods that were lighting the entity up, re-lighting the chunk)
             //But it does make this very easy to adjust/remove later, so I'm going to just leave it here and not make it more complicated.
             OngoingConditionTypeData TypeData = this.TypeData;
-            if (TypeData.IsLightEmittingEnchant && TypeData.Type != OngoingConditionType.LightEmittingEnchant_Torso_1 && Game.Instance.RunStatus != RunStatus.NoRunActive) {
+            if (TypeData.IsLightEmittingEnchant && TypeData.Type != OngoingConditionType.LightEmittingEnchant_Torso_1 && Game.Instance.RunStatus != RunStatus.GameStart) {
                 if (Entity.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID != -1) {
                     Continent Continent = Entity.GetContinentIAmOnEvenIfNotInChunk();
                     if (Continent != null) {
@@ -629,7 +629,7 @@ public class OngoingCondition
                         if(!missionSaysThisShouldComeHere && Mission.TypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea.Contains(TypeData.Type)) {
                             if(Entity.TypeData.Category == GameEntityCategory.Actor
                                 && Entity.TypeData.ActorSubData.MonsterScale > MonsterScale.None //actual monsters only
-                                && Entity.CharacterInstanceSubData.BossType == ChunkBossType.None
+                                && Entity.CharacterInstanceSubData.BossType == BossType.None
                                 && Entity.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam)) {
                                 missionSaysThisShouldComeHere = true;
                             }
@@ -637,7 +637,7 @@ public class OngoingCondition
                         if(!missionSaysThisShouldComeHere && Mission.TypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea.Contains(TypeData.Type)) {
                             if(Entity.TypeData.Category == GameEntityCategory.Actor
                                 && Entity.TypeData.ActorSubData.MonsterScale > MonsterScale.None //actual monsters only
-                                && Entity.CharacterInstanceSubData.BossType != ChunkBossType.None
+                                && Entity.CharacterInstanceSubData.BossType != BossType.None
                                 && Entity.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam)) {
                                 missionSaysThisShouldComeHere = true;
                             }
@@ -692,7 +692,7 @@ public class OngoingCondition
                 
                 if (TypeData.OutgoingDamageModifierPercent != 0)
                     AffectedEntity.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions += TypeData.OutgoingDamageModifierPercent;
-                for(MagicElement ME = MagicElement.RedFire; ME < MagicElement.TOTAL_ATTACKABLE_ELEMENT_COUNT; ME++) {
+                for(MagicElement ME = MagicElement.RedFire; ME < MagicElement.Length; ME++) {
                     int Percent = TypeData.OutgoingDamageModifierPercentByElement[(int)ME];
                     if (Percent != 0)
                         AffectedEntity.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentByElementFromOngoingConditions[(int)ME] += Percent;

@@ -1,24 +1,5 @@
 using UnityEngine;
 
-
-//each SpriteDict represents a unity texture that gets done into little pieces
-//each is composed of pieces that need to be PowerOf2, except for < 2 pieces, which are not allowed to be power of 2 at all
-public enum SpriteDict
-{
-    d64,
-    d128,
-    d512,
-    d1024,
-    d128_128,
-    d512_512,
-    d1024_1024,
-    d1024_1024_1024,
-    d1024_512,
-    d1024_1024_256,
-    d1024_1024_512,
-    d1024_1024_1024_1024,
-    None = 1000, //if there is no dictionary image
-}
 /// <summary>
 /// Holds the frames of an animation and, through Counter, chooses the current Image.
 /// </summary>

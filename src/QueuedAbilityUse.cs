@@ -670,7 +670,7 @@ public class QueuedAbilityUse
                                 NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.AbilityUseRequest, buffer.ToString());
                                 //We also need to do a special update afterward, to make the client prepare for
                                 //a chunk switch
-                                if (Game.Instance.RunStatus != RunStatus.Unstarted && this.UsingEntityID == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID
+                                if (Game.Instance.RunStatus != RunStatus.GameStart && this.UsingEntityID == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID
                                 && this.Ability.GetEffectiveTypeData().CanQueueProcessChunkSwitchAbilityUse )
                                 {
                                     Game.Instance.IsClientWaitingForResponseToSentChunkTransitionQueueingAbilityMessage = true;

@@ -774,11 +774,11 @@ public class Region {
 		ChunkScriptStepDungeonGeneration.BaseNumberOfSubDungeons = ChunkScriptStepDungeonGeneration.BaseNumberOfChunksToSeed/GroundLevelChunkPerDungeon;
 
 		// Style priority: the tutorial at the start region, unless the intro is skipped. Then the
-		// test layout. Otherwise a coin flip between the two tiling styles.
-		ChunkScriptStepDungeonGeneration.Execute( IsAtTheZeroZero && !ShouldSkipIntroMission ? DungeonGenerationStyle.GroundLevelTutorialA :
-		                                          IsForTest ? DungeonGenerationStyle.GroundLevelRotatedBigLoop :
-		                                          (Configuration.PermanentRandom.NextBool() ? DungeonGenerationStyle.TilingDirect3 :
-		                                           DungeonGenerationStyle.TilingChoppedDiamond4) );
+		// test layout. Otherwise a coin flip between the two standard sides.
+		ChunkScriptStepDungeonGeneration.Execute( IsAtTheZeroZero && !ShouldSkipIntroMission ? DungeonGenerationStyle.OriginRegionGroundLevelFromRight :
+		                                          IsForTest ? DungeonGenerationStyle.TestGroundLevel :
+		                                          (Configuration.PermanentRandom.NextBool() ? DungeonGenerationStyle.StandardGroundLevelFromLeft :
+		                                           DungeonGenerationStyle.StandardGroundLevelFromRight) );
 
 		if ( ChunkScriptStepDungeonGeneration.CurrentDungeon == null ) { return null; }
 
@@ -2046,7 +2046,7 @@ public class Region {
 		Mission AvailableMission = this.GetAvailableNonSecretMission();
 		// Labels appear when the reveal key is bound, when the tile has a non-negative distance
 		// from the local character, or when it has a mission.
-		if ( !IsCharacterDead && ( Game.Instance.ActiveKeyBinds[KeyCommand.World_Map_Reveal_Regions_UI_Overlay] != KeyCode.None || ( this.DistanceFromLocalCharacterNonSim >= 0 || AvailableMission != null ) ) ) {
+		if ( !IsCharacterDead && ( Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_ShowAllRegionLevels] != InputSource.None || ( this.DistanceFromLocalCharacterNonSim >= 0 || AvailableMission != null ) ) ) {
 			string SpecialText = "";
 			if ( this.GetIsHavingWindEvent() ) {
 				if ( SpecialText == "" )

@@ -443,8 +443,8 @@ public class RegionDetailWindow : CustomPositioningWindow
 
             openGuardianPowersInterfaceButton.childBounds.y = openGuardianPowersInterfaceButtonTop;
             openGuardianPowersInterfaceButton.childBounds.x = openGuardianPowersInterfaceButtonRight + 10;
-            // The button is usable only once the environmental flux mechanic is unlocked.
-            openGuardianPowersInterfaceButton.IsVisible = openGuardianPowersInterfaceButton.IsEnabled = GameMechanicTypeData.Lookup[(int)GameMechanicType.MacrogameEnvironmentalFlux].IsUnlockedCalculated;
+            // The button is usable only once the guardian power scrolls mechanic is unlocked.
+            openGuardianPowersInterfaceButton.IsVisible = openGuardianPowersInterfaceButton.IsEnabled = GameMechanicTypeData.Lookup[(int)GameMechanicType.GuardianPowerScrolls].IsUnlockedCalculated;
         }
 
         // The window is sized from its controls, widened to at least the minimum, and then

@@ -52,7 +52,7 @@ public class RegionTypeData {
     public InteriorGenerationData StandardInteriorGenerationDataForMissions = null;
     public GameImage MiddlelayImage = null;
     public static GameImage WaterImageOverlay = null;
-    public static Zenmevel.Universal.GameImage WaterImage = null;
+    public static GameImage WaterImage = null;
     public static float WaterImageUVX = 0;
     public static float WaterImageUVY = 0;
     public static GameImage WindImage = null;

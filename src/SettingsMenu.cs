@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Hydra.HydraCommon.Utility;
 using UnityEngine;
 
 public class SettingsMenu : AbstractZenmevelWindow
@@ -387,7 +386,7 @@ public class SettingsMenu : AbstractZenmevelWindow
         int[] refreshOptions = new int[300];
         for (int i = 0; i < refreshOptions.Length; i++)
             refreshOptions[i] = i;
-        this.AddControlToCurrentTab(this.fullscreenRefreshSlider = this.AddHorizontalSlider(300, 20, 50,refreshOptions, null));
+        this.AddControlToCurrentTab(this.fullscreenRefreshSlider = this.AddHorizontalSlider(300, 20, 50,refreshOptions, null, null));
         this.fullscreenRefreshSlider.SetMouseoverDelegate(() =>
         {
             ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("Settings_FullscreenRefresh_Tooltip"), TooltipLinePriorityType.Normal);
@@ -400,7 +399,7 @@ public class SettingsMenu : AbstractZenmevelWindow
         {
             targetframerateOptions[i] = 20 + i;
         }
-        this.AddControlToCurrentTab(this.targetFramerateSlider = this.AddHorizontalSlider(300, 20, 50, targetframerateOptions, null));
+        this.AddControlToCurrentTab(this.targetFramerateSlider = this.AddHorizontalSlider(300, 20, 50, targetframerateOptions, null, null));
         this.targetFramerateSlider.SetMouseoverDelegate(() =>
         {
             ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("Settings_TargetFramerate_Tooltip"), TooltipLinePriorityType.Normal);
@@ -465,15 +464,15 @@ public class SettingsMenu : AbstractZenmevelWindow
         this.AddControlToCurrentTab(this.AddLabel(200, 20, Language.Current.GetValue("MusicVolume")));
         // Every volume slider calls the same preview. Moving any one of them pushes all three
         // current values live.
-        this.AddControlToCurrentTab(this.musicVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume()));
+        this.AddControlToCurrentTab(this.musicVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume(), null));
         this.EndRow();
         this.BeginRow();
         this.AddControlToCurrentTab(this.AddLabel(200, 20, Language.Current.GetValue("AmbientTrackVolume")));
-        this.AddControlToCurrentTab(this.ambientTrackVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume()));
+        this.AddControlToCurrentTab(this.ambientTrackVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume(), null));
         this.EndRow();
         this.BeginRow();
         this.AddControlToCurrentTab(this.AddLabel(200, 20, Language.Current.GetValue("MasterSoundVolume")));
-        this.AddControlToCurrentTab(this.soundVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume()));
+        this.AddControlToCurrentTab(this.soundVolumeSlider = this.AddHorizontalSlider(360, 20, 0, Configuration.ValidVolumes, (int NewItem) => this.TemporarilyChangeRealVolume(), null));
         this.EndRow();
         this.BeginRow();
         this.AddControlToCurrentTab(this.AddButton(200, 26, Language.Current.GetValue("SetDefaultLevels"), () =>
@@ -561,7 +560,7 @@ public class SettingsMenu : AbstractZenmevelWindow
             this.ShouldBeDrawnNextGUIFrame = false;
             // The escape menu only comes back when the game is past starting and not running as a
             // multiplayer server.
-            if (!(Game.Instance.RunStatus == RunStatus.Starting))
+            if (!(Game.Instance.RunStatus == RunStatus.GameStart))
                 if (!(Game.Instance.ProcessMode == ProcessMode.MultiplayerServer))
                     EscapeMenu.Instance.Show();
         });

@@ -55,7 +55,7 @@ public class SkyTypeData
         // thin variant.
         this.WindstormOverlayImage = Game.Instance.LoadImage( "Sky/WindstormOverlay",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
         switch ( this.Type )
         {
@@ -73,16 +73,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/WarmAreaSunny_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/WarmAreaSunny_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/WarmAreaSunny_Night",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 
                 this.SkyUVXSpeedNonsim = 50f;
                 break;
@@ -94,16 +94,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/ColdAreaSunny_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/ColdAreaSunny_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/ColdAreaSunny_Night",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 
                 this.ExtraData.MaxOscillatingOffsetY = 120;
                 this.SkyUVXSpeedNonsim = 30f;
@@ -118,16 +118,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/LightRain_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/LightRain_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/LightRain_Night",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
                 this.CanUseSkyUVYSpeedNonsim = true;
                 this.ExtraData.SunIsDrawnAtAll = false;
@@ -139,22 +139,22 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/GreenClouds_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/GreenClouds_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/GreenClouds_Night",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.CanUseSkyUVYSpeedNonsim = true;
                 this.ExtraData.SunIsDrawnAtAll = false;
                 this.ExtraData.MoonIsDrawnAtAll = false;
                 this.WindstormOverlayImage = Game.Instance.LoadImage( "Sky/WindstormOverlayThin",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 break;
 
             case SkyType.LavaFlats:
@@ -163,16 +163,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/LavaFlats_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/LavaFlats_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/LavaFlats_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/LavaFlats_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
                 // These shared images are flipped vertically. NightImage1 is left unflipped
                 // because it is never scrolled.
@@ -187,7 +187,7 @@ public class SkyTypeData
 
                 this.WindstormOverlayImage = Game.Instance.LoadImage( "Sky/WindstormOverlayThin",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 break;
 
             case SkyType.WarmAreaRainy:
@@ -196,16 +196,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/LightRain_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/LightRain_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/LightRain_Night",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
                 this.ExtraData.SunIsDrawnAtAll = false;
                 this.ExtraData.MoonIsDrawnAtAll = false;
@@ -217,19 +217,19 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/DesertBurning_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/DesertBurning_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage2 =  Game.Instance.LoadImage( "Sky/DesertBurning_Sunset2",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/DesertBurning_Night2",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 
                 break;
 
@@ -239,22 +239,22 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/DesertBurning_Day",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.DayImage2 =     Game.Instance.LoadImage( "Sky/DesertBlowing_Day2",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/DesertBurning_Sunset",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage2 =  Game.Instance.LoadImage( "Sky/DesertBlowing_Sunset2",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage1 =   Game.Instance.LoadImage( "Sky/GeneralNight",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/DesertBlowing_Night2",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
                 this.ExtraData.SunIsDrawnAtAll = false;
                 break;
@@ -265,16 +265,16 @@ public class SkyTypeData
 
                 this.DayImage1 =     Game.Instance.LoadImage( "Sky/BlackRain_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.SunsetImage1 =  Game.Instance.LoadImage( "Sky/BlackRain_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                  this.NightImage1 =   Game.Instance.LoadImage( "Sky/BlackRain_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 this.NightImage2 =   Game.Instance.LoadImage( "Sky/BlackRain_Allhours",
                                                              1024,
-                                                             CompressionType.OptionalCompressed   );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
 
                 this.ExtraData.SunIsDrawnAtAll = false;
                 this.ExtraData.MoonIsDrawnAtAll = false;
@@ -289,7 +289,7 @@ public class SkyTypeData
 
                 this.WindstormOverlayImage = Game.Instance.LoadImage( "Sky/WindstormOverlayThin",
                                                              1024,
-                                                             CompressionType.OptionalCompressed );
+                                                             CompressionType.OptionalCompressed, TextureWrapMode.Repeat );
                 break;
         }
 

@@ -57,7 +57,7 @@ public class StartNewWorldPopup : AbstractZenmevelWindow
         // the empty delegate keeps a selection change from doing anything.
         this.cboCombatDifficultyLevel = this.AddSingleSelect<CombatDifficultyLevel>(500, 26, null,
             delegate { }, Item => Language.Current.GetValue("CombatDifficulty_Name_" + Item.ToString()));
-        this.cboCombatDifficultyLevel.SetItems(
+        this.cboCombatDifficultyLevel.SetItems( new[] {
             CombatDifficultyLevel.d1_Featherweight,
             CombatDifficultyLevel.d2_Apprentice,
             CombatDifficultyLevel.d3_Adept,
@@ -65,7 +65,7 @@ public class StartNewWorldPopup : AbstractZenmevelWindow
             CombatDifficultyLevel.d5_Hero,
             CombatDifficultyLevel.d6_MasterHero,
             CombatDifficultyLevel.d7_TheChosenOne
-            );
+            } );
         // The defaults chosen here are overwritten in SubclassPreShow each time the popup is
         // prepared.
         this.cboCombatDifficultyLevel.SetSelectedItem(CombatDifficultyLevel.d3_Adept);
@@ -73,14 +73,14 @@ public class StartNewWorldPopup : AbstractZenmevelWindow
 
         this.cboPlatformingDifficultyLevel = this.AddSingleSelect<PlatformingDifficultyLevel>(500, 26, null,
             delegate { }, Item => Language.Current.GetValue("PlatformingDifficulty_Name_" + Item.ToString()));
-        this.cboPlatformingDifficultyLevel.SetItems(
+        this.cboPlatformingDifficultyLevel.SetItems( new[] {
             PlatformingDifficultyLevel.d1_IHaveNoDesireToBeTheGuy,
             PlatformingDifficultyLevel.d2_IAmAfraidOfHeights,
             PlatformingDifficultyLevel.d3_ICanJumpThankYou,
             PlatformingDifficultyLevel.d4_TheyMistakeMeForACertainPlumber,
             PlatformingDifficultyLevel.d5_IAmNotTheGuyButIAmClose,
             PlatformingDifficultyLevel.d6_IAmAlreadyTheGuy
-            );
+            } );
         this.cboPlatformingDifficultyLevel.SetSelectedItem(PlatformingDifficultyLevel.d3_ICanJumpThankYou);
         this.cboPlatformingDifficultyLevel.SetMouseoverDelegate(delegate { ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("PlatformingDifficultyLevel_Tooltip"), TooltipLinePriorityType.DropdownItem); });
 
@@ -90,11 +90,11 @@ public class StartNewWorldPopup : AbstractZenmevelWindow
         {
             ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("GameStartType_Tooltip_" + Item.ToString()), TooltipLinePriorityType.DropdownItem);
         });
-        this.cboStartType.SetItems(
+        this.cboStartType.SetItems( new[] {
             GameStartType.Normal,
             GameStartType.SkipIntroMission,
             GameStartType.Expert_SecondContinent
-            );
+            } );
         this.cboStartType.SetSelectedItem(GameStartType.Normal);
 
         this.BeginRow();

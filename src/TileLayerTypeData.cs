@@ -138,8 +138,8 @@ public class TileLayerTypeData
 				UsesDisplaySideTypeOf = TileLayerFunction.BG;
 					
 				// Drawn half a tile up and left, so the decoration straddles the tile edges.
-				DrawOffsetX = -TileData.TileSize / 2;
-				DrawOffsetY = -TileData.TileSize / 2;
+				DrawOffsetX = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
+				DrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 				IsOpaque = false;
 					
 				LayerFunction = TileLayerFunction.BGForward;
@@ -153,8 +153,8 @@ public class TileLayerTypeData
 					AddOtherAnimatorsToList(ref BaseCenterAnimators, 1, CompressionType.OptionalCompressed, TextureWrapMode.Clamp,
 				                        "LayerDoodads/"+this.Type+"/Rock"+a );
                 
-                DrawOffsetX = -TileData.TileSize / 2;
-                DrawOffsetY = -TileData.TileSize / 2;
+                DrawOffsetX = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
+                DrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 				IsOpaque = false;
 				this.CollisionProfile.CannotBeStoodUpon = true;
 				LayerFunction = TileLayerFunction.ForegroundMain;
@@ -165,16 +165,16 @@ public class TileLayerTypeData
 			{
 				string name = "ShadowRocks";
 				string nameExtension = "/Rock";
-				DrawOffsetX = -TileData.TileSize / 2;
-				DrawOffsetY = -TileData.TileSize / 2;
+				DrawOffsetX = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
+				DrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 				if( this.Type == TileLayerType.ShadowFloorEdgeClouds )
 				{
 					name = "ShadowClouds";
 					nameExtension = "/Cloud";
 					// Clouds draw one extra tile up and left of the rocks, so their images are
 					// larger and centered differently.
-					DrawOffsetX = -TileData.TileSize / 2 - TileData.TileSize;
-					DrawOffsetY = -TileData.TileSize / 2 - TileData.TileSize;
+					DrawOffsetX = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2 - Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+					DrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2 - Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
 				}
 				AddOtherAnimatorsToList(ref BaseCenterAnimators, 1, CompressionType.OptionalCompressed, TextureWrapMode.Clamp,
 				                        "LayerDoodads/"+name+nameExtension );
@@ -251,8 +251,8 @@ public class TileLayerTypeData
 				SetsMainAnimatorFromSideType = true;
 				UsesDisplaySideTypeOf = TileLayerFunction.CenterWalls;
 					
-				DrawOffsetX = -TileData.TileSize / 2;
-				DrawOffsetY = -TileData.TileSize / 2;
+				DrawOffsetX = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
+				DrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 				IsOpaque = false;
 					
 				LayerFunction = TileLayerFunction.ForegroundMain;
@@ -287,7 +287,7 @@ public class TileLayerTypeData
 				CountsAsLightShadingOnMinimap = true;
 				SetsMainAnimatorFromSideType = false;
 				// The surface topper is raised half a tile so it sits across the water's top edge.
-				OverlayDrawOffsetY = -TileData.TileSize / 2;
+				OverlayDrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 
 				UseAutomatedCrossTileLogic = true;
 				CrossTileMaxClaimRows = 8;
@@ -330,7 +330,7 @@ public class TileLayerTypeData
 				this.CollisionProfile.WaterType = WaterType.Lava;
 				CountsAsLightShadingOnMinimap = true;
 				SetsMainAnimatorFromSideType = false;
-				OverlayDrawOffsetY = -TileData.TileSize / 2;
+				OverlayDrawOffsetY = -Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS / 2;
 				// White at 0.9 alpha, so lava draws slightly see-through.
 				DiffuseColor = ColorMath.FromAlphaAndColor(ColorMath.White, 0.9f);
 
@@ -847,7 +847,7 @@ public class TileLayerTypeData
 		OtherAnimator oa;
 		for( int i = 0; i < Filenames.Length; i++ )
 		{
-			oa = OtherAnimator.Create( Filenames[i], 1/*NumberOfFrames*/, false/*IsLooping*/, 20f/*AnimationSpeed*/, Compression, WrapMode );
+			oa = OtherAnimator.Create( Filenames[i], 1/*NumberOfFrames*/, false/*IsLooping*/, 20f/*AnimationSpeed*/, Compression, WrapMode, 0, SpriteDict.None, false );
 			if( IsImmuneToOverallRotations )
 			{
 				// Marks every frame so the image ignores overall rotations; this affects the
@@ -869,7 +869,7 @@ public class TileLayerTypeData
 		for( int i = 0; i < AnimatorTypes.Length; i++ )
 		{
 			AnimatorMetadata oam = AnimatorTypes[i];
-			OtherAnimator oa = OtherAnimator.Create( oam.Filename, oam.NumberOfFrames, oam.IsAnimationLooping, oam.AnimationSpeed, Compression, WrapMode );
+			OtherAnimator oa = OtherAnimator.Create( oam.Filename, oam.NumberOfFrames, oam.IsAnimationLooping, oam.AnimationSpeed, Compression, WrapMode, 0, SpriteDict.None, false );
 			if( oam.NumberOfFrames > 1 ) TileLayerTypeDataAnimatorsThatAreActuallyAnimated.Add( oa );
 			
 			for( int c = 0; c < NumberToAdd; c++ ) List.Add( oa );
@@ -908,7 +908,7 @@ public class TileLayerTypeData
 		OtherAnimator oa;
 		for( int i = 0; i < Filenames.Length; i++ )
 		{
-			oa = OtherAnimator.Create( Filenames[i], MaxAnimationIndex, IsAnimationLooping, AnimationSpeed, Compression, WrapMode );
+			oa = OtherAnimator.Create( Filenames[i], MaxAnimationIndex, IsAnimationLooping, AnimationSpeed, Compression, WrapMode, 0, SpriteDict.None, false );
 			// Registered once per file, not once per copy, so duplicates added below do not
 			// advance it several times per frame.
 			if( MaxAnimationIndex > 1 ) TileLayerTypeDataAnimatorsThatAreActuallyAnimated.Add( oa );

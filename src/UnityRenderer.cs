@@ -62,7 +62,7 @@ public class UnityRenderer
 
     #region Effective flags for use in Draw
     /// <summary>
-    /// Layers from LaterScreenEffectsStart onward never take the alternative tint, so late screen
+    /// Layers from PreGUI_Lighting onward never take the alternative tint, so late screen
     /// effects keep their own colours.
     /// </summary>
     public bool GetEffectiveUseDiffuseAlternative(DrawLayer Layer)
@@ -72,7 +72,7 @@ public class UnityRenderer
 
         // This relies on the DrawLayer enum being ordered, with all later effect layers numbered
         // at or above the start marker.
-        if (Layer >= DrawLayer.LaterScreenEffectsStart)
+        if (Layer >= DrawLayer.PreGUI_Lighting)
             return false;
 
         return true;

@@ -23,7 +23,7 @@ public class UnlockConditionTypeData
     /// Indexed by (int)GameEntityType. A slot stays null until some kill condition names that
     /// entity type, so readers must null-check the slot before iterating it.
     /// </summary>
-    public static List<UnlockConditionTypeData>[] UnlocksBasedOnSpecificEntityDeath = new List<UnlockConditionTypeData>[857];
+    public static List<UnlockConditionTypeData>[] UnlocksBasedOnSpecificEntityDeath = new List<UnlockConditionTypeData>[(int)GameEntityType.Length];
     public static List<UnlockConditionTypeData> UnlocksBasedOnContinentGeneration = new List<UnlockConditionTypeData>();
     public static List<UnlockConditionTypeData> UnlocksBasedOnMissionCompletion = new List<UnlockConditionTypeData>();
     /// <summary>

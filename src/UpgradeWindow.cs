@@ -1,7 +1,5 @@
 using System.Linq;
 using System.IO;
-using ZenmevelTypes;
-using ZenmevelTypes.Map;
 using UnityEngine;
 
 public class UpgradeWindow : AbstractZenmevelWindow

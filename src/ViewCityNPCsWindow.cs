@@ -269,7 +269,7 @@ public class ViewCityNPCsWindow : AbstractZenmevelWindow
                             // and the high-tier botanist mechanic is unlocked; a second building
                             // is only checked after a first.
                             if ( temp.FirstDesiredBuildingTypeForProfessionHighTiers != CityStructureType.None
-                                && GameMechanicTypeData.Lookup[ (int) GameMechanicType.GuardianPowerBotanistProfessionHighTiers ].IsUnlockedCalculated )
+                                && GameMechanicTypeData.Lookup[ (int) GameMechanicType.Skill4And5GuardianPowerScrolls ].IsUnlockedCalculated )
                             {
                                 CityStructureTypeData buildingType = CityStructureTypeData.Lookup[ (int) temp.FirstDesiredBuildingTypeForProfessionHighTiers ];
                                 buffer.Add( "\n[#999999]" ).Add( Language.Current.GetValue( "CharacterStats_BuildingNeededForSkillLevel4Or5VeryBrief" ) ).Add( ": " ).Add( buildingType.Name );

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenmevelTypes;
-using ZenmevelTypes.Map;
 using UnityEngine;
 
 
@@ -204,7 +202,7 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
         ZenmevelCraftingButton referenceItem = this.referenceItems[index];
         referenceItem.IsVisible = true;
         MainText = distinctStructureTypes.Name;
-        Texture texture = distinctStructureTypes.MenuIcon;
+        GameImage texture = distinctStructureTypes.MenuIcon;
         referenceItem.Image = texture;
         referenceItem.MainText = MainText;
         referenceItem.MainTextCharacterSize = 13f;

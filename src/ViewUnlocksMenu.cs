@@ -138,7 +138,7 @@ public class ViewUnlocksMenu : AbstractZenmevelWindow {
         // The window closes itself when the run is not in the Initialized state (unless this is a
         // multiplayer server) or while a multi-stage process is running.
         bool input = 
-            !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.Initialized) ||
+            !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart) ||
             Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
 
         if (input)

@@ -472,7 +472,7 @@ public class WeatherTypeData
 				if (Game.Instance.inProgressWWWs.Count < 12)
 				{
 					Game.Instance.currentAmbientTrack = new GameAmbientTrack(DesiredAmbientTrackPartialFilename, 0.2f
-						, CatchUpDup_MaxVolumeDifference_Increment:0.005f);
+						, FadeInIncrement:0.005f);
 				}
             }
 
@@ -483,7 +483,7 @@ public class WeatherTypeData
                 if (Game.Instance.CurrentMultiStageProcess == MultiStageProcessType.None)
                     Game.Instance.currentAmbientTrack.EnsurePlaying();
                 else
-                    Game.Instance.currentAmbientTrack.Pause(OverridingInvolvedVolume:0.2f);
+                    Game.Instance.currentAmbientTrack.Pause(FadeInPercent:0.2f);
             }
 
             return true;

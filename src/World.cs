@@ -524,7 +524,7 @@ public class World {
             TacticalUnit Unit = Instance.TacticalUnits[i];
             // Sets each unit's region to its current ID again, with transitions allowed, so that
             // the unit's region-side links are created again after loading.
-            Unit.SetRegionID(Unit.RegionID, DoNotAddTransition: false);
+            Unit.SetRegionID(Unit.RegionID, IsForInitialWorldDeserialization: false);
         }
         for (int i = 0; i < Instance.NPCStateDescriptors.Count; i++) {
             NPCStateDescriptor NPC = Instance.NPCStateDescriptors[i];
@@ -894,7 +894,7 @@ public class World {
                 if (Account.CurrentlyControlledEntity == null) continue;
                 if (Account.CurrentlyControlledEntity.CharacterInstanceSubData == null) continue;
                 if (Account.CurrentlyControlledEntity.CharacterInstanceSubData.EquipmentSlots == null) continue;
-                EquipmentSlot Slot = Account.CurrentlyControlledEntity.CharacterInstanceSubData.EquipmentSlots[(int)EquipmentSlotType.Hotkey];
+                EquipmentSlot Slot = Account.CurrentlyControlledEntity.CharacterInstanceSubData.EquipmentSlots[(int)EquipmentSlotType.None];
                 if (Slot == null) continue;
                 InventoryItem Item = Slot.EquippedItem;
                 if (Item == null) continue;
@@ -1773,8 +1773,8 @@ public class World {
     public bool GenerateNewContinent(AbilityUseResult Result) {
         int Trial = Instance.AllContinents.Count + 1;
         // Trial is the number of the continent being made; it counts one higher when the game
-        // start type is Tactical or later.
-        if (Instance.GameStartType >= GameStartType.Tactical) Trial++;
+        // start type is Expert_SecondContinent or later.
+        if (Instance.GameStartType >= GameStartType.Expert_SecondContinent) Trial++;
         if (Game.Instance.IsInInitialWorldRegionGenerationOrWorldUpgrade || Result.IsBeingGeneratedByThisProcess) {
             UnlockConditionTypeData.LogGenerationOfNewContinent(Trial, Result);
 

@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GameData;
-
-public delegate void ZenmevelButtonSetItemClicked<ItemType>(ItemType Item, bool RightClick);
-public delegate ZenmevelGUIContent ZenmevelButtonSetItemToGUIContentDelegate<ItemType>(ItemType Item);
-public delegate void ZenmevelButtonSetItemMouseoverDelegate<ItemType>(ItemType Item);
 
 //A button set that allows the player to toggle selections
 //Can allow multiple or one item at a time to be toggled on. Toggling off is always allowed

@@ -198,7 +198,7 @@ public static class ZenmevelDebugging
                 buffer.Add("Unknown because execution context chunk or region ID <= 0");
             else
             {
-                Chunk c = World.Instance.GetChunkByPrimaryKeyID(queuedAbilityUse.ExecutionContextChunkID, queuedAbilityUse.ExecutionContextRegionID);
+                Chunk c = World.Instance.GetChunkByPrimaryKeyID(queuedAbilityUse.ExecutionContextChunkID, queuedAbilityUse.ExecutionContextRegionID, false);
                 if (c == null)
                     buffer.Add("Unknown because execution context chunk could not be found");
                 else

@@ -4,13 +4,6 @@ using UnityEngine;
 using Rect=UnityEngine.Rect;
 
 /// <summary>
-/// Row and column are zero-based indexes into Rows and ColumnDefinitions; used when a clicked cell
-/// has no delegate of its own.
-/// </summary>
-public delegate void ZenmevelGridClickDelegate(int RowIndex, int ColumnIndex);
-public delegate void ZenmevelGridMouseoverDelegate(int RowIndex, int ColumnIndex);
-
-/// <summary>
 /// Scrollable grid of text or image cells. Layout is lazy: any mutation sets NeedsSizeRecheck and
 /// sizes are recomputed at the next RenderNonGUI, so sizes read between a change and the next
 /// render are stale.

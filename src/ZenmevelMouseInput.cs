@@ -32,7 +32,7 @@ public class ZenmevelMouseInput {
     /// stays as it is.
     /// </summary>
     public ClickType GetOriginalEventClickType() {
-        if (Game.Instance.ActiveKeyBinds[KeyBind.Swap_Right_Click_And_Left] == InputSource.None) {
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SwapLeftAndRightMouseButtons] == InputSource.None) {
             switch (OriginalEvent.button) {
                 case 0: return ClickType.Left;
                 case 1: return ClickType.Right;
@@ -164,7 +164,7 @@ public class ZenmevelMouseInput {
     /// </summary>
     /// <returns></returns>
     public ClickType ForGUI_GetClickType() {
-        if (Game.Instance.ActiveKeyBinds[KeyBind.Swap_Right_Click_And_Left] == InputSource.None) {
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.SwapLeftAndRightMouseButtons] == InputSource.None) {
             switch (Event.current.button) {
                 case 0: return ClickType.Left;
                 case 1: return ClickType.Right;

@@ -5,7 +5,7 @@ using System;
 /// Builds comma-delimited text for serialization without creating a string for each value. Strings
 /// carry a length prefix.
 /// </summary>
-public class ZenmevelSerializationBuffer
+public class ZenmevelSerializationBuffer : IDisposable
 	{
 		/**
 		 * 2,147,483,648 is 10 chars long, let's do 16 to be safe.
@@ -324,5 +324,11 @@ public class ZenmevelSerializationBuffer
 			temporaryBufferIsAvailable = true;
 			// Discard the buffer.
 			temporaryBuffer.Clear();
+		}
+
+		public void Dispose()
+		{
+			if ( this == temporaryBuffer && !temporaryBufferIsAvailable )
+				ReleaseTemporaryBuffer();
 		}
 	}

@@ -5,9 +5,6 @@ using UnityEngine;
 /*
  * This provides a dropdown menu, where the user picks one of the items to be selected
  */
-public delegate void ZenmevelSingleSelectSelectionChangedDelegate<ItemType>( ItemType SelectedItem );
-public delegate object ZenmevelSingleSelectItemDelegate<ItemType>( ItemType Item );
-public delegate void ZenmevelSingleSelectItemMouseoverDelegate<ItemType>( ItemType Item );
 public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
 {
 	//These are grouped together so that editing this or the popup will make it obvious that you might need to change the other

@@ -151,6 +151,10 @@ using Zenmevel.Universal;
         /// Sits just below the mouse cursor, the topmost layer.
         /// </summary>
         JustUnderMouseCursor,
+        /// <summary>
+        /// Holds nothing; DelayedRenderer draws the layers below it in the deferred pass and those above it immediately.
+        /// </summary>
+        BELOW_MOUSECURSORONLY,
         MouseCursorOnly,
 
         /// <summary>

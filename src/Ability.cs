@@ -1,0 +1,302 @@
+using System;
+
+/// <summary>
+/// One use-able ability: its type, and for abilities that come from an inventory item (scrolls,
+/// gems, deployables, crests) the item that grants it. Abilities travel inside QueuedAbilityUse and
+/// run through TryExecute on every process that handles the use.
+/// </summary>
+public class Ability
+{
+    public readonly AbilityTypeData TypeData;
+    public InventoryItem RelatedItem = null;
+
+    private Ability( AbilityTypeData TypeData )
+    {
+        this.TypeData = TypeData;
+    }
+
+    public static Ability Create( AbilityType AbilityType )
+    {
+        return new Ability( AbilityTypeData.Lookup[ (int)AbilityType ] );
+    }
+
+    public static Ability CreateItemRelated( AbilityType AbilityType, InventoryItem RelatedItem )
+    {
+        Ability result = Create( AbilityType );
+        result.RelatedItem = RelatedItem;
+        return result;
+    }
+
+    /// <summary>
+    /// Scrolls and ability objects carry a general ability type (UseSpellScroll and the like); what
+    /// they actually do is the ability their item can perform.
+    /// </summary>
+    public AbilityTypeData GetEffectiveTypeData()
+    {
+        if ( RelatedItem != null && RelatedItem.CanBeUsedToPerformAbility != AbilityType.None )
+        {
+            switch ( TypeData.BaseType )
+            {
+                case AbilityType.UseSpellScroll:
+                case AbilityType.UseInfiniteAbilityObject:
+                case AbilityType.UseSingleUseAbilityObject:
+                    return AbilityTypeData.Lookup[ (int)RelatedItem.CanBeUsedToPerformAbility ];
+            }
+        }
+        return TypeData;
+    }
+
+    public AbilityMultiplayerModelType GetEffectiveMultiplayerModelType()
+    {
+        return GetEffectiveTypeData().MultiplayerModelType;
+    }
+
+    /// <summary>
+    /// Same type and the same item (or both without one), for resend thresholds.
+    /// </summary>
+    public bool GetIsSameAbilityAs( Ability Other )
+    {
+        if ( Other == null || Other.TypeData != this.TypeData )
+            return false;
+        if ( this.RelatedItem == null || Other.RelatedItem == null )
+            return this.RelatedItem == Other.RelatedItem;
+        return this.RelatedItem.GetIsSameItemAs( Other.RelatedItem, false );
+    }
+
+    /// <summary>
+    /// Item-granted abilities need at least one of their item in the inventory. Result may be null;
+    /// when given and generated here, a missing item is recorded in it.
+    /// </summary>
+    public bool CanGetNecessaryItemsFrom( Inventory Inventory, AbilityUseResult Result )
+    {
+        if ( RelatedItem == null )
+            return true;
+        if ( Inventory != null && Inventory.GetAmountOfItem( RelatedItem ) > 0 )
+            return true;
+        if ( Result != null && Result.IsBeingGeneratedByThisProcess )
+            Result.ResultType = AbilityUseResultType.FailedDueToMissingItem;
+        return false;
+    }
+
+    public bool CanGetNeccessaryManaFrom( GameEntity UsingEntity )
+    {
+        return UsingEntity == null || UsingEntity.CurrentMana >= GetManaCostFor( UsingEntity );
+    }
+
+    private int GetManaCostFor( GameEntity UsingEntity )
+    {
+        if ( UsingEntity == null || UsingEntity.CharacterInstanceSubData == null )
+            return 0;
+        AbilityTypeData data = GetEffectiveTypeData();
+        return data.GetManaCost( data.GetTierOnContinent( UsingEntity ), false, UsingEntity );
+    }
+
+    /// <summary>
+    /// Abilities that use up their item: scrolls, single-use objects, grow gems and deployables.
+    /// Infinite objects, spell gems and crests stay in the inventory.
+    /// </summary>
+    private bool GetConsumesRelatedItem()
+    {
+        if ( RelatedItem == null )
+            return false;
+        switch ( RelatedItem.TypeData.Type )
+        {
+            case InventoryItemType.SpellScroll:
+            case InventoryItemType.SingleUseAbilityObject:
+            case InventoryItemType.GrowGem:
+            case InventoryItemType.DeployableItem:
+                return true;
+            default:
+                return false;
+        }
+    }
+
+    /// <summary>
+    /// The process that generates the result checks whether the ability may run and records the
+    /// outcome in Result; every process then plays back the same consequences, the others taking
+    /// spawned entities and damage numbers from Result instead of rolling their own.
+    /// </summary>
+    public AbilityUseResultType TryExecute( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        AbilityTypeData data = GetEffectiveTypeData();
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            AbilityUseResultType failure = GetFailureTypeOrUnknown( UsingEntity, data );
+            if ( failure != AbilityUseResultType.Unknown )
+            {
+                Result.ResultType = failure;
+                return failure;
+            }
+            Result.ResultType = AbilityUseResultType.Success;
+        }
+        else if ( Result.ResultType != AbilityUseResultType.Success )
+            return Result.ResultType;
+
+        if ( UsingEntity != null )
+        {
+            if ( UsingEntity.ActorInstanceSubData != null )
+                UsingEntity.StartCooldownFor( this, 1f );
+            int manaCost = GetManaCostFor( UsingEntity );
+            if ( manaCost > 0 )
+                UsingEntity.AddToMana( -manaCost );
+            if ( GetConsumesRelatedItem() )
+                UsingEntity.RemoveOneOfThisItemFromInventory( RelatedItem );
+        }
+
+        if ( !TryExecuteSpecificAbility( data, UsingEntity, TargetEntity, Use, Result ) )
+            ExecuteStandardAbility( data, UsingEntity, TargetEntity, Use, Result );
+        return Result.ResultType;
+    }
+
+    private AbilityUseResultType GetFailureTypeOrUnknown( GameEntity UsingEntity, AbilityTypeData Data )
+    {
+        if ( UsingEntity == null )
+            return AbilityUseResultType.Unknown;
+        if ( UsingEntity.ActorInstanceSubData != null && UsingEntity.GetIsStillOnCooldown( this ) )
+            return AbilityUseResultType.FailedDueToCooldownNotFinished;
+        if ( !CanGetNecessaryItemsFrom( UsingEntity.Inventory, null ) )
+            return AbilityUseResultType.FailedDueToMissingItem;
+        if ( !CanGetNeccessaryManaFrom( UsingEntity ) )
+            return AbilityUseResultType.FailedDueToInsufficientCharge;
+        if ( Data.PreventedByConditionTypes != null )
+        {
+            for ( int i = 0; i < Data.PreventedByConditionTypes.Count; i++ )
+            {
+                if ( UsingEntity.GetHasCondition( Data.PreventedByConditionTypes[ i ] ) )
+                    return AbilityUseResultType.FailedDueToPresenceOfPreventingCondition;
+            }
+        }
+        return AbilityUseResultType.Unknown;
+    }
+
+    /// <summary>
+    /// Abilities whose work is a call to an existing method of the entity or its inventory. Returns
+    /// false for every other ability, which then runs as a standard one.
+    /// </summary>
+    private bool TryExecuteSpecificAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        switch ( Data.BaseType )
+        {
+            case AbilityType.ProcessChunkSwitch:
+                if ( UsingEntity == null )
+                    return true;
+                Chunk chunk = Use.TargetChunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
+                UsingEntity.ActuallyPerformSwitchToChunk( chunk, Use.TargetPoint, Result );
+                return true;
+            case AbilityType.SwapInventorySlots:
+                if ( UsingEntity != null && UsingEntity.Inventory != null )
+                    UsingEntity.Inventory.SwapUsableItemSlots( Use.OriginPoint, Use.TargetPoint, Use.InsertNewInventorySlotRowAtIndex, Use.InventoryMode, UsingEntity, Result );
+                return true;
+            case AbilityType.StopUsingOngoingCondition:
+                if ( UsingEntity != null )
+                    UsingEntity.RemoveAnyInstancesOfCondition( Use.OngoingConditionTypeToRemove );
+                return true;
+            case AbilityType.AddJustEnteredChunkInvincibility:
+                if ( UsingEntity != null && !UsingEntity.GetHasCondition( OngoingConditionType.JustEnteredChunkInvincibility ) )
+                    UsingEntity.AddOngoingCondition( OngoingCondition.Create( OngoingConditionType.JustEnteredChunkInvincibility ) );
+                return true;
+            case AbilityType.RemoveJustEnteredChunkInvincibilityFromPlayerEntity:
+                if ( UsingEntity != null )
+                    UsingEntity.RemoveAnyInstancesOfCondition( OngoingConditionType.JustEnteredChunkInvincibility );
+                return true;
+            case AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration:
+            case AbilityType.SelfDestructNonImmediately:
+                if ( UsingEntity != null )
+                    UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), Data.BaseType == AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration );
+                return true;
+            case AbilityType.ProcessDeathInChunkConsequences:
+                if ( UsingEntity != null )
+                {
+                    UsingEntity.CheckForDroppingItemsOnDeath( Result );
+                    if ( UsingEntity.ActorInstanceSubData != null )
+                        UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
+                }
+                return true;
+            default:
+                return false;
+        }
+    }
+
+    /// <summary>
+    /// The data-driven part every ability shares: an ability with a related entity type spawns it
+    /// from the user, aimed at the target point (or the target, or ahead); an ability with a target
+    /// and no entity hits that target; a related condition goes on the target, or on the user when
+    /// there is none.
+    /// </summary>
+    private void ExecuteStandardAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( Data.RelatedGameEntityType != GameEntityType.None && UsingEntity != null && UsingEntity.CurrentChunk != null )
+        {
+            Chunk chunk = UsingEntity.CurrentChunk;
+            if ( Result.IsBeingGeneratedByThisProcess )
+            {
+                ZenmevelPoint origin = UsingEntity.CalculateCenterOfMass( 0 );
+                GameEntity spawned = chunk.ResultGenerationOnly_AddNewEntity( Data.RelatedGameEntityType, origin, 1f, Configuration.PermanentRandom, UsingEntity );
+                if ( spawned.ActorInstanceSubData != null )
+                    AimSpawnedEntity( spawned, UsingEntity, TargetEntity, Use, origin );
+                Result.AddNewlySpawnedEntity( spawned );
+            }
+            else if ( Result.GetHasMoreNewlySpawnedEntities() )
+                Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+        }
+        else if ( TargetEntity != null )
+        {
+            bool wasAlreadyDead = TargetEntity.CurrentStamina <= 0;
+            TargetEntity.ProcessBeingSubjectToStandardAbility( this, UsingEntity, wasAlreadyDead, Use.AffectedWeakspotIndex, Result );
+        }
+
+        if ( Data.RelatedOngoingConditionType != OngoingConditionType.None )
+        {
+            GameEntity affected = TargetEntity ?? UsingEntity;
+            if ( affected != null )
+                affected.AddOngoingCondition( OngoingCondition.Create( Data.RelatedOngoingConditionType ) );
+        }
+    }
+
+    private static void AimSpawnedEntity( GameEntity Spawned, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, ZenmevelPoint Origin )
+    {
+        float dx, dy;
+        if ( Use.TargetPoint != ZenmevelPoint.ZeroZeroPoint )
+        {
+            dx = Use.TargetPoint.X - Origin.X;
+            dy = Use.TargetPoint.Y - Origin.Y;
+        }
+        else if ( TargetEntity != null )
+        {
+            ZenmevelPoint target = TargetEntity.CalculateCenterOfMass( 0 );
+            dx = target.X - Origin.X;
+            dy = target.Y - Origin.Y;
+        }
+        else
+        {
+            dx = UsingEntity.ActorInstanceSubData != null && UsingEntity.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -1f : 1f;
+            dy = 0f;
+        }
+        float length = (float)Math.Sqrt( dx * dx + dy * dy );
+        if ( length <= 0f )
+        {
+            dx = 1f;
+            length = 1f;
+        }
+        float speed = Spawned.GetEffectiveBaseMaximumMovementRate() * Spawned.GetEffectiveMaximumMovementRateMultiplier();
+        Spawned.ActorInstanceSubData.TargetMovementDeltaX = dx / length * speed;
+        Spawned.ActorInstanceSubData.TargetMovementDeltaY = dy / length * speed;
+        Spawned.ActorInstanceSubData.SetFacing( dx < 0 ? ActorFacingDirection.West : ActorFacingDirection.East, true );
+    }
+
+    public void SerializeTo( ZenmevelSerializationBuffer Buffer )
+    {
+        Buffer.Add( (int)TypeData.RawType ).AddDelimiter();
+        if ( RelatedItem == null )
+            Buffer.Add( '0' );
+        else
+            RelatedItem.SerializeTo( Buffer );
+    }
+
+    public static Ability DeserializeFrom( ZenmevelDeserializationBuffer InputBuffer, int FromEntitySerializationVersion )
+    {
+        AbilityType type = (AbilityType)InputBuffer.ReadInt32();
+        InventoryItem relatedItem = InventoryItem.DeserializeFrom( InputBuffer, FromEntitySerializationVersion );
+        return relatedItem == null ? Create( type ) : CreateItemRelated( type, relatedItem );
+    }
+}
