@@ -78,6 +78,9 @@ public class Ability
         return false;
     }
 
+    /// <summary>
+    /// Only player characters pay mana; monsters and objects use their abilities freely.
+    /// </summary>
     public bool CanGetNeccessaryManaFrom( GameEntity UsingEntity )
     {
         return UsingEntity == null || UsingEntity.CurrentMana >= GetManaCostFor( UsingEntity );
@@ -85,7 +88,7 @@ public class Ability
 
     private int GetManaCostFor( GameEntity UsingEntity )
     {
-        if ( UsingEntity == null || UsingEntity.CharacterInstanceSubData == null )
+        if ( UsingEntity == null || UsingEntity.PlayerCharacterInstanceSubData == null )
             return 0;
         AbilityTypeData data = GetEffectiveTypeData();
         return data.GetManaCost( data.GetTierOnContinent( UsingEntity ), false, UsingEntity );
@@ -183,9 +186,35 @@ public class Ability
                 Chunk chunk = Use.TargetChunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
                 UsingEntity.ActuallyPerformSwitchToChunk( chunk, Use.TargetPoint, Result );
                 return true;
-            case AbilityType.SwapInventorySlots:
+            case AbilityType.SwapItemsInSlots:
                 if ( UsingEntity != null && UsingEntity.Inventory != null )
                     UsingEntity.Inventory.SwapUsableItemSlots( Use.OriginPoint, Use.TargetPoint, Use.InsertNewInventorySlotRowAtIndex, Use.InventoryMode, UsingEntity, Result );
+                return true;
+            case AbilityType.DropItemFromSlot:
+                if ( UsingEntity != null && UsingEntity.Inventory != null )
+                    UsingEntity.Inventory.DropItemFromSlot( Use.OriginPoint, Use.InventoryMode, Use.Magnitude, UsingEntity, Result );
+                return true;
+            case AbilityType.GetAllItemsFromContainer:
+                if ( UsingEntity != null && TargetEntity != null )
+                    TargetEntity.TransferAllInventoryTo( UsingEntity, UsingEntity == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity, UsingEntity.GetEffectiveEntityName(), false,
+                        TargetEntity.TypeData.ActorSubData != null && TargetEntity.TypeData.ActorSubData.UsesEitherWhitelistOrBlacklistForPickup, false );
+                return true;
+            case AbilityType.PerformCraft:
+                if ( UsingEntity != null && Use.AbilityTypeToCraft != AbilityType.None )
+                {
+                    AbilityTypeData toCraft = AbilityTypeData.Lookup[ (int)Use.AbilityTypeToCraft ];
+                    int currentTier = toCraft.GetTierOnContinent( UsingEntity );
+                    toCraft.PerformCraftBy( UsingEntity, ( currentTier < 0 ? 0 : currentTier ) + 1 );
+                }
+                return true;
+            case AbilityType.UpdateWorldTime:
+                if ( Result.IsBeingGeneratedByThisProcess )
+                    Result.NewWorldTimeInSeconds = World.Instance.WorldSecondForDateTimePurposes;
+                else
+                    World.Instance.WorldSecondForDateTimePurposes = Result.NewWorldTimeInSeconds;
+                return true;
+            case AbilityType.PlayExitCrossChunkEffectFromMainMenu:
+                Game.Instance.QueuedCrossChunkEffects.Add( new CrossChunkEffect( null, false ) );
                 return true;
             case AbilityType.StopUsingOngoingCondition:
                 if ( UsingEntity != null )
@@ -204,9 +233,14 @@ public class Ability
                 if ( UsingEntity != null )
                     UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), Data.BaseType == AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration );
                 return true;
+            case AbilityType.Macrogame_ProcessPreDeathConsequences:
+                if ( UsingEntity != null )
+                    World.Instance.ProcessNPCDeath( UsingEntity.PrimaryKeyID, Result );
+                return true;
             case AbilityType.ProcessDeathInChunkConsequences:
                 if ( UsingEntity != null )
                 {
+                    UsingEntity.SecondsSinceDeathByProcessedByServer = 0f;
                     UsingEntity.CheckForDroppingItemsOnDeath( Result );
                     if ( UsingEntity.ActorInstanceSubData != null )
                         UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
@@ -219,9 +253,9 @@ public class Ability
 
     /// <summary>
     /// The data-driven part every ability shares: an ability with a related entity type spawns it
-    /// from the user, aimed at the target point (or the target, or ahead); an ability with a target
-    /// and no entity hits that target; a related condition goes on the target, or on the user when
-    /// there is none.
+    /// from the user, aimed at the target point (or the target, or ahead); an attacking ability with
+    /// a target and no entity hits that target; a related condition goes on the target, or on the
+    /// user when there is none.
     /// </summary>
     private void ExecuteStandardAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
@@ -239,7 +273,7 @@ public class Ability
             else if ( Result.GetHasMoreNewlySpawnedEntities() )
                 Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
         }
-        else if ( TargetEntity != null )
+        else if ( TargetEntity != null && ( Data.GetFlatEffectiveAttackStrength() > 0 || Data.BaseType == AbilityType.ShrinkHit || Data.BaseType == AbilityType.SeizeHit ) )
         {
             bool wasAlreadyDead = TargetEntity.CurrentStamina <= 0;
             TargetEntity.ProcessBeingSubjectToStandardAbility( this, UsingEntity, wasAlreadyDead, Use.AffectedWeakspotIndex, Result );

@@ -200,13 +200,13 @@ public partial class Chunk
         {
             if ( this.Region != null )
             {
-                // On a day sky, any weather except SunnyBecomesRainLeft is reset to Sunny and the
+                // On a sunny sky, any weather except SunnyBecomesRainLeft is reset to it and the
                 // region is marked for saving so the change persists.
-                if ( this.Region.SkyTypeData != null && this.Region.SkyTypeData.Type == SkyType.Day )
+                if ( this.Region.SkyTypeData != null && this.Region.SkyTypeData.Type == SkyType.WarmAreaSunny )
                 {
                     if ( this.Region.WeatherTypeData.Type != WeatherType.SunnyBecomesRainLeft )
                     {
-                        this.Region.WeatherTypeData = WeatherTypeData.Lookup[(int)WeatherType.Sunny];
+                        this.Region.WeatherTypeData = WeatherTypeData.Lookup[(int)WeatherType.SunnyBecomesRainLeft];
                         this.Region.MarkRegionAsNeedingToBeSavedToDisk();
                     }
                 }
@@ -298,7 +298,7 @@ public partial class Chunk
                     bool ShouldAdd = false;
                     if ( ShouldSpawnExitPillagers && Unit.WorldStatus == TacticalUnitWorldStatus.Pillaging )
                         ShouldAdd = true;
-                    else if ( ShouldSpawnWanderers && Unit.WorldStatus == TacticalUnitWorldStatus.OnPlanet
+                    else if ( ShouldSpawnWanderers && Unit.WorldStatus == TacticalUnitWorldStatus.Guarding
                         && !Unit.IsEvilLieutenantUnit && !Unit.IsEvilOverlordUnit )
                         ShouldAdd = true;
 
@@ -343,7 +343,7 @@ public partial class Chunk
                         TacticalUnit Unit = World.Instance.TacticalUnits[i];
                         if ( Unit.RegionID != this.Region.RegionPrimaryKeyID )
                             continue;
-                        if ( Unit.WorldStatus != TacticalUnitWorldStatus.OnPlanet && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
+                        if ( Unit.WorldStatus != TacticalUnitWorldStatus.Guarding && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
                             continue;
                         if ( !Unit.IsEvilLieutenantUnit )
                             continue;
@@ -380,7 +380,7 @@ public partial class Chunk
                         TacticalUnit Unit = World.Instance.TacticalUnits[i];
                         if ( Unit.RegionID != this.Region.RegionPrimaryKeyID )
                             continue;
-                        if ( Unit.WorldStatus != TacticalUnitWorldStatus.OnPlanet && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
+                        if ( Unit.WorldStatus != TacticalUnitWorldStatus.Guarding && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
                             continue;
                         if ( Unit.IsEvilOverlordUnit )
                         {
@@ -422,7 +422,7 @@ public partial class Chunk
                         for ( int i = 0; i < World.Instance.TacticalUnits.Count; i++ )
                         {
                             TacticalUnit Unit = World.Instance.TacticalUnits[i];
-                            if ( Unit.WorldStatus != TacticalUnitWorldStatus.OnPlanet && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
+                            if ( Unit.WorldStatus != TacticalUnitWorldStatus.Guarding && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging )
                                 continue;
                             if ( !Unit.IsEvilLieutenantUnit )
                                 continue;
@@ -501,7 +501,7 @@ public partial class Chunk
                 if ( !SpawnAlternative )
                 {
                     GameEntityType EntranceType = GameEntityType.MissionEntranceBrokenGate;
-                    SortMethod EntranceFacing = this.Metadata.IsWorldMapOnLeft ? SortMethod.Left : SortMethod.Right;
+                    SortMethod EntranceFacing = this.Metadata.IsWorldMapOnLeft ? SortMethod.LeftmostAvailable : SortMethod.RightmostAvailable;
                     // The broken gate is tried first and the broken door only if the gate finds no
                     // spot; the search leans toward the world map side.
                     ZenmevelPoint Location = this.GetRandomLocationForNewEntityOfType( EntranceType,

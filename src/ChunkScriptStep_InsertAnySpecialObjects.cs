@@ -34,10 +34,10 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
         SortMethod useFrontmostSortMethod = Chunk.Metadata.IsWorldMapOnLeft ? SortMethod.LeftmostAvailable : SortMethod.RightmostAvailable;      //things behind the player should be closest
         // Outpost-style secondary placements go to the far side, kept away from the chunk edge so
         // they do not press against the transition.
-        SortMethod useBackmostSortMethod_ForNPCOutposts = Chunk.Metadata.IsWorldMapOnLeft ? SortMethod.RightmostAvailableAwayFromEdge : SortMethod.LeftmostAvailableAwayFromEdge;  //things in front of the player should be closest
-        // Settlement NPCs use the random far half rather than the extreme far edge, which spreads
+        SortMethod useBackmostSortMethod_ForNPCOutposts = Chunk.Metadata.IsWorldMapOnLeft ? SortMethod.CenterMovingRight : SortMethod.CenterMovingLeft;  //things in front of the player should be closest
+        // Settlement NPCs use a random far third rather than the extreme far edge, which spreads
         // them out without sending them to the very end.
-        SortMethod useBackmostSortMethod_ForNPCSettlements = Chunk.Metadata.IsWorldMapOnLeft ? SortMethod.RightHalfRandom : SortMethod.LeftHalfRandom; //we want these to be in the far part of the chunk, but not too far
+        SortMethod useBackmostSortMethod_ForNPCSettlements = Chunk.Metadata.IsWorldMapOnLeft ? SortMethod.RightmostThird : SortMethod.LeftmostThird; //we want these to be in the far part of the chunk, but not too far
 
         // Continent stays null when the chunk has no region or super-region; every later use of it
         // or of playerMission has to tolerate null.

@@ -27,7 +27,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
         // These five combinations are built for every chunk type, before the interior/outdoor
         // split, so they exist whichever branch runs.
-        NotYetDefined = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "");
+        NotYetDefined = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "");
         EntitySeedNonInteractiveOnly = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly);
         EntitySeedAny = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceAny);
         EntityAndGroundBGSeedNonInteractiveOnly = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly, "Tileset_GroundBackground");
@@ -109,46 +109,46 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
             // From here on, most interior combinations layer over Tileset_BackgroundWall1 so the
             // wall shows behind them.
-            BackgroundWall = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            BackgroundWallBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            Floor = SetNonContextVariable(Chunk, "", "", TileBehaviorType.None, "Tileset_Floor");
-            FloorWithDoodads = SetNonContextVariable(Chunk, "", "", TileBehaviorType.None, "Tileset_Floor", "Tileset_FloorDoodads");
-            FloorAngledWithStairs = SetNonContextVariable(Chunk, "", "", TileBehaviorType.None, "Tileset_FloorAngledWithStairs", "Tileset_BackgroundWall1", "CopyCenterWaterFromTileAboveIfWaterOrLava");
-            Blocks = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_Blocks");
-            GlassTransparent = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "GlassTransparent");
-            GlassVisible = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "GlassVisible");
-            Rubble = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_Rubble");
-            Crates = SetNonContextVariable(Chunk, "Tileset_Crate", TileBehaviorType.None, "Tileset_BackgroundWall1");
+            BackgroundWall = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            BackgroundWallBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            Floor = SetNonContextVariable(Chunk, "", "", TileBehaviorType.Normal, "Tileset_Floor");
+            FloorWithDoodads = SetNonContextVariable(Chunk, "", "", TileBehaviorType.Normal, "Tileset_Floor", "Tileset_FloorDoodads");
+            FloorAngledWithStairs = SetNonContextVariable(Chunk, "", "", TileBehaviorType.Normal, "Tileset_FloorAngledWithStairs", "Tileset_BackgroundWall1", "CopyCenterWaterFromTileAboveIfWaterOrLava");
+            Blocks = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_Blocks");
+            GlassTransparent = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "GlassTransparent");
+            GlassVisible = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "GlassVisible");
+            Rubble = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_Rubble");
+            Crates = SetNonContextVariable(Chunk, "Tileset_Crate", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
 
-            PuzzlePlanetRed = SetNonContextVariable(Chunk, "PuzzlePlanetRed", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            PuzzlePlanetBlue = SetNonContextVariable(Chunk, "PuzzlePlanetBlue", TileBehaviorType.None, "Tileset_BackgroundWall1");
+            PuzzlePlanetRed = SetNonContextVariable(Chunk, "PuzzlePlanetRed", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            PuzzlePlanetBlue = SetNonContextVariable(Chunk, "PuzzlePlanetBlue", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
 
-            InteriorDoorInward = SetNonContextVariable(Chunk, "Tileset_InteriorDoorInward", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorDoorOutward = SetNonContextVariable(Chunk, "Tileset_InteriorDoorOutward", TileBehaviorType.None, "Tileset_BackgroundWall1");
+            InteriorDoorInward = SetNonContextVariable(Chunk, "Tileset_InteriorDoorInward", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorDoorOutward = SetNonContextVariable(Chunk, "Tileset_InteriorDoorOutward", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
             // In a staging area the exterior door spot keeps only the wall, so no door to the
             // exterior is placed there.
-            if (Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode()) InteriorDoorToExterior = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            else InteriorDoorToExterior = SetNonContextVariable(Chunk, "Tileset_InteriorDoorToExterior", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorGoodieLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedInteriorGoodies, "Tileset_BackgroundWall1");
+            if (Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode()) InteriorDoorToExterior = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            else InteriorDoorToExterior = SetNonContextVariable(Chunk, "Tileset_InteriorDoorToExterior", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorGoodieLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedUndergroundGoodies, "Tileset_BackgroundWall1");
             InteriorEntitySeedAny = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceAny, "Tileset_BackgroundWall1");
             // When the parent mission dims light emitting conditions, the lamp spot is left with
             // wall only, so no lamp tile is placed.
-            InteriorHangingLamp = SetNonContextVariable(Chunk, (DisabledLights ? "" : "Tileset_InteriorHangingLamp"), TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorHangingTrap = SetNonContextVariable(Chunk, "Tileset_InteriorHangingTrap", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.None, "Tileset_BackgroundWall1");
-            InteriorLadder = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_InteriorLadder");
+            InteriorHangingLamp = SetNonContextVariable(Chunk, (DisabledLights ? "" : "Tileset_InteriorHangingLamp"), TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorHangingTrap = SetNonContextVariable(Chunk, "Tileset_InteriorHangingTrap", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.Normal, "Tileset_BackgroundWall1");
+            InteriorLadder = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_InteriorLadder");
             // Same ladder without the wall behind it, for spots where another layer already
             // supplies the background.
-            InteriorLadderWithNoBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_InteriorLadder");
-            WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_WaterOrLava", "Tileset_InteriorLadder");
-            InteriorEXPPickupLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedInteriorEXP, "Tileset_BackgroundWall1");
-            WaterOrLava = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_WaterOrLava");
+            InteriorLadderWithNoBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_InteriorLadder");
+            WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_WaterOrLava", "Tileset_InteriorLadder");
+            InteriorEXPPickupLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedInteriorEXPPickup, "Tileset_BackgroundWall1");
+            WaterOrLava = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_WaterOrLava");
             // Adds GlassVisible over the liquid, used where the liquid should be seen but not
             // reached.
-            WaterOrLavaInaccessible = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_WaterOrLava", "GlassVisible");
-            WaterOrLavaWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_BackgroundWall1", "Tileset_WaterOrLava");
-            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "");
+            WaterOrLavaInaccessible = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_WaterOrLava", "GlassVisible");
+            WaterOrLavaWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_BackgroundWall1", "Tileset_WaterOrLava");
+            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "");
         }
         else
         {
@@ -197,55 +197,55 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
             // Blocks and Rubble pass an empty last layer here, so outdoors they draw only the
             // ground background.
-            Blocks = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "");
-            Rubble = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "");
-            BackgroundWall = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
-            BackgroundWallBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
-            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
+            Blocks = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "");
+            Rubble = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "");
+            BackgroundWall = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            BackgroundWallBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
 
-            Floor = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_Ground");
-            InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.None, "Tileset_GroundBackground");
-            InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.None, "Tileset_GroundBackground");
-            Ground = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_Ground");
-            GroundWithPlants = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_Ground", "Tileset_Plants");
-            GroundWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_Ground", "Tileset_CavernEdge");
+            Floor = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_Ground");
+            InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            Ground = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_Ground");
+            GroundWithPlants = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_Ground", "Tileset_Plants");
+            GroundWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_Ground", "Tileset_CavernEdge");
 
             // The angled ground variants differ in seeding behavior and in which cavern edge
             // layers they add; all copy water from the tile above so slopes under liquid stay
             // filled.
-            AngledYesSeedGroundWithPlants = SetNonContextVariable(Chunk, "", TileBehaviorType.SeedableEntitySpot, "Tileset_GroundAngled", "Tileset_Plants", "CopyCenterWaterFromTileAboveIfWaterOrLava");
+            AngledYesSeedGroundWithPlants = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceOrUndergroundAny, "Tileset_GroundAngled", "Tileset_Plants", "CopyCenterWaterFromTileAboveIfWaterOrLava");
             AngledYesSeedGroundWithCavernEdgeAndBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly, "Tileset_GroundBackground", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
-            AngledNoSeedGroundWithCavernEdgeAndBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
+            AngledNoSeedGroundWithCavernEdgeAndBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
             AngledYesSeedGroundWithCavernEdgeAndBackgroundCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
-            AngledNoSeedGroundWithCavernEdgeAndBackgroundCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
+            AngledNoSeedGroundWithCavernEdgeAndBackgroundCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge", "Tileset_GroundAngled", "Tileset_CavernEdge", "CopyCenterWaterFromTileAboveIfWaterOrLava");
 
             // World map entrance and cross chunk spots copy the background from above so they
             // blend with whatever sits over them.
-            OutdoorWorldMapEntrance = SetNonContextVariable(Chunk, "", TileBehaviorType.DoorInactive, "CopyBGFromTileAbove");
-            OutdoorCrossChunkInward = SetNonContextVariable(Chunk, "", TileBehaviorType.CrossChunkInward, "CopyBGFromTileAbove");
-            OutdoorCrossChunkOutward = SetNonContextVariable(Chunk, "", TileBehaviorType.CrossChunkOutward, "CopyBGFromTileAbove");
+            OutdoorWorldMapEntrance = SetNonContextVariable(Chunk, "", TileBehaviorType.OutdoorWorldMapEntrance, "CopyBGFromTileAbove");
+            OutdoorCrossChunkInward = SetNonContextVariable(Chunk, "", TileBehaviorType.OutdoorCrossChunkInward, "CopyBGFromTileAbove");
+            OutdoorCrossChunkOutward = SetNonContextVariable(Chunk, "", TileBehaviorType.OutdoorCrossChunkOutward, "CopyBGFromTileAbove");
             WindstormLostAtSky = SetNonContextVariable(Chunk, "", TileBehaviorType.WindstormLostAt, "");
             WindstormLostAtWithBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.WindstormLostAt, "Tileset_GroundBackground");
-            GroundBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
-            GroundBackgroundBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
-            GroundBackgroundWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge");
-            GroundNotToDig = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_Ground");
-            UndergroundPassageIntraUp = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageIntraUp", TileBehaviorType.None, "Tileset_GroundBackground");
-            UndergroundPassageIntraDown = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageIntraDown", TileBehaviorType.None, "Tileset_GroundBackground");
-            if (Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode()) UndergroundPassageInterOutward = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground");
-            else UndergroundPassageInterOutward = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageInterOutward", TileBehaviorType.None, "Tileset_GroundBackground");
-            UndergroundPassageInterInward = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageInterInward", TileBehaviorType.None, "Tileset_GroundBackground");
-            UndergroundGoodieLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedInteriorGoodies, "Tileset_GroundBackground");
+            GroundBackground = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            GroundBackgroundBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            GroundBackgroundWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge");
+            GroundNotToDig = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_Ground");
+            UndergroundPassageIntraUp = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageIntraUp", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            UndergroundPassageIntraDown = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageIntraDown", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            if (Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode()) UndergroundPassageInterOutward = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            else UndergroundPassageInterOutward = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageInterOutward", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            UndergroundPassageInterInward = SetNonContextVariable(Chunk, "Tileset_UndergroundPassageInterInward", TileBehaviorType.Normal, "Tileset_GroundBackground");
+            UndergroundGoodieLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedUndergroundGoodies, "Tileset_GroundBackground");
             // Given only a behavior and no background layer, unlike the underground goodie spot.
             SurfaceGoodieLocation = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySeedUndergroundGoodies);
-            WithinJumpingRange = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "");
-            WaterOrLava = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_WaterOrLava");
-            WaterOrLavaWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge", "Tileset_WaterOrLava");
-            UndergroundTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_GroundTopSolidPlatform");
-            WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_GroundBackground", "Tileset_WaterOrLava", "Tileset_GroundTopSolidPlatform");
-            SkyTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "Tileset_SkyTopSolidPlatform");
-            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.None, "");
-            Crates = SetNonContextVariable(Chunk, "Tileset_Crate", TileBehaviorType.None, "CopyBGFromFirstNonEmptySide");
+            WithinJumpingRange = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "");
+            WaterOrLava = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_WaterOrLava");
+            WaterOrLavaWithCavernEdge = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_BackgroundCavernEdge", "Tileset_WaterOrLava");
+            UndergroundTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_GroundTopSolidPlatform");
+            WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_GroundBackground", "Tileset_WaterOrLava", "Tileset_GroundTopSolidPlatform");
+            SkyTopSolidPlatform = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "Tileset_SkyTopSolidPlatform");
+            SkyBlockedToBosses = SetNonContextVariable(Chunk, "", TileBehaviorType.Normal, "");
+            Crates = SetNonContextVariable(Chunk, "Tileset_Crate", TileBehaviorType.Normal, "CopyBGFromFirstNonEmptySide");
         }
 
         // Default background for special tiles: wall for interiors, ground background underground,
@@ -256,18 +256,18 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
         // Special0 to Special9 differ only in behavior type, so each can be targeted separately
         // while sharing the same background.
-        Special1 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special1, DefaultBGForNoBG);
-        Special2 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special2, DefaultBGForNoBG);
-        Special3 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special3, DefaultBGForNoBG);
-        Special4 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special4, DefaultBGForNoBG);
-        Special5 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special5, DefaultBGForNoBG);
-        Special6 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special6, DefaultBGForNoBG);
-        Special7 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special7, DefaultBGForNoBG);
-        Special8 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special8, DefaultBGForNoBG);
-        Special9 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special9, DefaultBGForNoBG);
-        Special0 = SetNonContextVariable(Chunk, "", TileBehaviorType.Special0, DefaultBGForNoBG);
+        Special1 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie1, DefaultBGForNoBG);
+        Special2 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie2, DefaultBGForNoBG);
+        Special3 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie3, DefaultBGForNoBG);
+        Special4 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie4, DefaultBGForNoBG);
+        Special5 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie5, DefaultBGForNoBG);
+        Special6 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie6, DefaultBGForNoBG);
+        Special7 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie7, DefaultBGForNoBG);
+        Special8 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie8, DefaultBGForNoBG);
+        Special9 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie9, DefaultBGForNoBG);
+        Special0 = SetNonContextVariable(Chunk, "", TileBehaviorType.EntitySpecialGoodie0, DefaultBGForNoBG);
 
-        WarpGate = SetNonContextVariable(Chunk, "WarpGateWaterOrNon", TileBehaviorType.None, DefaultBGForNoBG);
+        WarpGate = SetNonContextVariable(Chunk, "WarpGateWaterOrNon", TileBehaviorType.Normal, DefaultBGForNoBG);
 
         // Taken before the null check so the timing covers only the fill when metadata exists.
         long before = MapGenerator.timer.ElapsedMilliseconds;

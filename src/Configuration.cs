@@ -83,7 +83,7 @@ public static class Configuration
 	{
 		try
 		{
-			AppendTextToFile( GetLocalApplicationDataFolder() + Filename, Text );
+			AppendTextToFile( Path.Combine( GetLocalApplicationDataFolder(), Filename ), Text );
 		}
 		catch ( Exception e )
 		{

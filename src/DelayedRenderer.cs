@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class DelayedRenderer {
   #region statics
   public const int MaxZIndex = 50000;
-  public static DrawLayerData[] listsByDrawLayer = new DrawLayerData[115];
+  public static DrawLayerData[] listsByDrawLayer = new DrawLayerData[(int)DrawLayer.Length];
   /// <summary>
   /// Creates the data for a layer the first time it is needed, otherwise clears it. The material
   /// and nine-part pool indices are rewound here, so this must run before the frame's draws are

@@ -457,7 +457,7 @@ public partial class Game
       // flagged for saving, and both maps rebuild the next time they are shown.
       if ( Instance.ProcessMode == ProcessMode.SinglePlayer ) {
         //we need to mark dungeon map as needing a refresh once we're sure the chunk is cleared
-        Dungeon dungeon = chunk.Metadata.DungeonNode.Dungeon;
+        DungeonMetadata dungeon = chunk.Metadata.DungeonNode.Dungeon;
         for ( int i = 0; i < dungeon.DungeonNodeList.Count; i++ ) {
           dungeon.DungeonNodeList[i].HasBeenScouted = true;
         }

@@ -314,7 +314,7 @@ public partial class Game {
           string[] parts = Message.Split( new char[] { '|' } );
           LocalPlayerNumber = Convert.ToInt32( parts[0] );
           if ( LocalPlayerNumber >= 0 )
-            NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_ReconnectPlayer, LocalPlayerNumber.ToString() );
+            NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_RememberPlayerConnection, LocalPlayerNumber.ToString() );
           break;
         }
         case NetworkMessageType.C_NotifyOfRefusedLoginDueToPlayerAccountAlreadyInUse: {

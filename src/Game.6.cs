@@ -373,7 +373,7 @@ public partial class Game
         // The play-time limit applies only to a running single-player session. Once it is
         // exceeded, the local chunk is left out of the sim below, but the message is shown again
         // on every frame.
-        if ( Game.Instance.ProcessMode == ProcessMode.SingleplayerOrEditor
+        if ( Game.Instance.ProcessMode == ProcessMode.SinglePlayer
             && Game.Instance.RunStatus == RunStatus.Running
             && Game.Instance.GameSettings.NumberOfMinutesToAllowPlay > 0
             && World.Instance.StartedPlayingAt < DateTime.Now.AddMinutes( -Game.Instance.GameSettings.NumberOfMinutesToAllowPlay )

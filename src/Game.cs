@@ -370,7 +370,7 @@ public partial class Game {
 		if ( !isCheckingForUpdate ) Behavior.StartCoroutine( CheckForUpdatesInner() );
 	}
 	private IEnumerator CheckForUpdatesInner() {
-		if ( Program.HasPrompted ) yield break;
+		if ( isCheckingForUpdate ) yield break;
 		yield break;
 	}
 	private void ParseUpdatesIntoList( string Data ) {
@@ -639,6 +639,7 @@ public partial class Game {
 			FloatingDecorationTypeData.Initialize();
 			TileLayerTypeData.Initialize();
 			MusicTypeData.Initialize();
+			DungeonNodeTypeData.Initialize();
 			DialogueTypeData.Initialize();
 			WeakspotTypeData.Initialize();
 			GameMechanicTypeData.Initialize();

@@ -31,7 +31,7 @@ public partial class GameEntity
         // Hovering over an open window must not also show entity stats beneath it.
         if (ZenmevelGUIManager.Instance.GetIsPointWithinAShownWindow(ZenmevelMouseInput.Instance.ScreenPoint.ToVector2()))
             return;
-        ZenmevelRect rect = this.GetCollisionRectangle(CollisionType.SmallExtraBorder, CollisionFlavor.EitherPartyIsASpell);
+        ZenmevelRectangle rect = this.GetCollisionRectangle(CollisionType.SmallExtraBorder, CollisionFlavor.EitherPartyIsASpell);
         if (rect.ContainsPoint(ZenmevelMouseInput.Instance.WorldPoint))
         {
             float maxStamina = this.GetEffectiveMaxStamina(HealthMaxType.Normal);

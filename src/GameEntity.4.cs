@@ -821,10 +821,10 @@ public partial class GameEntity
         Tile[][] tiles = CurrentChunk.Tiles;
         {
             ZenmevelRectangle footprint = TypeData.GetCollisionRectangle( currentLocation.X, currentLocation.Y, 1, 1, CollisionType.WithWorldNoOverlap, CollisionFlavor.Regular );
-            minColumn = ( footprint.X ).COLUMN_ID();
-            maxColumn = ( footprint.Right ).COLUMN_ID();
-            minRow = ( footprint.Y ).ROW_ID();
-            maxRow = ( footprint.Bottom ).ROW_ID();
+            minColumn = footprint.X >> 6;
+            maxColumn = footprint.Right >> 6;
+            minRow = footprint.Y >> 6;
+            maxRow = footprint.Bottom >> 6;
             if ( minColumn < 0 )
                 minColumn = 0;
             else if ( minColumn >= CurrentChunk.CurrentWidthInTiles )

@@ -60,7 +60,7 @@ public partial class GameEntity
         int initialCheckCount = 2;
         forwardCheckPoint = Chunk.ConvertPointIntoTileCoordinates( forwardCheckPoint.X, forwardCheckPoint.Y );
 
-        TileCollisionMask collisionMask = this.TypeData.CollisionProfile;
+        CollisionProfile collisionMask = this.TypeData.CollisionProfile;
         PlayerCollisionType playerCollisionType = this.CalculatePlayerCollisionType();
         Tile curTile = null;
         bool foundCollidingLayer = false;
@@ -161,7 +161,7 @@ public partial class GameEntity
         {
             forwardCheckPoint = Chunk.ConvertPointIntoTileCoordinates( forwardCheckPoint.X, forwardCheckPoint.Y );
 
-            TileCollisionMask collisionMask = this.TypeData.CollisionProfile;
+            CollisionProfile collisionMask = this.TypeData.CollisionProfile;
             PlayerCollisionType playerCollisionType = this.CalculatePlayerCollisionType();
             Tile curTile = null;
             bool foundCollidingLayer = false;

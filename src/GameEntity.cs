@@ -279,7 +279,7 @@ public partial class GameEntity
 			{
 				isNPCButNotEnemy = this.TypeData.ActorSubData.GetCanBeNPC( true, true );
 				if ( !isNPCButNotEnemy )
-					isNPCButNotEnemy = this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.CannotBeAlly;
+					isNPCButNotEnemy = this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None;
 			}
 			if ( !isNPCButNotEnemy )
 			{
@@ -334,7 +334,7 @@ public partial class GameEntity
 			{
 				isNPCButNotEnemy = this.TypeData.ActorSubData.GetCanBeNPC( true, true );
 				if ( !isNPCButNotEnemy )
-					isNPCButNotEnemy = this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.CannotBeAlly;
+					isNPCButNotEnemy = this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None;
 				isMonsterOrMonsterProducing = this.TypeData.ActorSubData.MonsterScale != MonsterScale.None || this.TypeData.ActorSubData.MonsterSpawnerType != MonsterSpawnerType.None || (this.TypeData.ActorSubData.BehaviorPatterns != null && this.TypeData.ActorSubData.BehaviorPatterns.Count > 0);
 			}
 			// A static object that applies an ability to players who touch it counts as

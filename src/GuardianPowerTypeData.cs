@@ -1537,9 +1537,9 @@ public class GuardianPowerTypeData
                 return 0;
             if ( GetDoesPowerExistInAnyNonSecretMissionRewardList( ForContinent ) )
             {
-                // Only sub-location missions may offer a structure power again while a main
+                // Only secret missions may offer a structure power again while a main
                 // mission already offers it.
-                if ( ForCreationType < MissionCreationType.SubLocationWithSmallRewards )
+                if ( ForCreationType < MissionCreationType.SecretGeneral )
                     return 0;
                 else
                     return PowerSeedingFrequency;
@@ -1570,9 +1570,9 @@ public class GuardianPowerTypeData
         for ( Int32 i = 0; i < ForContinent.AvailableMissions.Count; i++ )
         {
             Mission mission = ForContinent.AvailableMissions[i];
-            // Sub-location missions are left out on purpose, so that they can still offer powers
+            // Secret missions are left out on purpose, so that they can still offer powers
             // that a main mission already has.
-            if ( mission.CreationType >= MissionCreationType.SubLocationWithSmallRewards )
+            if ( mission.CreationType >= MissionCreationType.SecretGeneral )
                 continue;
             if ( mission.AdditionalRewardPowers.Contains( Type ) )
                 return true;

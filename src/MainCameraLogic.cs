@@ -646,7 +646,7 @@ public class MainCameraLogic : MonoBehaviour
     void OnApplicationQuit()
     {
         Debug.Log("Saving everything as we exit...");
-        if (Game.Instance != null && (Game.Instance.ProcessMode == ProcessMode.Normal || Game.Instance.ProcessMode == ProcessMode.MultiplayerServer)
+        if (Game.Instance != null && (Game.Instance.ProcessMode == ProcessMode.SinglePlayer || Game.Instance.ProcessMode == ProcessMode.MultiplayerServer)
             && World.Instance != null)
         {
             

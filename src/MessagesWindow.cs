@@ -76,7 +76,7 @@ public class MessagesWindow : AbstractZenmevelWindow
         // still holds.
         messageTextLines.Clear();
 
-        if (Game.Instance.ProcessMode == ProcessMode.SingleThreadedPrimaryProcessForClient
+        if (Game.Instance.ProcessMode == ProcessMode.SinglePlayer
             && Game.Instance.RunStatus == RunStatus.Running
             && Game.Instance.GameSettings.NumberOfMinutesToAllowPlay > 0)
         {

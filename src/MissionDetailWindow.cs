@@ -304,7 +304,7 @@ public class MissionDetailWindow : CustomPositioningWindow
 					}
 				}
 				// Zero or less means a mission may be generated now, so no cooldown line is shown.
-				int turnsUntilCanBeGenerated = regionBeingShown.GetMayGenerateAMissionNow( false, gameTurnOverride == -1 ? MissionCreationType.SummaryWindowRegular : MissionCreationType.SecretMissionWindow, isOneShotSecretMissionNode, gameTurnOverride );
+				int turnsUntilCanBeGenerated = regionBeingShown.GetMayGenerateAMissionNow( false, gameTurnOverride == -1 ? MissionCreationType.WorldMap : MissionCreationType.SecretGeneral, isOneShotSecretMissionNode, gameTurnOverride );
 				if ( turnsUntilCanBeGenerated > 0 )
 				{
 					label = this.CustomPositioning_GetNextTextLabel();

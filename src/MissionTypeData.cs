@@ -486,10 +486,10 @@ public class MissionTypeData {
 			Lookup[(int)Type] = new MissionTypeData( Type );
 	}
 	public AbilityUseResultType GetIsRegionEligibleForThisMissionType( Region Region, int ForTier, MissionCreationType CreationType, AbilityUseResult Result ) {
-		// CreationType values below Any count as world-map-style creation. The same comparison is
+		// CreationType values below GuardianPower count as world-map-style creation. The same comparison is
 		// passed as IsForSeedingOnWorldMap, so the order of MissionCreationType members decides
 		// which unlock conditions apply.
-		if ( !this.GetHasBeenUnlockedInCurrentWorld( CreationType < MissionCreationType.Any ) )
+		if ( !this.GetHasBeenUnlockedInCurrentWorld( CreationType < MissionCreationType.GuardianPower ) )
 			return AbilityUseResultType.FailedDueToMissionTypeNotYetUnlocked;
 		// A check is failed in two ways: the live test fails, or a Result not produced by this
 		// process already carries that failure type. The second form repeats an earlier recorded
@@ -508,7 +508,7 @@ public class MissionTypeData {
 		// World-map-style creations allow at most one available non-secret mission per region.
 		// Other creation types skip this test, as well as the per-location seeding block in the
 		// loop below.
-		if ( CreationType < MissionCreationType.Any ) {
+		if ( CreationType < MissionCreationType.GuardianPower ) {
 			if ( Region.GetAvailableNonSecretMission() != null )
 				return AbilityUseResultType.FailedDueToTargetRegionAlreadyHasAvailableMission;
 			if ( Result != null && !Result.IsBeingGeneratedByThisProcess && Result.ResultType == AbilityUseResultType.FailedDueToTargetRegionAlreadyHasAvailableMission )
@@ -607,7 +607,7 @@ public class MissionTypeData {
 
 				// The per-location block on seeding applies only to world-map-style creations,
 				// matching the available-mission test above.
-				if ( CreationType < MissionCreationType.Any ) {
+				if ( CreationType < MissionCreationType.GuardianPower ) {
 					if ( Location.TypeData.DoesNotAllowNonSecretMissionsToBeSeededInSameRegion )
 						return AbilityUseResultType.FailedDueToTargetRegionHavingMacrogameLocationThatDoesNotAllowSeedingOfMissions;
 					if ( Result != null && !Result.IsBeingGeneratedByThisProcess && Result.ResultType == AbilityUseResultType.FailedDueToTargetRegionHavingMacrogameLocationThatDoesNotAllowSeedingOfMissions )

@@ -204,7 +204,7 @@ public sealed class NetworkClientWrapper{
                       percentDone.ToString("#00.0") + "%  (" + workingMessageData.Length.ToString("#,##0") + "/" + workingExpectedMessageLength.ToString("#,##0") + ")");
                   // The same percentage goes to the server as "playerNumber,percent", e.g.
                   // "2,25.0", once for every CheckClient call that meets the condition above.
-                  SendMessageToServer(NetworkMessageType.SendingPercentDone, Game.Instance.LocalPlayerNumber + "," + percentDone.ToString("#00.0"));
+                  SendMessageToServer(NetworkMessageType.S_LoadProgress, Game.Instance.LocalPlayerNumber + "," + percentDone.ToString("#00.0"));
         }
     }
     public bool IsDisconnectedAndNotDiscovering = false;

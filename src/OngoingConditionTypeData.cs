@@ -277,6 +277,8 @@ public class OngoingConditionTypeData
             case OngoingConditionType.IsNPCBeingRescued:
                 this.AddNonSimEffectSpawningProfileListsFromParticlePattern(ParticlePattern.VisuallyEsperLightning);
                 break;
+            case OngoingConditionType.RunePushback:
+                break;
             // Every named, non-enchant type must have its own case above. Anything else is treated
             // as an enchant, and its parsed type must match a case below or construction throws.
             // That throw stops Initialize partway through.

@@ -555,7 +555,7 @@ public class PlayerAccount
             Buffer.AddDelimiterAnd( this.CurrentlyControlledEntity.CurrentLocation.Y );
             Buffer.AddDelimiterAnd( TargetYDirection );
 
-            NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_EntityControlledByPlayer, Buffer );
+            NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_SendUpdateOnLocalClientPlayerEntity, Buffer );
         }
         finally
         {

@@ -667,7 +667,7 @@ public class QueuedAbilityUse
                                             IsWaitingOnResponseFromServer = true;
                                         break;
                                 }
-                                NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.AbilityUseRequest, buffer.ToString());
+                                NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_RequestAbilityUse, buffer.ToString());
                                 //We also need to do a special update afterward, to make the client prepare for
                                 //a chunk switch
                                 if (Game.Instance.RunStatus != RunStatus.GameStart && this.UsingEntityID == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID

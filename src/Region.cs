@@ -1385,9 +1385,9 @@ public class Region {
 		for ( int i = 0; i < this.SuperRegion.Continent.AvailableMissions.Count; i++ ) {
 			Mission = this.SuperRegion.Continent.AvailableMissions[i];
 			if ( Mission.RegionID != this.RegionPrimaryKeyID ) { continue; }
-			// Creation types at or above RandomSecret are secret and never shown as the region's
+			// Creation types at or above SecretGeneral are secret and never shown as the region's
 			// available mission.
-			if ( Mission.CreationType >= MissionCreationType.RandomSecret ) { continue; }
+			if ( Mission.CreationType >= MissionCreationType.SecretGeneral ) { continue; }
 			return Mission;
 		}
 		return null;
@@ -1739,7 +1739,7 @@ public class Region {
 	/// Returns 0 if a mission may be generated now, otherwise the number of seconds to wait (9999 if not at all)
 	/// </summary>
 	public int GetMayGenerateAMissionNow( bool IgnoreCooldownTimeBetweenMissions, MissionCreationType CreationType, bool CanOnlyCreateOneSecretMissionEverHere, int ChunkIDIfForSecretMission ) {
-		bool IsSecret = CreationType >= MissionCreationType.RandomSecret;
+		bool IsSecret = CreationType >= MissionCreationType.SecretGeneral;
 		// A region with an open non-secret mission cannot get another, and 9999 means never.
 		if ( !IsSecret && this.GetAvailableNonSecretMission() != null ) { return 9999; }
 
@@ -2383,7 +2383,7 @@ public class Region {
 		// throws, so every addition needs a case.
 		for ( int i = 0; ; i++ ) {
 			FlagToCheck = (RegionFilterType)(1 << i );
-			if ( (int)FlagToCheck >= (int)RegionFilterType.YouMustAlwaysPutTheNextLargestNumberHereAndChangeThingsInTheMatchesFilterMethodIfYouForgetThis ) { break; }
+			if ( (int)FlagToCheck >= (int)RegionFilterType.Length ) { break; }
 			if ( !Filter.Contains( FlagToCheck ) ) { continue; }
 			switch( FlagToCheck ) {
 				case RegionFilterType.IsUnscouted: {
@@ -2451,7 +2451,7 @@ public class Region {
 		RegionFilterType FlagToCheck;
 		for ( int i = 0; ; i++ ) {
 			FlagToCheck = (RegionFilterType)(1 << i );
-			if ( (int)FlagToCheck >= (int)RegionFilterType.YouMustAlwaysPutTheNextLargestNumberHereAndChangeThingsInTheMatchesFilterMethodIfYouForgetThis ) { break; }
+			if ( (int)FlagToCheck >= (int)RegionFilterType.Length ) { break; }
 			if ( !Filter.Contains( FlagToCheck ) ) { continue; }
 			switch( FlagToCheck ) {
 				case RegionFilterType.IsOnSafeTravelNetwork: {

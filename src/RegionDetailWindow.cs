@@ -122,7 +122,7 @@ public class RegionDetailWindow : CustomPositioningWindow
                     if (iconTexture != null)
                     {
                         hadRealIcon = true;
-                        ZenmevelDoubleBufferedIconLabel iconLabel = CustomPositioning_GetNextIconLabel();
+                        ZenmevelLabel iconLabel = CustomPositioning_GetNextIconLabel();
                         iconLabel.Image = entry.Icon;
                         iconLabel.CenterVertically = true;
                         // Tactical unit icons keep the scale from the entity's type data so
@@ -284,7 +284,7 @@ public class RegionDetailWindow : CustomPositioningWindow
                         for (int k = 0; k < reward.Quantity; k++)
                         {
                             CustomPositioning_Justification justificationForEntry = isFirst ? CustomPositioning_Justification.Right : CustomPositioning_Justification.Right;
-                            ZenmevelDoubleBufferedIconLabel rewardIconLabel = CustomPositioning_GetNextIconLabel();
+                            ZenmevelLabel rewardIconLabel = CustomPositioning_GetNextIconLabel();
                             rewardIconLabel.Image = icon;
                             this.CustomPositioning_SizeScaledIconLabel(rewardIconLabel, scale);
                             CustomPositioning_PositionControl(rewardIconLabel, justificationForEntry);
@@ -301,13 +301,13 @@ public class RegionDetailWindow : CustomPositioningWindow
             {
                 int overrideShowMissionWithID = -1;
                 bool ignoreOrActiveMissionChecks = false;
-                // The override ID is always -1 here, so the usual-spawn creation type and the
+                // The override ID is always -1 here, so the WorldMap creation type and the
                 // plain text key are what actually get used. A positive result is the number of
                 // hours before another mission may appear.
                 int expirationHours = regionForShowing.GetMayGenerateAMissionNow(false, 
                     overrideShowMissionWithID == -1 ? 
-                        MissionCreationType.UsualSpawn : 
-                        MissionCreationType.ManuallyOverridenByDebugOrTest,ignoreOrActiveMissionChecks,overrideShowMissionWithID);
+                        MissionCreationType.WorldMap : 
+                        MissionCreationType.SecretGeneral,ignoreOrActiveMissionChecks,overrideShowMissionWithID);
                 if (expirationHours > 0)
                 {
                     ZenmevelDoubleBufferedLabel missionLabel = CustomPositioning_GetNextTextLabel();
@@ -332,7 +332,7 @@ public class RegionDetailWindow : CustomPositioningWindow
             // string in that order.
             string coordText = string.Format(Language.Current.GetValue("DeepSeaCoordinate"), playerEntity2.PlayerCharacterInstanceSubData.WorldMapLocationSim.X, playerEntity2.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y);
 
-            ZenmevelDoubleBufferedIconLabel iconLabel = CustomPositioning_GetNextIconLabel();
+            ZenmevelLabel iconLabel = CustomPositioning_GetNextIconLabel();
             iconLabel.Image = RegionTypeData.imgDeepSeaMenuIcon;
             iconLabel.SetWidth(256);
             iconLabel.SetHeight(64);
@@ -370,7 +370,7 @@ public class RegionDetailWindow : CustomPositioningWindow
         }
         else
         {
-            ZenmevelDoubleBufferedIconLabel iconLabel = CustomPositioning_GetNextIconLabel();
+            ZenmevelLabel iconLabel = CustomPositioning_GetNextIconLabel();
             iconLabel.Image = regionForShowing.TypeData.MenuIcon;
             iconLabel.SetWidth(256);
             iconLabel.SetHeight(64);

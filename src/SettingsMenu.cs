@@ -267,7 +267,7 @@ public class SettingsMenu : AbstractZenmevelWindow
         ZenmevelButton achievementsButton;
         this.AddControlToCurrentTab(achievementsButton = this.AddButton(360, 40, Language.Current.GetValue("MainMen_btnAchievements"), () =>
         {
-            ZenmevelGUIManager.Instance.PlayThatClickingSoundThatChrisAlwaysAsksFor();
+            ZenmevelGUIManager.Instance.PlayThatClickingSoundThatJalranoAlwaysAsksFor();
             AchievementsWindow.Instance.Show(AchievementsWindow.AchievementsWindowTab.Achievements);
         }));
 
@@ -337,7 +337,7 @@ public class SettingsMenu : AbstractZenmevelWindow
         ZenmevelButton resetMessageOptOutsButton;
         this.AddControlToCurrentTab(resetMessageOptOutsButton = this.AddButton(360, 40, Language.Current.GetValue("ResetMessageOptOuts"), () =>
         {
-            ZenmevelGUIManager.Instance.PlayThatClickingSoundThatChrisAlwaysAsksFor();
+            ZenmevelGUIManager.Instance.PlayThatClickingSoundThatJalranoAlwaysAsksFor();
             // This clears every opt-out at once. It is written straight into the settings in
             // memory, so it takes effect without Save.
             for (int i = 0; i < Game.Instance.GameSettings.OptOutStatuses.Length; i++)

@@ -12,7 +12,7 @@ public class Tile
     public const int TILE_WIDTH_AND_HEIGHT_IN_PIXELS = 64;
 
     //lowest to highest Z
-    public TileLayer[] LayersThatCanIncludeNulls = new TileLayer[(int)TileLayerFunction.COUNT];
+    public TileLayer[] LayersThatCanIncludeNulls = new TileLayer[(int)TileLayerFunction.Length];
     TileBehaviorType behaviorType = TileBehaviorType.Normal;
     public TilePointOfInterestType PointOfInterestType = TilePointOfInterestType.None;
     public int PointOfInterestEntityCol;
@@ -1078,7 +1078,7 @@ public class Tile
 
     /// <summary>
     /// Any colliding layer blocks, except an angled centre wall whose slope is at or below the
-    /// entity's feet. An empty Bottom slot counts as water for profiles that collide with non-acid
+    /// entity's feet. An empty BG slot counts as water for profiles that collide with non-acid
     /// water.
     /// </summary>
     private bool CollidesWithLayersForEntityTypeInner(CollisionProfile CollisionProfile, int LocationX, int LocationY, int HalfWidth, bool IsFallingFromAbove, CollisionType CollisionType, PlayerCollisionType PlayerCollisionType, out bool IsTopSolidCollision)
@@ -1094,7 +1094,7 @@ public class Tile
 
             if (layer == null || layer.TypeData.Type == TileLayerType.None)
             {
-                if (i == (int)TileLayerFunction.Bottom &&
+                if (i == (int)TileLayerFunction.BG &&
                      CollisionProfile.CollidesWithNonAcidWater )
                     return true;
 

@@ -310,10 +310,10 @@ public class ViewUnlocksMenu : AbstractZenmevelWindow {
             highestAllowedDepthLevel = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.GetEffectiveChunkTier();
 
         UnlockConditionTypeData data;
-        // This walks the enum from its first value up to _Undetermined, not counting it, and uses
+        // This walks the enum from its first value up to Length, not counting it, and uses
         // each value as an index into Lookup. It depends on the enum being contiguous and in the
         // same order as Lookup.
-        for ( UnlockConditionType i = UnlockConditionType.KillEnemy_GiantAmoeba_8; i < UnlockConditionType._Undetermined; i++ ) {
+        for ( UnlockConditionType i = UnlockConditionType.KillEnemy_GiantAmoeba_8; i < UnlockConditionType.Length; i++ ) {
             data = UnlockConditionTypeData.Lookup[(int)i];
 
             if ( data.IsHiddenUnlock ) continue; //this applies across the board

@@ -1139,7 +1139,7 @@ public class World {
             TacticalUnit Unit = TacticalUnits[i];
             if (Unit.RegionID != RegionID) continue;
 
-            if (Unit.WorldStatus != TacticalUnitWorldStatus.None && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging) continue;
+            if (Unit.WorldStatus != TacticalUnitWorldStatus.Guarding && Unit.WorldStatus != TacticalUnitWorldStatus.Pillaging) continue;
             if (Unit.WorldStatus == TacticalUnitWorldStatus.Pillaging) //this trumps an army
                 return Unit;
 
@@ -1811,7 +1811,7 @@ public class World {
             //now we have our mix of cold and temperate, time to make the ocean, which is a 2x pass
             for (n = 0; n < 2; n++) GenerateBatchOfRegions(Continent, SuperRegionType.Ocean, Result);
             //from here on out we should have some land to work with, so let's do the other types
-            for (SuperRegionType t = SuperRegionType.Grassland; t < SuperRegionType.Max; t++) {
+            for (SuperRegionType t = SuperRegionType.Grassland; t < SuperRegionType.Length; t++) {
                 if (Continent.CalculateDoesContinentNeedSuperRegionsOfThisTypeToGenerate(t)) GenerateBatchOfRegions(Continent, t, Result);
             }
 

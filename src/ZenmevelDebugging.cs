@@ -225,6 +225,15 @@ public static class ZenmevelDebugging
         return Message;
     }
 
+    /// <summary>
+    /// Stops in an attached debugger; does nothing when none is attached.
+    /// </summary>
+    public static void DebugBreakpointForDevOnly()
+    {
+        if (System.Diagnostics.Debugger.IsAttached)
+            System.Diagnostics.Debugger.Break();
+    }
+
     public static void TellTheDeveloper(string Message)
     {
         // This adds the same ability info as assertion failures, but the message is always both
