@@ -834,7 +834,7 @@ public class MainMenu : AbstractZenmevelWindow
     /// </summary>
     public override void PerformPreGUILogic()
     {
-        bool ShouldBeActive = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer
+        bool ShouldBeActive = (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer
              && Game.Instance.RunStatus == RunStatus.Running
              && Game.Instance.CurrentMultiStageProcess == MultiStageProcessType.None
              && Game.Instance.LoadingItems <= 0

@@ -14,6 +14,12 @@ namespace UnityEngine
 		private static bool hasBegun;
 
 		/// <summary>
+		/// When above 0, each frame moves Time on by this many seconds instead of by the clock, so that a
+		/// test's frames, run back to back, each count as a whole frame of the game.
+		/// </summary>
+		public static float SimulatedFrameSeconds = 0f;
+
+		/// <summary>
 		/// Runs frames, at most Application.targetFrameRate a second when that is set, until Application.Quit
 		/// is called or, when maxFrames is above 0, maxFrames frames have run; then sends OnApplicationQuit
 		/// and destroys every object.
@@ -50,7 +56,7 @@ namespace UnityEngine
 				foreach ( MonoBehaviour behaviour in Behaviours() )
 					Send( behaviour, "OnApplicationFocus", true );
 			}
-			float now = (float)clock.Elapsed.TotalSeconds;
+			float now = SimulatedFrameSeconds > 0 ? Time.time + SimulatedFrameSeconds : (float)clock.Elapsed.TotalSeconds;
 			Time.deltaTime = now - Time.time;
 			Time.time = now;
 			Time.realtimeSinceStartup = now;

@@ -1,0 +1,8 @@
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+[CollectionDefinition( "Game" )]
+public class GameCollection
+{
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Starts the game in this process as the start program does, in a folder of its own, and drives
+/// it through the engine stand-in's input: frames, clicks on the controls where they were last
+/// drawn, keys and typed text.
+/// </summary>
+public static class GameDriver
+{
+    public static string RepositoryRoot;
+    public static string WorkFolder;
+    public static string AppDataFolder;
+    private static bool started;
+
+    public static void Start()
+    {
+        if ( started )
+            return;
+        started = true;
+        RepositoryRoot = FindRepositoryRoot();
+        WorkFolder = Path.Combine( Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString( "N" ) );
+        CopyFolder( Path.Combine( RepositoryRoot, "RuntimeData" ), Path.Combine( WorkFolder, "RuntimeData" ) );
+        Environment.CurrentDirectory = WorkFolder;
+        Environment.SetEnvironmentVariable( "XDG_DATA_HOME", Path.Combine( WorkFolder, "appdata" ) );
+        AppDataFolder = Path.Combine( WorkFolder, "appdata", "Zenmevel" );
+        EngineLoop.SimulatedFrameSeconds = 1f / 60;
+        Program.SetUpScene();
+        if ( !RunUntil( () => MainMenu.Instance.ShouldBeDrawnNextGUIFrame && FindButton( MainMenu.Instance, Language.Current.GetValue( "MainMen_btnSinglePlayer" ) ) != null, 600 ) )
+            throw new Exception( "the main menu did not come up" );
+        RunFrames( 30 );
+    }
+
+    public static string FindRepositoryRoot()
+    {
+        foreach ( AssemblyMetadataAttribute attribute in typeof( GameDriver ).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>() )
+            if ( attribute.Key == "RepositoryRoot" )
+                return attribute.Value;
+        throw new Exception( "the build did not record the repository root" );
+    }
+
+    public static void CopyFolder( string From, string To )
+    {
+        Directory.CreateDirectory( To );
+        foreach ( string file in Directory.GetFiles( From ) )
+            File.Copy( file, Path.Combine( To, Path.GetFileName( file ) ), true );
+        foreach ( string folder in Directory.GetDirectories( From ) )
+            CopyFolder( folder, Path.Combine( To, Path.GetFileName( folder ) ) );
+    }
+
+    public static void RunFrames( int Count )
+    {
+        for ( int i = 0; i < Count; i++ )
+            EngineLoop.RunFrame();
+    }
+
+    public static bool RunUntil( Func<bool> Condition, int MaxFrames )
+    {
+        for ( int i = 0; i < MaxFrames; i++ )
+        {
+            if ( Condition() )
+                return true;
+            EngineLoop.RunFrame();
+        }
+        return Condition();
+    }
+
+    public static List<AbstractZenmevelControl> Controls( AbstractZenmevelWindow Window )
+    {
+        List<AbstractZenmevelControl> result = new List<AbstractZenmevelControl>();
+        for ( Type type = Window.GetType(); type != null; type = type.BaseType )
+            foreach ( FieldInfo field in type.GetFields( BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly ) )
+            {
+                if ( typeof( AbstractZenmevelControl ).IsAssignableFrom( field.FieldType ) )
+                    result.Add( (AbstractZenmevelControl)field.GetValue( Window ) );
+                else if ( field.GetValue( Window ) is System.Collections.IEnumerable list && !( field.GetValue( Window ) is string ) )
+                    foreach ( object item in list )
+                        if ( item is AbstractZenmevelControl control )
+                            result.Add( control );
+                        else if ( item is System.Collections.IEnumerable inner && !( item is string ) )
+                            foreach ( object innerItem in inner )
+                                if ( innerItem is AbstractZenmevelControl innerControl )
+                                    result.Add( innerControl );
+            }
+        result.RemoveAll( control => control == null );
+        return result;
+    }
+
+    public static ZenmevelButton FindButton( AbstractZenmevelWindow Window, string Text )
+    {
+        foreach ( AbstractZenmevelControl control in Controls( Window ) )
+            if ( control is ZenmevelButton button && button.IsVisible && button.GetText() == Text )
+                return button;
+        return null;
+    }
+
+    public static Rect DrawnBounds( AbstractZenmevelControl Control )
+    {
+        for ( Type type = Control.GetType(); type != null; type = type.BaseType )
+        {
+            FieldInfo field = type.GetField( "lastAdjustedScreenBounds", BindingFlags.Instance | BindingFlags.NonPublic );
+            if ( field != null )
+                return (Rect)field.GetValue( Control );
+        }
+        throw new Exception( Control.GetType() + " keeps no drawn bounds" );
+    }
+
+    public static void ClickAt( float X, float YFromTop )
+    {
+        Input.SetMousePosition( X, Screen.height - YFromTop );
+        RunFrames( 1 );
+        Input.PressMouseButton( 0 );
+        RunFrames( 1 );
+        Input.ReleaseMouseButton( 0 );
+        RunFrames( 3 );
+    }
+
+    public static void Click( AbstractZenmevelControl Control )
+    {
+        Rect bounds = DrawnBounds( Control );
+        if ( bounds.width <= 0 )
+            throw new Exception( "the control was not drawn" );
+        ClickAt( bounds.x + bounds.width / 2, bounds.y + bounds.height / 2 );
+    }
+
+    public static void Click( AbstractZenmevelWindow Window, string LanguageKey )
+    {
+        string text = Language.Current.GetValue( LanguageKey );
+        ZenmevelButton button = null;
+        RunUntil( () => ( button = FindButton( Window, text ) ) != null && DrawnBounds( button ).width > 0, 60 );
+        if ( button == null )
+            throw new Exception( "no button '" + text + "' in " + Window.GetType() );
+        Click( button );
+    }
+
+    public static void PressKey( KeyCode Key )
+    {
+        Input.PressKey( Key );
+        RunFrames( 1 );
+        Input.ReleaseKey( Key );
+        RunFrames( 2 );
+    }
+
+    public static void TypeText( string Text )
+    {
+        Input.TypeText( Text );
+        RunFrames( 2 );
+    }
+}
