@@ -115,6 +115,17 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.PlumTree:
 			case GameEntityType.PlumTree2:
 			case GameEntityType.WalnutAutumn:
+			case GameEntityType.PineTree:
+			case GameEntityType.SwampGrove1:
+			case GameEntityType.DesertSwampGrove1:
+			case GameEntityType.TunnelSwampGrove1:
+			case GameEntityType.SnowSwampGrove1:
+			case GameEntityType.SnowTreeBunch1:
+			case GameEntityType.SnowTreeBunch3:
+			case GameEntityType.SnowTreeBunch4:
+			case GameEntityType.SnowTreeBunch5:
+			case GameEntityType.SnowTreeBunch6:
+			case GameEntityType.SnowTreeBunch7:
 				TypeData.BaseCollisionWithActorHeight = 20;
 				TypeData.BaseCollisionWithActorHalfWidth = 10;
 				// Trees sit on a world offset of 60, far more than the 5 used for bushes. This
@@ -271,6 +282,23 @@ public class GameEntityTypeStaticObjectSubData {
 						// surface-only rule for trees.
 						TypeData.CollisionProfile.SeedingType = EntitySeedingType.AnyEntitySurfaceOrUndergroundSeedSpot;
 					break;
+					case GameEntityType.PineTree:
+						Path = "Trees/Pine/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d512;
+					break;
+					case GameEntityType.SwampGrove1:
+					case GameEntityType.DesertSwampGrove1:
+					case GameEntityType.TunnelSwampGrove1:
+					case GameEntityType.SnowSwampGrove1:
+					case GameEntityType.SnowTreeBunch1:
+					case GameEntityType.SnowTreeBunch3:
+					case GameEntityType.SnowTreeBunch4:
+					case GameEntityType.SnowTreeBunch5:
+					case GameEntityType.SnowTreeBunch6:
+					case GameEntityType.SnowTreeBunch7:
+						Path = "Trees/Groves/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d1024;
+					break;
 				}
 			break;
 			#endregion
@@ -339,6 +367,11 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.StingingNettles:
 			case GameEntityType.StingingNettles2:
 			case GameEntityType.StingingNettles3:
+			case GameEntityType.Shrub:
+			case GameEntityType.BlueFungus:
+			case GameEntityType.BurningMoss:
+			case GameEntityType.GlueVines:
+			case GameEntityType.NastyVirus:
 				TypeData.BaseCollisionWithActorHeight = 20;
 				TypeData.BaseCollisionWithActorHalfWidth = 10;
 				// A bush's offset of 5 keeps it much closer to the ground than a tree's 60.
@@ -563,6 +596,14 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.ShouldBeDisplayedInUnlockListEvenIfStaticObject = true;
 						break;
 					#endregion
+					case GameEntityType.Shrub:
+					case GameEntityType.BlueFungus:
+					case GameEntityType.BurningMoss:
+					case GameEntityType.GlueVines:
+					case GameEntityType.NastyVirus:
+						Path = "Bushes/" + TypeData.Type + "/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d128;
+					break;
 				}
 			break;
 			#endregion
@@ -737,6 +778,19 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.WaterBottle:
 			case GameEntityType.WoodenBench3:
 			case GameEntityType.WoodenBench4:
+			case GameEntityType.EvilLooseStones:
+			case GameEntityType.RockyEarth:
+			case GameEntityType.CrateRubble:
+			case GameEntityType.ElectricPole01:
+			case GameEntityType.ElectricPole02:
+			case GameEntityType.SignpostTrafficLight:
+			case GameEntityType.PlayerCar:
+			case GameEntityType.SecurityCamera:
+			case GameEntityType.CastleWindow1:
+			case GameEntityType.WoodTableSmall:
+			case GameEntityType.WoodTableLarge:
+			case GameEntityType.MonsterLair:
+			case GameEntityType.MonsterLair2:
 				// Must come before the lines below. It sets a viewport culling distance of 1024
 				// and marks the object destructible, and later cases may override either.
 				SetDefaultBehaviorDestructibleGeneralObject( TypeData );
@@ -775,6 +829,14 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.InherentMaxStamina *= 3f;
 					break;
 					#endregion
+					case GameEntityType.EvilLooseStones:
+					case GameEntityType.RockyEarth:
+					case GameEntityType.CrateRubble:
+						Path = "Objects/Rubble/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d256;
+						TypeData.EntityCollisionDepth = GameEntityDepth.NearCentral;
+						TypeData.InherentMaxStamina *= 3f;
+					break;
 					#region swingset
 					case GameEntityType.Swingset:
 						TypeData.SoundToPlayOnDeath = "MetalObjectCollapses";
@@ -811,9 +873,16 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.CollisionProfile.SeedingType = EntitySeedingType.AnyEntitySurfaceSeedSpot;
 					break;
 					#endregion
+					case GameEntityType.MonsterLair:
+					case GameEntityType.MonsterLair2:
+						Path = "Objects/MonsterLairs/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d256;
+						TypeData.EntityCollisionDepth = GameEntityDepth.NearBackground1;
+					break;
 					#region Cart
 					case GameEntityType.Cart2:
 					case GameEntityType.Cart:
+					case GameEntityType.PlayerCar:
 						TypeData.SoundToPlayOnDeath = "WoodObjectCollapses";
 						Path = "Objects/Agricultural/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
@@ -976,6 +1045,8 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.CookingUtensils:
 					case GameEntityType.Mask:
 					case GameEntityType.Painting:
+					case GameEntityType.SecurityCamera:
+					case GameEntityType.CastleWindow1:
 						Path = "Objects/InteriorWallHangings/" + TypeData.Type;
 						TypeData.SoundToPlayOnDeath = "WoodObjectCollapses";
 						AnimatorDict = AnimatorDict.d128;
@@ -1016,6 +1087,9 @@ public class GameEntityTypeStaticObjectSubData {
 					#region TelephonePole
 					case GameEntityType.TelephonePole:
 					case GameEntityType.TelephonePole2:
+					case GameEntityType.ElectricPole01:
+					case GameEntityType.ElectricPole02:
+					case GameEntityType.SignpostTrafficLight:
 						TypeData.SoundToPlayOnDeath = "WoodObjectCollapses";
 						Path = "Objects/ModernEquipment/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
@@ -1163,6 +1237,7 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.FuturisticWoodenTable2:
 					case GameEntityType.RoundTable3:
 					case GameEntityType.Nightstand3:
+					case GameEntityType.WoodTableLarge:
 						TypeData.SoundToPlayOnDeath = "WoodObjectCollapses";
 						Path = "Objects/InteriorHome/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
@@ -1188,6 +1263,7 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.Armchair4:
 					case GameEntityType.MedievalChair3:
 					case GameEntityType.MedievalChair4:
+					case GameEntityType.WoodTableSmall:
 						TypeData.SoundToPlayOnDeath = "WoodObjectCollapses";
 						Path = "Objects/InteriorHome/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d128;
@@ -1637,6 +1713,28 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.Fireplace:
 			case GameEntityType.IceAgeFence:
 			case GameEntityType.IceAgeStreetLamp:
+			case GameEntityType.Wall:
+			case GameEntityType.BasicWall:
+			case GameEntityType.BasicSquishWall:
+			case GameEntityType.BasicWallShootThrough:
+			case GameEntityType.BasicSquishWallShootThrough:
+			case GameEntityType.WoodWall:
+			case GameEntityType.WoodSquishWall:
+			case GameEntityType.WoodWallShootThrough:
+			case GameEntityType.WoodSquishWallShootThrough:
+			case GameEntityType.WoodParallax:
+			case GameEntityType.CastleWall1:
+			case GameEntityType.UndergroundBridge:
+			case GameEntityType.WoodenScaffold:
+			case GameEntityType.RopeFence:
+			case GameEntityType.WoodCabinFence:
+			case GameEntityType.BrickFence:
+			case GameEntityType.PlaceholderHidingFence:
+			case GameEntityType.VerticalPlaceholderHidingFence:
+			case GameEntityType.PostSquare:
+			case GameEntityType.PostSquareOverhang:
+			case GameEntityType.PostCross:
+			case GameEntityType.PostPlus:
 				TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground1;
 				TypeData.SetBaseCollisionWithWorldOffset(0);
 				// Ruins and structures cannot be destroyed, but they are still removed if the
@@ -1708,6 +1806,11 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.WoodFence2:
 					case GameEntityType.StoneAndMetalGate:
 					case GameEntityType.IceAgeFence:
+					case GameEntityType.RopeFence:
+					case GameEntityType.WoodCabinFence:
+					case GameEntityType.BrickFence:
+					case GameEntityType.PlaceholderHidingFence:
+					case GameEntityType.VerticalPlaceholderHidingFence:
 						Path = "Objects/Fences/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d256;
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground2;
@@ -1716,6 +1819,19 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.ShortStoneWall:
 					case GameEntityType.UndergroundBalcony:
 					case GameEntityType.WoodFence:
+					case GameEntityType.Wall:
+					case GameEntityType.BasicWall:
+					case GameEntityType.BasicSquishWall:
+					case GameEntityType.BasicWallShootThrough:
+					case GameEntityType.BasicSquishWallShootThrough:
+					case GameEntityType.WoodWall:
+					case GameEntityType.WoodSquishWall:
+					case GameEntityType.WoodWallShootThrough:
+					case GameEntityType.WoodSquishWallShootThrough:
+					case GameEntityType.WoodParallax:
+					case GameEntityType.CastleWall1:
+					case GameEntityType.UndergroundBridge:
+					case GameEntityType.WoodenScaffold:
 						Path = "Objects/Fences/" + TypeData.Type;
 						AnimatorDict = AnimatorDict.d512;
 						TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground2;
@@ -1727,6 +1843,14 @@ public class GameEntityTypeStaticObjectSubData {
 						TypeData.EntityCollisionDepth = GameEntityDepth.NearCentral;
 					break;
 					#endregion
+					case GameEntityType.PostSquare:
+					case GameEntityType.PostSquareOverhang:
+					case GameEntityType.PostCross:
+					case GameEntityType.PostPlus:
+						Path = "Objects/Posts/" + TypeData.Type;
+						AnimatorDict = AnimatorDict.d256;
+						TypeData.EntityCollisionDepth = GameEntityDepth.NearCentral;
+					break;
 					#region Old Gazebo
 					case GameEntityType.OldGazebo:
 						Path = "Objects/Gazebos/" + TypeData.Type;
@@ -2433,6 +2557,8 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.VentVeryWhiteTo:
 			case GameEntityType.VentWhiteFrom:
 			case GameEntityType.VentWhiteTo:
+			case GameEntityType.Hole:
+			case GameEntityType.Hole2:
 				this.EntranceAbilityType = AbilityType.EnterLinkedChunkViaOpenPassage;
 				// From/To pairs are side links. The To end is the interior-side entrance.
 				this.DoorType = DoorType.SideLink;
@@ -2453,6 +2579,8 @@ public class GameEntityTypeStaticObjectSubData {
 					case GameEntityType.Hole3To:
 					case GameEntityType.Hole4From:
 					case GameEntityType.Hole4To:
+					case GameEntityType.Hole:
+					case GameEntityType.Hole2:
 						TypeData.StringToLoadTypeName = "HoleSideLink";
 						// The image name strips "From" and "To", so both ends share art. For
 						// example, "VentGrayTo" becomes "Passages/Vents/VentGray".
@@ -2573,6 +2701,15 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.DoorInteriorWood7ToExterior:
 			case GameEntityType.DoorInteriorWood8ToExterior:
 			case GameEntityType.DoorInteriorWood9ToExterior:
+			case GameEntityType.SingleLeverDoor:
+			case GameEntityType.DoubleLeverDoor:
+			case GameEntityType.TripleLeverDoor:
+			case GameEntityType.QuadLeverDoor:
+			case GameEntityType.RedKeyDoor:
+			case GameEntityType.OrangeKeyDoor:
+			case GameEntityType.YellowKeyDoor:
+			case GameEntityType.GreenKeyDoor:
+			case GameEntityType.PurpleKeyDoor:
 				this.DoorType = DoorType.IntraDungeon;
 				TypeData.CountsAsBlockedOnMinimapIfNotCanBeDestroyed = false;
 			    TypeData.CountsAsLightShadingOnMinimap = true;
@@ -2819,6 +2956,11 @@ public class GameEntityTypeStaticObjectSubData {
 			#region single tile blocker
 			// No Path is set, so the blocker loads no image and stays invisible.
 			case GameEntityType.InvisibleSingleTileNearBackground2Blocker:
+			case GameEntityType.Background:
+			case GameEntityType.BackgroundBlocker:
+			case GameEntityType.PlanetTile:
+			case GameEntityType.InvisibleWall:
+			case GameEntityType.InvisibleSquishWall:
 				TypeData.EntityCollisionDepth = GameEntityDepth.DeepBackground1;
 				AnimatorDict = AnimatorDict.d128;
 				TypeData.IsVisibleToPauseMenuHover = false;
@@ -2826,6 +2968,10 @@ public class GameEntityTypeStaticObjectSubData {
 			#endregion
 			#region npc placement
 			case GameEntityType.InvisibleNPCSeedSpot:
+			case GameEntityType.InitialSpawnPoint:
+			case GameEntityType.DeploymentSpawnPoint:
+			case GameEntityType.SecretSpot:
+			case GameEntityType.TriangleSpot:
 				AnimatorDict = AnimatorDict.d32;
 				TypeData.IsVisibleToPauseMenuHover = false;
 				TypeData.SkipsAllCollisionsWhenCreatedOnly = true;
@@ -2835,6 +2981,10 @@ public class GameEntityTypeStaticObjectSubData {
 			#region switches
 			case GameEntityType.Switch:
 			case GameEntityType.SwitchActivated:
+			case GameEntityType.DungeonKeyLargeGem:
+			case GameEntityType.DungeonKeySmallGem:
+			case GameEntityType.PlayerHouseKey:
+			case GameEntityType.DungeonKeyMedallion:
 				Path = "Items/" + TypeData.Type;
 				AnimatorDict = AnimatorDict.d32;
 				Compression = CompressionType.None;
@@ -2860,6 +3010,8 @@ public class GameEntityTypeStaticObjectSubData {
 			case GameEntityType.MissionExit:
 			case GameEntityType.MissionVictoryExitActivated:
 			case GameEntityType.MissionVictoryExitUnactivated:
+			case GameEntityType.BasicExit:
+			case GameEntityType.BasicExitNonActing:
 				Path = "Items/" + TypeData.Type;
 				AnimatorDict = AnimatorDict.d128;
 				Compression = CompressionType.None;
