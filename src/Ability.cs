@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// One use-able ability: its type, and for abilities that come from an inventory item (scrolls,
@@ -122,6 +123,7 @@ public class Ability
     public AbilityUseResultType TryExecute( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
         AbilityTypeData data = GetEffectiveTypeData();
+        System.Console.WriteLine( "COMBATDBG " + data.RawType + " user=" + ( UsingEntity == null ? "-" : UsingEntity.TypeData.Type + "#" + UsingEntity.PrimaryKeyID ) + " target=" + ( TargetEntity == null ? "-" : TargetEntity.TypeData.Type + "#" + TargetEntity.PrimaryKeyID ) );
         if ( Result.IsBeingGeneratedByThisProcess )
         {
             AbilityUseResultType failure = GetFailureTypeOrUnknown( UsingEntity, data );
@@ -148,6 +150,8 @@ public class Ability
 
         if ( !TryExecuteSpecificAbility( data, UsingEntity, TargetEntity, Use, Result ) )
             ExecuteStandardAbility( data, UsingEntity, TargetEntity, Use, Result );
+        if ( UsingEntity != null && ( data.SelfDestructsUserImmediately || data.SelfDestructsUserNonImmediately ) )
+            UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, data.ShouldShowExplosionsAndAllowDropsOnDeath, false ), data.SelfDestructsUserImmediately );
         return Result.ResultType;
     }
 
@@ -196,8 +200,15 @@ public class Ability
                 return true;
             case AbilityType.GetAllItemsFromContainer:
                 if ( UsingEntity != null && TargetEntity != null )
-                    TargetEntity.TransferAllInventoryTo( UsingEntity, UsingEntity == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity, UsingEntity.GetEffectiveEntityName(), false,
-                        TargetEntity.TypeData.ActorSubData != null && TargetEntity.TypeData.ActorSubData.UsesEitherWhitelistOrBlacklistForPickup, false );
+                {
+                    GameEntityTypeActorSubData container = TargetEntity.TypeData.ActorSubData;
+                    if ( TargetEntity.TransferAllInventoryTo( UsingEntity, UsingEntity == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity, UsingEntity.GetEffectiveEntityName(),
+                        container != null && container.InventoryCanNeverBeReduced, container != null && container.UsesEitherWhitelistOrBlacklistForPickup, false ) )
+                        TargetEntity.ProcessFirstStageOfRemoval( new RemovalData( TargetEntity, false, false ), true );
+                    PlayerAccount taker = UsingEntity.GetAssociatedPlayerAccount();
+                    if ( taker != null && container != null )
+                        TargetEntity.AddPlayerIDToBlacklistOrRemoveFromWhitelistIfApplicable( taker.PlayerPrimaryKeyID );
+                }
                 return true;
             case AbilityType.PerformCraft:
                 if ( UsingEntity != null && Use.AbilityTypeToCraft != AbilityType.None )
@@ -215,6 +226,16 @@ public class Ability
                 return true;
             case AbilityType.PlayExitCrossChunkEffectFromMainMenu:
                 Game.Instance.QueuedCrossChunkEffects.Add( new CrossChunkEffect( null, false ) );
+                return true;
+            case AbilityType.QuitGame:
+                Game.QuitGameAndTransitionToMainMenu();
+                return true;
+            case AbilityType.QuitGameAndExitToOS:
+                Game.Instance.ForceClose();
+                return true;
+            case AbilityType.SetDifficultyLevels:
+                World.Instance.CombatDifficulty = (CombatDifficultyLevel)Use.TargetPoint.X;
+                World.Instance.PlatformingDifficulty = (PlatformingDifficultyLevel)Use.TargetPoint.Y;
                 return true;
             case AbilityType.StopUsingOngoingCondition:
                 if ( UsingEntity != null )
@@ -246,9 +267,184 @@ public class Ability
                         UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
                 }
                 return true;
+            case AbilityType.StartNewCharacterSelection:
+                OfferNewCharacters( Result );
+                return true;
+            case AbilityType.SelectNewCharacter:
+                if ( UsingEntity != null )
+                    SelectNewCharacter( UsingEntity, Use, Result );
+                return true;
+            case AbilityType.SpawnInChunkFromInGame:
+            case AbilityType.SpawnInChunkFromMainMenu:
+            case AbilityType.SpawnInChunkWithoutTransitions:
+                if ( UsingEntity != null )
+                    SpawnInChunk( UsingEntity, Use, Result );
+                return true;
+            case AbilityType.WithdrawFromTimeBeforeChunkTransition:
+                if ( UsingEntity != null )
+                    WithdrawFromTime( UsingEntity, Use );
+                return true;
+            case AbilityType.BringBackIntoTime:
+                if ( UsingEntity != null )
+                    UsingEntity.IsPulledOutOfTime = false;
+                return true;
+            case AbilityType.ExitToWorldMapChunk:
+            case AbilityType.EnterGroundLevelChunkMovingInward:
+            case AbilityType.EnterGroundLevelChunkMovingOutward:
+            case AbilityType.EnterGroundLevelChunkOfCurrentRegion:
+                if ( UsingEntity != null )
+                    EnterAnotherChunk( Data.BaseType, UsingEntity, Result );
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// The generating process rolls the characters to choose from (one of each full NPC type of
+    /// the first settlement's time period); the local player's picker then shows them.
+    /// </summary>
+    private static void OfferNewCharacters( AbilityUseResult Result )
+    {
+        List<GameEntity> choices = PickNewCharacterMenu.Instance.AvailableEntities;
+        choices.Clear();
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            Region settlementRegion = World.Instance.AllContinents.Count > 0 ? World.Instance.AllContinents[ 0 ].GetSettlementRegion() : null;
+            List<GameEntityType> types = GameEntityTypeActorSubData.RescuableNPCTypesByTimePeriod[ (int)( settlementRegion != null ? settlementRegion.TypeData.FromTimePeriod : TimePeriod.None ) ];
+            for ( int i = 0; i < types.Count; i++ )
+            {
+                GameEntity choice = GameEntity.CreateNewPlayableEntityInNonChunkSpace( World.Instance.GetNextGameEntityPrimaryKeyID( types[ i ] ), types[ i ], 0, 0, GuardianPowerProfessionType.None );
+                Result.AddNewlySpawnedEntity( choice );
+                choices.Add( choice );
+            }
+        }
+        else
+        {
+            while ( Result.GetHasMoreNewlySpawnedEntities() )
+                choices.Add( Result.GetNextNewlySpawnedEntityAndAddThemToChunk( null ) );
+        }
+        PickNewCharacterMenu.Instance.IsWaitingOnChoicesFromServer = false;
+        PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
+    }
+
+    /// <summary>
+    /// The account takes over the chosen character, which then spawns in the ground-level chunk of
+    /// the first continent's settlement.
+    /// </summary>
+    private static void SelectNewCharacter( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        PlayerAccount account = World.Instance.GetPlayerControllingEntity( UsingEntity );
+        GameEntity chosen = PickNewCharacterMenu.Instance.AvailableEntities.Find( Entity => Entity != null && Entity.PrimaryKeyID == Use.SelectingNewCharacterID );
+        PickNewCharacterMenu.Instance.IsWaitingOnResultOfChoiceFromServer = false;
+        if ( account == null || chosen == null )
+        {
+            if ( Result.IsBeingGeneratedByThisProcess )
+                Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        account.WorldOwnerOnly_AssignExistingEntity( chosen );
+        PickNewCharacterMenu.Instance.AvailableEntities.Clear();
+        Region region = World.Instance.AllContinents.Count > 0 ? World.Instance.AllContinents[ 0 ].GetSettlementRegion() : null;
+        if ( region == null || !Result.IsBeingGeneratedByThisProcess )
+            return;
+        chosen.PlayerCharacterInstanceSubData.WorldMapLocationSim.X = region.WorldMapCoordinateX;
+        chosen.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y = region.WorldMapCoordinateY;
+        QueuedAbilityUse spawn = QueuedAbilityUse.Create( chosen.PrimaryKeyID, Ability.Create( AbilityType.SpawnInChunkFromMainMenu ) );
+        spawn.TargetRegionID = region.RegionPrimaryKeyID;
+        spawn.TargetChunkID = region.GetGroundLevelChunkIDToSpawnIn( false, Result );
+        Game.Instance.QueueAbilityUse( spawn );
+    }
+
+    /// <summary>
+    /// Loads the target chunk, or generates it when it was never saved, and queues the switch into
+    /// it at the target point (a zero point means the chunk's own entry point).
+    /// </summary>
+    private static void SpawnInChunk( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+        Chunk chunk = region == null ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, region, true );
+        if ( chunk == null && region != null )
+            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( Use.TargetChunkID ), region, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        ZenmevelPoint point = Use.TargetPoint;
+        if ( point == ZenmevelPoint.ZeroZeroPoint )
+            point = chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, point );
+    }
+
+    /// <summary>
+    /// The entity leaves the simulation while its transition, queued behind this, is carried out;
+    /// the local player's screen fades out meanwhile. It comes back into time once settled.
+    /// </summary>
+    private static void WithdrawFromTime( GameEntity UsingEntity, QueuedAbilityUse Use )
+    {
+        UsingEntity.IsPulledOutOfTime = true;
+        if ( UsingEntity.CurrentChunk != null && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer
+            && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+            Game.Instance.QueuedCrossChunkEffects.Add( new CrossChunkEffect( UsingEntity.CurrentChunk, true ) );
+        QueuedAbilityUse transition = Use.InnerQueuedAbilityUseToQueueAfterCompletionOfThisOne;
+        if ( transition == null )
+            return;
+        if ( UsingEntity.CurrentChunk == null )
+            Game.Instance.QueueAbilityUse( transition );
+        else
+            UsingEntity.CurrentChunk.QueueAbilityUse( transition );
+    }
+
+    /// <summary>
+    /// Leaving a ground-level chunk by its edge goes on to the next chunk of its dungeon (inward) or
+    /// back to the previous one (outward), arriving at the marker on the side it came in by; from the
+    /// world map the entity enters the ground level of the region it stands on, and leaving the
+    /// outermost chunk puts it on the world map.
+    /// </summary>
+    private static void EnterAnotherChunk( AbilityType Type, GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        if ( Type == AbilityType.ExitToWorldMapChunk )
+        {
+            UsingEntity.EnqueueSwitchToChunk( null, ZenmevelPoint.ZeroZeroPoint );
+            return;
+        }
+        Region region;
+        int chunkID = -1;
+        TileBehaviorType arrivalMarker = TileBehaviorType.OutdoorWorldMapEntrance;
+        if ( Type == AbilityType.EnterGroundLevelChunkOfCurrentRegion )
+        {
+            region = UsingEntity.PlayerCharacterInstanceSubData == null ? null : World.Instance.FindRegionAtWorldMapLocation( UsingEntity.PlayerCharacterInstanceSubData.WorldMapLocationSim );
+            if ( region != null )
+                chunkID = region.GetGroundLevelChunkIDToSpawnIn( false, Result );
+        }
+        else
+        {
+            region = UsingEntity.CurrentChunk == null ? null : UsingEntity.CurrentChunk.Region;
+            DungeonNode node = region == null || UsingEntity.CurrentChunk.Metadata == null ? null : UsingEntity.CurrentChunk.Metadata.DungeonNode;
+            bool isInward = Type == AbilityType.EnterGroundLevelChunkMovingInward;
+            if ( node != null )
+                node = isInward ? ( node.SubChunks.Count > 0 ? node.SubChunks[ 0 ] : null ) : node.ParentNode;
+            if ( node != null )
+            {
+                ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
+                chunkID = node.ChunkID;
+            }
+            arrivalMarker = isInward ? TileBehaviorType.OutdoorCrossChunkOutward : TileBehaviorType.OutdoorCrossChunkInward;
+        }
+        Chunk chunk = region == null || chunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( chunkID, region, true );
+        if ( chunk == null && region != null && chunkID >= 0 )
+            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( chunkID ), region, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindOutdoorPointToSpawnAt( arrivalMarker, true, Result ) );
     }
 
     /// <summary>
@@ -266,6 +462,8 @@ public class Ability
             {
                 ZenmevelPoint origin = UsingEntity.CalculateCenterOfMass( 0 );
                 GameEntity spawned = chunk.ResultGenerationOnly_AddNewEntity( Data.RelatedGameEntityType, origin, 1f, Configuration.PermanentRandom, UsingEntity );
+                if ( Data.GetFlatEffectiveAttackStrength() > 0 )
+                    spawned.OverridingAttackPower = Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 );
                 if ( spawned.ActorInstanceSubData != null )
                     AimSpawnedEntity( spawned, UsingEntity, TargetEntity, Use, origin );
                 Result.AddNewlySpawnedEntity( spawned );

@@ -51,6 +51,11 @@ public class ConnectionStatusWindow : AbstractZenmevelWindow
         
 		SetFromControls();
     }
+
+    protected override void SubclassPreShow()
+    {
+        statusLabel.SetText( Language.Current.GetValue( "Connecting" ) );
+    }
     
     protected override bool SubclassPreRender()
     {

@@ -29,6 +29,9 @@ public class CrossChunkEffect
     public static void UpdateStaticNonSim()
     {
         TimeSinceWasLastFinished += Time.deltaTime;
+        // A queued fade-in means the next chunk is there, so nothing is being waited on any more.
+        if ( LastWasFadingOut && Game.Instance.QueuedCrossChunkEffects.Exists( Effect => !Effect.IsFadingOut ) )
+            LastWasFadingOut = false;
     }
 
     /// <summary>

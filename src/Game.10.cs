@@ -21,6 +21,7 @@ public partial class Game {
     public static int LoadedUpdateWWWErrors = 0;
     public static string[] VendorLines = null;
     public static string VendorURL = "http://www.game-store.example/store.php";
+    public static string WebServerAddress = "http://127.0.0.1:53231/";
 
     public static bool DEBUG_MODE = true;
 
@@ -166,7 +167,7 @@ public partial class Game {
         this.OfficialUpdates.Clear();
         this.BetaUpdates.Clear();
 
-        UnityEngine.WWW w = new UnityEngine.WWW( "http://avww-updates.example/AVWWUpdatesList.xml" );
+        UnityEngine.WWW w = new UnityEngine.WWW( WebServerAddress + "AVWWUpdatesList.xml" );
         try {
             LoadedUpdateWWWs++;
             Game.Instance.inProgressWWWs.Add( w );

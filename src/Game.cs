@@ -371,7 +371,7 @@ public partial class Game {
 	}
 	private IEnumerator CheckForUpdatesInner() {
 		if ( isCheckingForUpdate ) yield break;
-		yield break;
+		yield return MainCameraLogic.Instance.StartCoroutine( this.LookForAndDoUpdateOperations() );
 	}
 	private void ParseUpdatesIntoList( string Data ) {
 		this.OfficialUpdates.Clear();
@@ -521,7 +521,7 @@ public partial class Game {
 	}
 
 	private IEnumerator StartDownloadingNextUpdateInner() {
-		const string BaseURL = "https://updates.example/updates/";
+		string BaseURL = WebServerAddress + "updates/";
 		string PlatformString = "";
 		switch ( Application.platform ) {
 		case RuntimePlatform.WindowsEditor:
@@ -557,7 +557,6 @@ public partial class Game {
 			//if they cancel
 			if ( Game.Instance.HasCanceledUpdate ) yield break;
 
-			yield return null;
 			WWW www = new WWW( BaseURL + RestOfURL + "?cachekiller=" + Mathf.FloorToInt( UnityEngine.Random.value * 100f ) );
 			this.UpdateWWW = www;
 			Instance.CurrentUpdateData = verData;
@@ -652,9 +651,19 @@ public partial class Game {
 			CraftingCategoryMenu.CraftingCategoryData.Initialize();
 			MysteryTypeMenu.MysteryTypeData.Initialize();
 			ReferenceMenu.ReferenceSectionData.Initialize();
+			animLifeMeter = OtherAnimator.Create( "HUD/LifeMeter", 21, CompressionType.None, TextureWrapMode.Clamp, 0, SpriteDict.None, false );
+			imgLifeMeterBackground = this.LoadImage( "HUD/LifeMeterBackground", 0, CompressionType.None, TextureWrapMode.Clamp );
 			return true;
 		default:
 			this.HasFinishedInit = true;
+			if ( this.ProcessMode == ProcessMode.MultiplayerServer ) {
+				if ( World.Instance.LoadWorldFromDisk( this.ServerModeWorldNameFromCommandLine, false ) ) {
+					this.SetRunStatus( RunStatus.Running );
+					NetworkServerWrapper.Instance.StartServer();
+				} else
+					Instance.ShowInternalPopup( Language.Current.GetValue( "ErrorCouldNotLoadWorld" ), Language.Current.GetValue( "ErrorCouldNotLoadWorldDetails" ) + Configuration.CurrentDirectory + "Worlds/" + this.ServerModeWorldNameFromCommandLine );
+			}
+			this.CheckForUpdates( MainCameraLogic.Instance );
 			return false;
 		}
 	}

@@ -391,6 +391,32 @@ public class GameEntityTypeActorSubData
 	#endregion
 
 	#region Initialization
+	/// <summary>
+	/// What a shot does to what it hits: the explosion or hit ability named after it (Fireball:
+	/// FireballExplosion, ShrinkShot: ShrinkHit), else the silent hit of the element of the attack
+	/// spell that fires it. Null for a shot no attack spell fires.
+	/// </summary>
+	private static Ability GetShotHitAbility( GameEntityType Type, string TypeName )
+	{
+		AbilityType hit;
+		if ( Enum.TryParse( TypeName + "Explosion", out hit ) || Enum.TryParse( TypeName + "Hit", out hit ) ||
+			( TypeName.EndsWith( "Shot" ) && Enum.TryParse( TypeName.Substring( 0, TypeName.Length - 4 ) + "Hit", out hit ) ) )
+			return Ability.Create( hit );
+		for ( int i = 0; i < AbilityTypeData.Lookup.Length; i++ )
+		{
+			AbilityTypeData data = AbilityTypeData.Lookup[i];
+			if ( data == null || data.RelatedGameEntityType != Type || data.Element == MagicElement.None || data.GetsHealingStyleBonus || data.GetFlatEffectiveAttackStrength() <= 0 )
+				continue;
+			string element = data.Element.ToString();
+			int colourLength = 1;
+			while ( colourLength < element.Length && char.IsLower( element[colourLength] ) )
+				colourLength++;
+			if ( Enum.TryParse( element.Substring( 0, colourLength ) + "SilentExplosionAttackHit", out hit ) )
+				return Ability.Create( hit );
+		}
+		return null;
+	}
+
 	private static List<GameEntityType>[] CreateListPerTimePeriod()
 	{
 		List<GameEntityType>[] lists = new List<GameEntityType>[(int)TimePeriod.Length];
@@ -408,6 +434,7 @@ public class GameEntityTypeActorSubData
 	public void InitializeType( GameEntityTypeData TypeData )
 	{
 		CollisionProfile profile = TypeData.CollisionProfile;
+		TypeData.EntityCollisionDepth = GameEntityDepth.Central;
 		this.type = TypeData.Type;
 		this.loadNameForLists = TypeData.StringToLoadTypeName;
 		string typeName = TypeData.TypeAsString;
@@ -442,9 +469,12 @@ public class GameEntityTypeActorSubData
 				this.StartingTimeToLive = 1f;
 			if ( typeName.EndsWith( "Canister" ) )
 				this.ExplosionHalfRadius = 128;
+			this.AbilityToApplyOnExplosion = GetShotHitAbility( TypeData.Type, typeName );
 		}
 		else
 			InitializeNonSpellActor( TypeData, profile );
+		if ( profile.IsCharacterOrMonsterForCollisions && !this.ShouldAlwaysBeInvincible )
+			TypeData.CanBeDestroyed = true;
 
 		this.ImageSet = new ActorImageSet( TypeData.StringToLoadTypeName, this.HasEmptyMainImage );
 
@@ -536,6 +566,13 @@ public class GameEntityTypeActorSubData
 			case GameEntityType.PlayerItemBagC:
 			case GameEntityType.ItemDroppedOnDeath:
 			case GameEntityType.CatchupEnchantContainer:
+			case GameEntityType.RareEnchantContainer:
+			case GameEntityType.ExperiencePointsContainer:
+			case GameEntityType.UnlimitedItemCoffer:
+			case GameEntityType.ItemPickupWithBlacklist:
+			case GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist:
+			case GameEntityType.ItemAttractiveDroppedOnDeath:
+			case GameEntityType.MinorHealingAttractiveDrop:
 				this.MaximumMovementRate = 0f;
 				this.ShouldAlwaysBeInvincible = true;
 				this.CanBeTargetedByMonsters = false;
@@ -543,6 +580,15 @@ public class GameEntityTypeActorSubData
 				this.DrawsItemIconIfContainsOnlyOne = TypeData.Type != GameEntityType.PlayerBonesGameNotYetPaused;
 				this.ShouldUseWhitelistedPlayerAccountIDsForPickup = TypeData.Type == GameEntityType.ItemDroppedOnDeath ||
 					TypeData.Type == GameEntityType.PlayerBonesGameNotYetPaused;
+				this.ShouldUseBlacklistedPlayerAccountIDsForPickup = TypeData.Type == GameEntityType.ItemPickupWithBlacklist;
+				this.InventoryCanNeverBeReduced = TypeData.Type == GameEntityType.UnlimitedItemCoffer;
+				// Attractive drops home in on the player that should take them.
+				if ( typeName.Contains( "Attractive" ) )
+				{
+					this.canFly = true;
+					this.MaximumMovementRate = 400f;
+					this.BehaviorPatterns = new List<BehaviorPattern> { BehaviorPattern.CreateAITypeOnly( MonsterAIType.PursuingOrStationaryNonAttacker ) };
+				}
 				this.IsImmuneToAcidWater = true;
 				this.IsImmuneToLava = true;
 				this.IsImmuneToFallingDamage = true;
@@ -551,6 +597,21 @@ public class GameEntityTypeActorSubData
 				this.CanBeSeededInUndergrounds = false;
 				this.CanBeSeededInInteriors = false;
 				this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
+				Profile.IsImmuneToCharactersAndMonstersForCollisions = true;
+				Profile.IsImmuneToSpellActorsForCollisions = true;
+				Profile.AttackStance = AttackStance.LovesEveryone;
+				break;
+			case GameEntityType.MessageTombstone:
+				if ( Game.Instance != null )
+					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };
+				this.MaximumMovementRate = 0f;
+				this.ShouldAlwaysBeInvincible = true;
+				this.CanBeTargetedByMonsters = false;
+				this.CanFlipImageBasedOnFacing = false;
+				this.CanBeSeededOnSurface = false;
+				this.CanBeSeededInUndergrounds = false;
+				this.CanBeSeededInInteriors = false;
+				Profile.IsImmuneToCharactersAndMonstersForCollisions = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			case GameEntityType.BlueSapphireGuardianStone:
@@ -639,6 +700,10 @@ public class GameEntityTypeActorSubData
 				// Octopus, ClingingFetor) are chunk monsters.
 				this.MonsterScale = MonsterScale.Normal;
 				this.PopulationBudgetCost = 10;
+				TypeData.InherentMaxStamina = 80;
+				TypeData.AddStandardMonsterDeathDropTypes();
+				this.IsOverlordOnly = typeName.EndsWith( "Overlord" );
+				this.IsAtLeastMiniboss = this.IsOverlordOnly || typeName.Contains( "Giant" ) || TypeData.Type == GameEntityType.CrippledDragon;
 				this.IsStoppedFromMovingByActionStances = true;
 				this.UsesJumpStance = true;
 				this.canFly = typeName.EndsWith( "Bat" ) || TypeData.Type == GameEntityType.Octopus;

@@ -81,7 +81,7 @@ public class GameSettings
 	public int FirstMouseAbilityOffset = 0;
 	public bool EnableChatLogOffMode = false;
 	public bool EnableMinimapOffMode = false;
-	public StatisticSet AllTimeStatistics = null;
+	public StatisticSet AllTimeStatistics = new StatisticSet( true );
 	public ControlMode CurrentControlMode = ControlMode.KeyboardAndMouseAction;
 
 	public float EffectiveSoundVolume = 0;
@@ -275,7 +275,7 @@ public class GameSettings
 		Builder.AppendLine( "UseOSMouseCursor2:" + Configuration.WriteBool( this.UseOSMouseCursor ) );
 		Builder.AppendLine( "DisableCustomMouseCursor:" + Configuration.WriteBool( this.DisableCustomMouseCursor ) );
 		Builder.AppendLine( "DisableAdditiveBlending:" + Configuration.WriteBool( this.DisableAdditiveBlending ) );
-		Builder.AppendLine( "UseStaticDisableStaticSkyStormCloudsSkies:" + Configuration.WriteBool( this.DisableStaticSkyStormClouds ) );
+		Builder.AppendLine( "DisableStaticSkyStormClouds:" + Configuration.WriteBool( this.DisableStaticSkyStormClouds ) );
 		Builder.AppendLine( "DisableWeatherPrecipitation1:" + Configuration.WriteBool( this.DisableWeatherPrecipitation1 ) );
 		Builder.AppendLine( "DisableWeatherPrecipitation2:" + Configuration.WriteBool( this.DisableWeatherPrecipitation2 ) );
 		Builder.AppendLine( "DisableWeatherPrecipitation3:" + Configuration.WriteBool( this.DisableWeatherPrecipitation3 ) );

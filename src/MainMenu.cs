@@ -303,7 +303,7 @@ public class MainMenu : AbstractZenmevelWindow
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnWhatsNew"), delegate()
         {
-            System.Diagnostics.Process.Start("http://gamesite.example/mediawiki/index.php?title=AVWW_-_Beta_Series_3_Release_Notes");
+            Game.Instance.ShowPopup(Language.Current.GetValue("MainMen_btnWhatsNew"), Language.Current.GetValue("MainMen_WhatsNewText"));
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnQuit"), delegate()
         {

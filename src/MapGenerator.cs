@@ -102,6 +102,43 @@ public class MapGenerator
     }
 
     /// <summary>
+    /// Builds a chunk that was never saved from its metadata: the population script's steps run in
+    /// order over a chunk of the script's size, with a random seeded from the dungeon's map seed
+    /// and the node, so the same node always comes out the same; the chunk is then seeded with its
+    /// monsters and set up as a loaded chunk is.
+    /// </summary>
+    public Chunk GenerateChunk( ChunkMetadata Metadata, Region Region, AbilityUseResult Result )
+    {
+        if ( Metadata == null )
+            return null;
+        ChunkPopulationScript script = Metadata.LoadChunkPopulationScript( Region, Metadata.DungeonNode.Dungeon );
+        if ( script == null )
+            return null;
+        DebugLastMapSeedUsed = Metadata.DungeonNode.Dungeon.MapRandomSeed + Metadata.DungeonNode.NodeID;
+        MersenneTwister random = new MersenneTwister( DebugLastMapSeedUsed );
+        Chunk chunk = Chunk.CreateBrandNew( Metadata.ChunkID, script.Columns, script.Rows, Metadata, Region, false );
+        chunk.RandomSeedForGeneratingNonSerializedStuff = random.Next( 0, int.MaxValue );
+        ChunkScriptContext context = ChunkScriptContext.Create( script );
+        context.RightmostColumn = script.Columns - 1;
+        context.BottommostRow = script.Rows - 1;
+        IsGeneratingChunk = true;
+        try
+        {
+            for ( int i = 0; i < script.Steps.Count; i++ )
+                script.Steps[ i ].TryExecute( chunk, context, random );
+            chunk.DoInitialChunkCreationMonsterSpawn();
+        }
+        finally
+        {
+            IsGeneratingChunk = false;
+        }
+        chunk.PerformChunkLoadInitialization( false, int.MaxValue );
+        Region.UpdateMetadataFor( chunk, Result );
+        chunk.HasRunSimStepSinceLastSave = true;
+        return chunk;
+    }
+
+    /// <summary>
     /// Tiles whose layers shade them on the minimap (walls behind, roofs above) are out of the
     /// daylight, so they take darkness from the lighting model even in a fully lit chunk; tiles
     /// that emit light themselves are left out.

@@ -726,47 +726,42 @@ public class SettingsMenu : AbstractZenmevelWindow
 
         this.useGameWindowSizeToggle.SetIsOn(gameSettings.SizeWindow);
 
-        // On other platforms the resolution, refresh, framerate, cursor scale and window size
-        // controls keep whatever they last showed.
-        if (Game.Instance.PlatformSupportsInGameResolutionChanges)
-        {
-            this.isFullscreenToggle.SetIsOn(gameSettings.IsFullscreen);
+        this.isFullscreenToggle.SetIsOn(gameSettings.IsFullscreen);
 
-            //look for exact match winform size setting
-            this.currentlySelectedFullscreenResolutionData = null;
-            // The first entry that exactly matches the stored fullscreen width and height wins.
-            foreach(ScreenResolutionData item in ScreenResolutionData.List)
+        //look for exact match winform size setting
+        this.currentlySelectedFullscreenResolutionData = null;
+        // The first entry that exactly matches the stored fullscreen width and height wins.
+        foreach(ScreenResolutionData item in ScreenResolutionData.List)
+        {
+            ScreenResolutionData currentCandidate = item;
+            if (gameSettings.FullscreenWidth == currentCandidate.Width && gameSettings.FullscreenHeight == currentCandidate.Height)
+            {
+                this.currentlySelectedFullscreenResolutionData = currentCandidate;
+                break;
+            }
+        }
+        //if we can not find any, find the current size (but in the list)
+        if (this.currentlySelectedFullscreenResolutionData == null)
+        {
+            foreach (ScreenResolutionData item in ScreenResolutionData.List)
             {
                 ScreenResolutionData currentCandidate = item;
-                if (gameSettings.FullscreenWidth == currentCandidate.Width && gameSettings.FullscreenHeight == currentCandidate.Height)
+                if (Game.Instance.ActualWidth == currentCandidate.Width && Game.Instance.ActualHeight == currentCandidate.Height)
                 {
                     this.currentlySelectedFullscreenResolutionData = currentCandidate;
                     break;
                 }
             }
-            //if we can not find any, find the current size (but in the list)
-            if (this.currentlySelectedFullscreenResolutionData == null)
-            {
-                foreach (ScreenResolutionData item in ScreenResolutionData.List)
-                {
-                    ScreenResolutionData currentCandidate = item;
-                    if (Game.Instance.ActualWidth == currentCandidate.Width && Game.Instance.ActualHeight == currentCandidate.Height)
-                    {
-                        this.currentlySelectedFullscreenResolutionData = currentCandidate;
-                        break;
-                    }
-                }
-            }
-
-            // The items must be set before the selection, so the selected entry is one of them.
-            this.fullscreenResolutionDropdown.SetItems(ScreenResolutionData.List);
-            this.fullscreenResolutionDropdown.SetSelectedItem(this.currentlySelectedFullscreenResolutionData);
-            this.fullscreenRefreshSlider.SetSelectedItem(gameSettings.FullscreenPreferredRefreshRate);
-            this.targetFramerateSlider.SetSelectedItem(gameSettings.TargetFramerate);
-            this.cursorUnderlayScaleSlider.SetSelectedItem(gameSettings.CursorUnderlayScaleIndex);
-            this.gameWindowWidthTextbox.SetText(gameSettings.WindowWidth.ToString());
-            this.gameWindowHeightTextbox.SetText(gameSettings.WindowHeight.ToString());
         }
+
+        // The items must be set before the selection, so the selected entry is one of them.
+        this.fullscreenResolutionDropdown.SetItems(ScreenResolutionData.List);
+        this.fullscreenResolutionDropdown.SetSelectedItem(this.currentlySelectedFullscreenResolutionData);
+        this.fullscreenRefreshSlider.SetSelectedItem(gameSettings.FullscreenPreferredRefreshRate);
+        this.targetFramerateSlider.SetSelectedItem(gameSettings.TargetFramerate);
+        this.cursorUnderlayScaleSlider.SetSelectedItem(gameSettings.CursorUnderlayScaleIndex);
+        this.gameWindowWidthTextbox.SetText(gameSettings.WindowWidth.ToString());
+        this.gameWindowHeightTextbox.SetText(gameSettings.WindowHeight.ToString());
 
         this.reduceVisualStimulationToggle.SetIsOn(gameSettings.ReduceVisualStimulation);
         this.useVSyncToggle.SetIsOn(gameSettings.UseVSync);

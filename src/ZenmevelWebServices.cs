@@ -4,16 +4,13 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Singleton that posts form data to the deployed service endpoint and reports any failure to the
+/// Singleton that posts form data to the service endpoint at Game.WebServerAddress and reports any failure to the
 /// player in a popup.
 /// </summary>
 public class ZenmevelWebServices
 {
     #region private methods
-    private const string LOCAL_WEBSERVICE_TARGET = "http://localhost:53231/MainTarget.aspx";
-    private const string DEPLOYED_WEBSERVICE_TARGET = "http://webservices.gamestudio.example/MainTarget.aspx";
-    private const bool USE_LOCAL_WEBSERVICE_TARGET = false;
-    private const string ACTUAL_WEBSERVICE_TARGET = DEPLOYED_WEBSERVICE_TARGET;
+    private static string ACTUAL_WEBSERVICE_TARGET { get { return Game.WebServerAddress + "MainTarget.aspx"; } }
     private ZenmevelWebServices() { }
     #endregion
 

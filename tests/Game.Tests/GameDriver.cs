@@ -149,4 +149,78 @@ public static class GameDriver
         Input.TypeText( Text );
         RunFrames( 2 );
     }
+
+    /// <summary>
+    /// From the main menu (any display): Single Player, Create New World, the name typed
+    /// over the suggested one, OK, the centre character of the picker; then frames until that
+    /// character stands in its chunk, the game runs with no loading or transition pending, and
+    /// the world's world.dat is on disk. Throws when a step does not come.
+    /// </summary>
+    public static void CreateWorld( string Name )
+    {
+        OpenSinglePlayerMenu();
+        Click( MainMenu.Instance, "MainMen_btnCreateNewWorld" );
+        if ( !RunUntil( () => StartNewWorldPopup.Instance.ShouldBeDrawnNextGUIFrame, 60 ) )
+            throw new Exception( "the new world popup did not open" );
+        RunFrames( 10 );
+        for ( int i = ( (ZenmevelTextbox)ZenmevelGUIManager.Instance.ActiveTextbox ).GetText().Length; i > 0; i-- )
+            PressKey( KeyCode.Backspace );
+        TypeText( Name );
+        Click( StartNewWorldPopup.Instance, "OK" );
+        if ( !RunUntil( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 600 ) )
+            throw new Exception( "the character picker did not open" );
+        RunFrames( 30 );
+        ZenmevelButton[] portraits = (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance );
+        Click( portraits[ 2 ] );
+        string worldFile = Path.Combine( WorkFolder, "RuntimeData", "Worlds", Name, "world.dat" );
+        if ( !RunUntil( () => IsInChunk() && File.Exists( worldFile ), 6000 ) )
+            throw new Exception( "the character of world '" + Name + "' did not come to stand in a chunk" );
+    }
+
+    /// <summary>
+    /// Back on the main menu until its outer display (Single Player, Settings...) shows.
+    /// </summary>
+    public static void ShowOuterMainMenu()
+    {
+        string singlePlayer = Language.Current.GetValue( "MainMen_btnSinglePlayer" );
+        for ( int i = 0; i < 3 && FindButton( MainMenu.Instance, singlePlayer ) == null; i++ )
+            Click( MainMenu.Instance, "MainMen_btnBackToMainMenu" );
+    }
+
+    public static void OpenSinglePlayerMenu()
+    {
+        ShowOuterMainMenu();
+        Click( MainMenu.Instance, "MainMen_btnSinglePlayer" );
+    }
+
+    /// <summary>
+    /// True while the local character (not the just-created placeholder) is in a chunk, the game
+    /// runs and nothing is loading or fading.
+    /// </summary>
+    public static bool IsInChunk()
+    {
+        GameEntity character = Game.Instance.LocalPlayerAccount == null ? null : Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
+        return Game.Instance.RunStatus == RunStatus.Running && character != null && character.CurrentChunk != null
+            && character.TypeData.Type != GameEntityType.PlayerJustCreatedAccountIntermediateState
+            && Game.Instance.LoadingItems <= 0 && Game.Instance.QueuedCrossChunkEffects.Count == 0 && !MainMenu.Instance.ShouldBeDrawnNextGUIFrame;
+    }
+
+    /// <summary>
+    /// From in a game: Escape opens the escape menu, then Exit, Quit (which saves the world) and
+    /// the confirmation; then frames until the main menu shows and takes input, and Back there
+    /// until its outer display shows.
+    /// </summary>
+    public static void ReturnToMainMenu()
+    {
+        if ( !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame )
+            PressKey( KeyCode.Escape );
+        if ( FindButton( EscapeMenu.Instance, Language.Current.GetValue( "EscapeMen_System_Quit" ) ) == null )
+            Click( EscapeMenu.Instance, "EscapeMen_btnExit" );
+        Click( EscapeMenu.Instance, "EscapeMen_System_Quit" );
+        Click( ConfirmPopup.Instance, "ReallyQuitYes" );
+        if ( !RunUntil( () => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 600 ) )
+            throw new Exception( "the main menu did not come back" );
+        RunFrames( 30 );
+        ShowOuterMainMenu();
+    }
 }
