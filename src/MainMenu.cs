@@ -303,7 +303,7 @@ public class MainMenu : AbstractZenmevelWindow
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnWhatsNew"), delegate()
         {
-            Game.Instance.ShowPopup(Language.Current.GetValue("MainMen_btnWhatsNew"), Language.Current.GetValue("MainMen_WhatsNewText"));
+            System.Diagnostics.Process.Start("http://gamesite.example/mediawiki/index.php?title=AVWW_-_Beta_Series_3_Release_Notes");
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnQuit"), delegate()
         {

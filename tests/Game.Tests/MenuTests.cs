@@ -11,17 +11,6 @@ public class MenuTests
     private static GameEntity Character { get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; } }
 
     [Fact]
-    public void WhatsNewShowsItsTextInAPopup()
-    {
-        GameDriver.Start();
-        GameDriver.Click( MainMenu.Instance, "MainMen_btnWhatsNew" );
-        Assert.True( Popup.Instance.ShouldBeDrawnNextGUIFrame );
-        Assert.Contains( GameDriver.Controls( Popup.Instance ).OfType<ZenmevelLabel>(), label => label.GetText().Contains( "worlds save and load" ) );
-        GameDriver.Click( Popup.Instance, "OK" );
-        Assert.True( GameDriver.RunUntil( () => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 60 ) );
-    }
-
-    [Fact]
     public void VisitingTheSettlementShowsAsEarnedInTheAchievementsWindow()
     {
         GameDriver.Start();
@@ -164,19 +153,7 @@ public class MenuTests
         {
             Assert.Equal( CombatDifficultyLevel.d3_Adept, World.Instance.CombatDifficulty );
             GameEntity shrine = Character.CurrentChunk.GameEntities.First( entity => entity.TypeData.Type == GameEntityType.DifficultyShrine );
-            KeyCode toward = shrine.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.A : KeyCode.D;
-            Input.PressKey( toward );
-            for ( int i = 0; i < 40 && Math.Abs( Character.CurrentLocation.X - shrine.CurrentLocation.X ) > 500; i++ )
-            {
-                Input.PressKey( KeyCode.Space );
-                GameDriver.RunFrames( 20 );
-                Input.ReleaseKey( KeyCode.Space );
-                GameDriver.RunFrames( 20 );
-            }
-            bool reached = GameDriver.RunUntil( () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.ChangeDifficultyInterface ) != null, 300 );
-            Input.ReleaseKey( toward );
-            Assert.True( reached );
-            GameDriver.RunFrames( 10 );
+            Assert.True( WalkUntil( shrine, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.ChangeDifficultyInterface ) != null ) );
             GameDriver.PressKey( KeyCode.E );
             Assert.True( ChangeDifficultyInterface.Instance.ShouldBeDrawnNextGUIFrame );
             Choose( Field<AbstractZenmevelControl>( ChangeDifficultyInterface.Instance, "combatDifficultyLevelDropdown" ), 4 );
@@ -198,6 +175,29 @@ public class MenuTests
         {
             GameDriver.ReturnToMainMenu();
         }
+    }
+
+    /// <summary>
+    /// Walks the character toward Target, jumping while far from it or stuck, until Reached.
+    /// </summary>
+    private static bool WalkUntil( GameEntity Target, Func<bool> Reached )
+    {
+        int lastX = int.MinValue;
+        for ( int i = 0; i < 100 && !Reached(); i++ )
+        {
+            KeyCode toward = Target.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.A : KeyCode.D;
+            bool jump = Math.Abs( Target.CurrentLocation.X - Character.CurrentLocation.X ) > 300 || Character.CurrentLocation.X == lastX;
+            lastX = Character.CurrentLocation.X;
+            Input.PressKey( toward );
+            if ( jump )
+                Input.PressKey( KeyCode.Space );
+            GameDriver.RunUntil( Reached, 20 );
+            Input.ReleaseKey( KeyCode.Space );
+            GameDriver.RunUntil( Reached, 20 );
+            Input.ReleaseKey( toward );
+        }
+        GameDriver.RunFrames( 10 );
+        return Reached();
     }
 
     private static void LoadWorld( string Name )
