@@ -123,7 +123,6 @@ public class Ability
     public AbilityUseResultType TryExecute( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
         AbilityTypeData data = GetEffectiveTypeData();
-        System.Console.WriteLine( "COMBATDBG " + data.RawType + " user=" + ( UsingEntity == null ? "-" : UsingEntity.TypeData.Type + "#" + UsingEntity.PrimaryKeyID ) + " target=" + ( TargetEntity == null ? "-" : TargetEntity.TypeData.Type + "#" + TargetEntity.PrimaryKeyID ) );
         if ( Result.IsBeingGeneratedByThisProcess )
         {
             AbilityUseResultType failure = GetFailureTypeOrUnknown( UsingEntity, data );
@@ -210,6 +209,14 @@ public class Ability
                         TargetEntity.AddPlayerIDToBlacklistOrRemoveFromWhitelistIfApplicable( taker.PlayerPrimaryKeyID );
                 }
                 return true;
+            case AbilityType.MinorHealFromAttractiveDrop:
+            case AbilityType.MinorHealFromAttractiveDrop_HealingNonPlayerEntity:
+                if ( UsingEntity != null && TargetEntity != null && !TargetEntity.ToBeRemovedAfterShrinks && !TargetEntity.DoNotSetDirectly_ToBeRemovedNow )
+                {
+                    UsingEntity.AddToStamina( Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 ) );
+                    TargetEntity.ProcessFirstStageOfRemoval( new RemovalData( TargetEntity, false, false ), true );
+                }
+                return true;
             case AbilityType.PerformCraft:
                 if ( UsingEntity != null && Use.AbilityTypeToCraft != AbilityType.None )
                 {
@@ -268,7 +275,7 @@ public class Ability
                 }
                 return true;
             case AbilityType.StartNewCharacterSelection:
-                OfferNewCharacters( Result );
+                OfferNewCharacters( UsingEntity, Result );
                 return true;
             case AbilityType.SelectNewCharacter:
                 if ( UsingEntity != null )
@@ -295,16 +302,69 @@ public class Ability
                 if ( UsingEntity != null )
                     EnterAnotherChunk( Data.BaseType, UsingEntity, Result );
                 return true;
+            case AbilityType.Macrogame_FulfillRequestForEntityGeneration:
+                FulfillRequestForEntityGeneration( Use, Result );
+                return true;
+            case AbilityType.RenameSettlement:
+                Region settlementRegion = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+                MacrogameLocation settlement = settlementRegion == null ? null : settlementRegion.GetSettlement();
+                if ( settlement != null )
+                {
+                    settlement.Name = Use.StringValueToActOn;
+                    settlementRegion.MarkRegionAsNeedingToBeSavedToDisk();
+                }
+                return true;
+            case AbilityType.RenameNPC:
+                NPCStateDescriptor npc = World.Instance.FindDescriptorForNPC( Use.StrategyOrCityOrderPerformingNPCID );
+                if ( npc != null && npc.Entity != null )
+                {
+                    npc.Entity.SetNickname( Use.StringValueToActOn );
+                    Game.Instance.NeedToSaveWorldToDisk = true;
+                }
+                return true;
             default:
                 return false;
         }
     }
 
     /// <summary>
-    /// The generating process rolls the characters to choose from (one of each full NPC type of
-    /// the first settlement's time period); the local player's picker then shows them.
+    /// A friendly NPC asked for by a settlement when its chunk was generated: placed on a free spot
+    /// of that chunk and made a resident of the settlement.
     /// </summary>
-    private static void OfferNewCharacters( AbilityUseResult Result )
+    private static void FulfillRequestForEntityGeneration( QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( Use.MacrogameRequestForEntityGenerationToFulfill == null || Use.MacrogameRequestForEntityGenerationToFulfill.Type != MacrogameRequestForEntityGenerationType.FriendlyNPC )
+            return;
+        Region region = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+        Chunk chunk = region == null ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
+        MacrogameLocation location = region == null ? null : region.GetMacrogameLocationByID( Use.TargetMacrogameLocationID );
+        if ( chunk == null || location == null )
+            return;
+        GameEntity npc = null;
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            List<GameEntityType> types = GameEntityTypeActorSubData.AllNPCTypesByTimePeriod[ (int)region.TypeData.FromTimePeriod ];
+            if ( types == null || types.Count == 0 )
+                return;
+            GameEntityType type = types[ Configuration.PermanentRandom.Next( 0, types.Count ) ];
+            ZenmevelPoint spot = chunk.GetRandomLocationForNewEntityOfType( type, FindLocationType.ForBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 500, true, SortMethod.Random, Override.None, Configuration.PermanentRandom );
+            if ( spot.X < 0 )
+                return;
+            npc = chunk.ResultGenerationOnly_AddNewEntity( type, spot, 1f, Configuration.PermanentRandom );
+            Result.AddNewlySpawnedEntity( npc );
+        }
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            npc = Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+        if ( npc != null )
+            location.AddResidentNPCID( npc.PrimaryKeyID );
+    }
+
+    /// <summary>
+    /// The generating process rolls the characters to choose from (one of each full NPC type of
+    /// the first settlement's time period); the picker shows them when the asking entity is the
+    /// local player's.
+    /// </summary>
+    private static void OfferNewCharacters( GameEntity UsingEntity, AbilityUseResult Result )
     {
         List<GameEntity> choices = PickNewCharacterMenu.Instance.AvailableEntities;
         choices.Clear();
@@ -324,6 +384,8 @@ public class Ability
             while ( Result.GetHasMoreNewlySpawnedEntities() )
                 choices.Add( Result.GetNextNewlySpawnedEntityAndAddThemToChunk( null ) );
         }
+        if ( Game.Instance.LocalPlayerAccount == null || UsingEntity != Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity )
+            return;
         PickNewCharacterMenu.Instance.IsWaitingOnChoicesFromServer = false;
         PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
     }

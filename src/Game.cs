@@ -653,6 +653,10 @@ public partial class Game {
 			ReferenceMenu.ReferenceSectionData.Initialize();
 			animLifeMeter = OtherAnimator.Create( "HUD/LifeMeter", 21, CompressionType.None, TextureWrapMode.Clamp, 0, SpriteDict.None, false );
 			imgLifeMeterBackground = this.LoadImage( "HUD/LifeMeterBackground", 0, CompressionType.None, TextureWrapMode.Clamp );
+			imgPercentageBarSmallBackground = this.LoadImage( "HUD/PercentageBarSmallBackground", 0, CompressionType.None, TextureWrapMode.Clamp );
+			imgPercentageBarSmallForeground = this.LoadImage( "HUD/PercentageBarSmallForeground", 0, CompressionType.None, TextureWrapMode.Clamp );
+			imgPercentageBarBackground = this.LoadImage( "HUD/PercentageBarBackground", 0, CompressionType.None, TextureWrapMode.Clamp );
+			imgPercentageBarForeground = this.LoadImage( "HUD/PercentageBarForeground", 0, CompressionType.None, TextureWrapMode.Clamp );
 			return true;
 		default:
 			this.HasFinishedInit = true;

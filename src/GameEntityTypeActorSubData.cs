@@ -470,6 +470,8 @@ public class GameEntityTypeActorSubData
 			if ( typeName.EndsWith( "Canister" ) )
 				this.ExplosionHalfRadius = 128;
 			this.AbilityToApplyOnExplosion = GetShotHitAbility( TypeData.Type, typeName );
+			TypeData.CanCollideWithCreator = false;
+			TypeData.CanCollideWithActorsOfTheSameAllegianceAsTheCreator = false;
 		}
 		else
 			InitializeNonSpellActor( TypeData, profile );

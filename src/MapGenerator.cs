@@ -131,6 +131,7 @@ public class MapGenerator
         finally
         {
             IsGeneratingChunk = false;
+            context.CleanupAfterAllUseIsDone();
         }
         chunk.PerformChunkLoadInitialization( false, int.MaxValue );
         Region.UpdateMetadataFor( chunk, Result );

@@ -153,8 +153,9 @@ public static class GameDriver
     /// <summary>
     /// From the main menu (any display): Single Player, Create New World, the name typed
     /// over the suggested one, OK, the centre character of the picker; then frames until that
-    /// character stands in its chunk, the game runs with no loading or transition pending, and
-    /// the world's world.dat is on disk. Throws when a step does not come.
+    /// character stands in its chunk and the game runs with no loading or transition pending
+    /// (IsInChunk). The world's files are written by the game's own periodic save and by the quit
+    /// in ReturnToMainMenu. Throws when a step does not come.
     /// </summary>
     public static void CreateWorld( string Name )
     {
@@ -172,8 +173,7 @@ public static class GameDriver
         RunFrames( 30 );
         ZenmevelButton[] portraits = (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance );
         Click( portraits[ 2 ] );
-        string worldFile = Path.Combine( WorkFolder, "RuntimeData", "Worlds", Name, "world.dat" );
-        if ( !RunUntil( () => IsInChunk() && File.Exists( worldFile ), 6000 ) )
+        if ( !RunUntil( IsInChunk, 1200 ) )
             throw new Exception( "the character of world '" + Name + "' did not come to stand in a chunk" );
     }
 
@@ -206,13 +206,14 @@ public static class GameDriver
     }
 
     /// <summary>
-    /// From in a game: Escape opens the escape menu, then Exit, Quit (which saves the world) and
+    /// From in a game: Escape (up to three times, as open windows take it first) opens the escape
+    /// menu, then Exit, Quit (which saves the world) and
     /// the confirmation; then frames until the main menu shows and takes input, and Back there
     /// until its outer display shows.
     /// </summary>
     public static void ReturnToMainMenu()
     {
-        if ( !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame )
+        for ( int i = 0; i < 3 && !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame; i++ )
             PressKey( KeyCode.Escape );
         if ( FindButton( EscapeMenu.Instance, Language.Current.GetValue( "EscapeMen_System_Quit" ) ) == null )
             Click( EscapeMenu.Instance, "EscapeMen_btnExit" );

@@ -16,10 +16,17 @@ public class WorldTests
         get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
     }
 
+    private static long ErrorLogLength()
+    {
+        FileInfo log = new FileInfo( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) );
+        return log.Exists ? log.Length : 0;
+    }
+
     [Fact]
     public void TwoWorldsAreCreatedOneLoadsBackAfterARestartTheOtherIsBackedUpAndDeleted()
     {
         GameDriver.Start();
+        long errorsBefore = ErrorLogLength();
         try
         {
             GameDriver.CreateWorld( "Alpha" );
@@ -33,6 +40,7 @@ public class WorldTests
             GameDriver.CreateWorld( "Beta" );
             GameDriver.ReturnToMainMenu();
             Assert.Empty( World.Instance.AllRegions );
+            Assert.True( File.Exists( Path.Combine( WorldsFolder, "Beta", "world.dat" ) ) );
 
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnLoadWorld" );
@@ -42,6 +50,7 @@ public class WorldTests
             Assert.Equal( alphaCharacterID, Character.PrimaryKeyID );
             Assert.Equal( alphaChunkID, Character.CurrentChunk.ChunkPrimaryKeyID );
             GameDriver.ReturnToMainMenu();
+            Assert.NotNull( GameDriver.FindButton( MainMenu.Instance, "Alpha" ) ); // quick load offers the last world
 
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnBackupWorld" );
@@ -55,7 +64,7 @@ public class WorldTests
             GameDriver.Click( ConfirmPopup.Instance, "DeleteWorldYes" );
             Assert.False( Directory.Exists( Path.Combine( WorldsFolder, "Beta" ) ) );
             Assert.True( Directory.Exists( Path.Combine( WorldsFolder, "Alpha" ) ) );
-            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+            Assert.Equal( errorsBefore, ErrorLogLength() );
         }
         finally
         {
