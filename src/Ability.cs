@@ -209,6 +209,21 @@ public class Ability
                         TargetEntity.AddPlayerIDToBlacklistOrRemoveFromWhitelistIfApplicable( taker.PlayerPrimaryKeyID );
                 }
                 return true;
+            case AbilityType.SwapItemFromEquipmentSlotToOrFromInventorySlot:
+                if ( UsingEntity != null && UsingEntity.Inventory != null && UsingEntity.CharacterInstanceSubData != null )
+                {
+                    InventorySlot slot = UsingEntity.Inventory.GetSlotAtPoint( Use.InventoryMode, Use.TargetPoint );
+                    InventoryItem toEquip = slot == null || slot.Item == null ? null : UsingEntity.RemoveOneOfThisItemFromInventory( slot.Item, slot );
+                    if ( toEquip == null )
+                        UsingEntity.RemoveItemInSlot( Use.TargetEquipmentSlot, true );
+                    else
+                        UsingEntity.EquipItemInSlot( toEquip, Use.TargetEquipmentSlot );
+                }
+                return true;
+            case AbilityType.UnequipItemIntoInventory:
+                if ( UsingEntity != null )
+                    UsingEntity.RemoveItemInSlot( Use.TargetEquipmentSlot, true );
+                return true;
             case AbilityType.MinorHealFromAttractiveDrop:
             case AbilityType.MinorHealFromAttractiveDrop_HealingNonPlayerEntity:
                 if ( UsingEntity != null && TargetEntity != null && !TargetEntity.ToBeRemovedAfterShrinks && !TargetEntity.DoNotSetDirectly_ToBeRemovedNow )
@@ -305,6 +320,27 @@ public class Ability
             case AbilityType.Macrogame_FulfillRequestForEntityGeneration:
                 FulfillRequestForEntityGeneration( Use, Result );
                 return true;
+            case AbilityType.EnterOutermostChunkOfMissionDungeon:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
+                    EnterMissionDungeon( UsingEntity, Result );
+                return true;
+            case AbilityType.AnnounceMissionSuccess:
+            case AbilityType.AnnounceMissionFailure:
+            case AbilityType.AnnounceMissionExpiration:
+            case AbilityType.AbandonMission:
+                for ( int i = 0; i < World.Instance.AllContinents.Count; i++ )
+                {
+                    Mission mission = World.Instance.AllContinents[ i ].GetMissionByID( Use.TargetMissionID );
+                    if ( mission != null )
+                        mission.Conclude( World.Instance.AllContinents[ i ], Data.BaseType == AbilityType.AnnounceMissionSuccess ? MissionConclusionType.Success
+                            : Data.BaseType == AbilityType.AnnounceMissionFailure ? MissionConclusionType.Failure
+                            : Data.BaseType == AbilityType.AbandonMission ? MissionConclusionType.Abandonment : MissionConclusionType.Expiration, Result );
+                }
+                return true;
+            case AbilityType.UseGuardianPower:
+                if ( UsingEntity != null )
+                    UseGuardianPower( UsingEntity, Use, Result );
+                return true;
             case AbilityType.RenameSettlement:
                 Region settlementRegion = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
                 MacrogameLocation settlement = settlementRegion == null ? null : settlementRegion.GetSettlement();
@@ -325,6 +361,71 @@ public class Ability
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// Through a mission door: into the first chunk of the mission's dungeon, made under the door's
+    /// node the first time; the secret mission of the chunk, else the region's open mission.
+    /// </summary>
+    private static void EnterMissionDungeon( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = UsingEntity.CurrentChunk.Region;
+        Mission mission = UsingEntity.CurrentChunk.GetSecretMissionOrNull() ?? region.GetAvailableNonSecretMission();
+        if ( mission == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        DungeonMetadata dungeon = null;
+        List<DungeonMetadata> dungeons = region.GetInteriorData().DungeonMetadatas;
+        for ( int i = 0; i < dungeons.Count && dungeon == null; i++ )
+            if ( dungeons[ i ].ParentMissionID == mission.MissionID )
+                dungeon = dungeons[ i ];
+        if ( dungeon == null )
+            dungeon = region.CreateMissionDungeon( UsingEntity.CurrentChunk.Metadata.DungeonNode, mission.MissionID, (int)mission.TypeData.Type, mission.TypeData.RootDungeonGenerationStyle );
+        if ( dungeon == null || dungeon.DungeonNodeList.Count == 0 )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        DungeonNode node = dungeon.DungeonNodeList[ 0 ];
+        ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
+        Chunk chunk = World.Instance.GetChunkByPrimaryKeyID( node.ChunkID, region, true );
+        if ( chunk == null )
+            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( node.ChunkID ), region, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) );
+    }
+
+    /// <summary>
+    /// Spends one of the settlement's scrolls of the power and the power's materials from its
+    /// stockpile, then lets the power act; a refusal is reported back to the user's window.
+    /// </summary>
+    private static void UseGuardianPower( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        GuardianPowerTypeData power = GuardianPowerTypeData.Lookup[ (int)Use.GuardianPowerType ];
+        Continent continent = UsingEntity.GetContinentIAmOnEvenIfNotInChunk();
+        AbilityUseResultType outcome = power.RequiresTargetWorldMapCoordinates
+            ? power.ExecuteTargeted( continent, Use.TargetPoint, Use.UsingDevDebugOverride, Result )
+            : power.ExecuteNonTargeted( UsingEntity, continent, Use.UsingDevDebugOverride, Result );
+        if ( outcome == AbilityUseResultType.Unknown && !Use.UsingDevDebugOverride )
+        {
+            CityManagementSubData city = continent.GetSettlement().CitySubData;
+            city.RemoveOneGuardianPowerScrollOfType( power.Type );
+            for ( int i = 0; i < power.CostEntries.Count; i++ )
+                city.RemoveFromStockpile( UsingEntity.GetAssociatedPlayerAccount(), power.CostEntries[ i ].MaterialType, power.CostEntries[ i ].Quantity );
+            Game.Instance.NeedToSaveWorldToDisk = true;
+        }
+        else if ( outcome != AbilityUseResultType.Unknown )
+            Result.ResultType = outcome;
+        if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+            GuardianPowerInterface.Instance.ReceiveNotificationFromServerOfOrderPerformed();
     }
 
     /// <summary>
@@ -424,9 +525,19 @@ public class Ability
     /// </summary>
     private static void SpawnInChunk( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
-        if ( !Result.IsBeingGeneratedByThisProcess )
-            return;
         Region region = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+        if ( !Result.IsBeingGeneratedByThisProcess )
+        {
+            if ( region != null )
+                region.EnsureInteriorDataIsAvailableToProcess( Result );
+            Chunk received = Result.GetRequestedChunk();
+            if ( received != null )
+            {
+                received.WasJustReceivedFromServerAndShouldBeKeptForProcessChunkSwitch = true;
+                received.EnsureIsInChunksInMemoryListAndRefreshKeepalive();
+            }
+            return;
+        }
         Chunk chunk = region == null ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, region, true );
         if ( chunk == null && region != null )
             chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( Use.TargetChunkID ), region, Result );
@@ -434,6 +545,11 @@ public class Ability
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
             return;
+        }
+        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
+        {
+            region.EnsureInteriorDataIsAvailableToProcess( Result );
+            Result.InitializeRequestedChunk( chunk, region.FindMetadataForChunkID( Use.TargetChunkID ) );
         }
         ZenmevelPoint point = Use.TargetPoint;
         if ( point == ZenmevelPoint.ZeroZeroPoint )

@@ -419,12 +419,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     // floor.
                     if (!TileMatches(cell, 0, 1, GroundNotToDig)) // avoid 'down' exits
                     {
-                        SetTile(cell, 0, 1, GroundBackground);
+                        SetTile(cell, 0, 1, GroundBackground, true);
                         Count++;
                     }
                     else
                     {
-                        SetTile(cell, 0, -1, GroundBackground);
+                        SetTile(cell, 0, -1, GroundBackground, true);
                         Count++;
                     }
                 }

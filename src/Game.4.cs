@@ -210,6 +210,7 @@ public partial class Game {
             fromPlayerAccount.CurrentlyControlledEntity.AcceptLocationCorrectionFromNetwork( responseID, attemptedLocationCorrectionX );
             fromPlayerAccount.CurrentlyControlledEntity.ActorInstanceSubData.TargetMovementDeltaY = attemptedLocationCorrectionY;
           }
+          World.Instance.MarkAsNeedingToBeSavedToDisk();
           break;
         case NetworkMessageType.S_RequestAbilityUse: {
           QueuedAbilityUse useReceivedFromClient = null;

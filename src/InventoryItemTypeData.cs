@@ -137,6 +137,9 @@ public class InventoryItemTypeData
             case InventoryItemType.MidsizeLightEmittingEnchant:
                 EnchantGeneration_MandatoryOngoingConditionTypes.Add( OngoingConditionType.LightEmittingEnchant_Torso_1 );
                 break;
+            case InventoryItemType.OutgoingDamageIncreasingEnchant:
+                EnchantGeneration_MandatoryOngoingConditionTypes.Add( OngoingConditionType.OutgoingDamageIncrease_RightArm_10 );
+                break;
         }
         if ( Type == InventoryItemType.LightEmittingEnchant )
         {

@@ -180,6 +180,37 @@ public class Mission
         Game.Instance.QueueAbilityUse( use );
     }
 
+    /// <summary>
+    /// Ends the mission on every process: it leaves the continent's list, and on success its
+    /// reward materials and power scrolls go to the continent's settlement stockpile and the
+    /// completion is logged as a continent event.
+    /// </summary>
+    public void Conclude( Continent Continent, MissionConclusionType Conclusion, AbilityUseResult Result )
+    {
+        Continent.AvailableMissions.Remove( this );
+        Game.Instance.NeedToSaveWorldToDisk = true;
+        if ( Conclusion != MissionConclusionType.Success )
+            return;
+        MacrogameLocation settlement = Continent.GetSettlement();
+        if ( settlement != null && settlement.CitySubData != null && !TypeData.ShouldNotGrantNonInherentRewards )
+        {
+            for ( int i = 0; i < AdditionalRewardMaterials.Count; i++ )
+                settlement.CitySubData.AddToStockpile( AdditionalRewardMaterials[ i ].ResourceType, AdditionalRewardMaterials[ i ].Quantity );
+            for ( int i = 0; i < AdditionalRewardPowers.Count; i++ )
+                settlement.CitySubData.AddToStockpile( AdditionalRewardPowers[ i ], 1 );
+        }
+        if ( World.Instance.GetShouldMacrogrameBePrimarySimmedByThisProcess() )
+        {
+            ContinentEventType eventType = CreationType == MissionCreationType.WorldMap ? ContinentEventType.WorldMapMissionComplete
+                : IsSecretMissionForChunkID >= 0 ? ContinentEventType.SecretMissionComplete : ContinentEventType.GuardianPowerMissionComplete;
+            ContinentEvent completion = ContinentEvent.CreateMissionCompletion( Continent.ContinentPrimaryKeyID, eventType, World.Instance.WorldSecondForDateTimePurposes, TypeData.Type );
+            Result.AddNewEventLogEntryResult( completion );
+            Continent.AddContinentEvent( completion, false );
+        }
+        else
+            Continent.AddContinentEvent( Result.GetNextNewEventLogEntryResult(), false );
+    }
+
     private static int GetMissionIDOfChunk( Chunk Chunk )
     {
         if ( Chunk == null || Chunk.Metadata == null || Chunk.Metadata.DungeonNode == null )

@@ -97,5 +97,6 @@ public enum OngoingConditionType
     PurpleEntropyOutgoingDamageIncrease_Continent_40,
     PurpleEntropyOutgoingDamageIncrease_Continent_60,
     PurpleEntropyOutgoingDamageIncrease_Continent_80,
+    OutgoingDamageIncrease_RightArm_10,
     Length,
 }

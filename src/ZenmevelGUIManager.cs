@@ -972,6 +972,8 @@ public class ZenmevelGUIManager
   public void AddLocalMessage( TextLine MessageTextLine )
   {
     MessageTextLine.IsNew = true;
+    if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
+      Debug.Log( MessageTextLine.DrawnText );
     while ( LocalMessages.Count > 200 )
       LocalMessages.RemoveAt( LocalMessages.Count - 1 );
     LocalMessages.Insert( 0, MessageTextLine );

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -95,6 +96,114 @@ public class MultiplayerTests
         }
     }
 
+    [Fact]
+    public void ALicensedClientJoinsTheServerMovesChatsAndIsToldWhenTheServerIsGone()
+    {
+        GameDriver.Start();
+        GameDriver.CreateWorld( "Together" );
+        GameDriver.ReturnToMainMenu();
+        string serverFolder = Path.Combine( GameDriver.WorkFolder, "together" );
+        GameDriver.CopyFolder( Path.Combine( GameDriver.RepositoryRoot, "RuntimeData" ), Path.Combine( serverFolder, "RuntimeData" ) );
+        GameDriver.CopyFolder( Path.Combine( "RuntimeData", "Worlds", "Together" ), Path.Combine( serverFolder, "RuntimeData", "Worlds", "Together" ) );
+        string savedWorld = Path.Combine( serverFolder, "RuntimeData", "Worlds", "Together", "world.dat" );
+        StringBuilder serverOutput = new StringBuilder();
+        Process server = StartServer( serverFolder, "Together", serverOutput );
+        try
+        {
+            string started = string.Format( Language.Current.GetValue( "ServerStarted" ), Game.Instance.GameSettings.NetworkPort );
+            Assert.True( WaitFor( () => Said( serverOutput, started ), 60 ), "server output:\n" + serverOutput );
+            // As a licensed player would be, in this test process only; then what the Direct Connect button opens past its trial check:
+            Game.Instance.LocalCustomerID = 1;
+            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
+            DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
+            GameDriver.RunFrames( 2 );
+            GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
+            for ( int i = 0; i < 30; i++ )
+                GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
+            GameDriver.TypeText( "127.0.0.1" );
+            GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
+
+            Assert.True( WaitFor( () => ChangeUsernamePopup.Instance.ShouldBeDrawnNextGUIFrame, 30 ), "server output:\n" + serverOutput );
+            GameDriver.RunFrames( 10 );
+            for ( int i = ( (ZenmevelTextbox)ZenmevelGUIManager.Instance.ActiveTextbox ).GetText().Length; i > 0; i-- )
+                GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
+            GameDriver.TypeText( "Guest" );
+            GameDriver.Click( ChangeUsernamePopup.Instance, "ChangeUsernamePopup_CreateNew" );
+            Assert.True( WaitFor( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
+            GameDriver.RunFrames( 30 );
+            GameDriver.Click( ( (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance ) )[ 2 ] );
+            Assert.True( WaitFor( GameDriver.IsInChunk, 60 ), "server output:\n" + serverOutput );
+            Assert.Equal( ProcessMode.MultiplayerClient, Game.Instance.ProcessMode );
+            Assert.True( Said( serverOutput, "Guest" ) );
+
+            GameEntity character = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
+            GameDriver.RunFrames( 60 );
+            if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.Click( Popup.Instance, "OK" );
+            int arrivedX = character.CurrentLocation.X;
+            Assert.True( WaitFor( () => Math.Abs( SavedX( savedWorld, character.PrimaryKeyID ) - arrivedX ) < 20, 20 ), "the server's world does not hold the character at " + arrivedX );
+            int inward = character.CurrentChunk.Metadata.IsWorldMapOnLeft ? 1 : -1;
+            UnityEngine.KeyCode key = inward > 0 ? UnityEngine.KeyCode.D : UnityEngine.KeyCode.A;
+            UnityEngine.Input.PressKey( key );
+            WaitFor( () => ( character.CurrentLocation.X - arrivedX ) * inward > 100, 5 );
+            UnityEngine.Input.ReleaseKey( key );
+            Assert.True( WaitFor( () => ( SavedX( savedWorld, character.PrimaryKeyID ) - arrivedX ) * inward > 100, 20 ), "the character did not move in the server's world: " + arrivedX + " " + character.CurrentLocation.X + " " + SavedX( savedWorld, character.PrimaryKeyID ) );
+
+            GameDriver.PressKey( UnityEngine.KeyCode.T );
+            Assert.True( ChatPopup.Instance.ShouldBeDrawnNextGUIFrame );
+            GameDriver.RunFrames( 25 );
+            GameDriver.TypeText( "hello everyone" );
+            GameDriver.Click( ChatPopup.Instance, "Send" );
+            Assert.True( WaitFor( () => Said( serverOutput, "Guest (#" ) && Said( serverOutput, ": [#ffffff]hello everyone" ), 20 ), "server output:\n" + serverOutput );
+            Assert.True( WaitFor( () => ZenmevelGUIManager.Instance.LocalMessages.Exists( line => line.DrawnText.EndsWith( "hello everyone" ) ), 20 ) );
+
+            server.Kill( true );
+            string disconnected = Language.Current.GetValue( "DisconnectedT" );
+            Assert.True( WaitFor( () => Popup.Instance.ShouldBeDrawnNextGUIFrame && Popup.Instance.ToolbarText == disconnected, 60 ) );
+            Assert.Equal( ProcessMode.SinglePlayer, Game.Instance.ProcessMode );
+            GameDriver.RunFrames( 5 );
+            GameDriver.Click( Popup.Instance, "OK" );
+            Assert.True( GameDriver.RunUntil( () => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 120 ) );
+        }
+        finally
+        {
+            Game.Instance.LocalCustomerID = -1;
+            server.Kill( true );
+            server.WaitForExit();
+            BackToMainMenu();
+        }
+    }
+
+    private static bool Said( StringBuilder Output, string Text )
+    {
+        lock ( Output )
+            return Output.ToString().Contains( Text );
+    }
+
+    /// <summary>
+    /// Where the server's last world save puts the entity of the account named Guest: the saved
+    /// account line holds the name, then the entity's id followed by its X; -1 while none is saved.
+    /// </summary>
+    private static int SavedX( string WorldFile, long EntityID )
+    {
+        try
+        {
+            foreach ( string line in File.ReadAllLines( WorldFile ) )
+            {
+                string[] fields = line.Split( ',' );
+                int name = Array.IndexOf( fields, "Guest" );
+                int id = name < 0 ? -1 : Array.IndexOf( fields, EntityID.ToString(), name );
+                int x;
+                if ( id > 0 && id + 1 < fields.Length && int.TryParse( fields[ id + 1 ], out x ) )
+                    return x;
+            }
+        }
+        catch ( IOException )
+        {
+        }
+        return -1;
+    }
+
     private static Process StartServer( string Folder, string World, StringBuilder Output )
     {
         ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
@@ -134,6 +243,8 @@ public class MultiplayerTests
 
     private static void BackToMainMenu()
     {
+        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && Game.Instance.RunStatus != RunStatus.GameStart )
+            Game.QuitGameAndTransitionToMainMenu();
         if ( NetworkClientWrapper.Instance.IsClientRunning || NetworkClientWrapper.Instance.IsDiscovering )
             NetworkClientWrapper.Instance.ShutDown( false );
         if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )

@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection( "Game" )]
+public class CombatTests
+{
+    private static GameEntity Character
+    {
+        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+    }
+
+    [Fact]
+    public void ASpellGemWalkedOverGoesOnTheAbilityBarAndItsAttackWoundsThenKillsAMonsterThatLeavesItsDrops()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Combat" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            Chunk chunk = Character.CurrentChunk;
+            GameEntity coffer = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
+            Assert.NotNull( coffer );
+            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+                () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+
+            ZenmevelPoint spot = Character.CurrentLocation;
+            spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;
+            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, spot, 1f, Configuration.PermanentRandom );
+            float fullHealth = monster.CurrentStamina;
+            Assert.Equal( 80 * Configuration.GetMonsterHealthMultiplierForCombatDifficulty( World.Instance.CombatDifficulty ), fullHealth );
+            int dummy;
+            float expectedHit = monster.CalculateEffectiveIncomingDamage(
+                AbilityTypeData.Lookup[ (int)AbilityType.FireTouch ].GetEffectiveAttackStrengthForEntity( Character, -1 ), MagicElement.RedFire, false, out dummy );
+
+            CastAt( monster, KeyCode.Alpha1 );
+            Assert.True( GameDriver.RunUntil( () => monster.CurrentStamina < fullHealth, 60 ) );
+            Assert.Equal( fullHealth - expectedHit, monster.CurrentStamina, 3 );
+
+            for ( int i = 0; i < 10 && monster.CurrentStamina > 0; i++ )
+            {
+                CastAt( monster, KeyCode.Alpha1 );
+                GameDriver.RunUntil( () => monster.CurrentStamina <= 0, 60 );
+            }
+            Assert.True( monster.CurrentStamina <= 0 );
+            Assert.True( GameDriver.RunUntil( () => !chunk.GameEntities.Contains( monster ), 30 * 60 + 60 ) );
+            Assert.Contains( chunk.GameEntities, Entity => Entity.TypeData.Type == GameEntityType.MinorHealingAttractiveDrop );
+        }
+        finally
+        {
+            CloseHint();
+            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.ReturnToMainMenu();
+            GameDriver.ShowOuterMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AtAWorkbenchASpellIsRefusedWithoutItsMaterialAndLearnedOnceTheMaterialIsPickedUp()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Craft" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            Chunk chunk = Character.CurrentChunk;
+            GameEntity bench = null;
+            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotLeftOfCharacter( k ).Y ); k++ )
+                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotLeftOfCharacter( k ), 1f, Configuration.PermanentRandom );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+
+            Interact();
+            Assert.True( CraftingCategoryMenu.Instance.ShouldBeDrawnNextGUIFrame );
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewSpell_Name" ) ) );
+            Assert.NotNull( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewNothingToCraft" ) ) );
+            GameDriver.Click( CraftingCategoryMenu.Instance, "CraftingMen_btnClose" );
+
+            GameEntity jade = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            jade.AddItemToInventory( InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.GreenJade ) );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) == 1, 600 ) );
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 )
+                || WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+
+            Interact();
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewSpell_Name" ) ) );
+            Assert.True( CraftingCraftNewMenu.Instance.ShouldBeDrawnNextGUIFrame );
+            AbilityTypeData launchRock = AbilityTypeData.Lookup[ (int)AbilityType.LaunchRock ];
+            CloseHint();
+            GameDriver.Click( ButtonStartingWith( CraftingCraftNewMenu.Instance, launchRock.GetAbilityName( 1 ) ) );
+            Assert.True( CraftingItemDescriptionWindow.Instance.ShouldBeDrawnNextGUIFrame );
+            GameDriver.Click( ButtonStartingWith( CraftingItemDescriptionWindow.Instance, string.Format( Language.Current.GetValue( "Crafting_LearnNextTier" ), 1 ) ) );
+            Assert.True( GameDriver.RunUntil( () => Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.LaunchRock ) == 1, 60 ) );
+            Assert.Equal( 1, launchRock.GetTierOnContinent( Character ) );
+            Assert.Equal( 0, Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) );
+        }
+        finally
+        {
+            CloseHint();
+            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.ReturnToMainMenu();
+            GameDriver.ShowOuterMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AnEnchantPickedUpAndEquippedFromTheEnchantInventoryRaisesTheOutgoingDamageAsItsTypeSays()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Equip" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            pickup.AddItemToInventory( InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant ) );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfEnchantType( InventoryItemType.OutgoingDamageIncreasingEnchant ) == 1, 600 ) );
+            float damageBefore = Character.GetEffectiveOutgoingDamageMultiplierForElement( MagicElement.RedFire );
+
+            GameDriver.PressKey( KeyCode.X );
+            GameDriver.RunFrames( 5 );
+            ZenmevelRectangle slot = ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 0 ].ScreenRectangle;
+            Input.SetMousePosition( slot.X + slot.Width / 2, Screen.height - ( slot.Y + slot.Height / 2 ) );
+            GameDriver.RunFrames( 1 );
+            Input.PressMouseButton( 1 );
+            GameDriver.RunFrames( 1 );
+            Input.ReleaseMouseButton( 1 );
+            Assert.True( GameDriver.RunUntil( () => Character.CharacterInstanceSubData.EquipmentSlots != null
+                && Character.CharacterInstanceSubData.EquipmentSlots[ (int)EquipmentSlotType.RightArm ] != null
+                && Character.CharacterInstanceSubData.EquipmentSlots[ (int)EquipmentSlotType.RightArm ].EquippedItem != null, 30 ) );
+            Assert.True( GameDriver.RunUntil( () => Character.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions == 10, 30 ) );
+            Assert.Equal( damageBefore * 1.1f, Character.GetEffectiveOutgoingDamageMultiplierForElement( MagicElement.RedFire ), 4 );
+        }
+        finally
+        {
+            CloseHint();
+            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.ReturnToMainMenu();
+            GameDriver.ShowOuterMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// The seeding spot on the floor of the tile the given number of tiles left of the character.
+    /// </summary>
+    private static ZenmevelPoint SeedSpotLeftOfCharacter( int Tiles )
+    {
+        Chunk chunk = Character.CurrentChunk;
+        int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+        return chunk.Tiles[ ( Character.CurrentLocation.Y - 1 ) / size ][ Character.CurrentLocation.X / size - Tiles ].CalculateEntityLowerCentralSeedSpot( 1 );
+    }
+
+    private static void Interact()
+    {
+        Input.PressKey( KeyCode.E );
+        GameDriver.RunFrames( 4 );
+        Input.ReleaseKey( KeyCode.E );
+        GameDriver.RunFrames( 5 );
+    }
+
+    private static AbstractZenmevelControl ButtonStartingWith( AbstractZenmevelWindow Window, string Text )
+    {
+        AbstractZenmevelControl found = null;
+        GameDriver.RunUntil( () => ( found = GameDriver.Controls( Window ).Find( Control => Control.IsVisible && GameDriver.DrawnBounds( Control ).width > 0
+            && ( ( Control as ZenmevelButton )?.GetText() ?? ( Control as ZenmevelCraftingButton )?.MainText ?? "" ).StartsWith( Text ) ) ) != null, 30 );
+        return found;
+    }
+
+    /// <summary>
+    /// Holds the direction key (jumping where the way is blocked, closing hint popups) until the
+    /// condition holds.
+    /// </summary>
+    private static bool WalkUntil( KeyCode Direction, Func<bool> Condition, int MaxFrames )
+    {
+        Input.PressKey( Direction );
+        try
+        {
+            int lastX = Character.CurrentLocation.X;
+            for ( int frame = 0; frame < MaxFrames && !Condition(); frame++ )
+            {
+                CloseHint();
+                GameDriver.RunFrames( 1 );
+                if ( frame % 20 == 19 )
+                {
+                    if ( Character.CurrentLocation.X == lastX )
+                        GameDriver.PressKey( KeyCode.Space );
+                    lastX = Character.CurrentLocation.X;
+                }
+            }
+        }
+        finally
+        {
+            Input.ReleaseKey( Direction );
+        }
+        GameDriver.RunFrames( 2 );
+        CloseHint();
+        return Condition();
+    }
+
+    private static void CloseHint()
+    {
+        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.Click( Popup.Instance, "OK" );
+    }
+
+    /// <summary>
+    /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
+    /// </summary>
+    private static void CastAt( GameEntity Target, KeyCode Key )
+    {
+        CloseHint();
+        ZenmevelPoint onScreen = Game.Instance.PointToCursor( Target.CalculateCenterOfMass( 0 ) );
+        Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+        Input.PressKey( Key );
+        GameDriver.RunFrames( 4 );
+        Input.ReleaseKey( Key );
+    }
+}

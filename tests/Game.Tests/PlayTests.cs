@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection( "Game" )]
+public class PlayTests
+{
+    private static GameEntity Character
+    {
+        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+    }
+
+    /// <summary>
+    /// Holds the key until the condition holds or the frames run out; a hint popup that comes up
+    /// meanwhile is closed with OK, as a player would, and the key is held again.
+    /// </summary>
+    private static bool Hold( KeyCode Key, Func<bool> Condition, int MaxFrames )
+    {
+        Input.PressKey( Key );
+        bool reached = false;
+        for ( int i = 0; i < MaxFrames && !( reached = Condition() ); i++ )
+        {
+            if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+            {
+                Input.ReleaseKey( Key );
+                GameDriver.Click( Popup.Instance, "OK" );
+                Input.PressKey( Key );
+            }
+            GameDriver.RunFrames( 1 );
+        }
+        Input.ReleaseKey( Key );
+        GameDriver.RunFrames( 1 );
+        return reached;
+    }
+
+    private static void WaitForTheArrival()
+    {
+        GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && !Character.IsPulledOutOfTime, 600 );
+        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.Click( Popup.Instance, "OK" );
+        GameDriver.RunFrames( 10 );
+    }
+
+    [Fact]
+    public void TheCharacterWalksJumpsLandsCrossesChunkEdgesAndTravelsByTheWorldMap()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Play" );
+            GameEntity character = Character;
+            Chunk outermost = character.CurrentChunk;
+            KeyCode inward = outermost.Metadata.IsWorldMapOnLeft ? KeyCode.D : KeyCode.A;
+            KeyCode outward = inward == KeyCode.D ? KeyCode.A : KeyCode.D;
+
+            int groundY = character.CurrentLocation.Y;
+            int highestY = groundY;
+            Hold( KeyCode.Space, () => ( highestY = Math.Min( highestY, character.CurrentLocation.Y ) ) < 0, 20 );
+            Assert.True( GameDriver.RunUntil( () => ( highestY = Math.Min( highestY, character.CurrentLocation.Y ) ) >= 0
+                && character.ActorInstanceSubData.IsStandingOnSolidGround, 300 ) );
+            Assert.True( groundY - highestY > 2 * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS );
+            Assert.Equal( groundY, character.CurrentLocation.Y );
+            Hold( KeyCode.S, () => false, 30 );
+            Assert.Equal( groundY, character.CurrentLocation.Y );
+
+            int startX = character.CurrentLocation.X;
+            Hold( inward, () => false, 60 );
+            GameDriver.RunFrames( 30 );
+            Assert.InRange( Math.Abs( character.CurrentLocation.X - startX ), 0.8f * character.TypeData.ActorSubData.MaximumMovementRate,
+                1.1f * character.TypeData.ActorSubData.MaximumMovementRate );
+
+            Assert.True( Hold( inward, () => character.CurrentChunk != outermost, 1500 ) );
+            WaitForTheArrival();
+            Assert.Equal( outermost.Metadata.DungeonNode.SubChunks[ 0 ].ChunkID, character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.True( Game.Instance.GetViewportRectangle().ContainsPoint( character.CurrentLocation ) );
+            Assert.True( Hold( outward, () => character.CurrentChunk != null && character.CurrentChunk.ChunkPrimaryKeyID == outermost.ChunkPrimaryKeyID, 1500 ) );
+            WaitForTheArrival();
+            Assert.True( Hold( outward, () => character.CurrentChunk == null, 1500 ) );
+            WaitForTheArrival();
+            Assert.True( character.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly );
+
+            Region home = outermost.Region;
+            Assert.Equal( home, World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim ) );
+            Assert.True( Hold( KeyCode.D, () => World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim ) != home, 120 ) );
+            Region chosen = World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim );
+            GameDriver.PressKey( KeyCode.E );
+            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
+            Assert.Equal( chosen.RegionPrimaryKeyID, character.CurrentChunk.RegionPrimaryKeyID );
+            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+        }
+        finally
+        {
+            GameDriver.ReturnToMainMenu();
+        }
+    }
+}
