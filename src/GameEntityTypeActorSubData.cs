@@ -477,6 +477,7 @@ public class GameEntityTypeActorSubData
 			InitializeNonSpellActor( TypeData, profile );
 		if ( profile.IsCharacterOrMonsterForCollisions && !this.ShouldAlwaysBeInvincible )
 			TypeData.CanBeDestroyed = true;
+		profile.SetBothStancesFromAttackStance( profile.AttackStance );
 
 		this.ImageSet = new ActorImageSet( TypeData.StringToLoadTypeName, this.HasEmptyMainImage );
 

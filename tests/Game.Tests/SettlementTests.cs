@@ -124,12 +124,17 @@ public class SettlementTests
     {
         if ( Key == KeyCode.None )
             return false;
+        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+        {
+            GameDriver.Click( Popup.Instance, "OK" );
+            GameDriver.RunFrames( 30 );
+        }
         ZenmevelPoint before = Player.WorldMapLocationSim;
         Input.PressKey( Key );
-        GameDriver.RunFrames( 8 );
+        bool moved = GameDriver.RunUntil( () => Player.WorldMapLocationSim.X != before.X || Player.WorldMapLocationSim.Y != before.Y, 60 );
         Input.ReleaseKey( Key );
-        GameDriver.RunFrames( 20 );
-        return Player.WorldMapLocationSim.X != before.X || Player.WorldMapLocationSim.Y != before.Y;
+        GameDriver.RunFrames( 10 );
+        return moved;
     }
 
     [Fact]
