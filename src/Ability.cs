@@ -485,7 +485,7 @@ public class Ability
             while ( Result.GetHasMoreNewlySpawnedEntities() )
                 choices.Add( Result.GetNextNewlySpawnedEntityAndAddThemToChunk( null ) );
         }
-        if ( Game.Instance.LocalPlayerAccount == null || UsingEntity != Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity )
+        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.LocalPlayerAccount == null || UsingEntity != Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity )
             return;
         PickNewCharacterMenu.Instance.IsWaitingOnChoicesFromServer = false;
         PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame = true;

@@ -255,17 +255,17 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 {
                     if (TileMatches(cell, 0, -1, Ground, GroundNotToDig))
                     {
-                        SetTile(cell, 0, -1, GroundBackground, true);
+                        SetTile(cell, 0, -1, GroundBackground);
                         Count++;
                     }
                     if (TileMatches(cell, 0, -2, Ground, GroundNotToDig))
                     {
-                        SetTile(cell, 0, -2, GroundBackground, true);
+                        SetTile(cell, 0, -2, GroundBackground);
                         Count++;
                     }
                     if (TileMatches(cell, 0, -3, Ground, GroundNotToDig))
                     {
-                        SetTile(cell, 0, -3, GroundBackground, true);
+                        SetTile(cell, 0, -3, GroundBackground);
                         Count++;
                     }
                 }
@@ -307,7 +307,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 {
                     if (!TileMatchesByIndex(i, row, Ground, GroundNotToDig))
                     {
-                        SetTileByIndex(i, row, GroundNotToDig, true);
+                        SetTileByIndex(i, row, GroundNotToDig);
                         Count++;
                     }
                 }
@@ -335,7 +335,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     {
                         if (!TileMatchesByIndex(Index, row, Ground, GroundNotToDig))
                         {
-                            SetTileByIndex(Index, row, GroundNotToDig, true);
+                            SetTileByIndex(Index, row, GroundNotToDig);
                             Count++;
                         }
                     }
@@ -364,7 +364,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 {
                     if (!TileMatchesByIndex(i, row, Ground, GroundNotToDig))
                     {
-                        SetTileByIndex(i, row, GroundNotToDig, true);
+                        SetTileByIndex(i, row, GroundNotToDig);
                         Count++;
                     }
                 }
@@ -389,7 +389,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     {
                         if (!TileMatchesByIndex(Index, row, Ground, GroundNotToDig))
                         {
-                            SetTileByIndex(Index, row, GroundNotToDig, true);
+                            SetTileByIndex(Index, row, GroundNotToDig);
                             Count++;
                         }
                     }
@@ -419,12 +419,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     // floor.
                     if (!TileMatches(cell, 0, 1, GroundNotToDig)) // avoid 'down' exits
                     {
-                        SetTile(cell, 0, 1, GroundBackground, true);
+                        SetTile(cell, 0, 1, GroundBackground);
                         Count++;
                     }
                     else
                     {
-                        SetTile(cell, 0, -1, GroundBackground, true);
+                        SetTile(cell, 0, -1, GroundBackground);
                         Count++;
                     }
                 }
@@ -450,7 +450,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     TileMatches(cell, 1, 0, Ground, GroundNotToDig))
                 {
                     {
-                        SetTile(cell, GroundNotToDig, true);
+                        SetTile(cell, GroundNotToDig);
                         Count++;
                     }
                 }
@@ -479,12 +479,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     {
                         if (!TileMatches(cell, 0, 1, GroundNotToDig)) // avoid 'down' exits
                         {
-                            SetTile(cell, 0, 1, GroundBackground, true);
+                            SetTile(cell, 0, 1, GroundBackground);
                             Count++;
                         }
                         else
                         {
-                            SetTile(cell, -1, -1, GroundBackground, true);
+                            SetTile(cell, -1, -1, GroundBackground);
                             Count++;
                         }
                     }
@@ -492,12 +492,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     {
                         if (!TileMatches(cell, 0, 1, GroundNotToDig)) // avoid 'down' exits
                         {
-                            SetTile(cell, 0, 1, GroundBackground, true);
+                            SetTile(cell, 0, 1, GroundBackground);
                             Count++;
                         }
                         else
                         {
-                            SetTile(cell, 1, -1, GroundBackground, true);
+                            SetTile(cell, 1, -1, GroundBackground);
                             Count++;
                         }
                     }
@@ -548,12 +548,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     // remains, since widening can leave a new one-wide hole beside it.
                     if (Random.NextBool())
                     {
-                        SetTile(cell, -1, 0, GroundBackground, true);
+                        SetTile(cell, -1, 0, GroundBackground);
                         Count++;
                     }
                     else
                     {
-                        SetTile(cell, 1, 0, GroundBackground, true);
+                        SetTile(cell, 1, 0, GroundBackground);
                         Count++;
                     }
                 }

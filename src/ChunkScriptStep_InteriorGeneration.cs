@@ -164,7 +164,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 		}
 		private void SetTileByIndex(int Col, int Row, ChunkScriptVariable Data)
 		{
-			this.SetTileByIndex(Col, Row, Data, false);
+			this.SetTileByIndex(Col, Row, Data, true);
 		}
 		private void SetTileByIndex(int Col, int Row, ChunkScriptVariable Data, bool DefinitelySet)
 		{
@@ -177,7 +177,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 		}
 		private void SetTile(ChunkScriptStampCell StartingCell, int XOffset, int YOffset, ChunkScriptVariable Data)
 		{
-			this.SetTile(StartingCell, XOffset, YOffset, Data, false);
+			this.SetTile(StartingCell, XOffset, YOffset, Data, true);
 		}
 		private void SetTile(ChunkScriptStampCell StartingCell, int XOffset, int YOffset, ChunkScriptVariable Data, bool DefinitelySet)
 		{			
@@ -188,7 +188,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 		}
 		private void SetTile(ChunkScriptStampCell Cell, ChunkScriptVariable Data)
 		{
-			this.SetTile(Cell, Data, false);
+			this.SetTile(Cell, Data, true);
 		}
 		private void SetTile(ChunkScriptStampCell Cell, ChunkScriptVariable Data, bool DefinitelySet)
 		{	

@@ -702,7 +702,7 @@ public class GameEntityTypeActorSubData
 				// The remaining actors (Skelebot, SkelebotSniper, Esper, the bats, DesertBurrower,
 				// Octopus, ClingingFetor) are chunk monsters.
 				this.MonsterScale = MonsterScale.Normal;
-				this.PopulationBudgetCost = 10;
+				this.PopulationBudgetCost = 1000;
 				TypeData.InherentMaxStamina = 80;
 				TypeData.AddStandardMonsterDeathDropTypes();
 				this.IsOverlordOnly = typeName.EndsWith( "Overlord" );

@@ -81,12 +81,20 @@ public class PlayTests
             Assert.True( character.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly );
 
             Region home = outermost.Region;
-            Assert.Equal( home, World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim ) );
-            Assert.True( Hold( KeyCode.D, () => World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim ) != home, 120 ) );
-            Region chosen = World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim );
+            Func<Region> regionOnTheMap = () => World.Instance.FindRegionAtWorldMapLocation( character.PlayerCharacterInstanceSubData.WorldMapLocationSim );
+            Assert.Equal( home, regionOnTheMap() );
+            Assert.True( Hold( KeyCode.D, () => regionOnTheMap() != home, 120 ) );
+            Region chosen = regionOnTheMap();
+            GameDriver.RunFrames( 10 );
             GameDriver.PressKey( KeyCode.E );
             Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
             Assert.Equal( chosen.RegionPrimaryKeyID, character.CurrentChunk.RegionPrimaryKeyID );
+            Assert.True( character.CurrentChunk.GetIsGroundLevelChunk() );
+
+            GameDriver.PressKey( KeyCode.Period );
+            GameDriver.RunFrames( 5 );
+            Assert.Contains( RegionMap.Instance.NodeActiveScreenZones, zone => zone.RelatedEntityID == character.CurrentChunk.Metadata.DungeonNode.Dungeon.DungeonID );
+            GameDriver.PressKey( KeyCode.Period );
             Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
         }
         finally
