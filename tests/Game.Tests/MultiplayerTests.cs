@@ -134,7 +134,8 @@ public class MultiplayerTests
             GameDriver.Click( ( (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance ) )[ 2 ] );
             Assert.True( WaitFor( GameDriver.IsInChunk, 60 ), "server output:\n" + serverOutput );
             Assert.Equal( ProcessMode.MultiplayerClient, Game.Instance.ProcessMode );
-            Assert.True( Said( serverOutput, "Guest" ) );
+            string name = Game.Instance.LocalPlayerAccount.GetNameForShowingToOtherPlayers();
+            Assert.True( Said( serverOutput, string.Format( Language.Current.GetValue( "PlayerConnected" ), name ) ), "server output:\n" + serverOutput );
 
             GameEntity character = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
             GameDriver.RunFrames( 60 );
@@ -154,7 +155,7 @@ public class MultiplayerTests
             GameDriver.RunFrames( 25 );
             GameDriver.TypeText( "hello everyone" );
             GameDriver.Click( ChatPopup.Instance, "Send" );
-            Assert.True( WaitFor( () => Said( serverOutput, "Guest (#" ) && Said( serverOutput, ": [#ffffff]hello everyone" ), 20 ), "server output:\n" + serverOutput );
+            Assert.True( WaitFor( () => Said( serverOutput, name + ": [#ffffff]hello everyone" ), 20 ), "server output:\n" + serverOutput );
             Assert.True( WaitFor( () => ZenmevelGUIManager.Instance.LocalMessages.Exists( line => line.DrawnText.EndsWith( "hello everyone" ) ), 20 ) );
 
             server.Kill( true );
