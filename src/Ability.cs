@@ -279,6 +279,9 @@ public class Ability
             case AbilityType.Macrogame_ProcessPreDeathConsequences:
                 if ( UsingEntity != null )
                     World.Instance.ProcessNPCDeath( UsingEntity.PrimaryKeyID, Result );
+                if ( UsingEntity != null && UsingEntity.TypeData.ActorSubData != null && UsingEntity.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer
+                    && World.Instance.GetPlayerControllingEntity( UsingEntity ) != null )
+                    UsingEntity.PlayerEntityOnlyMetamorphoseInto( UsingEntity.TypeData.ActorSubData.MetamorphosesIntoOnDeath, true, false, false, false, Result );
                 return true;
             case AbilityType.ProcessDeathInChunkConsequences:
                 if ( UsingEntity != null )
@@ -316,6 +319,11 @@ public class Ability
             case AbilityType.EnterGroundLevelChunkOfCurrentRegion:
                 if ( UsingEntity != null )
                     EnterAnotherChunk( Data.BaseType, UsingEntity, Result );
+                return true;
+            case AbilityType.EnterLinkedChunkThroughDoor:
+            case AbilityType.EnterLinkedChunkViaOpenPassage:
+                if ( UsingEntity != null && TargetEntity != null && TargetEntity.CurrentChunk != null )
+                    EnterThroughDoor( UsingEntity, TargetEntity, Use, Result );
                 return true;
             case AbilityType.Macrogame_FulfillRequestForEntityGeneration:
                 FulfillRequestForEntityGeneration( Use, Result );
@@ -623,6 +631,32 @@ public class Ability
             return;
         }
         UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindOutdoorPointToSpawnAt( arrivalMarker, true, Result ) );
+    }
+
+    /// <summary>
+    /// Through a door or passage: into the chunk of the node behind it, made the first time, at the
+    /// entrance there that pairs with this door (the chunk's entry point when it has none).
+    /// </summary>
+    private static void EnterThroughDoor( GameEntity UsingEntity, GameEntity Door, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = Door.CurrentChunk.Region;
+        int entranceIndex;
+        DungeonNode node = Door.GetLinkedDungeonNodeBehindDoorSim( Use.TargetGemSocketIndexOrEntranceIndex, false, out entranceIndex, Result );
+        if ( node != null )
+            ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
+        Chunk chunk = node == null ? null : World.Instance.GetChunkByPrimaryKeyID( node.ChunkID, region, true );
+        if ( chunk == null && node != null )
+            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( node.ChunkID ), region, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        GameEntity arrival = chunk.GetEntityWithEntranceToSpawnAt( Door );
+        EntranceDefinition entrance = arrival == null ? null : arrival.TypeData.GetEntranceDefinitionByIndex( entranceIndex ) ?? arrival.TypeData.GetEntranceDefinitionByIndex( 0 );
+        UsingEntity.EnqueueSwitchToChunk( chunk, entrance == null ? chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) : entrance.GetSpawnPoint( arrival ) );
     }
 
     /// <summary>

@@ -537,6 +537,8 @@ public class GameEntityTypeActorSubData
 				if ( Game.Instance != null )
 					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };
 				this.BehaviorPatterns = new List<BehaviorPattern> { BehaviorPattern.CreateAITypeOnly( MonsterAIType.NPCGeneral ) };
+				this.MetamorphosesIntoOnDeath = GameEntityType.PlayerBonesGameNotYetPaused;
+				this.OnlyMetamorphOnDeathIfControlledByPlayer = true;
 				Profile.IsCharacterForCollisions = true;
 				Profile.IsCharacterOrMonsterForCollisions = true;
 				Profile.AttackStance = AttackStance.IAmOnThePlayerTeam;
@@ -581,9 +583,9 @@ public class GameEntityTypeActorSubData
 				this.CanBeTargetedByMonsters = false;
 				this.CanFlipImageBasedOnFacing = false;
 				this.DrawsItemIconIfContainsOnlyOne = TypeData.Type != GameEntityType.PlayerBonesGameNotYetPaused;
-				this.ShouldUseWhitelistedPlayerAccountIDsForPickup = TypeData.Type == GameEntityType.ItemDroppedOnDeath ||
-					TypeData.Type == GameEntityType.PlayerBonesGameNotYetPaused;
+				this.ShouldUseWhitelistedPlayerAccountIDsForPickup = TypeData.Type == GameEntityType.ItemDroppedOnDeath;
 				this.ShouldUseBlacklistedPlayerAccountIDsForPickup = TypeData.Type == GameEntityType.ItemPickupWithBlacklist;
+				TypeData.IsDeadPlayer = TypeData.Type == GameEntityType.PlayerBonesGameNotYetPaused;
 				this.InventoryCanNeverBeReduced = TypeData.Type == GameEntityType.UnlimitedItemCoffer;
 				// Attractive drops home in on the player that should take them.
 				if ( typeName.Contains( "Attractive" ) )

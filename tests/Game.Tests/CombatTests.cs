@@ -137,6 +137,44 @@ public class CombatTests
         }
     }
 
+    [Fact]
+    public void AMonsterLeavesTheJustArrivedCharacterAloneThenHuntsAndKillsItAndConfirmOffersANewCharacter()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Death" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            GameEntity character = Character;
+            Chunk chunk = character.CurrentChunk;
+            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            GameDriver.RunFrames( 30 );
+            Assert.Null( monster.ActorInstanceSubData.PursuingTarget );
+            Assert.Equal( character.GetEffectiveMaxStamina( HealthMaxType.Normal ), character.CurrentStamina );
+
+            Assert.True( WalkUntil( monster.CurrentLocation.X < character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+                () => monster.ActorInstanceSubData.PursuingTarget == character, 600 ) );
+            Assert.True( GameDriver.RunUntil( () => Character != character, 120 * 60 ) );
+            Assert.True( character.CurrentStamina <= 0 );
+            Assert.True( Character.TypeData.IsDeadPlayer );
+            Assert.Same( chunk, Character.CurrentChunk );
+
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 60 ) );
+            GameDriver.RunFrames( 30 );
+            GameDriver.Click( ( (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance ) )[ 2 ] );
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !Character.TypeData.IsDeadPlayer && Character.CurrentStamina > 0, 1200 ) );
+        }
+        finally
+        {
+            CloseHint();
+            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.ReturnToMainMenu();
+            GameDriver.ShowOuterMainMenu();
+        }
+    }
+
     /// <summary>
     /// The seeding spot on the floor of the tile the given number of tiles left of the character.
     /// </summary>

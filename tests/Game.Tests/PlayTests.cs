@@ -102,4 +102,43 @@ public class PlayTests
             GameDriver.ReturnToMainMenu();
         }
     }
+
+    [Fact]
+    public void TheCharacterEntersTheTutorialHouseByItsDoorAndComesBackOut()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Doors" );
+            KeyCode inward = Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.D : KeyCode.A;
+            GameEntity house = null;
+            for ( int i = 0; i < 6 && house == null; i++ )
+            {
+                Chunk chunk = Character.CurrentChunk;
+                house = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.IceAgeBridgeHouseTutorialA );
+                if ( house == null && Hold( inward, () => Character.CurrentChunk != chunk, 1500 ) )
+                    WaitForTheArrival();
+            }
+            Chunk outside = house.CurrentChunk;
+            Assert.True( Hold( house.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.A : KeyCode.D,
+                () => Math.Abs( Character.CurrentLocation.X - house.CurrentLocation.X ) < 20, 1500 ) );
+
+            GameDriver.PressKey( KeyCode.E );
+            Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk != outside, 600 ) );
+            WaitForTheArrival();
+            Assert.Equal( house.PrimaryKeyID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ContainingGameEntityID );
+            int entrance;
+            GameEntity exit = Character.CurrentChunk.GetCollidingEntrance( Character.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ), out entrance );
+            Assert.True( exit != null && exit.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
+
+            GameDriver.PressKey( KeyCode.E );
+            Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk.ChunkPrimaryKeyID == outside.ChunkPrimaryKeyID, 600 ) );
+            WaitForTheArrival();
+            Assert.Equal( house.CurrentLocation.X, Character.CurrentLocation.X );
+        }
+        finally
+        {
+            GameDriver.ReturnToMainMenu();
+        }
+    }
 }
