@@ -47,10 +47,7 @@ public class CombatTests
         }
         finally
         {
-            CloseHint();
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
     }
 
@@ -94,10 +91,7 @@ public class CombatTests
         }
         finally
         {
-            CloseHint();
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
     }
 
@@ -130,10 +124,7 @@ public class CombatTests
         }
         finally
         {
-            CloseHint();
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
     }
 
@@ -168,10 +159,7 @@ public class CombatTests
         }
         finally
         {
-            CloseHint();
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
     }
 
@@ -230,6 +218,14 @@ public class CombatTests
         GameDriver.RunFrames( 2 );
         CloseHint();
         return Condition();
+    }
+
+    private static void BackToMainMenu()
+    {
+        CloseHint();
+        if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.ReturnToMainMenu();
+        GameDriver.ShowOuterMainMenu();
     }
 
     private static void CloseHint()

@@ -14,13 +14,8 @@ public class MultiplayerTests
     public void TheTrialMenuRefusesAndATrialClientFindsTheLanServerWhichRefusesIt()
     {
         GameDriver.Start();
-        GameDriver.CreateWorld( "Hosted" );
-        GameDriver.ReturnToMainMenu();
-        string serverFolder = Path.Combine( GameDriver.WorkFolder, "server" );
-        GameDriver.CopyFolder( Path.Combine( GameDriver.RepositoryRoot, "RuntimeData" ), Path.Combine( serverFolder, "RuntimeData" ) );
-        GameDriver.CopyFolder( Path.Combine( "RuntimeData", "Worlds", "Hosted" ), Path.Combine( serverFolder, "RuntimeData", "Worlds", "Hosted" ) );
         StringBuilder serverOutput = new StringBuilder();
-        Process server = StartServer( serverFolder, "Hosted", serverOutput );
+        Process server = HostNewWorld( "Hosted", serverOutput );
         try
         {
             while ( GameDriver.FindButton( MainMenu.Instance, Language.Current.GetValue( "MainMen_btnMultiPlayer" ) ) == null )
@@ -52,7 +47,7 @@ public class MultiplayerTests
             Assert.Equal( ProcessMode.SinglePlayer, Game.Instance.ProcessMode );
             Assert.False( NetworkClientWrapper.Instance.IsClientRunning );
             Assert.False( server.HasExited );
-            Assert.False( File.Exists( Path.Combine( serverFolder, "appdata", "Zenmevel", "UnhandledErrors.txt" ) ) );
+            Assert.False( File.Exists( Path.Combine( GameDriver.WorkFolder, "Hosted", "appdata", "Zenmevel", "UnhandledErrors.txt" ) ) );
 
             GameDriver.Click( ConnectionStatusWindow.Instance, "Cancel" );
             GameDriver.Click( MainMenu.Instance, "MainMen_btnBackToMainMenu" );
@@ -100,14 +95,9 @@ public class MultiplayerTests
     public void ALicensedClientJoinsTheServerMovesChatsAndIsToldWhenTheServerIsGone()
     {
         GameDriver.Start();
-        GameDriver.CreateWorld( "Together" );
-        GameDriver.ReturnToMainMenu();
-        string serverFolder = Path.Combine( GameDriver.WorkFolder, "together" );
-        GameDriver.CopyFolder( Path.Combine( GameDriver.RepositoryRoot, "RuntimeData" ), Path.Combine( serverFolder, "RuntimeData" ) );
-        GameDriver.CopyFolder( Path.Combine( "RuntimeData", "Worlds", "Together" ), Path.Combine( serverFolder, "RuntimeData", "Worlds", "Together" ) );
-        string savedWorld = Path.Combine( serverFolder, "RuntimeData", "Worlds", "Together", "world.dat" );
         StringBuilder serverOutput = new StringBuilder();
-        Process server = StartServer( serverFolder, "Together", serverOutput );
+        Process server = HostNewWorld( "Together", serverOutput );
+        string savedWorld = Path.Combine( GameDriver.WorkFolder, "Together", "RuntimeData", "Worlds", "Together", "world.dat" );
         try
         {
             string started = string.Format( Language.Current.GetValue( "ServerStarted" ), Game.Instance.GameSettings.NetworkPort );
@@ -203,6 +193,19 @@ public class MultiplayerTests
         {
         }
         return -1;
+    }
+
+    /// <summary>
+    /// Creates the world here, then starts a server process on a copy of it in a folder of its own.
+    /// </summary>
+    private static Process HostNewWorld( string World, StringBuilder Output )
+    {
+        GameDriver.CreateWorld( World );
+        GameDriver.ReturnToMainMenu();
+        string serverFolder = Path.Combine( GameDriver.WorkFolder, World );
+        GameDriver.CopyFolder( Path.Combine( GameDriver.RepositoryRoot, "RuntimeData" ), Path.Combine( serverFolder, "RuntimeData" ) );
+        GameDriver.CopyFolder( Path.Combine( "RuntimeData", "Worlds", World ), Path.Combine( serverFolder, "RuntimeData", "Worlds", World ) );
+        return StartServer( serverFolder, World, Output );
     }
 
     private static Process StartServer( string Folder, string World, StringBuilder Output )
