@@ -1,15 +1,11 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 [Collection( "Game" )]
 public class CombatTests
 {
-    private static GameEntity Character
-    {
-        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
-    }
-
     [Fact]
     public void ASpellGemWalkedOverGoesOnTheAbilityBarAndItsAttackWoundsThenKillsAMonsterThatLeavesItsDrops()
     {
@@ -61,8 +57,8 @@ public class CombatTests
             CloseHint();
             Chunk chunk = Character.CurrentChunk;
             GameEntity bench = null;
-            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotLeftOfCharacter( k ).Y ); k++ )
-                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotLeftOfCharacter( k ), 1f, Configuration.PermanentRandom );
+            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
+                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotBesideCharacter( -k ), 1f, Configuration.PermanentRandom );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
 
             Interact();
@@ -71,7 +67,7 @@ public class CombatTests
             Assert.NotNull( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewNothingToCraft" ) ) );
             GameDriver.Click( CraftingCategoryMenu.Instance, "CraftingMen_btnClose" );
 
-            GameEntity jade = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            GameEntity jade = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
             jade.AddItemToInventory( InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.GreenJade ) );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) == 1, 600 ) );
             Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 )
@@ -103,7 +99,7 @@ public class CombatTests
         {
             GameDriver.CreateWorld( "Equip" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
-            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
             pickup.AddItemToInventory( InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant ) );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfEnchantType( InventoryItemType.OutgoingDamageIncreasingEnchant ) == 1, 600 ) );
             float damageBefore = Character.GetEffectiveOutgoingDamageMultiplierForElement( MagicElement.RedFire );
@@ -138,7 +134,7 @@ public class CombatTests
             CloseHint();
             GameEntity character = Character;
             Chunk chunk = character.CurrentChunk;
-            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotLeftOfCharacter( 2 ), 1f, Configuration.PermanentRandom );
+            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
             GameDriver.RunFrames( 30 );
             Assert.Null( monster.ActorInstanceSubData.PursuingTarget );
             Assert.Equal( character.GetEffectiveMaxStamina( HealthMaxType.Normal ), character.CurrentStamina );
@@ -163,87 +159,11 @@ public class CombatTests
         }
     }
 
-    /// <summary>
-    /// The seeding spot on the floor of the tile the given number of tiles left of the character.
-    /// </summary>
-    private static ZenmevelPoint SeedSpotLeftOfCharacter( int Tiles )
-    {
-        Chunk chunk = Character.CurrentChunk;
-        int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
-        return chunk.Tiles[ ( Character.CurrentLocation.Y - 1 ) / size ][ Character.CurrentLocation.X / size - Tiles ].CalculateEntityLowerCentralSeedSpot( 1 );
-    }
-
-    private static void Interact()
-    {
-        Input.PressKey( KeyCode.E );
-        GameDriver.RunFrames( 4 );
-        Input.ReleaseKey( KeyCode.E );
-        GameDriver.RunFrames( 5 );
-    }
-
     private static AbstractZenmevelControl ButtonStartingWith( AbstractZenmevelWindow Window, string Text )
     {
         AbstractZenmevelControl found = null;
         GameDriver.RunUntil( () => ( found = GameDriver.Controls( Window ).Find( Control => Control.IsVisible && GameDriver.DrawnBounds( Control ).width > 0
             && ( ( Control as ZenmevelButton )?.GetText() ?? ( Control as ZenmevelCraftingButton )?.MainText ?? "" ).StartsWith( Text ) ) ) != null, 30 );
         return found;
-    }
-
-    /// <summary>
-    /// Holds the direction key (jumping where the way is blocked, closing hint popups) until the
-    /// condition holds.
-    /// </summary>
-    private static bool WalkUntil( KeyCode Direction, Func<bool> Condition, int MaxFrames )
-    {
-        Input.PressKey( Direction );
-        try
-        {
-            int lastX = Character.CurrentLocation.X;
-            for ( int frame = 0; frame < MaxFrames && !Condition(); frame++ )
-            {
-                CloseHint();
-                GameDriver.RunFrames( 1 );
-                if ( frame % 20 == 19 )
-                {
-                    if ( Character.CurrentLocation.X == lastX )
-                        GameDriver.PressKey( KeyCode.Space );
-                    lastX = Character.CurrentLocation.X;
-                }
-            }
-        }
-        finally
-        {
-            Input.ReleaseKey( Direction );
-        }
-        GameDriver.RunFrames( 2 );
-        CloseHint();
-        return Condition();
-    }
-
-    private static void BackToMainMenu()
-    {
-        CloseHint();
-        if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-            GameDriver.ReturnToMainMenu();
-        GameDriver.ShowOuterMainMenu();
-    }
-
-    private static void CloseHint()
-    {
-        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
-            GameDriver.Click( Popup.Instance, "OK" );
-    }
-
-    /// <summary>
-    /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
-    /// </summary>
-    private static void CastAt( GameEntity Target, KeyCode Key )
-    {
-        CloseHint();
-        ZenmevelPoint onScreen = Game.Instance.PointToCursor( Target.CalculateCenterOfMass( 0 ) );
-        Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
-        Input.PressKey( Key );
-        GameDriver.RunFrames( 4 );
-        Input.ReleaseKey( Key );
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -97,6 +98,27 @@ public static class GameDriver
         return null;
     }
 
+    /// <summary>
+    /// The world's button in the main menu's world list, paging forward while it is on a later page.
+    /// </summary>
+    public static ZenmevelButton FindWorldButton( string Name )
+    {
+        string forwardFormat = Language.Current.GetValue( "MainMen_btnLoadWorldForward" );
+        string forwardEnd = forwardFormat.Substring( forwardFormat.LastIndexOf( '}' ) + 1 );
+        for ( int page = 0; page < 50; page++ )
+        {
+            ZenmevelButton world = null;
+            if ( RunUntil( () => ( world = FindButton( MainMenu.Instance, Name ) ) != null && DrawnBounds( world ).width > 0, 10 ) )
+                return world;
+            ZenmevelButton forward = Controls( MainMenu.Instance ).OfType<ZenmevelButton>()
+                .FirstOrDefault( button => button.IsVisible && button.GetText().EndsWith( forwardEnd ) && DrawnBounds( button ).width > 0 );
+            if ( forward == null )
+                return null;
+            Click( forward );
+        }
+        return null;
+    }
+
     public static Rect DrawnBounds( AbstractZenmevelControl Control )
     {
         for ( Type type = Control.GetType(); type != null; type = type.BaseType )
@@ -155,9 +177,10 @@ public static class GameDriver
     /// over the suggested one, OK, the centre character of the picker; then frames until that
     /// character stands in its chunk and the game runs with no loading or transition pending
     /// (IsInChunk). The world's files are written by the game's own periodic save and by the quit
-    /// in ReturnToMainMenu. Throws when a step does not come.
+    /// in ReturnToMainMenu. Throws when a step does not come. Another start type is picked in the
+    /// popup's dropdown.
     /// </summary>
-    public static void CreateWorld( string Name )
+    public static void CreateWorld( string Name, GameStartType StartType = GameStartType.Normal )
     {
         OpenSinglePlayerMenu();
         Click( MainMenu.Instance, "MainMen_btnCreateNewWorld" );
@@ -167,14 +190,27 @@ public static class GameDriver
         for ( int i = ( (ZenmevelTextbox)ZenmevelGUIManager.Instance.ActiveTextbox ).GetText().Length; i > 0; i-- )
             PressKey( KeyCode.Backspace );
         TypeText( Name );
+        if ( StartType != GameStartType.Normal )
+            Choose( Controls( StartNewWorldPopup.Instance ).OfType<ZenmevelSingleSelectDropdown<GameStartType>>().First(), (int)StartType );
         Click( StartNewWorldPopup.Instance, "OK" );
         if ( !RunUntil( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 600 ) )
             throw new Exception( "the character picker did not open" );
         RunFrames( 30 );
         ZenmevelButton[] portraits = (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance );
         Click( portraits[ 2 ] );
-        if ( !RunUntil( IsInChunk, 1200 ) )
+        if ( !RunUntil( IsInChunk, 6000 ) )
             throw new Exception( "the character of world '" + Name + "' did not come to stand in a chunk" );
+    }
+
+    /// <summary>
+    /// Opens the dropdown with a click, then clicks the item at Index where its open list drew it.
+    /// </summary>
+    public static void Choose( AbstractZenmevelControl Dropdown, int Index )
+    {
+        Click( Dropdown );
+        object list = Dropdown.GetType().GetField( "Popup", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( Dropdown );
+        Rect item = ( (List<Rect>)list.GetType().GetField( "itemLastRects", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( list ) )[ Index ];
+        ClickAt( item.x + item.width / 2, item.y + item.height / 2 );
     }
 
     /// <summary>

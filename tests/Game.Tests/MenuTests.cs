@@ -14,18 +14,9 @@ public class MenuTests
     public void VisitingTheSettlementShowsAsEarnedInTheAchievementsWindow()
     {
         GameDriver.Start();
-        GameDriver.OpenSinglePlayerMenu();
-        GameDriver.Click( MainMenu.Instance, "MainMen_btnCreateNewWorld" );
-        GameDriver.RunFrames( 10 );
-        Choose( Field<AbstractZenmevelControl>( StartNewWorldPopup.Instance, "cboStartType" ), 1 );
-        Assert.Equal( GameStartType.SkipIntroMission, Field<ZenmevelSingleSelectDropdown<GameStartType>>( StartNewWorldPopup.Instance, "cboStartType" ).GetSelectedItem() );
-        GameDriver.Click( StartNewWorldPopup.Instance, "OK" );
-        Assert.True( GameDriver.RunUntil( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 600 ) );
-        GameDriver.RunFrames( 30 );
-        GameDriver.Click( Field<ZenmevelButton[]>( PickNewCharacterMenu.Instance, "buttons" )[ 2 ] );
         try
         {
-            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 6000 ) );
+            GameDriver.CreateWorld( "Visit", GameStartType.SkipIntroMission );
             Assert.Equal( DungeonNodeType.GroundLevelSettlement, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
         }
         finally
@@ -156,7 +147,7 @@ public class MenuTests
             Assert.True( WalkUntil( shrine, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.ChangeDifficultyInterface ) != null ) );
             GameDriver.PressKey( KeyCode.E );
             Assert.True( ChangeDifficultyInterface.Instance.ShouldBeDrawnNextGUIFrame );
-            Choose( Field<AbstractZenmevelControl>( ChangeDifficultyInterface.Instance, "combatDifficultyLevelDropdown" ), 4 );
+            GameDriver.Choose( Field<AbstractZenmevelControl>( ChangeDifficultyInterface.Instance, "combatDifficultyLevelDropdown" ), 4 );
             GameDriver.Click( ChangeDifficultyInterface.Instance, "Save" );
             Assert.True( GameDriver.RunUntil( () => World.Instance.CombatDifficulty == CombatDifficultyLevel.d5_Hero, 60 ) );
         }
@@ -204,7 +195,7 @@ public class MenuTests
     {
         GameDriver.OpenSinglePlayerMenu();
         GameDriver.Click( MainMenu.Instance, "MainMen_btnLoadWorld" );
-        GameDriver.Click( GameDriver.FindButton( MainMenu.Instance, Name ) );
+        GameDriver.Click( GameDriver.FindWorldButton( Name ) );
         if ( ConfirmPopup.Instance.ShouldBeDrawnNextGUIFrame )
             GameDriver.Click( ConfirmPopup.Instance, "BackUpWorldNo" );
         Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 3000 ) );
@@ -213,17 +204,6 @@ public class MenuTests
     private static T Field<T>( object Owner, string Name )
     {
         return (T)Owner.GetType().GetField( Name, BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( Owner );
-    }
-
-    /// <summary>
-    /// Opens the dropdown with a click, then clicks the item at Index where its open list drew it.
-    /// </summary>
-    private static void Choose( AbstractZenmevelControl Dropdown, int Index )
-    {
-        GameDriver.Click( Dropdown );
-        object list = Field<object>( Dropdown, "Popup" );
-        Rect item = Field<List<Rect>>( list, "itemLastRects" )[ Index ];
-        GameDriver.ClickAt( item.x + item.width / 2, item.y + item.height / 2 );
     }
 
     private static ZenmevelButton ButtonStartingWith( AbstractZenmevelWindow Window, string Text )

@@ -137,7 +137,7 @@ public class SettingsTests
             // The world has no account named Other, so loading it asks for a name.
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnLoadWorld" );
-            GameDriver.Click( GameDriver.FindButton( MainMenu.Instance, "Names" ) );
+            GameDriver.Click( GameDriver.FindWorldButton( "Names" ) );
             GameDriver.Click( ConfirmPopup.Instance, "BackUpWorldNo" );
             Assert.True( GameDriver.RunUntil( () => ChangeUsernamePopup.Instance.ShouldBeDrawnNextGUIFrame, 60 ) );
             ZenmevelTextbox popupTextbox = GameDriver.Controls( ChangeUsernamePopup.Instance ).OfType<ZenmevelTextbox>().First();

@@ -1,33 +1,11 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 [Collection( "Game" )]
 public class SettlementTests
 {
-    private static ZenmevelButton ButtonStartingWith( AbstractZenmevelWindow Window, string LanguageKey )
-    {
-        return ButtonStartingWithText( Window, Language.Current.GetValue( LanguageKey ) );
-    }
-
-    private static ZenmevelButton ButtonStartingWithText( AbstractZenmevelWindow Window, string text )
-    {
-        ZenmevelButton button = null;
-        GameDriver.RunUntil( () => ( button = GameDriver.Controls( Window ).OfType<ZenmevelButton>()
-            .FirstOrDefault( b => b.IsVisible && b.GetText().StartsWith( text ) && GameDriver.DrawnBounds( b ).width > 0 ) ) != null, 60 );
-        Assert.True( button != null, "no button '" + text + "' in " + Window.GetType() );
-        return button;
-    }
-
-    private static void OpenReferenceSection( ReferenceMenu.ReferenceSection Section )
-    {
-        if ( ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame )
-            GameDriver.PressKey( KeyCode.V );
-        GameDriver.PressKey( KeyCode.V );
-        Assert.True( ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame );
-        GameDriver.Click( ButtonStartingWithText( ReferenceMenu.Instance, ReferenceMenu.ReferenceSectionData.Lookup[ (int)Section ].SectionTitle ) );
-    }
-
     [Fact]
     public void TheFirstSettlementShowsItsStructuresNPCsEventsAndUnlocksAndIsRenamed()
     {
@@ -94,47 +72,8 @@ public class SettlementTests
         }
         finally
         {
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
-    }
-
-    /// <summary>
-    /// Steps on the world map with the movement keys towards the region, along the other axis when
-    /// one is blocked; false when neither gets any nearer.
-    /// </summary>
-    private static bool WalkOnWorldMapTo( GameEntityInstancePlayerCharacterSubData Player, Region Target )
-    {
-        for ( int steps = 0; steps < 30; steps++ )
-        {
-            int dx = Target.WorldMapCoordinateX - Player.WorldMapLocationSim.X;
-            int dy = Target.WorldMapCoordinateY - Player.WorldMapLocationSim.Y;
-            if ( dx == 0 && dy == 0 )
-                return true;
-            KeyCode horizontal = dx > 0 ? KeyCode.D : dx < 0 ? KeyCode.A : KeyCode.None;
-            KeyCode vertical = dy > 0 ? KeyCode.S : dy < 0 ? KeyCode.W : KeyCode.None;
-            if ( !TryWorldMapStep( Player, horizontal ) && !TryWorldMapStep( Player, vertical ) )
-                return false;
-        }
-        return false;
-    }
-
-    private static bool TryWorldMapStep( GameEntityInstancePlayerCharacterSubData Player, KeyCode Key )
-    {
-        if ( Key == KeyCode.None )
-            return false;
-        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
-        {
-            GameDriver.Click( Popup.Instance, "OK" );
-            GameDriver.RunFrames( 30 );
-        }
-        ZenmevelPoint before = Player.WorldMapLocationSim;
-        Input.PressKey( Key );
-        bool moved = GameDriver.RunUntil( () => Player.WorldMapLocationSim.X != before.X || Player.WorldMapLocationSim.Y != before.Y, 60 );
-        Input.ReleaseKey( Key );
-        GameDriver.RunFrames( 10 );
-        return moved;
     }
 
     [Fact]
@@ -166,9 +105,7 @@ public class SettlementTests
         }
         finally
         {
-            if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-                GameDriver.ReturnToMainMenu();
-            GameDriver.ShowOuterMainMenu();
+            BackToMainMenu();
         }
     }
 }

@@ -44,7 +44,7 @@ public class WorldTests
 
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnLoadWorld" );
-            GameDriver.Click( GameDriver.FindButton( MainMenu.Instance, "Alpha" ) );
+            GameDriver.Click( GameDriver.FindWorldButton( "Alpha" ) );
             GameDriver.Click( ConfirmPopup.Instance, "BackUpWorldNo" );
             Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
             Assert.Equal( alphaCharacterID, Character.PrimaryKeyID );
@@ -54,13 +54,13 @@ public class WorldTests
 
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnBackupWorld" );
-            GameDriver.Click( GameDriver.FindButton( MainMenu.Instance, "Beta" ) );
+            GameDriver.Click( GameDriver.FindWorldButton( "Beta" ) );
             Assert.Contains( Directory.GetDirectories( Path.Combine( GameDriver.WorkFolder, "RuntimeData", "WorldBackups" ) ),
                 folder => folder.EndsWith( "_Beta" ) && File.Exists( Path.Combine( folder, "world.dat" ) ) );
 
             GameDriver.OpenSinglePlayerMenu();
             GameDriver.Click( MainMenu.Instance, "MainMen_btnDeleteWorld" );
-            GameDriver.Click( GameDriver.FindButton( MainMenu.Instance, "Beta" ) );
+            GameDriver.Click( GameDriver.FindWorldButton( "Beta" ) );
             GameDriver.Click( ConfirmPopup.Instance, "DeleteWorldYes" );
             Assert.False( Directory.Exists( Path.Combine( WorldsFolder, "Beta" ) ) );
             Assert.True( Directory.Exists( Path.Combine( WorldsFolder, "Alpha" ) ) );

@@ -1,0 +1,172 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the tests of play share, through GameDriver's input: the local character, hints, the
+/// reference menu, walking in a chunk and on the world map, casting, and the way back to the main
+/// menu.
+/// </summary>
+public static class PlayDriver
+{
+    public static GameEntity Character
+    {
+        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+    }
+
+    public static void CloseHint()
+    {
+        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.Click( Popup.Instance, "OK" );
+    }
+
+    /// <summary>
+    /// From anywhere in a world: hint and open windows closed, the main menu's outer display shown.
+    /// </summary>
+    public static void BackToMainMenu()
+    {
+        CloseHint();
+        if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.ReturnToMainMenu();
+        GameDriver.ShowOuterMainMenu();
+    }
+
+    public static ZenmevelButton ButtonStartingWith( AbstractZenmevelWindow Window, string LanguageKey )
+    {
+        return ButtonStartingWithText( Window, Language.Current.GetValue( LanguageKey ) );
+    }
+
+    public static ZenmevelButton ButtonStartingWithText( AbstractZenmevelWindow Window, string Text )
+    {
+        ZenmevelButton button = null;
+        GameDriver.RunUntil( () => ( button = GameDriver.Controls( Window ).OfType<ZenmevelButton>()
+            .FirstOrDefault( b => b.IsVisible && b.GetText().StartsWith( Text ) && GameDriver.DrawnBounds( b ).width > 0 ) ) != null, 60 );
+        Assert.True( button != null, "no button '" + Text + "' in " + Window.GetType() );
+        return button;
+    }
+
+    /// <summary>
+    /// The reference menu opened afresh with the V key, on the given section.
+    /// </summary>
+    public static void OpenReferenceSection( ReferenceMenu.ReferenceSection Section )
+    {
+        if ( ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame )
+            GameDriver.PressKey( KeyCode.V );
+        GameDriver.PressKey( KeyCode.V );
+        Assert.True( ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame );
+        GameDriver.Click( ButtonStartingWithText( ReferenceMenu.Instance, ReferenceMenu.ReferenceSectionData.Lookup[ (int)Section ].SectionTitle ) );
+    }
+
+    public static void Interact()
+    {
+        Input.PressKey( KeyCode.E );
+        GameDriver.RunFrames( 4 );
+        Input.ReleaseKey( KeyCode.E );
+        GameDriver.RunFrames( 5 );
+    }
+
+    /// <summary>
+    /// Holds the direction key (jumping where the way is blocked, closing hint popups) until the
+    /// condition holds.
+    /// </summary>
+    public static bool WalkUntil( KeyCode Direction, Func<bool> Condition, int MaxFrames )
+    {
+        Input.PressKey( Direction );
+        try
+        {
+            int lastX = Character.CurrentLocation.X;
+            for ( int frame = 0; frame < MaxFrames && !Condition(); frame++ )
+            {
+                CloseHint();
+                GameDriver.RunFrames( 1 );
+                if ( frame % 20 == 19 )
+                {
+                    if ( Character.CurrentLocation.X == lastX )
+                        GameDriver.PressKey( KeyCode.Space );
+                    lastX = Character.CurrentLocation.X;
+                }
+            }
+        }
+        finally
+        {
+            Input.ReleaseKey( Direction );
+        }
+        GameDriver.RunFrames( 2 );
+        CloseHint();
+        return Condition();
+    }
+
+    /// <summary>
+    /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
+    /// </summary>
+    public static void CastAt( GameEntity Target, KeyCode Key )
+    {
+        CloseHint();
+        ZenmevelPoint onScreen = Game.Instance.PointToCursor( Target.CalculateCenterOfMass( 0 ) );
+        Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+        Input.PressKey( Key );
+        GameDriver.RunFrames( 4 );
+        Input.ReleaseKey( Key );
+    }
+
+    /// <summary>
+    /// The seeding spot on the floor of the tile the given number of tiles right (negative: left)
+    /// of the character.
+    /// </summary>
+    public static ZenmevelPoint SeedSpotBesideCharacter( int Tiles )
+    {
+        int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+        return Character.CurrentChunk.Tiles[ ( Character.CurrentLocation.Y - 1 ) / size ][ Character.CurrentLocation.X / size + Tiles ].CalculateEntityLowerCentralSeedSpot( 1 );
+    }
+
+    /// <summary>
+    /// Steps on the world map with the movement keys towards the region, along the other axis when
+    /// one is blocked; false when neither gets any nearer.
+    /// </summary>
+    public static bool WalkOnWorldMapTo( GameEntityInstancePlayerCharacterSubData Player, Region Target )
+    {
+        for ( int steps = 0; steps < 30; steps++ )
+        {
+            int dx = Target.WorldMapCoordinateX - Player.WorldMapLocationSim.X;
+            int dy = Target.WorldMapCoordinateY - Player.WorldMapLocationSim.Y;
+            if ( dx == 0 && dy == 0 )
+                return true;
+            if ( !TryWorldMapStep( Player, dx > 0 ? KeyCode.D : dx < 0 ? KeyCode.A : KeyCode.None )
+                && !TryWorldMapStep( Player, dy > 0 ? KeyCode.S : dy < 0 ? KeyCode.W : KeyCode.None ) )
+                return false;
+        }
+        return false;
+    }
+
+    private static bool TryWorldMapStep( GameEntityInstancePlayerCharacterSubData Player, KeyCode Key )
+    {
+        if ( Key == KeyCode.None )
+            return false;
+        if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
+        {
+            GameDriver.Click( Popup.Instance, "OK" );
+            GameDriver.RunFrames( 30 );
+        }
+        ZenmevelPoint before = Player.WorldMapLocationSim;
+        Input.PressKey( Key );
+        bool moved = GameDriver.RunUntil( () => Player.WorldMapLocationSim.X != before.X || Player.WorldMapLocationSim.Y != before.Y, 60 );
+        Input.ReleaseKey( Key );
+        GameDriver.RunFrames( 10 );
+        return moved;
+    }
+
+    /// <summary>
+    /// V, Continent Status, Continent Events, then a click on the event's icon, which shows it in a popup.
+    /// </summary>
+    public static void ShowContinentEvent( int Index )
+    {
+        CloseHint();
+        OpenReferenceSection( ReferenceMenu.ReferenceSection.ContinentStatus );
+        GameDriver.Click( ButtonStartingWith( ReferenceMenu.Instance, "Ref_ContinentEvents_Name" ) );
+        Assert.True( ViewContinentEventsWindow.Instance.ShouldBeDrawnNextGUIFrame );
+        GameDriver.Click( GameDriver.Controls( ViewContinentEventsWindow.Instance ).OfType<ZenmevelButton>()
+            .Where( b => b.IsVisible && b.MiddleImage != null ).Distinct().ElementAt( Index ) );
+        Assert.True( Popup.Instance.ShouldBeDrawnNextGUIFrame );
+    }
+}
