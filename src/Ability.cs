@@ -145,6 +145,8 @@ public class Ability
                 UsingEntity.AddToMana( -manaCost );
             if ( GetConsumesRelatedItem() )
                 UsingEntity.RemoveOneOfThisItemFromInventory( RelatedItem );
+            if ( UsingEntity.PlayerCharacterInstanceSubData != null && data.CountsAsAbilityThatKeepsTheWorldClockGoingIfUsedByPlayerEntity )
+                Game.Instance.SecondsSinceProcessHasProcessedAnAbilityThatKeepsTheWorldClockGoing = 0;
         }
 
         if ( !TryExecuteSpecificAbility( data, UsingEntity, TargetEntity, Use, Result ) )
@@ -279,6 +281,8 @@ public class Ability
             case AbilityType.Macrogame_ProcessPreDeathConsequences:
                 if ( UsingEntity != null )
                     World.Instance.ProcessNPCDeath( UsingEntity.PrimaryKeyID, Result );
+                if ( UsingEntity != null && UsingEntity.ActorInstanceSubData != null && UsingEntity.PlayerCharacterInstanceSubData != null )
+                    UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
                 if ( UsingEntity != null && UsingEntity.TypeData.ActorSubData != null && UsingEntity.TypeData.ActorSubData.OnlyMetamorphOnDeathIfControlledByPlayer
                     && World.Instance.GetPlayerControllingEntity( UsingEntity ) != null )
                     UsingEntity.PlayerEntityOnlyMetamorphoseInto( UsingEntity.TypeData.ActorSubData.MetamorphosesIntoOnDeath, true, false, false, false, Result );
@@ -288,7 +292,7 @@ public class Ability
                 {
                     UsingEntity.SecondsSinceDeathByProcessedByServer = 0f;
                     UsingEntity.CheckForDroppingItemsOnDeath( Result );
-                    if ( UsingEntity.ActorInstanceSubData != null )
+                    if ( UsingEntity.ActorInstanceSubData != null && UsingEntity.PlayerCharacterInstanceSubData == null )
                         UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
                 }
                 return true;
@@ -332,6 +336,10 @@ public class Ability
                 if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
                     EnterMissionDungeon( UsingEntity, Result );
                 return true;
+            case AbilityType.ExitToParentDungeonFromMission:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && UsingEntity.CurrentChunk.Metadata != null )
+                    ExitMissionDungeon( UsingEntity, Result );
+                return true;
             case AbilityType.AnnounceMissionSuccess:
             case AbilityType.AnnounceMissionFailure:
             case AbilityType.AnnounceMissionExpiration:
@@ -373,7 +381,8 @@ public class Ability
 
     /// <summary>
     /// Through a mission door: into the first chunk of the mission's dungeon, made under the door's
-    /// node the first time; the secret mission of the chunk, else the region's open mission.
+    /// node the first time, arriving at its mission exit; the secret mission of the chunk, else the
+    /// region's open mission.
     /// </summary>
     private static void EnterMissionDungeon( GameEntity UsingEntity, AbilityUseResult Result )
     {
@@ -400,15 +409,47 @@ public class Ability
         }
         DungeonNode node = dungeon.DungeonNodeList[ 0 ];
         ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
-        Chunk chunk = World.Instance.GetChunkByPrimaryKeyID( node.ChunkID, region, true );
-        if ( chunk == null )
-            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( node.ChunkID ), region, Result );
+        Chunk chunk = LoadOrGenerateChunk( region, node.ChunkID, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
             return;
         }
-        UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) );
+        UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindGameEntityToSpawnAt( false, false, false, true, false, Result ) );
+    }
+
+    /// <summary>
+    /// The chunk from memory or disk, else generated from its metadata; null without a region or chunk.
+    /// </summary>
+    private static Chunk LoadOrGenerateChunk( Region Region, int ChunkID, AbilityUseResult Result )
+    {
+        if ( Region == null || ChunkID < 0 )
+            return null;
+        Chunk chunk = World.Instance.GetChunkByPrimaryKeyID( ChunkID, Region, true );
+        if ( chunk == null )
+            chunk = MapGenerator.Instance.GenerateChunk( Region.FindMetadataForChunkID( ChunkID ), Region, Result );
+        return chunk;
+    }
+
+    /// <summary>
+    /// Out of a mission's dungeon: back to the chunk of the node it was entered from, at its
+    /// mission door.
+    /// </summary>
+    private static void ExitMissionDungeon( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = UsingEntity.CurrentChunk.Region;
+        DungeonMetadata dungeon = UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon;
+        DungeonMetadata parent = region.FindDungeonByID( dungeon.ParentDungeonID );
+        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
+        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindGameEntityToSpawnAt( false, false, true, false, false, Result ) );
     }
 
     /// <summary>
@@ -546,9 +587,7 @@ public class Ability
             }
             return;
         }
-        Chunk chunk = region == null ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, region, true );
-        if ( chunk == null && region != null )
-            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( Use.TargetChunkID ), region, Result );
+        Chunk chunk = LoadOrGenerateChunk( region, Use.TargetChunkID, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
@@ -622,9 +661,7 @@ public class Ability
             }
             arrivalMarker = isInward ? TileBehaviorType.OutdoorCrossChunkOutward : TileBehaviorType.OutdoorCrossChunkInward;
         }
-        Chunk chunk = region == null || chunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( chunkID, region, true );
-        if ( chunk == null && region != null && chunkID >= 0 )
-            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( chunkID ), region, Result );
+        Chunk chunk = LoadOrGenerateChunk( region, chunkID, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
@@ -646,9 +683,7 @@ public class Ability
         DungeonNode node = Door.GetLinkedDungeonNodeBehindDoorSim( Use.TargetGemSocketIndexOrEntranceIndex, false, out entranceIndex, Result );
         if ( node != null )
             ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
-        Chunk chunk = node == null ? null : World.Instance.GetChunkByPrimaryKeyID( node.ChunkID, region, true );
-        if ( chunk == null && node != null )
-            chunk = MapGenerator.Instance.GenerateChunk( region.FindMetadataForChunkID( node.ChunkID ), region, Result );
+        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;

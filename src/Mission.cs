@@ -135,8 +135,8 @@ public class Mission
     }
 
     /// <summary>
-    /// Succeeds once every hostile is gone from the mission's exit chunk. Only the process that
-    /// simulates the macrogame decides.
+    /// Succeeds once every hostile is gone from the mission's own chunk, the one past its staging
+    /// area. Only the process that simulates the macrogame decides.
     /// </summary>
     public void CheckForMissionCompletion( Chunk Chunk )
     {
@@ -144,7 +144,7 @@ public class Mission
             return;
         if ( Chunk.Metadata == null || Chunk.Metadata.DungeonNode == null || Chunk.Metadata.DungeonNode.Dungeon.ParentMissionID != MissionID )
             return;
-        if ( !Chunk.Metadata.DungeonNode.IsExitChunk || Chunk.GetHasAnyHostiles() )
+        if ( Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() || Chunk.GetHasAnyHostiles() )
             return;
         SendMissionSuccessAbilityMessage();
     }
@@ -181,7 +181,8 @@ public class Mission
     }
 
     /// <summary>
-    /// Ends the mission on every process: it leaves the continent's list, and on success its
+    /// Ends the mission on every process: it leaves the continent's list, its place waits before
+    /// another mission may be made there, the continent is given new missions, and on success its
     /// reward materials and power scrolls go to the continent's settlement stockpile and the
     /// completion is logged as a continent event.
     /// </summary>
@@ -189,6 +190,15 @@ public class Mission
     {
         Continent.AvailableMissions.Remove( this );
         Game.Instance.NeedToSaveWorldToDisk = true;
+        Region region = GetRegion();
+        if ( IsSecretMissionForChunkID >= 0 )
+            Continent.WorldSecondOfLastSecretMissionConclusionByChunkID.SetItemForKey( IsSecretMissionForChunkID, World.Instance.WorldSecondForDateTimePurposes );
+        else if ( region != null )
+        {
+            region.WorldSecondOfLastNonSecretMissionConclusion = World.Instance.WorldSecondForDateTimePurposes;
+            region.MarkAsNeedingToBeSavedToDisk();
+        }
+        Continent.GenerateNewMissionsIfNeeded( Result );
         if ( Conclusion != MissionConclusionType.Success )
             return;
         MacrogameLocation settlement = Continent.GetSettlement();
