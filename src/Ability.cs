@@ -373,6 +373,8 @@ public class Ability
                     npc.Entity.SetNickname( Use.StringValueToActOn );
                     Game.Instance.NeedToSaveWorldToDisk = true;
                 }
+                if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+                    ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
             default:
                 return false;

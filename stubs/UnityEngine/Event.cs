@@ -69,6 +69,7 @@ namespace UnityEngine
 		{
 			Event e = new Event();
 			e.originalType = e.currentType = type;
+			e.button = current == null ? 0 : current.button;
 			e.mousePosition = new Vector2( Input.mousePosition.x, Screen.height - Input.mousePosition.y );
 			foreach ( KeyCode key in Input.KeysHeld )
 			{
