@@ -44,10 +44,9 @@ public class MissionTests
             for ( int i = 0; i < scrollsBefore.Length; i++ )
                 Assert.Equal( scrollsBefore[ i ] + 1, city.GetAmountInStockpile( mission.AdditionalRewardPowers[ i ] ) );
 
-            Assert.True( WalkUntil( arena.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => GameDriver.IsInChunk() && Character.CurrentChunk.Metadata.DungeonNode.IsMissionStagingArea, 2400 ) );
-            Character.SetCurrentLocation( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ).CurrentLocation, CollisionType.WithActor, true );
-            GameDriver.RunFrames( 10 );
-            Interact();
+            Assert.True( WalkUntil( arena.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Character.CurrentChunk != arena, 2400 ) );
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk.Metadata.DungeonNode.IsMissionStagingArea, 600 ) );
+            InteractWith( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
             Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID < 0, 1200 ) );
             Assert.Equal( mission.RegionID, Character.CurrentChunk.Region.RegionPrimaryKeyID );
 
@@ -95,9 +94,27 @@ public class MissionTests
     }
 
     /// <summary>
+    /// Brings the entity to where the character stands (the ground and the spots things are seeded
+    /// on being random) and presses the interact key, again after a hint popup took it, until the
+    /// character leaves the chunk.
+    /// </summary>
+    private static void InteractWith( GameEntity Target )
+    {
+        Chunk from = Character.CurrentChunk;
+        Target.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+        GameDriver.RunFrames( 10 );
+        for ( int tries = 0; tries < 3 && Character.CurrentChunk == from; tries++ )
+        {
+            CloseHint();
+            Interact();
+            GameDriver.RunUntil( () => Character.CurrentChunk != from, 300 );
+        }
+    }
+
+    /// <summary>
     /// From the first chunk: off its edge onto the world map, over it to the region of one of the
-    /// continent's missions, confirm to enter that region, confirm at its mission gate (the
-    /// character is put there, the ground being random) and walk inward from the staging area.
+    /// continent's missions, confirm to enter that region, confirm at its mission gate (brought to
+    /// the character) and walk inward from the staging area.
     /// </summary>
     private static Mission EnterTheChunkOfAMission( Continent Continent )
     {
@@ -116,15 +133,14 @@ public class MissionTests
         Chunk outside = Character.CurrentChunk;
         GameEntity gate = outside.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea );
         Assert.True( gate.GetShouldRender() );
-        Character.SetCurrentLocation( gate.TypeData.GetEntranceDefinitionByIndex( 0 ).GetSpawnPoint( gate ), CollisionType.WithActor, true );
-        GameDriver.RunFrames( 10 );
-        Interact();
+        InteractWith( gate );
         Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk != outside, 1200 ) );
         Chunk staging = Character.CurrentChunk;
         Assert.Equal( DungeonNodeType.GroundLevelMissionStagingArea, staging.Metadata.DungeonNode.NodeType );
         Assert.Equal( mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
         Assert.Contains( mission, Continent.AvailableMissions );
-        Assert.True( WalkUntil( staging.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => GameDriver.IsInChunk() && Character.CurrentChunk != staging, 1200 ) );
+        Assert.True( WalkUntil( staging.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != staging, 1200 ) );
+        Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 600 ) );
         Assert.Equal( mission.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
         return mission;
     }
