@@ -4,12 +4,11 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 [Collection( "Game" )]
 public class MenuTests
 {
-    private static GameEntity Character { get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; } }
-
     [Fact]
     public void VisitingTheSettlementShowsAsEarnedInTheAchievementsWindow()
     {

@@ -67,15 +67,7 @@ public class MultiplayerTests
         GameDriver.Start();
         try
         {
-            // What the Direct Connect button opens past its trial check:
-            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
-            DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
-            GameDriver.RunFrames( 2 );
-            GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
-            for ( int i = 0; i < 30; i++ )
-                GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
-            GameDriver.TypeText( "127.0.0.1" );
-            GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
+            ConnectDirectlyToThisMachine();
             Assert.Equal( Language.Current.GetValue( "Connecting" ), StatusText() );
 
             Assert.True( WaitFor( () => Popup.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
@@ -102,16 +94,9 @@ public class MultiplayerTests
         {
             string started = string.Format( Language.Current.GetValue( "ServerStarted" ), Game.Instance.GameSettings.NetworkPort );
             Assert.True( WaitFor( () => Said( serverOutput, started ), 60 ), "server output:\n" + serverOutput );
-            // As a licensed player would be, in this test process only; then what the Direct Connect button opens past its trial check:
+            // As a licensed player would be, in this test process only:
             Game.Instance.LocalCustomerID = 1;
-            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
-            DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
-            GameDriver.RunFrames( 2 );
-            GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
-            for ( int i = 0; i < 30; i++ )
-                GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
-            GameDriver.TypeText( "127.0.0.1" );
-            GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
+            ConnectDirectlyToThisMachine();
 
             Assert.True( WaitFor( () => ChangeUsernamePopup.Instance.ShouldBeDrawnNextGUIFrame, 30 ), "server output:\n" + serverOutput );
             GameDriver.RunFrames( 10 );
@@ -225,6 +210,22 @@ public class MultiplayerTests
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         return process;
+    }
+
+    /// <summary>
+    /// What the Direct Connect button opens past its trial check, the address typed over the one
+    /// shown, then Connect.
+    /// </summary>
+    private static void ConnectDirectlyToThisMachine()
+    {
+        MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
+        DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
+        GameDriver.RunFrames( 2 );
+        GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
+        for ( int i = 0; i < 30; i++ )
+            GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
+        GameDriver.TypeText( "127.0.0.1" );
+        GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
     }
 
     private static string StatusText()

@@ -2,15 +2,11 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 [Collection( "Game" )]
 public class PlayTests
 {
-    private static GameEntity Character
-    {
-        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
-    }
-
     /// <summary>
     /// Holds the key until the condition holds or the frames run out; a hint popup that comes up
     /// meanwhile is closed with OK, as a player would, and the key is held again.

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 [Collection( "Game" )]
 public class WorldTests
@@ -9,11 +10,6 @@ public class WorldTests
     private static string WorldsFolder
     {
         get { return Path.Combine( GameDriver.WorkFolder, "RuntimeData", "Worlds" ); }
-    }
-
-    private static GameEntity Character
-    {
-        get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
     }
 
     private static long ErrorLogLength()
