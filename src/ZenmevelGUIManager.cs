@@ -840,10 +840,16 @@ public class ZenmevelGUIManager
     if ( Game.IsLastOnGUICallBeforeActualRepaint )
       DeltaTimeSinceLastRepaint = 0f;
 
-    if ( queuedClickDelegate != null )
-      queuedClickDelegate.Execute();
-
-    ClearQueuedDelegates();
+    // Cleared even when the click throws, so that a click runs once.
+    try
+    {
+      if ( queuedClickDelegate != null )
+        queuedClickDelegate.Execute();
+    }
+    finally
+    {
+      ClearQueuedDelegates();
+    }
   }
 
   /// <summary>
