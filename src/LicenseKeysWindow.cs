@@ -43,7 +43,7 @@ public class LicenseKeysWindow : AbstractZenmevelWindow
         {
             this.buyLicenseButton = this.AddButton(150, 26, Language.Current.GetValue("BuyLicense"), delegate()
             {
-                System.Diagnostics.Process.Start(BuyLocation);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(BuyLocation) { UseShellExecute = true });
             });
             this.cancelButton = this.AddButton(150, 26, Language.Current.GetValue("Cancel"), delegate()
             {

@@ -303,7 +303,7 @@ public class MainMenu : AbstractZenmevelWindow
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnWhatsNew"), delegate()
         {
-            System.Diagnostics.Process.Start("http://gamesite.example/mediawiki/index.php?title=AVWW_-_Beta_Series_3_Release_Notes");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://gamesite.example/mediawiki/index.php?title=AVWW_-_Beta_Series_3_Release_Notes") { UseShellExecute = true });
         }));
         this.MenuDisplayButtons[(int)MainMenuDisplay.OuterMenu].Add(AddButton(buttonWidth, buttonHeight, Language.Current.GetValue("MainMen_btnQuit"), delegate()
         {

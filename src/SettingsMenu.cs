@@ -528,17 +528,17 @@ public class SettingsMenu : AbstractZenmevelWindow
         this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkPortForward"), () =>
         {
             Game.Instance.PlaySound("TabChange", SoundType.Interface);
-            Process.Start("http://portforward.com/help/portforwarding.htm");
+            Process.Start(new ProcessStartInfo("http://portforward.com/help/portforwarding.htm") { UseShellExecute = true });
         }));
         this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkWhatIsMyIP"), () =>
         {
             Game.Instance.PlaySound("TabChange", SoundType.Interface);
-            Process.Start("http://whatismyipaddress.com/");
+            Process.Start(new ProcessStartInfo("http://whatismyipaddress.com/") { UseShellExecute = true });
         }));
         this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkAVWWTechSupport"), () =>
         {
             Game.Instance.PlaySound("TabChange", SoundType.Interface);
-            Process.Start("http://www.gamestudio.example/forums/index.php/board,93.0.html");
+            Process.Start(new ProcessStartInfo("http://www.gamestudio.example/forums/index.php/board,93.0.html") { UseShellExecute = true });
         }));
         this.EndRow();
         #endregion

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
+using static MultiplayerDriver;
 
 [Collection( "Game" )]
 public class MultiplayerTests
@@ -212,50 +213,8 @@ public class MultiplayerTests
         return process;
     }
 
-    /// <summary>
-    /// What the Direct Connect button opens past its trial check, the address typed over the one
-    /// shown, then Connect.
-    /// </summary>
-    private static void ConnectDirectlyToThisMachine()
-    {
-        MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
-        DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
-        GameDriver.RunFrames( 2 );
-        GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
-        for ( int i = 0; i < 30; i++ )
-            GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
-        GameDriver.TypeText( "127.0.0.1" );
-        GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
-    }
-
     private static string StatusText()
     {
         return ( (ZenmevelLabel)GameDriver.Controls( ConnectionStatusWindow.Instance ).Find( c => c is ZenmevelLabel ) ).GetText();
-    }
-
-    private static bool WaitFor( Func<bool> Condition, double Seconds )
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while ( !Condition() )
-        {
-            if ( clock.Elapsed.TotalSeconds > Seconds )
-                return false;
-            GameDriver.RunFrames( 1 );
-            Thread.Sleep( 10 );
-        }
-        return true;
-    }
-
-    private static void BackToMainMenu()
-    {
-        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && Game.Instance.RunStatus != RunStatus.GameStart )
-            Game.QuitGameAndTransitionToMainMenu();
-        if ( NetworkClientWrapper.Instance.IsClientRunning || NetworkClientWrapper.Instance.IsDiscovering )
-            NetworkClientWrapper.Instance.ShutDown( false );
-        if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-        {
-            ZenmevelGUIManager.Instance.HideAllWindows();
-            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
-        }
     }
 }
