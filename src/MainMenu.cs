@@ -468,9 +468,10 @@ public class MainMenu : AbstractZenmevelWindow
                 // Leaves fullscreen before the server process is started, so the second window can
                 // be seen.
                 UnityEngine.Screen.fullScreen = false;
-                // On Windows the executable is started directly. Every other platform goes through
-                // the "open" command with -n, which starts a new instance of the app bundle even
-                // if one is running.
+                // On Windows the executable is started directly. On the Mac it goes through the
+                // "open" command with -n, which starts a new instance of the app bundle even if one
+                // is running. Elsewhere the start program's assembly is run by dotnet in this
+                // process's working folder.
                 if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsEditor)
                 {
 
@@ -483,13 +484,23 @@ public class MainMenu : AbstractZenmevelWindow
                     {
                     }
                 }
-                else
+                else if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXEditor)
                 {
                     try
                     {
                         System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("open", "-a '" + Configuration.CurrentBaseDirectory + "AVWW.app' -n --args -server -world \"" + escapedFileName + "\"");
                         startInfo.UseShellExecute = false;
                         System.Diagnostics.Process.Start(startInfo);
+                    }
+                    catch
+                    {
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        System.Diagnostics.Process.Start("dotnet", "\"" + System.Reflection.Assembly.Load("Player").Location + "\" -server -world \"" + escapedFileName + "\"");
                     }
                     catch
                     {
