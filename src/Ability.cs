@@ -376,9 +376,35 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.AbandonCharacter:
+                if ( UsingEntity != null )
+                    AbandonCharacter( UsingEntity, Result );
+                return true;
+            case AbilityType.WarpToOrigin:
+                // The origin is the world map's zero-zero (one column over in a test world), where
+                // Region seeds the starting region and its settlement.
+                if ( UsingEntity != null )
+                    UsingEntity.UpdateEntityWorldMapLocation( ZenmevelPoint.Create( World.Instance.IsTestWorld ? 1 : 0, 0 ), true );
+                return true;
+            case AbilityType.PauseLocalChunk:
+            case AbilityType.UnpauseLocalChunk:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
+                    UsingEntity.CurrentChunk.IsChunkSimulationPaused = Data.BaseType == AbilityType.PauseLocalChunk;
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// The character dies where it stands, as a killed one does (its bones, drops and death
+    /// consequences follow from the chunk), and the new-character picker is offered at once.
+    /// </summary>
+    private static void AbandonCharacter( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), false );
+        if ( Result.IsBeingGeneratedByThisProcess )
+            Game.Instance.QueueAbilityUse( QueuedAbilityUse.Create( UsingEntity.PrimaryKeyID, Ability.Create( AbilityType.StartNewCharacterSelection ) ) );
     }
 
     /// <summary>
