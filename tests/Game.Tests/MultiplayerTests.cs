@@ -2,10 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using Xunit;
+using static MultiplayerDriver;
 
 [Collection( "Game" )]
 public class MultiplayerTests
@@ -98,16 +97,7 @@ public class MultiplayerTests
             Game.Instance.LocalCustomerID = 1;
             ConnectDirectlyToThisMachine();
 
-            Assert.True( WaitFor( () => ChangeUsernamePopup.Instance.ShouldBeDrawnNextGUIFrame, 30 ), "server output:\n" + serverOutput );
-            GameDriver.RunFrames( 10 );
-            for ( int i = ( (ZenmevelTextbox)ZenmevelGUIManager.Instance.ActiveTextbox ).GetText().Length; i > 0; i-- )
-                GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
-            GameDriver.TypeText( "Guest" );
-            GameDriver.Click( ChangeUsernamePopup.Instance, "ChangeUsernamePopup_CreateNew" );
-            Assert.True( WaitFor( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
-            GameDriver.RunFrames( 30 );
-            GameDriver.Click( ( (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance ) )[ 2 ] );
-            Assert.True( WaitFor( GameDriver.IsInChunk, 60 ), "server output:\n" + serverOutput );
+            JoinAsNewPlayer( "Guest", serverOutput );
             Assert.Equal( ProcessMode.MultiplayerClient, Game.Instance.ProcessMode );
             string name = Game.Instance.LocalPlayerAccount.GetNameForShowingToOtherPlayers();
             Assert.True( Said( serverOutput, string.Format( Language.Current.GetValue( "PlayerConnected" ), name ) ), "server output:\n" + serverOutput );
@@ -150,12 +140,6 @@ public class MultiplayerTests
         }
     }
 
-    private static bool Said( StringBuilder Output, string Text )
-    {
-        lock ( Output )
-            return Output.ToString().Contains( Text );
-    }
-
     /// <summary>
     /// Where the server's last world save puts the entity of the account named Guest: the saved
     /// account line holds the name, then the entity's id followed by its X; -1 while none is saved.
@@ -178,84 +162,5 @@ public class MultiplayerTests
         {
         }
         return -1;
-    }
-
-    /// <summary>
-    /// Creates the world here, then starts a server process on a copy of it in a folder of its own.
-    /// </summary>
-    private static Process HostNewWorld( string World, StringBuilder Output )
-    {
-        GameDriver.CreateWorld( World );
-        GameDriver.ReturnToMainMenu();
-        string serverFolder = Path.Combine( GameDriver.WorkFolder, World );
-        GameDriver.CopyFolder( Path.Combine( GameDriver.RepositoryRoot, "RuntimeData" ), Path.Combine( serverFolder, "RuntimeData" ) );
-        GameDriver.CopyFolder( Path.Combine( "RuntimeData", "Worlds", World ), Path.Combine( serverFolder, "RuntimeData", "Worlds", World ) );
-        return StartServer( serverFolder, World, Output );
-    }
-
-    private static Process StartServer( string Folder, string World, StringBuilder Output )
-    {
-        ProcessStartInfo start = new ProcessStartInfo( "dotnet" );
-        start.ArgumentList.Add( typeof( Program ).Assembly.Location );
-        foreach ( string argument in new[] { "-server", "-world", World } )
-            start.ArgumentList.Add( argument );
-        start.WorkingDirectory = Folder;
-        start.Environment["XDG_DATA_HOME"] = Path.Combine( Folder, "appdata" );
-        start.UseShellExecute = false;
-        start.RedirectStandardOutput = true;
-        start.RedirectStandardError = true;
-        Process process = Process.Start( start );
-        process.OutputDataReceived += ( sender, e ) => { lock ( Output ) Output.AppendLine( e.Data ); };
-        process.ErrorDataReceived += ( sender, e ) => { lock ( Output ) Output.AppendLine( e.Data ); };
-        process.BeginOutputReadLine();
-        process.BeginErrorReadLine();
-        return process;
-    }
-
-    /// <summary>
-    /// What the Direct Connect button opens past its trial check, the address typed over the one
-    /// shown, then Connect.
-    /// </summary>
-    private static void ConnectDirectlyToThisMachine()
-    {
-        MainMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
-        DirectConnectWindow.Instance.ShouldBeDrawnNextGUIFrame = true;
-        GameDriver.RunFrames( 2 );
-        GameDriver.Click( GameDriver.Controls( DirectConnectWindow.Instance ).Find( c => c is ZenmevelTextbox ) );
-        for ( int i = 0; i < 30; i++ )
-            GameDriver.PressKey( UnityEngine.KeyCode.Backspace );
-        GameDriver.TypeText( "127.0.0.1" );
-        GameDriver.Click( DirectConnectWindow.Instance, "Connect" );
-    }
-
-    private static string StatusText()
-    {
-        return ( (ZenmevelLabel)GameDriver.Controls( ConnectionStatusWindow.Instance ).Find( c => c is ZenmevelLabel ) ).GetText();
-    }
-
-    private static bool WaitFor( Func<bool> Condition, double Seconds )
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while ( !Condition() )
-        {
-            if ( clock.Elapsed.TotalSeconds > Seconds )
-                return false;
-            GameDriver.RunFrames( 1 );
-            Thread.Sleep( 10 );
-        }
-        return true;
-    }
-
-    private static void BackToMainMenu()
-    {
-        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && Game.Instance.RunStatus != RunStatus.GameStart )
-            Game.QuitGameAndTransitionToMainMenu();
-        if ( NetworkClientWrapper.Instance.IsClientRunning || NetworkClientWrapper.Instance.IsDiscovering )
-            NetworkClientWrapper.Instance.ShutDown( false );
-        if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
-        {
-            ZenmevelGUIManager.Instance.HideAllWindows();
-            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
-        }
     }
 }
