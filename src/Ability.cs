@@ -391,6 +391,10 @@ public class Ability
                 if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
                     UsingEntity.CurrentChunk.IsChunkSimulationPaused = Data.BaseType == AbilityType.PauseLocalChunk;
                 return true;
+            case AbilityType.ProcessDisconnectionOfPlayerControllingEntity:
+                if ( UsingEntity != null )
+                    ProcessDisconnectionOfPlayer( UsingEntity, Result );
+                return true;
             default:
                 return false;
         }
@@ -405,6 +409,18 @@ public class Ability
         UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), false );
         if ( Result.IsBeingGeneratedByThisProcess )
             Game.Instance.QueueAbilityUse( QueuedAbilityUse.Create( UsingEntity.PrimaryKeyID, Ability.Create( AbilityType.StartNewCharacterSelection ) ) );
+    }
+
+    /// <summary>
+    /// The account keeps where its character stood (for the next join) and is no longer connected;
+    /// the character leaves its chunk for the world map meanwhile.
+    /// </summary>
+    private static void ProcessDisconnectionOfPlayer( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        PlayerAccount account = World.Instance.GetPlayerControllingEntity( UsingEntity );
+        if ( account != null )
+            account.HandleAccountHasDisconnected();
+        UsingEntity.ActuallyPerformSwitchToChunk( null, ZenmevelPoint.ZeroZeroPoint, Result );
     }
 
     /// <summary>
