@@ -376,9 +376,173 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.BeginConcentratingOnSpellCrest:
+                if ( UsingEntity != null && RelatedItem != null )
+                {
+                    OngoingCondition concentration = OngoingCondition.Create( Data.RelatedOngoingConditionType );
+                    concentration.RelatedSpellCrest = RelatedItem;
+                    UsingEntity.AddOngoingCondition( concentration );
+                }
+                return true;
+            case AbilityType.DischargeSpellCrest:
+            case AbilityType.ContinuousFireSpellCrestPulse:
+                if ( UsingEntity != null )
+                    FireSpellCrest( Data.BaseType == AbilityType.DischargeSpellCrest, UsingEntity, TargetEntity, Use, Result );
+                return true;
+            case AbilityType.InterruptConcentratingOnSpellCrest:
+                if ( UsingEntity != null )
+                    UsingEntity.RemoveAnyInstancesOfCondition( OngoingConditionType.ConcentratingOnSpellCrest );
+                return true;
+            case AbilityType.BeginRescueOfNPC:
+                if ( TargetEntity != null )
+                    TargetEntity.AddOngoingCondition( OngoingCondition.Create( OngoingConditionType.IsNPCBeingRescued ) );
+                return true;
+            case AbilityType.ConvertBuildingSiteToBuilding:
+                if ( TargetEntity != null && TargetEntity.CurrentChunk != null && TargetEntity.TypeData.CanReceivePlaceableBuilding != GameEntityType.None )
+                    ConvertBuildingSiteToBuilding( TargetEntity, Result );
+                return true;
+            case AbilityType.TriggerExplorationOfPointOfInterest:
+                Chunk explored = UsingEntity == null ? null : UsingEntity.CurrentChunk;
+                if ( explored != null && Use.TargetPoint.Y >= 0 && Use.TargetPoint.Y < explored.CurrentHeightInTiles && Use.TargetPoint.X >= 0 && Use.TargetPoint.X < explored.CurrentWidthInTiles
+                    && explored.Tiles[ Use.TargetPoint.Y ][ Use.TargetPoint.X ].PointOfInterestType == TilePointOfInterestType.Unexplored )
+                {
+                    explored.Tiles[ Use.TargetPoint.Y ][ Use.TargetPoint.X ].PointOfInterestType = TilePointOfInterestType.Explored;
+                    explored.IsMinimapPOIStatusUpdateNeededNonSim = true;
+                }
+                return true;
+            case AbilityType.FindRandomClueFromRoom:
+                if ( Result.IsBeingGeneratedByThisProcess )
+                {
+                    MysteryEntry clue = Mystery.UnlockRandomClue();
+                    Result.AddGeneratedRandomInt( clue == null ? -1 : (int)clue.MysteryType );
+                    Result.AddGeneratedRandomInt( clue == null ? -1 : clue.Index );
+                }
+                else
+                    Mystery.SilentUnlockMysteryClueByIndex( (MysteryType)Result.GetGeneratedRandomInt(), Result.GetGeneratedRandomInt() );
+                return true;
+            case AbilityType.Macrogame_SpawnSingleNPCForNeutralIlariRoom:
+                Region ilariRegion = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+                Chunk ilariRoom = ilariRegion == null ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
+                if ( ilariRoom != null )
+                    SpawnNPCOfRegionTimePeriod( ilariRegion, ilariRoom, Result );
+                return true;
+            case AbilityType.GenerateSecretMissionForChunk:
+                GenerateSecretMissionForChunk( Use, Result );
+                return true;
+            case AbilityType.UpdateMissionRewardPowersList:
+                UpdateMissionRewardPowersList( Use, Result );
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// A crest casts the spell of the gem socketed in it. A discharge ends the concentration and
+    /// casts once the crest's required charge is reached (a crest used without concentrating, as
+    /// its item ability, casts at once); a continuous-fire pulse casts and keeps concentrating.
+    /// </summary>
+    private void FireSpellCrest( bool IsDischarge, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        OngoingCondition concentration = UsingEntity.GetCondition( OngoingConditionType.ConcentratingOnSpellCrest );
+        InventoryItem crest = RelatedItem ?? ( concentration == null ? null : concentration.RelatedSpellCrest );
+        if ( IsDischarge && concentration != null )
+            UsingEntity.RemoveAnyInstancesOfCondition( OngoingConditionType.ConcentratingOnSpellCrest );
+        if ( crest == null )
+            return;
+        if ( IsDischarge && RelatedItem == null && ( concentration == null || concentration.AccumulatedMagnitude < crest.GetEquipEffectMagnitude( InventoryItemEquipEffectType.RequiresCharge ) ) )
+            return;
+        Ability spell = crest.GetSocketedAbility();
+        if ( spell != null )
+            spell.ExecuteStandardAbility( spell.GetEffectiveTypeData(), UsingEntity, TargetEntity, Use, Result );
+    }
+
+    /// <summary>
+    /// The site gives way to the building it can receive, placed where the site stood.
+    /// </summary>
+    private static void ConvertBuildingSiteToBuilding( GameEntity Site, AbilityUseResult Result )
+    {
+        Chunk chunk = Site.CurrentChunk;
+        if ( Result.IsBeingGeneratedByThisProcess )
+            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Site.TypeData.CanReceivePlaceableBuilding, Site.CurrentLocation, 1f, Configuration.PermanentRandom ) );
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+        Site.ProcessFirstStageOfRemoval( new RemovalData( Site, false, false ), true );
+    }
+
+    /// <summary>
+    /// One NPC of the region's time period on a free spot of the chunk; the generating process
+    /// picks it, the others take it from the result. Null when none could be placed.
+    /// </summary>
+    private static GameEntity SpawnNPCOfRegionTimePeriod( Region Region, Chunk Chunk, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return Result.GetHasMoreNewlySpawnedEntities() ? Result.GetNextNewlySpawnedEntityAndAddThemToChunk( Chunk ) : null;
+        List<GameEntityType> types = GameEntityTypeActorSubData.AllNPCTypesByTimePeriod[ (int)Region.TypeData.FromTimePeriod ];
+        if ( types == null || types.Count == 0 )
+            return null;
+        GameEntityType type = types[ Configuration.PermanentRandom.Next( 0, types.Count ) ];
+        ZenmevelPoint spot = Chunk.GetRandomLocationForNewEntityOfType( type, FindLocationType.ForBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 500, true, SortMethod.Random, Override.None, Configuration.PermanentRandom );
+        if ( spot.X < 0 )
+            return null;
+        GameEntity npc = Chunk.ResultGenerationOnly_AddNewEntity( type, spot, 1f, Configuration.PermanentRandom );
+        Result.AddNewlySpawnedEntity( npc );
+        return npc;
+    }
+
+    /// <summary>
+    /// The secret mission behind a chunk's secret entrance: a rescue behind a one-shot rescue
+    /// entrance, else any secret mission, of the chunk's own kind of place (surface, interior or
+    /// underground). The generating process makes it; the others take it from the result.
+    /// </summary>
+    private static void GenerateSecretMissionForChunk( QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        Region region = World.Instance.GetRegionByPrimaryKeyID( Use.TargetRegionID );
+        DungeonNode node = region == null ? null : region.FindDungeonNodeContainingChunkID( Use.TargetChunkID );
+        if ( node == null )
+            return;
+        Continent continent = region.SuperRegion.Continent;
+        if ( !Result.IsBeingGeneratedByThisProcess )
+        {
+            for ( Mission mission = Result.GetNextNewMissionResult(); mission != null; mission = Result.GetNextNewMissionResult() )
+            {
+                if ( continent.GetMissionByID( mission.MissionID ) != null )
+                    continue;
+                continent.AvailableMissions.Add( mission );
+                Result.GetNextNewlyCreatedNPCAndAddToWorldAndChunkIfNotNull( null );
+            }
+            return;
+        }
+        if ( continent.GetSecretMissionForChunkID( Use.TargetChunkID ) != null )
+            return;
+        MissionLocationType place = node.Dungeon.IsGroundLevel ? MissionLocationType.Surface : node.Dungeon.IsUnderground ? MissionLocationType.Underground : MissionLocationType.Interior;
+        continent.GenerateNewMission( node.GetIsOneShotSecretMissionEntranceNode() ? MissionCreationType.SecretRescue : MissionCreationType.SecretGeneral,
+            0, place, Use.TargetChunkID, region, false, Result );
+    }
+
+    /// <summary>
+    /// The simulating process has already changed the mission's reward powers; it sends the new
+    /// list, which the others take over. Either way the mission shows that its rewards changed.
+    /// </summary>
+    private static void UpdateMissionRewardPowersList( QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        Mission mission = null;
+        for ( int i = 0; i < World.Instance.AllContinents.Count && mission == null; i++ )
+            mission = World.Instance.AllContinents[ i ].GetMissionByID( Use.TargetMissionID );
+        if ( mission == null )
+            return;
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            for ( int i = 0; i < mission.AdditionalRewardPowers.Count; i++ )
+                Result.AddUpdatedGuardianPowerRewardResult( mission.AdditionalRewardPowers[ i ] );
+        }
+        else
+        {
+            mission.AdditionalRewardPowers.Clear();
+            for ( GuardianPowerType power = Result.GetNextUpdatedGuardianPowerRewardResult(); power != GuardianPowerType.None; power = Result.GetNextUpdatedGuardianPowerRewardResult() )
+                mission.AdditionalRewardPowers.Add( power );
+        }
+        mission.MarkAsHavingHadRewardsChange();
     }
 
     /// <summary>
@@ -492,21 +656,7 @@ public class Ability
         MacrogameLocation location = region == null ? null : region.GetMacrogameLocationByID( Use.TargetMacrogameLocationID );
         if ( chunk == null || location == null )
             return;
-        GameEntity npc = null;
-        if ( Result.IsBeingGeneratedByThisProcess )
-        {
-            List<GameEntityType> types = GameEntityTypeActorSubData.AllNPCTypesByTimePeriod[ (int)region.TypeData.FromTimePeriod ];
-            if ( types == null || types.Count == 0 )
-                return;
-            GameEntityType type = types[ Configuration.PermanentRandom.Next( 0, types.Count ) ];
-            ZenmevelPoint spot = chunk.GetRandomLocationForNewEntityOfType( type, FindLocationType.ForBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 500, true, SortMethod.Random, Override.None, Configuration.PermanentRandom );
-            if ( spot.X < 0 )
-                return;
-            npc = chunk.ResultGenerationOnly_AddNewEntity( type, spot, 1f, Configuration.PermanentRandom );
-            Result.AddNewlySpawnedEntity( npc );
-        }
-        else if ( Result.GetHasMoreNewlySpawnedEntities() )
-            npc = Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+        GameEntity npc = SpawnNPCOfRegionTimePeriod( region, chunk, Result );
         if ( npc != null )
             location.AddResidentNPCID( npc.PrimaryKeyID );
     }

@@ -90,6 +90,7 @@ public class InventoryItemTypeData
                 break;
             case InventoryItemType.Crest:
                 Category = InventoryItemCategory.Crests;
+                CanHaveSockets = true;
                 break;
             case InventoryItemType.SpellshapingGem:
                 Category = InventoryItemCategory.SpellshapingGems;
