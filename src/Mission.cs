@@ -183,8 +183,8 @@ public class Mission
     /// <summary>
     /// Ends the mission on every process: it leaves the continent's list, its place waits before
     /// another mission may be made there, the continent is given new missions, and on success its
-    /// reward materials and power scrolls go to the continent's settlement stockpile and the
-    /// completion is logged as a continent event.
+    /// reward materials and power scrolls go to the continent's settlement stockpile, a rescued NPC
+    /// becomes a resident of the settlement, and the completion is logged as a continent event.
     /// </summary>
     public void Conclude( Continent Continent, MissionConclusionType Conclusion, AbilityUseResult Result )
     {
@@ -209,6 +209,9 @@ public class Mission
             for ( int i = 0; i < AdditionalRewardPowers.Count; i++ )
                 settlement.CitySubData.AddToStockpile( AdditionalRewardPowers[ i ], 1 );
         }
+        NPCStateDescriptor rescued = RescuableNPCID < 0 ? null : World.Instance.FindDescriptorForNPC( RescuableNPCID );
+        if ( settlement != null && rescued != null )
+            MoveRescuedNPCToSettlement( rescued, Continent.GetSettlementRegion(), settlement, Result );
         if ( World.Instance.GetShouldMacrogrameBePrimarySimmedByThisProcess() )
         {
             ContinentEventType eventType = CreationType == MissionCreationType.WorldMap ? ContinentEventType.WorldMapMissionComplete
@@ -219,6 +222,19 @@ public class Mission
         }
         else
             Continent.AddContinentEvent( Result.GetNextNewEventLogEntryResult(), false );
+    }
+
+    /// <summary>
+    /// What a chunk dropped from memory does for an NPC migrating out of it, done at once: the NPC
+    /// is bound for the settlement's ground-level chunk, arrives there when that chunk is next
+    /// loaded, and is counted a resident from now on.
+    /// </summary>
+    private static void MoveRescuedNPCToSettlement( NPCStateDescriptor Rescued, Region SettlementRegion, MacrogameLocation Settlement, AbilityUseResult Result )
+    {
+        Rescued.SetRegionID( SettlementRegion.RegionPrimaryKeyID );
+        Rescued.ChunkID = SettlementRegion.GetGroundLevelChunkIDToSpawnIn( false, Result );
+        Rescued.LocationType = NPCLocationType.WillMigrateToChunkOnNextLoad;
+        Settlement.AddResidentNPCID( Rescued.Entity.PrimaryKeyID );
     }
 
     private static int GetMissionIDOfChunk( Chunk Chunk )
