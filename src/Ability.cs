@@ -398,16 +398,14 @@ public class Ability
                     TargetEntity.AddOngoingCondition( OngoingCondition.Create( OngoingConditionType.IsNPCBeingRescued ) );
                 return true;
             case AbilityType.ConvertBuildingSiteToBuilding:
-                if ( TargetEntity != null && TargetEntity.CurrentChunk != null && TargetEntity.TypeData.CanReceivePlaceableBuilding != GameEntityType.None )
+                if ( TargetEntity != null && TargetEntity.CurrentChunk != null )
                     ConvertBuildingSiteToBuilding( TargetEntity, Result );
                 return true;
             case AbilityType.TriggerExplorationOfPointOfInterest:
-                Chunk explored = UsingEntity == null ? null : UsingEntity.CurrentChunk;
-                if ( explored != null && Use.TargetPoint.Y >= 0 && Use.TargetPoint.Y < explored.CurrentHeightInTiles && Use.TargetPoint.X >= 0 && Use.TargetPoint.X < explored.CurrentWidthInTiles
-                    && explored.Tiles[ Use.TargetPoint.Y ][ Use.TargetPoint.X ].PointOfInterestType == TilePointOfInterestType.Unexplored )
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
                 {
-                    explored.Tiles[ Use.TargetPoint.Y ][ Use.TargetPoint.X ].PointOfInterestType = TilePointOfInterestType.Explored;
-                    explored.IsMinimapPOIStatusUpdateNeededNonSim = true;
+                    UsingEntity.CurrentChunk.Tiles[ Use.TargetPoint.Y ][ Use.TargetPoint.X ].PointOfInterestType = TilePointOfInterestType.Explored;
+                    UsingEntity.CurrentChunk.IsMinimapPOIStatusUpdateNeededNonSim = true;
                 }
                 return true;
             case AbilityType.FindRandomClueFromRoom:
