@@ -607,6 +607,15 @@ public class GameEntityTypeActorSubData
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			case GameEntityType.MessageTombstone:
+			case GameEntityType.MessageSignpost:
+			case GameEntityType.BlueSapphireNeutralIlariStone:
+			case GameEntityType.GreenJadeNeutralIlariStone:
+			case GameEntityType.PurpleDispersiaNeutralIlariStone:
+			case GameEntityType.RedRubyNeutralIlariStone:
+			case GameEntityType.WhiteOpalNeutralIlariStone:
+			case GameEntityType.YellowCitrineNeutralIlariStone:
+				if ( typeName.EndsWith( "NeutralIlariStone" ) )
+					this.AvailableDialogueTypes = new DialogueType[] { DialogueType.NeutralIlariStone };
 				if ( Game.Instance != null )
 					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };
 				this.MaximumMovementRate = 0f;
