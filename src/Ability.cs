@@ -376,9 +376,33 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.PlayerEntityTakeWaterDamage1Over60:
+            case AbilityType.NonPlayerEntityTakeWaterDamage1Over60:
+                if ( UsingEntity != null )
+                    TakeDamageOfPortionOfMaximumHealth( UsingEntity, 1f / 60f );
+                return true;
+            case AbilityType.PlayerEntityTakeLavaDamage1Over5:
+            case AbilityType.NonPlayerEntityTakeLavaDamage1Over5:
+                if ( UsingEntity != null )
+                    TakeDamageOfPortionOfMaximumHealth( UsingEntity, 1f / 5f );
+                return true;
+            case AbilityType.RegenOneTenthPerSecondPulse:
+                if ( TargetEntity != null )
+                    TargetEntity.AddToStamina( TargetEntity.GetEffectiveMaxStamina( HealthMaxType.Normal ) / 10f );
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// Water and lava take a set portion of the entity's full health each time they are applied
+    /// (the ability's name gives it: 1 over 60, 1 over 5); every process takes the same portion.
+    /// </summary>
+    private static void TakeDamageOfPortionOfMaximumHealth( GameEntity Entity, float Portion )
+    {
+        Entity.AddToStamina( -Entity.GetEffectiveMaxStamina( HealthMaxType.Normal ) * Portion );
+        Entity.ProcessPotentialDeathAfterBeingSubjectToAbility( null );
     }
 
     /// <summary>
