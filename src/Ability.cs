@@ -754,7 +754,12 @@ public class Ability
         {
             GameEntity affected = TargetEntity ?? UsingEntity;
             if ( affected != null )
-                affected.AddOngoingCondition( OngoingCondition.Create( Data.RelatedOngoingConditionType ) );
+            {
+                OngoingCondition condition = OngoingCondition.Create( Data.RelatedOngoingConditionType );
+                if ( condition.TypeData.IsDurationSetByInstance )
+                    condition.SecondsRemaining = Data.GetEffectiveSecondsEffectLasts( Data.GetTierOnContinent( UsingEntity ) );
+                affected.AddOngoingCondition( condition );
+            }
         }
     }
 
