@@ -266,10 +266,12 @@ public class Ability
                     UsingEntity.RemoveAnyInstancesOfCondition( Use.OngoingConditionTypeToRemove );
                 return true;
             case AbilityType.AddJustEnteredChunkInvincibility:
+            case AbilityType.AddJustEnteredChunkInvincibilityWithCooldown:
                 if ( UsingEntity != null && !UsingEntity.GetHasCondition( OngoingConditionType.JustEnteredChunkInvincibility ) )
                     UsingEntity.AddOngoingCondition( OngoingCondition.Create( OngoingConditionType.JustEnteredChunkInvincibility ) );
                 return true;
             case AbilityType.RemoveJustEnteredChunkInvincibilityFromPlayerEntity:
+            case AbilityType.RemoveInvincibilityFromNonPlayerEntity:
                 if ( UsingEntity != null )
                     UsingEntity.RemoveAnyInstancesOfCondition( OngoingConditionType.JustEnteredChunkInvincibility );
                 return true;
@@ -390,6 +392,21 @@ public class Ability
                 if ( TargetEntity != null )
                     TargetEntity.AddToStamina( TargetEntity.GetEffectiveMaxStamina( HealthMaxType.Normal ) / 10f );
                 return true;
+            case AbilityType.DoChunkMonsterSpawning:
+            case AbilityType.SpawnMonstersAtPoint:
+                Chunk spawningChunk = World.Instance.GetChunkByPrimaryKeyID( Use.ExecutionContextChunkID, Use.ExecutionContextRegionID, true );
+                if ( spawningChunk != null )
+                    SpawnChunkMonsters( Data.BaseType, spawningChunk, Use, Result );
+                return true;
+            case AbilityType.SpawnNonSimEffectsForEnvironmentalThreatAttackProfile:
+                Chunk threatenedChunk = World.Instance.GetChunkByPrimaryKeyID( Use.ExecutionContextChunkID, Use.ExecutionContextRegionID, true );
+                if ( threatenedChunk != null )
+                    SpawnEnvironmentalThreatTriggerEffects( threatenedChunk, Use );
+                return true;
+            case AbilityType.NonPlayerChangeForm:
+                if ( UsingEntity != null && Use.TargetEntityType != GameEntityType.None )
+                    UsingEntity.NonPlayerActorEntityOnly_MetamorphoseDueToChangeFormAbility( Use.TargetEntityType );
+                return true;
             default:
                 return false;
         }
@@ -403,6 +420,48 @@ public class Ability
     {
         Entity.AddToStamina( -Entity.GetEffectiveMaxStamina( HealthMaxType.Normal ) * Portion );
         Entity.ProcessPotentialDeathAfterBeingSubjectToAbility( null );
+    }
+
+    /// <summary>
+    /// The chunk's own spawning, decided on the generating process: the periodic top-up of its
+    /// population (Magnitude: the budget to count as already spent, -1 for none), or Magnitude
+    /// worth of monsters at the target point. Other processes add the monsters it recorded.
+    /// </summary>
+    private static void SpawnChunkMonsters( AbilityType Type, Chunk Chunk, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+        {
+            while ( Result.GetHasMoreNewlySpawnedEntities() )
+                Result.GetNextNewlySpawnedEntityAndAddThemToChunk( Chunk );
+            return;
+        }
+        if ( Type == AbilityType.DoChunkMonsterSpawning )
+            Chunk.DoPostCreationMonsterSpawn( Use.Magnitude, Result );
+        else
+            Chunk.SpawnMonstersWithBudget( Use.Magnitude, Configuration.PermanentRandom.Next(), true, new List<ZenmevelPoint> { Use.TargetPoint }, Result );
+    }
+
+    /// <summary>
+    /// The visual warning of an environmental threat's triggered attack profile; its effects are
+    /// placed from the screen's upper left, as their profiles draw.
+    /// </summary>
+    private static void SpawnEnvironmentalThreatTriggerEffects( Chunk Chunk, QueuedAbilityUse Use )
+    {
+        for ( int i = 0; i < Chunk.MacrogameEnvironmentalThreats.Count; i++ )
+        {
+            MacrogameEnvironmentalThreat threat = Chunk.MacrogameEnvironmentalThreats[ i ].Threat;
+            if ( threat.MacrogameEnvironmentalThreatID != Use.TargetMacrogameEnvironmentalThreatID )
+                continue;
+            EnvironmentalThreatAttackProfile profile = threat.TypeData.AttackProfiles.GetItemByIndex( Use.EnvironmentalThreatAttackProfileIndex );
+            if ( profile == null )
+                return;
+            for ( int j = 0; j < profile.OnTriggerNonSimEffectProfiles.Count; j++ )
+            {
+                float secondsSinceEmission = 0f;
+                profile.OnTriggerNonSimEffectProfiles[ j ].CreateEffect( Chunk, null, ZenmevelPoint.ZeroZeroPoint, 0f, 0f, ref secondsSinceEmission );
+            }
+            return;
+        }
     }
 
     /// <summary>
