@@ -326,6 +326,7 @@ public class Ability
                 return true;
             case AbilityType.EnterLinkedChunkThroughDoor:
             case AbilityType.EnterLinkedChunkViaOpenPassage:
+            case AbilityType.EnterLinkedChunkViaWarpGate:
                 if ( UsingEntity != null && TargetEntity != null && TargetEntity.CurrentChunk != null )
                     EnterThroughDoor( UsingEntity, TargetEntity, Use, Result );
                 return true;

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// Lays out the nodes (chunks) of one dungeon for a generation style: the ground level of a region,
 /// an underground dungeon, or the interior of a building, mission areas included. Set the public
 /// fields, call Execute, and take CurrentDungeon. Node 0 is the exit back to the world map or to
-/// the parent dungeon; every other node hangs off the one before it or off a hallway.
+/// the parent dungeon; every other node hangs off the one before it or off a hallway. Nodes get
+/// their warp gates here; mission dungeons have theirs taken off again by their creator.
 /// </summary>
 public class ChunkScriptStep_DungeonGeneration
 {
@@ -33,6 +34,7 @@ public class ChunkScriptStep_DungeonGeneration
 			BuildUnderground( Style );
 		else
 			BuildInterior( Style );
+		this.CurrentDungeon.AddWarpGateFlags();
 	}
 
 	/// <summary>
@@ -362,6 +364,11 @@ public class ChunkScriptStep_DungeonGeneration
 				break;
 			case GameEntityType.IceAgeBridgeHouseTutorialA:
 				data.GenerationStyle = DungeonGenerationStyle.IceAgeBridgeHouseTutorialA;
+				break;
+			case GameEntityType.WarpGateNoWater:
+			case GameEntityType.WarpGateWaterOrNon:
+			case GameEntityType.WarpGateWaterOnly:
+				data.GenerationStyle = DungeonGenerationStyle.WarpGateInterior;
 				break;
 			case GameEntityType.DesertBuilding:
 			case GameEntityType.DesertBuilding2:

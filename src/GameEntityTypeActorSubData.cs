@@ -607,6 +607,7 @@ public class GameEntityTypeActorSubData
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			case GameEntityType.MessageTombstone:
+			case GameEntityType.MessageSignpost:
 				if ( Game.Instance != null )
 					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };
 				this.MaximumMovementRate = 0f;
