@@ -190,6 +190,8 @@ public class Ability
                     return true;
                 Chunk chunk = Use.TargetChunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
                 UsingEntity.ActuallyPerformSwitchToChunk( chunk, Use.TargetPoint, Result );
+                if ( chunk != null && chunk.Metadata != null )
+                    chunk.Region.ScoutFromChunk( chunk.Metadata.DungeonNode, Result );
                 return true;
             case AbilityType.SwapItemsInSlots:
                 if ( UsingEntity != null && UsingEntity.Inventory != null )
@@ -377,9 +379,31 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.WarpFromMap:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
+                    WarpToNodeChosenOnMap( UsingEntity, Use, Result );
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// From the interior map: into the chunk of the chosen node of the user's region, arriving at
+    /// its warp gate (the chunk's entry point when it has none).
+    /// </summary>
+    private static void WarpToNodeChosenOnMap( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Chunk chunk = LoadOrGenerateChunk( UsingEntity.CurrentChunk.Region, Use.TargetChunkID, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        ZenmevelPoint point = chunk.FindGameEntityToSpawnAt( false, false, false, false, true, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, point == ZenmevelPoint.ZeroZeroPoint ? chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) : point );
     }
 
     /// <summary>
