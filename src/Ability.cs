@@ -383,6 +383,19 @@ public class Ability
                 if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
                     WarpToNodeChosenOnMap( UsingEntity, Use, Result );
                 return true;
+            case AbilityType.ExitToParentDungeonFromInterior:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && UsingEntity.CurrentChunk.Metadata != null )
+                    LeaveInteriorByFastTravelExit( UsingEntity, Result );
+                return true;
+            case AbilityType.EnterWorldMapShip:
+            case AbilityType.ExitWorldMapShip:
+                if ( UsingEntity != null && UsingEntity.PlayerCharacterInstanceSubData != null )
+                    UsingEntity.PlayerCharacterInstanceSubData.WorldMapStatus = Data.BaseType == AbilityType.EnterWorldMapShip ? PlayerWorldMapStatus.InDeepSeaShip : PlayerWorldMapStatus.Normal;
+                return true;
+            case AbilityType.AnnounceChangeInWorldMapPosition:
+                if ( UsingEntity != null && UsingEntity.PlayerCharacterInstanceSubData != null )
+                    UsingEntity.PlayerCharacterInstanceSubData.SetWorldMapLocation( Use.TargetPoint, false );
+                return true;
             default:
                 return false;
         }
@@ -404,6 +417,29 @@ public class Ability
         }
         ZenmevelPoint point = chunk.FindGameEntityToSpawnAt( false, false, false, false, true, Result );
         UsingEntity.EnqueueSwitchToChunk( chunk, point == ZenmevelPoint.ZeroZeroPoint ? chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) : point );
+    }
+
+    /// <summary>
+    /// By an interior's fast travel exit: out to the chunk of the node that holds the interior, at
+    /// the building it is the inside of.
+    /// </summary>
+    private static void LeaveInteriorByFastTravelExit( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = UsingEntity.CurrentChunk.Region;
+        DungeonMetadata dungeon = UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon;
+        DungeonMetadata parent = region.FindDungeonByID( dungeon.ParentDungeonID );
+        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
+        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
+        GameEntity building = chunk == null ? null : chunk.GetEntityByPrimaryKeyID( dungeon.ContainingGameEntityID );
+        if ( building == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        EntranceDefinition entrance = building.TypeData.GetEntranceDefinitionByIndex( 0 );
+        UsingEntity.EnqueueSwitchToChunk( chunk, entrance == null ? building.CurrentLocation : entrance.GetSpawnPoint( building ) );
     }
 
     /// <summary>
