@@ -133,8 +133,6 @@ public class TravelTests
     {
         ZenmevelRawGUIActiveScreenZone zone = null;
         Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
-        // The map takes one warp click a second, counted in real time.
-        System.Threading.Thread.Sleep( 1100 );
         GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
     }
 
