@@ -190,6 +190,8 @@ public class Ability
                     return true;
                 Chunk chunk = Use.TargetChunkID < 0 ? null : World.Instance.GetChunkByPrimaryKeyID( Use.TargetChunkID, Use.TargetRegionID, true );
                 UsingEntity.ActuallyPerformSwitchToChunk( chunk, Use.TargetPoint, Result );
+                if ( chunk != null && chunk.Metadata != null )
+                    chunk.Region.ScoutFromChunk( chunk.Metadata.DungeonNode, Result );
                 return true;
             case AbilityType.SwapItemsInSlots:
                 if ( UsingEntity != null && UsingEntity.Inventory != null )
@@ -328,6 +330,7 @@ public class Ability
                 return true;
             case AbilityType.EnterLinkedChunkThroughDoor:
             case AbilityType.EnterLinkedChunkViaOpenPassage:
+            case AbilityType.EnterLinkedChunkViaWarpGate:
                 if ( UsingEntity != null && TargetEntity != null && TargetEntity.CurrentChunk != null )
                     EnterThroughDoor( UsingEntity, TargetEntity, Use, Result );
                 return true;
@@ -479,6 +482,23 @@ public class Ability
             case AbilityType.NonPlayerChangeForm:
                 if ( UsingEntity != null && Use.TargetEntityType != GameEntityType.None )
                     UsingEntity.NonPlayerActorEntityOnly_MetamorphoseDueToChangeFormAbility( Use.TargetEntityType );
+                return true;
+            case AbilityType.WarpFromMap:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
+                    WarpToNodeChosenOnMap( UsingEntity, Use, Result );
+                return true;
+            case AbilityType.ExitToParentDungeonFromInterior:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && UsingEntity.CurrentChunk.Metadata != null )
+                    LeaveInteriorByFastTravelExit( UsingEntity, Result );
+                return true;
+            case AbilityType.EnterWorldMapShip:
+            case AbilityType.ExitWorldMapShip:
+                if ( UsingEntity != null && UsingEntity.PlayerCharacterInstanceSubData != null )
+                    UsingEntity.PlayerCharacterInstanceSubData.WorldMapStatus = Data.BaseType == AbilityType.EnterWorldMapShip ? PlayerWorldMapStatus.InDeepSeaShip : PlayerWorldMapStatus.Normal;
+                return true;
+            case AbilityType.AnnounceChangeInWorldMapPosition:
+                if ( UsingEntity != null && UsingEntity.PlayerCharacterInstanceSubData != null )
+                    UsingEntity.PlayerCharacterInstanceSubData.SetWorldMapLocation( Use.TargetPoint, false );
                 return true;
             default:
                 return false;
@@ -666,6 +686,47 @@ public class Ability
             }
             return;
         }
+    }
+
+    /// <summary>
+    /// From the interior map: into the chunk of the chosen node of the user's region, arriving at
+    /// its warp gate (the chunk's entry point when it has none).
+    /// </summary>
+    private static void WarpToNodeChosenOnMap( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Chunk chunk = LoadOrGenerateChunk( UsingEntity.CurrentChunk.Region, Use.TargetChunkID, Result );
+        if ( chunk == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        ZenmevelPoint point = chunk.FindGameEntityToSpawnAt( false, false, false, false, true, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, point == ZenmevelPoint.ZeroZeroPoint ? chunk.FindOutdoorPointToSpawnAt( TileBehaviorType.OutdoorWorldMapEntrance, true, Result ) : point );
+    }
+
+    /// <summary>
+    /// By an interior's fast travel exit: out to the chunk of the node that holds the interior, at
+    /// the building it is the inside of.
+    /// </summary>
+    private static void LeaveInteriorByFastTravelExit( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Result.IsBeingGeneratedByThisProcess )
+            return;
+        Region region = UsingEntity.CurrentChunk.Region;
+        DungeonMetadata dungeon = UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon;
+        DungeonMetadata parent = region.FindDungeonByID( dungeon.ParentDungeonID );
+        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
+        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
+        GameEntity building = chunk == null ? null : chunk.GetEntityByPrimaryKeyID( dungeon.ContainingGameEntityID );
+        if ( building == null )
+        {
+            Result.ResultType = AbilityUseResultType.TargetMissing;
+            return;
+        }
+        EntranceDefinition entrance = building.TypeData.GetEntranceDefinitionByIndex( 0 );
+        UsingEntity.EnqueueSwitchToChunk( chunk, entrance == null ? building.CurrentLocation : entrance.GetSpawnPoint( building ) );
     }
 
     /// <summary>
