@@ -239,7 +239,9 @@ public class Ability
                 {
                     AbilityTypeData toCraft = AbilityTypeData.Lookup[ (int)Use.AbilityTypeToCraft ];
                     int currentTier = toCraft.GetTierOnContinent( UsingEntity );
-                    toCraft.PerformCraftBy( UsingEntity, ( currentTier < 0 ? 0 : currentTier ) + 1 );
+                    if ( toCraft.PerformCraftBy( UsingEntity, ( currentTier < 0 ? 0 : currentTier ) + 1 ) && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer
+                        && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+                        StatisticSet.RecordSpellCrafted( toCraft.RawType, toCraft.GetTierOnContinent( UsingEntity ) );
                 }
                 return true;
             case AbilityType.UpdateWorldTime:
@@ -279,6 +281,9 @@ public class Ability
                     UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), Data.BaseType == AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration );
                 return true;
             case AbilityType.Macrogame_ProcessPreDeathConsequences:
+                if ( UsingEntity != null && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity
+                    && UsingEntity.CurrentStamina <= 0 && !UsingEntity.TypeData.IsDeadPlayer )
+                    StatisticSet.RecordDeath( UsingEntity.TypeData.Type );
                 if ( UsingEntity != null )
                     World.Instance.ProcessNPCDeath( UsingEntity.PrimaryKeyID, Result );
                 if ( UsingEntity != null && UsingEntity.ActorInstanceSubData != null && UsingEntity.PlayerCharacterInstanceSubData != null )
@@ -294,6 +299,9 @@ public class Ability
                     UsingEntity.CheckForDroppingItemsOnDeath( Result );
                     if ( UsingEntity.ActorInstanceSubData != null && UsingEntity.PlayerCharacterInstanceSubData == null )
                         UsingEntity.ActorEntityOnly_CheckForSpawnVengefulGhost( Result );
+                    if ( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && UsingEntity.HasBeenDamagedByAnyPlayerSim && UsingEntity.CurrentStamina <= 0 && UsingEntity.TypeData.ActorSubData != null
+                        && UsingEntity.TypeData.ActorSubData.MonsterScale > MonsterScale.None && UsingEntity.GetIsHostileTo( AttackStance.IAmOnThePlayerTeam ) )
+                        StatisticSet.RecordKill( UsingEntity.TypeData.Type, UsingEntity.CharacterInstanceSubData == null ? BossType.None : UsingEntity.CharacterInstanceSubData.BossType );
                 }
                 return true;
             case AbilityType.StartNewCharacterSelection:
@@ -475,6 +483,8 @@ public class Ability
         }
         else if ( outcome != AbilityUseResultType.Unknown )
             Result.ResultType = outcome;
+        if ( outcome == AbilityUseResultType.Unknown && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+            StatisticSet.RecordGuardianPowerUsed( power.Type );
         if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
             GuardianPowerInterface.Instance.ReceiveNotificationFromServerOfOrderPerformed();
     }

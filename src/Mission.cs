@@ -201,6 +201,8 @@ public class Mission
         Continent.GenerateNewMissionsIfNeeded( Result );
         if ( Conclusion != MissionConclusionType.Success )
             return;
+        if ( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer )
+            StatisticSet.RecordMissionCompletion( TypeData.Type, CreationType );
         MacrogameLocation settlement = Continent.GetSettlement();
         if ( settlement != null && settlement.CitySubData != null && !TypeData.ShouldNotGrantNonInherentRewards )
         {
