@@ -192,9 +192,6 @@ public class RegionDetailWindow : CustomPositioningWindow
                     CustomPositioning_SizeTextLabel(rewardLabel);
                     CustomPositioning_PositionControl(rewardLabel, CustomPositioning_Justification.Left);
 
-                    // The flag is set after the first icon is placed, but both branches of the
-                    // ternary below give Right justification.
-                    bool isFirst = false;
                     for (int j = 0; j < entry.MissionRewardEntries.Count; j++)
                     {
                         MissionRewardEntry reward = entry.MissionRewardEntries[j];
@@ -283,13 +280,11 @@ public class RegionDetailWindow : CustomPositioningWindow
                         // identical icons. A quantity of zero or less draws none.
                         for (int k = 0; k < reward.Quantity; k++)
                         {
-                            CustomPositioning_Justification justificationForEntry = isFirst ? CustomPositioning_Justification.Right : CustomPositioning_Justification.Right;
                             ZenmevelLabel rewardIconLabel = CustomPositioning_GetNextIconLabel();
                             rewardIconLabel.Image = icon;
                             this.CustomPositioning_SizeScaledIconLabel(rewardIconLabel, scale);
-                            CustomPositioning_PositionControl(rewardIconLabel, justificationForEntry);
+                            CustomPositioning_PositionControl(rewardIconLabel, CustomPositioning_Justification.LeftJustifiedAgainstLastControlCenterVertically);
                             rewardIconLabel.SetMouseoverDelegate(mouseoverDelegate);
-                            isFirst = true;
                         }
                     }
                     this.CustomPositioning_EndRow();
