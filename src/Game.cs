@@ -564,6 +564,7 @@ public partial class Game {
 			yield return www;
 
 			Instance.HasCurrentUpdateData = false;
+			this.UpdateWWW = null;
 
 			//they may have canceled while WWW was running
 			if ( Game.Instance.HasCanceledUpdate ) yield break;
