@@ -564,7 +564,6 @@ public partial class Game {
 			yield return www;
 
 			Instance.HasCurrentUpdateData = false;
-			this.UpdateWWW = null;
 
 			//they may have canceled while WWW was running
 			if ( Game.Instance.HasCanceledUpdate ) yield break;
@@ -579,6 +578,7 @@ public partial class Game {
 					File.WriteAllBytes( this.UpdateCacheFolder + verData.VersionNumber + ".txt", www.bytes );
 					this.UpdatesToDownload.RemoveAt( 0 );
 					this.DownloadedUpdates.Add( verData );
+					this.UpdateWWW = null;
 				} else {
 					Instance.ShowInternalPopup( Language.Current.GetValue( "UpdateDownloadFailed" ), Language.Current.GetValue( "Err_UpdateInUseClearUpdates" ) );
 				}
