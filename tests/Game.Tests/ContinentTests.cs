@@ -7,7 +7,7 @@ using static PlayDriver;
 public class ContinentTests
 {
     [Fact]
-    public void AsPlayGoesOnTheWorldClockRunsAndACharacterKilledIsListedWithItsDateInTheContinentEventsWindow()
+    public void AsPlayGoesOnTheWorldClockRunsAndACharacterKilledIsListedByNameWithItsDateInTheContinentEventsWindow()
     {
         GameDriver.Start();
         try
@@ -31,8 +31,8 @@ public class ContinentTests
 
             Assert.Single( Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk().ContinentEvents );
             ShowContinentEvent( 0 );
-            Assert.Equal( Language.Current.GetValue( "ContinentEventType_Name_PlayerCharacterKilled" ), Popup.Instance.ToolbarText );
-            Assert.Contains( GameDriver.Controls( Popup.Instance ).OfType<ZenmevelLabel>(), l => l.GetText().Contains( dateOfDeath ) );
+            Assert.Contains( character.GetEffectiveEntityName(), Popup.Instance.ToolbarText );
+            Assert.Contains( GameDriver.Controls( Popup.Instance ).OfType<ZenmevelLabel>(), l => l.GetText().Contains( dateOfDeath ) && l.GetText().Contains( character.GetEffectiveEntityName() ) );
             GameDriver.Click( Popup.Instance, "OK" );
             GameDriver.Click( ViewContinentEventsWindow.Instance, "ReferenceMen_btnClose" );
         }
