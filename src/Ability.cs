@@ -281,8 +281,7 @@ public class Ability
                     UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), Data.BaseType == AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration );
                 return true;
             case AbilityType.Macrogame_ProcessPreDeathConsequences:
-                if ( UsingEntity != null && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity
-                    && UsingEntity.CurrentStamina <= 0 && !UsingEntity.TypeData.IsDeadPlayer )
+                if ( UsingEntity != null && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     StatisticSet.RecordDeath( UsingEntity.TypeData.Type );
                 if ( UsingEntity != null )
                     World.Instance.ProcessNPCDeath( UsingEntity.PrimaryKeyID, Result );
