@@ -53,6 +53,7 @@ public class ReferenceTextTests
                         break;
                     case UnlockConditionStyle.ReachDepthInRegionType:
                         Assert.Contains( unlock.DepthThatMustBeReached.ToString(), shown[ i ] );
+                        Assert.Contains( unlock.RelatedRegionTypeData.Type != RegionType.None ? unlock.RelatedRegionTypeData.Name : unlock.RelatedSuperRegionTypeData.Name, shown[ i ] );
                         checkedStyles |= 4;
                         break;
                 }
