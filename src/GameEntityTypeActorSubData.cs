@@ -645,6 +645,18 @@ public class GameEntityTypeActorSubData
 				this.IsImmuneToWindstorms = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
+			// What the platform and crate keys put down: it stays where it is put, a platform
+			// even in the air.
+			case GameEntityType.WoodPlatform:
+			case GameEntityType.PlayerCrate:
+				this.canFly = TypeData.Type == GameEntityType.WoodPlatform;
+				this.MaximumMovementRate = 0f;
+				this.CanBeTargetedByMonsters = false;
+				this.CanFlipImageBasedOnFacing = false;
+				this.IsImmuneToWindstorms = true;
+				Profile.IsImmobileObjectForCollisions = true;
+				Profile.AttackStance = AttackStance.LovesEveryone;
+				break;
 			case GameEntityType.SummonedDireButterfly:
 				this.canFly = true;
 				this.MonsterAllyType = MonsterAllyType.Summon;
