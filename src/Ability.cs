@@ -376,9 +376,185 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.DeployItem:
+            case AbilityType.DeployMediumTrap:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && RelatedItem != null && RelatedItem.GrowsOrDeploysInto != GameEntityType.None )
+                    DeployRelatedItem( UsingEntity, Use, Result );
+                return true;
+            case AbilityType.DropItemFromEquipmentSlot:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && UsingEntity.CharacterInstanceSubData != null && UsingEntity.CharacterInstanceSubData.EquipmentSlots != null )
+                    DropEquippedItemAsBag( UsingEntity, Use.TargetEquipmentSlot, Result );
+                return true;
+            case AbilityType.AbsorbEnchantContainer:
+                if ( UsingEntity != null && TargetEntity != null && !TargetEntity.ToBeRemovedAfterShrinks && !TargetEntity.DoNotSetDirectly_ToBeRemovedNow )
+                    AbsorbEnchantContainer( UsingEntity, TargetEntity, Result );
+                return true;
+            case AbilityType.Macrogame_GainEnchantPointsFromCollectingEnchantPointsContainer:
+                if ( UsingEntity != null )
+                    World.Instance.GrantEnchantPoints( Use.Magnitude, UsingEntity.GetAssociatedPlayerAccount(), Result );
+                return true;
+            case AbilityType.Macrogame_GainRareEnchant:
+            case AbilityType.Macrogame_GainCatchupEnchant:
+                if ( UsingEntity != null )
+                    World.Instance.CheckForGrantingEnchant( UsingEntity.GetAssociatedPlayerAccount(), true, Data.BaseType == AbilityType.Macrogame_GainRareEnchant ? 1 : 0, Result );
+                return true;
+            case AbilityType.AbsorbAttractiveItems:
+                // An attractive drop is emptied into the one it reached as any other container is.
+                return TryExecuteSpecificAbility( AbilityTypeData.Lookup[ (int)AbilityType.GetAllItemsFromContainer ], UsingEntity, TargetEntity, Use, Result );
+            case AbilityType.TogglePlayerSnowsuit:
+            case AbilityType.TogglePlayerHeatsuit:
+            case AbilityType.TogglePlayerHeatsuitAdvanced:
+            case AbilityType.TogglePlayerBatScroll:
+                if ( UsingEntity != null && UsingEntity.CharacterInstanceSubData != null && UsingEntity.ActorInstanceSubData != null )
+                    TogglePlayerForm( Data.BaseType, UsingEntity );
+                return true;
+            case AbilityType.ExitToWorldMapSpell:
+            case AbilityType.ElusionScroll:
+                if ( UsingEntity != null )
+                    EnterAnotherChunk( AbilityType.ExitToWorldMapChunk, UsingEntity, Result );
+                return true;
+            case AbilityType.Sunrise:
+            case AbilityType.Nightfall:
+                if ( Result.IsBeingGeneratedByThisProcess )
+                    Result.NewWorldTimeInSeconds = GetWorldSecondOfNext( Data.BaseType );
+                World.Instance.WorldSecondForDateTimePurposes = Result.NewWorldTimeInSeconds;
+                return true;
+            case AbilityType.UnlockEntityFromPlayerInteraction:
+                if ( TargetEntity != null && TargetEntity.CurrentChunk != null && TargetEntity.TypeData.TransformsIntoUponPlayerInteraction != GameEntityType.None
+                    && !TargetEntity.ToBeRemovedAfterShrinks && !TargetEntity.DoNotSetDirectly_ToBeRemovedNow )
+                    TransformUponPlayerInteraction( TargetEntity, Result );
+                return true;
+            case AbilityType.BeginTelegraphingForAbilityType:
+                if ( UsingEntity != null && UsingEntity.ActorInstanceSubData != null && Use.AbilityTypeToTelegraph != AbilityType.None )
+                {
+                    UsingEntity.ActorInstanceSubData.IsWaitingOnProcessingOfBeginTelegraph = false;
+                    UsingEntity.ActorInstanceSubData.IsTelegraphingForAbilityType = Use.AbilityTypeToTelegraph;
+                    UsingEntity.ActorInstanceSubData.RemainingTelegraphingTime = AbilityTypeData.Lookup[ (int)Use.AbilityTypeToTelegraph ].TelegraphingTime;
+                }
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// Enchant points an experience points container adds to the world's collected points. Nothing
+    /// in the code gives the amount; this one makes 19 containers one enchant (ENCHANT_COST 133).
+    /// </summary>
+    private const int ENCHANT_POINTS_PER_EXPERIENCE_CONTAINER = 7;
+
+    /// <summary>
+    /// The item's entity, made at the target point the key bind worked out (just past the user on
+    /// its facing side, or where it aimed).
+    /// </summary>
+    private void DeployRelatedItem( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        Chunk chunk = UsingEntity.CurrentChunk;
+        if ( Result.IsBeingGeneratedByThisProcess )
+            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( RelatedItem.GrowsOrDeploysInto, Use.TargetPoint, 1f, Configuration.PermanentRandom, UsingEntity ) );
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+    }
+
+    /// <summary>
+    /// The equipped item leaves its slot, and its bonuses with it, for a bag at the user's feet.
+    /// </summary>
+    private static void DropEquippedItemAsBag( GameEntity UsingEntity, EquipmentSlotType SlotType, AbilityUseResult Result )
+    {
+        if ( SlotType <= EquipmentSlotType.None || SlotType >= EquipmentSlotType.Length )
+            return;
+        EquipmentSlot slot = UsingEntity.CharacterInstanceSubData.EquipmentSlots[ (int)SlotType ];
+        if ( slot == null || slot.EquippedItem == null )
+            return;
+        InventorySlot dropped = InventorySlot.Create( slot.EquippedItem, 1 );
+        UsingEntity.RemoveItemInSlot( SlotType, false );
+        if ( Result.IsBeingGeneratedByThisProcess )
+            dropped.DropQuantityAsBag( UsingEntity, 1, Result );
+    }
+
+    /// <summary>
+    /// The container is used up; what it gives its player is a macrogame matter, queued for the
+    /// whole game: enchant points from an experience container, one enchant (with an elite effect
+    /// when rare) from the others.
+    /// </summary>
+    private static void AbsorbEnchantContainer( GameEntity UsingEntity, GameEntity Container, AbilityUseResult Result )
+    {
+        Container.ProcessFirstStageOfRemoval( new RemovalData( Container, false, false ), true );
+        if ( !Result.IsBeingGeneratedByThisProcess || UsingEntity.GetAssociatedPlayerAccount() == null )
+            return;
+        AbilityType gain;
+        switch ( Container.TypeData.Type )
+        {
+            case GameEntityType.RareEnchantContainer:
+                gain = AbilityType.Macrogame_GainRareEnchant;
+                break;
+            case GameEntityType.CatchupEnchantContainer:
+                gain = AbilityType.Macrogame_GainCatchupEnchant;
+                break;
+            default:
+                gain = AbilityType.Macrogame_GainEnchantPointsFromCollectingEnchantPointsContainer;
+                break;
+        }
+        QueuedAbilityUse use = QueuedAbilityUse.Create( UsingEntity.PrimaryKeyID, Create( gain ) );
+        if ( gain == AbilityType.Macrogame_GainEnchantPointsFromCollectingEnchantPointsContainer )
+            use.Magnitude = ENCHANT_POINTS_PER_EXPERIENCE_CONTAINER;
+        Game.Instance.QueueAbilityUse( use );
+    }
+
+    /// <summary>
+    /// Into the suit or bat form of the toggle, or back into the character it was when it already
+    /// has that form. The entity keeps its ID, inventory and conditions; suits come in the
+    /// character's gender.
+    /// </summary>
+    private static void TogglePlayerForm( AbilityType Toggle, GameEntity UsingEntity )
+    {
+        GameEntityInstanceCharacterSubData character = UsingEntity.CharacterInstanceSubData;
+        GameEntityType untransformed = character.TypeAsUntransformedCharacter != GameEntityType.None ? character.TypeAsUntransformedCharacter : UsingEntity.TypeData.Type;
+        GameEntityTypeActorSubData untransformedActor = GameEntityTypeData.Lookup[ (int)untransformed ].ActorSubData;
+        bool isFemale = untransformedActor != null && untransformedActor.IsFemale;
+        GameEntityType form;
+        switch ( Toggle )
+        {
+            case AbilityType.TogglePlayerSnowsuit:
+                form = isFemale ? GameEntityType.SnowsuitFemale : GameEntityType.SnowsuitMale;
+                break;
+            case AbilityType.TogglePlayerHeatsuit:
+                form = isFemale ? GameEntityType.HeatsuitFemale : GameEntityType.HeatsuitMale;
+                break;
+            case AbilityType.TogglePlayerHeatsuitAdvanced:
+                form = isFemale ? GameEntityType.HeatsuitAdvancedFemale : GameEntityType.HeatsuitAdvancedMale;
+                break;
+            default:
+                form = GameEntityType.PlayerBat;
+                break;
+        }
+        character.TypeAsUntransformedCharacter = untransformed;
+        UsingEntity.ActorEntityOnly_MetamorphoseInto_Replace( UsingEntity.TypeData.Type == form ? untransformed : form );
+    }
+
+    /// <summary>
+    /// The world second, from now on, at which this season's sunrise (or sunset) next begins.
+    /// </summary>
+    private static long GetWorldSecondOfNext( AbilityType SunriseOrNightfall )
+    {
+        int season = World.Instance.CurrentSeason;
+        float hour = SunriseOrNightfall == AbilityType.Sunrise ? SkyTypeData.SunriseStart( season ) : SkyTypeData.SunsetStart( season );
+        float hoursAhead = ( hour - World.Instance.CurrentTimeOfDay + 24f ) % 24f;
+        return World.Instance.WorldSecondForDateTimePurposes + (long)Math.Ceiling( hoursAhead / 24f * 600f );
+    }
+
+    /// <summary>
+    /// The switch, exit or other thing the character worked is replaced where it stands by what
+    /// its type turns into.
+    /// </summary>
+    private static void TransformUponPlayerInteraction( GameEntity Target, AbilityUseResult Result )
+    {
+        Chunk chunk = Target.CurrentChunk;
+        if ( Result.IsBeingGeneratedByThisProcess )
+            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Target.TypeData.TransformsIntoUponPlayerInteraction, Target.CurrentLocation, 1f, Configuration.PermanentRandom ) );
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+        Target.ProcessFirstStageOfRemoval( new RemovalData( Target, false, false ), true );
     }
 
     /// <summary>

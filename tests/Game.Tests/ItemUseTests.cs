@@ -1,0 +1,264 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class ItemUseTests
+{
+    [Fact]
+    public void AWoodPlatformFromTheSecondChunksCofferIsPutDownWithItsKeyAndStandsWhereItWasAimed()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Deploy" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            Chunk start = Character.CurrentChunk;
+            Assert.True( WalkUntil( start.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != start, 3000 ) );
+            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
+            CloseHint();
+            GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
+            Func<int> platforms = () => Character.Inventory == null ? 0 : Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.DeployableItem, AbilityType.None );
+            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow, () => platforms() > 0, 2400 ) );
+            int carried = platforms();
+
+            ZenmevelPoint aim = Character.CalculateCenterOfMass( 0 );
+            aim.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -300 : 300;
+            aim.Y -= 200;
+            ZenmevelPoint onScreen = Game.Instance.PointToCursor( aim );
+            Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+            GameDriver.PressKey( KeyCode.Y );
+            GameEntity platform = null;
+            Assert.True( GameDriver.RunUntil( () => ( platform = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.WoodPlatform ) ) != null, 60 ) );
+            Assert.Equal( carried - 1, platforms() );
+            GameDriver.RunFrames( 120 );
+            Assert.Contains( platform, Character.CurrentChunk.GameEntities );
+            Assert.InRange( platform.CurrentLocation.X, aim.X - 20, aim.X + 20 );
+            Assert.InRange( platform.CurrentLocation.Y, aim.Y - 20, aim.Y + 20 );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AnEquippedEnchantDraggedOutOfItsSlotIsDroppedInABagAndNoLongerCounts()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Unequip" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            InventoryItem enchant = InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant );
+            PickUp( enchant );
+            GameDriver.PressKey( KeyCode.X );
+            GameDriver.RunFrames( 5 );
+            RightClick( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 0 ].ScreenRectangle );
+            EquipmentSlot rightArm = null;
+            Assert.True( GameDriver.RunUntil( () => ( rightArm = Character.CharacterInstanceSubData.EquipmentSlots?[ (int)EquipmentSlotType.RightArm ] ) != null && rightArm.EquippedItem != null
+                && Character.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions == 10, 60 ) );
+
+            ZenmevelRectangle slot = ChunkNonGUIHUD.EquipmentSlotActiveScreenZones[ (int)EquipmentSlotType.RightArm - 1 ].ScreenRectangle;
+            Input.SetMousePosition( slot.X + slot.Width / 2, Screen.height - ( slot.Y + slot.Height / 2 ) );
+            GameDriver.RunFrames( 1 );
+            Input.PressMouseButton( 0 );
+            GameDriver.RunFrames( 2 );
+            Input.SetMousePosition( Screen.width / 2, Screen.height / 2 );
+            GameDriver.RunFrames( 2 );
+            Input.ReleaseMouseButton( 0 );
+            GameEntity bag = null;
+            Assert.True( GameDriver.RunUntil( () => ( bag = Character.CurrentChunk.GameEntities.Find( Entity => InventoryItemTypeData.PlayerItemBags.Contains( Entity.TypeData.Type ) ) ) != null, 60 ) );
+            Assert.Equal( 1, bag.Inventory.GetAmountOfItem( enchant ) );
+            Assert.Null( rightArm.EquippedItem );
+            Assert.Equal( 0, Character.GetCountOfEnchantType( InventoryItemType.OutgoingDamageIncreasingEnchant ) );
+            Assert.True( GameDriver.RunUntil( () => Character.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions == 0, 60 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AnExperienceContainerWalkedOverAddsToTheEnchantPoints()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Points" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            // Experience containers stand in interiors and stashes, far from the start.
+            GameEntity container = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ExperiencePointsContainer, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            Assert.Equal( 0f, Game.Instance.LocalPlayerAccount.GetPercentProgressTowardsNextEnchant() );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Game.Instance.LocalPlayerAccount.GetPercentProgressTowardsNextEnchant() > 0f, 600 ) );
+            Assert.Equal( 7, World.Instance.TotalCollectedEnchantPoints - Game.Instance.LocalPlayerAccount.SpentEnchantPoints );
+            Assert.True( container.DoNotSetDirectly_ToBeRemovedNow );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void TheItemsOfAnAttractiveDropAreTakenByTheCharacterReachingIt()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Absorb" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            // Nothing in the code leaves an attractive drop yet (a dead player's character drops nothing), so one is placed.
+            GameEntity drop = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemAttractiveDroppedOnDeath, SeedSpotBesideCharacter( -4 ), 1f, Configuration.PermanentRandom );
+            drop.AddItemToInventory( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) == 1, 600 ) );
+            Assert.True( drop.DoNotSetDirectly_ToBeRemovedNow );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void ASnowsuitPutsTheCharacterIntoItsSuitAndTakesItOffAgain()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Suit" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            GameEntity character = Character;
+            GameEntityType own = character.TypeData.Type;
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit ) );
+            PressBarKeyOf( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit );
+            Assert.True( GameDriver.RunUntil( () => character.TypeData.Type == GameEntityType.SnowsuitMale, 60 ) );
+            GameDriver.RunFrames( 150 );
+            Assert.Same( character, Character );
+            PressBarKeyOf( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit );
+            Assert.True( GameDriver.RunUntil( () => character.TypeData.Type == own, 60 ) );
+            Assert.Equal( 1, character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void TheExitToWorldMapSpellAndTheElusionScrollTakeTheCharacterToTheWorldMap()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Elude" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.ExitToWorldMapSpell ),
+                InventoryItem.CreateAbilityRelated( InventoryItemType.SpellScroll, AbilityType.ElusionScroll ) );
+            GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+
+            PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.ExitToWorldMapSpell );
+            Assert.True( GameDriver.RunUntil( () => player.IsOnWorldMap_DoNotSetDirectly && Character.CurrentChunk == null, 600 ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0, 600 ) );
+            CloseHint();
+            GameDriver.PressKey( KeyCode.E );
+            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
+            CloseHint();
+
+            PressBarKeyOf( InventoryItemType.SpellScroll, AbilityType.ElusionScroll );
+            Assert.True( GameDriver.RunUntil( () => player.IsOnWorldMap_DoNotSetDirectly && Character.CurrentChunk == null, 600 ) );
+            Assert.Equal( 0, Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellScroll, AbilityType.ElusionScroll ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0, 600 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void NightfallBringsTheSunsetAndSunriseTheMorning()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Sun" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.Nightfall ),
+                InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.Sunrise ) );
+            // Each costs 480 mana, more than a new character has; upgrade stones raise it.
+            Character.CharacterInstanceSubData.UpgradedMaxManaPoints = 20;
+            int season = World.Instance.CurrentSeason;
+
+            PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.Nightfall );
+            Assert.True( GameDriver.RunUntil( () => Math.Abs( World.Instance.CurrentTimeOfDay - SkyTypeData.SunsetStart( season ) ) < 0.2f, 60 ) );
+            GameDriver.RunFrames( 8 * 60 );
+            PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.Sunrise );
+            Assert.True( GameDriver.RunUntil( () => Math.Abs( World.Instance.CurrentTimeOfDay - SkyTypeData.SunriseStart( season ) ) < 0.2f, 60 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void ASwitchPulledWithTheActionKeyBecomesAnActivatedSwitch()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Switch" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            Chunk chunk = Character.CurrentChunk;
+            // Switches stand in the switch rooms of interiors.
+            GameEntity lever = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Switch, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            Assert.True( chunk.CalculateIsAtLeastOneUnactivatedSwitchInChunk() );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == lever, 600 ) );
+            Interact();
+            GameEntity pulled = null;
+            Assert.True( GameDriver.RunUntil( () => ( pulled = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.SwitchActivated ) ) != null, 60 ) );
+            Assert.Equal( lever.CurrentLocation, pulled.CurrentLocation );
+            Assert.True( lever.DoNotSetDirectly_ToBeRemovedNow );
+            Assert.False( chunk.CalculateIsAtLeastOneUnactivatedSwitchInChunk() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// A pickup holding the items, placed two tiles left of the character, walked over.
+    /// </summary>
+    private static void PickUp( params InventoryItem[] Items )
+    {
+        GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+        foreach ( InventoryItem item in Items )
+            pickup.AddItemToInventory( item );
+        Assert.True( WalkUntil( KeyCode.LeftArrow, () => Items.All( Item => Character.Inventory != null && Character.Inventory.GetAmountOfItem( Item ) > 0 ), 600 ) );
+    }
+
+    /// <summary>
+    /// The number key of the ability bar's slot that holds the item.
+    /// </summary>
+    private static void PressBarKeyOf( InventoryItemType Type, AbilityType Ability )
+    {
+        int row = Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory );
+        int column = Array.FindIndex( Character.Inventory.OnHandUsablesSlotRows[ row ], Slot => Slot.Item != null && Slot.Item.TypeData.Type == Type && Slot.Item.CanBeUsedToPerformAbility == Ability );
+        Assert.InRange( column, 0, 9 );
+        GameDriver.PressKey( column == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + column );
+    }
+
+    private static void RightClick( ZenmevelRectangle Zone )
+    {
+        Input.SetMousePosition( Zone.X + Zone.Width / 2, Screen.height - ( Zone.Y + Zone.Height / 2 ) );
+        GameDriver.RunFrames( 1 );
+        Input.PressMouseButton( 1 );
+        GameDriver.RunFrames( 1 );
+        Input.ReleaseMouseButton( 1 );
+    }
+}
