@@ -470,6 +470,8 @@ public class Ability
         UsingEntity.RemoveItemInSlot( SlotType, false );
         if ( Result.IsBeingGeneratedByThisProcess )
             dropped.DropQuantityAsBag( UsingEntity, 1, Result );
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( UsingEntity.CurrentChunk );
     }
 
     /// <summary>

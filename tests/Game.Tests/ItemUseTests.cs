@@ -61,6 +61,7 @@ public class ItemUseTests
             Assert.True( GameDriver.RunUntil( () => ( rightArm = Character.CharacterInstanceSubData.EquipmentSlots?[ (int)EquipmentSlotType.RightArm ] ) != null && rightArm.EquippedItem != null
                 && Character.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions == 10, 60 ) );
 
+            // Dragged from its equipment slot (column: slot type less one) and let go outside every slot.
             ZenmevelRectangle slot = ChunkNonGUIHUD.EquipmentSlotActiveScreenZones[ (int)EquipmentSlotType.RightArm - 1 ].ScreenRectangle;
             Input.SetMousePosition( slot.X + slot.Width / 2, Screen.height - ( slot.Y + slot.Height / 2 ) );
             GameDriver.RunFrames( 1 );
