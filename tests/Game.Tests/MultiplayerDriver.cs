@@ -106,6 +106,8 @@ public static class MultiplayerDriver
     {
         if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && Game.Instance.RunStatus != RunStatus.GameStart )
             Game.QuitGameAndTransitionToMainMenu();
+        else if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerClient )
+            Game.Instance.ClearAllTraceOfExistingGame();
         if ( NetworkClientWrapper.Instance.IsClientRunning || NetworkClientWrapper.Instance.IsDiscovering )
             NetworkClientWrapper.Instance.ShutDown( false );
         if ( !MainMenu.Instance.ShouldBeDrawnNextGUIFrame )
