@@ -15,9 +15,7 @@ public class AchievementStatisticsTests
         {
             GameDriver.CreateWorld( "Kill" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             Chunk chunk = Character.CurrentChunk;
-            GameEntity coffer = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
-            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+            TakeFireTouchFromTheCoffer();
             // The monster is brought before the character: meeting one by walking takes unbounded time.
             ZenmevelPoint spot = Character.CurrentLocation;
             spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;

@@ -14,10 +14,7 @@ public class CombatTests
         {
             GameDriver.CreateWorld( "Combat" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             Chunk chunk = Character.CurrentChunk;
-            GameEntity coffer = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
-            Assert.NotNull( coffer );
-            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+            TakeFireTouchFromTheCoffer();
 
             ZenmevelPoint spot = Character.CurrentLocation;
             spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;

@@ -15,9 +15,11 @@ public class ContinentTests
             GameDriver.CreateWorld( "Events" );
             CloseHint();
             GameEntity character = Character;
-            GameDriver.RunFrames( 45 * 60 );
+            TakeFireTouchFromTheCoffer();
+            long start = World.Instance.WorldSecondForDateTimePurposes;
+            RunWhileCasting( () => false, 45 * 60 );
             CloseHint();
-            Assert.True( World.Instance.WorldSecondForDateTimePurposes >= 40 );
+            Assert.True( World.Instance.WorldSecondForDateTimePurposes - start >= 40 );
 
             Chunk chunk = character.CurrentChunk;
             GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
@@ -44,7 +46,7 @@ public class ContinentTests
 
     /// <summary>
     /// The frames are stepped at half a second, the longest step the game takes, so 6000 world
-    /// seconds pass in bounded time.
+    /// seconds pass in bounded time; the character keeps casting, which keeps the world clock going.
     /// </summary>
     [Fact]
     public void WorldMapMissionsNobodyTakesExpireAsTimePassesAndNewOnesAreOfferedInOtherRegions()
@@ -58,8 +60,9 @@ public class ContinentTests
             Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
             Mission[] offered = continent.AvailableMissions.ToArray();
             Assert.NotEmpty( offered );
+            TakeFireTouchFromTheCoffer();
             EngineLoop.SimulatedFrameSeconds = 0.5f;
-            Assert.True( GameDriver.RunUntil( () => !offered.Any( m => continent.AvailableMissions.Contains( m ) ), 2 * 6100 ) );
+            Assert.True( RunWhileCasting( () => !offered.Any( m => continent.AvailableMissions.Contains( m ) ), 2 * 6100 ) );
             EngineLoop.SimulatedFrameSeconds = frameSeconds;
             Assert.True( World.Instance.WorldSecondForDateTimePurposes >= 6000 );
             Assert.Equal( offered.Length, continent.AvailableMissions.Count );

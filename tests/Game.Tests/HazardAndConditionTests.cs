@@ -107,9 +107,7 @@ public class HazardAndConditionTests
         try
         {
             GameDriver.CreateWorld( "Spawn" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-            GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
-            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+            TakeFireTouchFromTheCoffer();
             GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
             Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
             EnterTheRegionBeside( KeyCode.D );
@@ -132,12 +130,12 @@ public class HazardAndConditionTests
             EngineLoop.SimulatedFrameSeconds = frameSeconds;
             Assert.True( chunk.GetCurrentlyConsumedPopulationBudget() < population );
 
-            // The world clock runs while the character is in a chunk: it waits in its first one.
+            // The world clock runs while the character acts in a chunk: it waits in its first one, casting.
             Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
             long leftAt = World.Instance.WorldSecondForDateTimePurposes;
             EnterTheRegionBeside( KeyCode.A );
             EngineLoop.SimulatedFrameSeconds = 0.5f;
-            Assert.True( GameDriver.RunUntil( () => World.Instance.WorldSecondForDateTimePurposes > leftAt + 260, 1200 ) );
+            Assert.True( RunWhileCasting( () => World.Instance.WorldSecondForDateTimePurposes > leftAt + 260, 1200 ) );
             EngineLoop.SimulatedFrameSeconds = frameSeconds;
             CloseHint();
             Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );

@@ -14,9 +14,7 @@ public class MissionTests
         try
         {
             GameDriver.CreateWorld( "Mission" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-            GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
-            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+            TakeFireTouchFromTheCoffer();
             Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
             Mission mission = EnterTheChunkOfAMission( continent );
             Chunk arena = Character.CurrentChunk;

@@ -169,4 +169,31 @@ public static class PlayDriver
             .Where( b => b.IsVisible && b.MiddleImage != null ).Distinct().ElementAt( Index ) );
         Assert.True( Popup.Instance.ShouldBeDrawnNextGUIFrame );
     }
+
+    /// <summary>
+    /// Walks to the first chunk's coffer until the Fire Touch gem it holds is in the inventory,
+    /// where it goes on key 1.
+    /// </summary>
+    public static void TakeFireTouchFromTheCoffer()
+    {
+        GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
+        Assert.NotNull( coffer );
+        Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+            () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+    }
+
+    /// <summary>
+    /// Frames until the condition holds, the character casting the ability on key 1 every 50
+    /// frames: the world clock stops after 30 seconds in which a player used no ability.
+    /// </summary>
+    public static bool RunWhileCasting( Func<bool> Condition, int MaxFrames )
+    {
+        for ( int frame = 0; frame < MaxFrames && !Condition(); frame += 50 )
+        {
+            CloseHint();
+            GameDriver.PressKey( KeyCode.Alpha1 );
+            GameDriver.RunUntil( Condition, 47 );
+        }
+        return Condition();
+    }
 }
