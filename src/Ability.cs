@@ -532,6 +532,12 @@ public class Ability
             case AbilityType.AbsorbAttractiveItems:
                 // An attractive drop is emptied into the one it reached as any other container is.
                 return TryExecuteSpecificAbility( AbilityTypeData.Lookup[ (int)AbilityType.GetAllItemsFromContainer ], UsingEntity, TargetEntity, Use, Result );
+            case AbilityType.PutOnPlayerSnowsuitNPC:
+            case AbilityType.PutOnPlayerHeatsuitNPC:
+                if ( UsingEntity != null && UsingEntity.CharacterInstanceSubData != null && UsingEntity.ActorInstanceSubData != null )
+                    TogglePlayerForm( Data.BaseType == AbilityType.PutOnPlayerSnowsuitNPC ? AbilityType.TogglePlayerSnowsuit : AbilityType.TogglePlayerHeatsuit, UsingEntity );
+                return true;
+            case AbilityType.TurnPlayerIntoBatWithoutScroll:
             case AbilityType.TogglePlayerSnowsuit:
             case AbilityType.TogglePlayerHeatsuit:
             case AbilityType.TogglePlayerHeatsuitAdvanced:

@@ -666,6 +666,34 @@ public class GameEntityTypeActorSubData
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
+			// A player's character in its suit or bat form: on the player team, turning into its
+			// bones on death as the character does.
+			case GameEntityType.SnowsuitFemale:
+			case GameEntityType.SnowsuitMale:
+			case GameEntityType.HeatsuitFemale:
+			case GameEntityType.HeatsuitMale:
+			case GameEntityType.HeatsuitAdvancedFemale:
+			case GameEntityType.HeatsuitAdvancedMale:
+			case GameEntityType.PlayerBat:
+				this.IsFemale = typeName.EndsWith( "Female" );
+				this.IsStandardSizeHuman = TypeData.Type != GameEntityType.PlayerBat;
+				this.canFly = TypeData.Type == GameEntityType.PlayerBat;
+				this.UsesJumpStance = true;
+				this.UsesFallStance = true;
+				if ( typeName.StartsWith( "Snowsuit" ) )
+					this.ColdResistance = 100;
+				if ( typeName.StartsWith( "Heatsuit" ) )
+					this.HeatResistance = 100;
+				this.CanBeSeededOnSurface = false;
+				this.CanBeSeededInUndergrounds = false;
+				this.CanBeSeededInInteriors = false;
+				this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer;
+				this.MetamorphosesIntoOnDeath = GameEntityType.PlayerBonesGameNotYetPaused;
+				this.OnlyMetamorphOnDeathIfControlledByPlayer = true;
+				Profile.IsCharacterForCollisions = true;
+				Profile.IsCharacterOrMonsterForCollisions = true;
+				Profile.AttackStance = AttackStance.IAmOnThePlayerTeam;
+				break;
 			case GameEntityType.SummonedDireButterfly:
 				this.canFly = true;
 				this.MonsterAllyType = MonsterAllyType.Summon;

@@ -139,6 +139,8 @@ public class ItemUseTests
             Assert.True( GameDriver.RunUntil( () => character.TypeData.Type == GameEntityType.SnowsuitMale, 60 ) );
             GameDriver.RunFrames( 150 );
             Assert.Same( character, Character );
+            Assert.Equal( AttackStance.IAmOnThePlayerTeam, character.TypeData.CollisionProfile.AttackStance );
+            Assert.Equal( 100, character.TypeData.ActorSubData.ColdResistance );
             PressBarKeyOf( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit );
             Assert.True( GameDriver.RunUntil( () => character.TypeData.Type == own, 60 ) );
             Assert.Equal( 1, character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.InfiniteAbilityObject, AbilityType.TogglePlayerSnowsuit ) );
