@@ -181,8 +181,9 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
 
 	/// <summary>
-	/// Extends every ladder one tile at a time at offset (0,1) until it meets background wall. Each
-	/// pass adds one cell, so the loop repeats until a full scan changes nothing.
+	/// Extends every ladder one tile at a time at offset (0,1) until it meets background wall, a
+	/// ladder or the map's edge. Each pass adds one cell, so the loop repeats until a full scan
+	/// changes nothing.
 	/// </summary>
 	private void SeedInteriorLaddersUnderAllInteriorLadders()
 	{
@@ -193,7 +194,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
 			foreach (ChunkScriptStampCell CurCell in MapGrid)
 			{
-				if (TileMatches(CurCell, InteriorLadder) && TileMatches(CurCell, 0, 1, BackgroundWall, BackgroundWallBlockedToBosses) == false) { SetTile(CurCell, 0, 1, InteriorLadder, true); Delta++; }
+				if (TileMatches(CurCell, InteriorLadder) && TileMatches(CurCell, 0, 1, true, BackgroundWall, BackgroundWallBlockedToBosses, InteriorLadder) == false) { SetTile(CurCell, 0, 1, InteriorLadder, true); Delta++; }
 			}
 		} while (Delta > 0);
 	}
