@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class RescueMissionTests
+{
+    private static bool IsHostile( GameEntity Entity )
+    {
+        return Entity.TypeData.Category == GameEntityCategory.Actor && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam
+            && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking );
+    }
+
+    /// <summary>
+    /// Presses the interact key (again after a hint popup took it) until the character has come
+    /// to stand in another chunk.
+    /// </summary>
+    private static void InteractUntilInAnotherChunk()
+    {
+        Chunk from = Character.CurrentChunk;
+        for ( int tries = 0; tries < 3 && Character.CurrentChunk == from; tries++ )
+        {
+            CloseHint();
+            Interact();
+            GameDriver.RunUntil( () => Character.CurrentChunk != from, 300 );
+        }
+        Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk != from, 1200 ) );
+    }
+
+    private static void WalkThrough( GameEntity Door )
+    {
+        Assert.True( WalkUntil( Door.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Math.Abs( Door.CurrentLocation.X - Character.CurrentLocation.X ) < 16, 1200 ) );
+        InteractUntilInAnotherChunk();
+    }
+
+    [Fact]
+    public void AnImprisonedNPCFoundByScanningForSurvivorsIsRescuedAndJoinsTheSettlement()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Rescue" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ), GameStartType.SkipIntroMission );
+            CloseHint();
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            MacrogameLocation settlement = continent.GetSettlement();
+            CityManagementSubData city = settlement.CitySubData;
+            // Scan For Survivors needs a tier-3 healer (Apothekinesis, with a residential tower and
+            // an apothekinesis tower in the settlement), its scroll and 100 white shards: all far
+            // into a game, so the settlement is given them.
+            World.Instance.FindDescriptorForNPC( settlement.ResidentNPCIDs[ 0 ] ).GuardianPowerProfessionType = GuardianPowerProfessionType.Apothekinesis;
+            city.AddObject( CityStructure.CreateBrandNew( CityStructureType.ResidentialAndStorageTower ) );
+            city.AddObject( CityStructure.CreateBrandNew( CityStructureType.ApothekinesisTower ) );
+            city.AddToStockpile( GuardianPowerType.ScanForSurvivors, 1 );
+            city.AddToStockpile( MaterialType.ConsciousnessShardWhite, 100 );
+
+            // On the world map, over the settlement's region, the scroll is used from the
+            // settlement's scrolls; it puts a rescue mission (interior or underground) there.
+            GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+            Chunk home = Character.CurrentChunk;
+            Assert.True( WalkUntil( home.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+            OpenReferenceSection( ReferenceMenu.ReferenceSection.ContinentStatus );
+            GameDriver.Click( ButtonStartingWith( ReferenceMenu.Instance, "Ref_GuardianPowerScrolls_Name" ) );
+            CloseHint();
+            string scan = GuardianPowerTypeData.Lookup[ (int)GuardianPowerType.ScanForSurvivors ].Name;
+            GameDriver.Click( GameDriver.Controls( GuardianPowerInterface.Instance ).OfType<ZenmevelCraftingButton>().First( b => b.IsVisible && b.MainText.StartsWith( scan ) ) );
+            GameDriver.RunFrames( 5 );
+            GameDriver.Click( ConfirmPopup.Instance, "GuardianPowerInterface_UseThisPower" );
+            Region region = World.Instance.FindRegionAtWorldMapLocation( player.WorldMapLocationSim );
+            Assert.True( GameDriver.RunUntil( () => region.GetAvailableNonSecretMission() != null, 120 ) );
+            Mission mission = region.GetAvailableNonSecretMission();
+            Assert.True( mission.TypeData.CanSeedAsRescueMission );
+            GameDriver.Click( GuardianPowerInterface.Instance, "GuardianPowerInterface_btnClose" );
+            if ( ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame )
+                GameDriver.PressKey( KeyCode.V );
+
+            // Into the region and through its mission gate (brought to the character, as its spot
+            // is random) to the staging area; from there by its door into the rescue room.
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            Assert.Equal( home.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            home = Character.CurrentChunk;
+            home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
+                .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            InteractUntilInAnotherChunk();
+            Chunk staging = Character.CurrentChunk;
+            Assert.True( staging.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
+            Assert.Equal( mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
+            WalkThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
+                && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+            Chunk room = Character.CurrentChunk;
+            Assert.True( room.Metadata.DungeonNode.GetIsNPCRescueMissionNode() );
+            GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
+            Assert.Same( room, npc.CurrentChunk );
+            ZenmevelPoint cameInAt = Character.CurrentLocation;
+
+            // The prisoner is held at the far end of the room, hundreds of tiles of random layout
+            // away, so the character is brought to it; E there begins the rescue.
+            for ( int tries = 0; tries < 3 && !npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ); tries++ )
+            {
+                CloseHint();
+                Character.SetCurrentLocation( npc.CurrentLocation, CollisionType.WithActor, true );
+                Interact();
+                GameDriver.RunUntil( () => npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ), 60 );
+            }
+            Assert.True( npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ) );
+            Assert.True( room.CalculateAreAllDoorsLocked() );
+            Assert.Contains( mission, continent.AvailableMissions );
+            Assert.DoesNotContain( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
+
+            // The mission is won once the room holds no hostiles. Its nests and monsters (a hundred
+            // and more) fall as if killed: fighting them all down takes far longer than a test may.
+            foreach ( GameEntity hostile in room.GameEntities.Where( IsHostile ).ToArray() )
+                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+            Assert.Contains( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
+            Assert.Equal( home.ChunkPrimaryKeyID, World.Instance.FindDescriptorForNPC( npc.PrimaryKeyID ).ChunkID );
+
+            // Out by the door it came in by (brought back to it), no longer locked, and the staging
+            // area's mission exit: home, whose NPC list now shows the rescued NPC.
+            Character.SetCurrentLocation( cameInAt, CollisionType.WithActor, true );
+            InteractUntilInAnotherChunk();
+            Assert.Same( staging, Character.CurrentChunk );
+            WalkThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+            Assert.Equal( home.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+
+            GameDriver.RunFrames( 30 );
+            CloseHint();
+            OpenReferenceSection( ReferenceMenu.ReferenceSection.ContinentStatus );
+            GameDriver.Click( ButtonStartingWith( ReferenceMenu.Instance, "Ref_NPCsInSettlement_Name" ) );
+            Assert.True( ViewCityNPCsWindow.Instance.ShouldBeDrawnNextGUIFrame );
+            Assert.True( GameDriver.RunUntil( () => GameDriver.Controls( ViewCityNPCsWindow.Instance ).OfType<ZenmevelCraftingButton>()
+                .Any( b => b.IsVisible && b.MainText.StartsWith( npc.GetEffectiveEntityName() + "\n" ) ), 60 ) );
+            GameDriver.Click( ViewCityNPCsWindow.Instance, "ViewCityNPCsWindow_btnClose" );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+}
