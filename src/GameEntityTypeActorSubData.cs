@@ -472,6 +472,9 @@ public class GameEntityTypeActorSubData
 			this.AbilityToApplyOnExplosion = GetShotHitAbility( TypeData.Type, typeName );
 			TypeData.CanCollideWithCreator = false;
 			TypeData.CanCollideWithActorsOfTheSameAllegianceAsTheCreator = false;
+			// Shots reach objects on the other depths too (gem veins and outcrops stand nearer
+			// than the centre); objects they must fly past are immune to spell actors.
+			profile.CollidesWithAllLayers = true;
 		}
 		else
 			InitializeNonSpellActor( TypeData, profile );
@@ -606,6 +609,7 @@ public class GameEntityTypeActorSubData
 				Profile.IsImmuneToSpellActorsForCollisions = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
+			case GameEntityType.MessageSignpost:
 			case GameEntityType.MessageTombstone:
 				if ( Game.Instance != null )
 					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };

@@ -169,4 +169,16 @@ public static class PlayDriver
             .Where( b => b.IsVisible && b.MiddleImage != null ).Distinct().ElementAt( Index ) );
         Assert.True( Popup.Instance.ShouldBeDrawnNextGUIFrame );
     }
+
+    /// <summary>
+    /// The drawn crafting button (a spell in the crafting menus) whose main text starts with the text.
+    /// </summary>
+    public static ZenmevelCraftingButton CraftingButtonStartingWith( AbstractZenmevelWindow Window, string Text )
+    {
+        ZenmevelCraftingButton button = null;
+        GameDriver.RunUntil( () => ( button = GameDriver.Controls( Window ).OfType<ZenmevelCraftingButton>()
+            .FirstOrDefault( b => b.IsVisible && b.MainText.StartsWith( Text ) && GameDriver.DrawnBounds( b ).width > 0 ) ) != null, 60 );
+        Assert.True( button != null, "no spell '" + Text + "' in " + Window.GetType() );
+        return button;
+    }
 }

@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class TutorialTests
+{
+    /// <summary>
+    /// Walks onto the passage of the given type in the character's chunk and goes through it with
+    /// the interaction key, until the character stands in the chunk behind it.
+    /// </summary>
+    private static void GoThrough( GameEntityType Passage )
+    {
+        GameEntity passage = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == Passage );
+        Assert.True( passage != null, "no " + Passage + " in " + Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+        Assert.True( WalkUntil( passage.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+            () => Math.Abs( Character.CurrentLocation.X - passage.CurrentLocation.X ) < 20, 1200 ) );
+        Chunk here = Character.CurrentChunk;
+        Interact();
+        Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk != here && GameDriver.IsInChunk(), 1200 ) );
+        GameDriver.RunFrames( 30 );
+        CloseHint();
+    }
+
+    [Fact]
+    public void TheTutorialsWorkbenchIsReachedByWalkingAndASpellIsLearnedThereFromTheGemsOfAVeinOnTheWay()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Tutorial" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            KeyCode inward = Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow;
+            while ( Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.GroundLevelTutorial6 )
+            {
+                Chunk chunk = Character.CurrentChunk;
+                Assert.True( WalkUntil( inward, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 3000 ) );
+                GameDriver.RunFrames( 30 );
+                CloseHint();
+            }
+            Assert.Equal( 1, Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            GoThrough( GameEntityType.DoorStoneArchDown );
+            while ( Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.UndergroundTutorial6 )
+                GoThrough( GameEntityType.DoorUndergroundHoleDown );
+
+            Chunk workshop = Character.CurrentChunk;
+            GameEntity vein = workshop.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.BlueSapphireVein );
+            GameEntity bench = workshop.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.WorkbenchSpellgem );
+            for ( int i = 0; i < 20 && vein.CurrentStamina > 0; i++ )
+            {
+                CastAt( vein, KeyCode.Alpha1 );
+                GameDriver.RunFrames( 60 );
+            }
+            Assert.True( vein.CurrentStamina <= 0 );
+            GameEntity gem = workshop.GameEntities.Find( Entity => Entity.Inventory != null && Entity.Inventory.GetAmountOfItem( InventoryItemType.RawGem, MaterialType.BlueSapphire ) > 0 );
+            Assert.True( WalkUntil( gem.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+                () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.BlueSapphire ) > 0, 600 ) );
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 1200 ) );
+
+            Interact();
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, "Craft_CraftNewSpell_Name" ) );
+            AbilityTypeData iceCross = AbilityTypeData.Lookup[ (int)AbilityType.IceCross ];
+            CloseHint();
+            for ( int i = 0; i < 3 && !CraftingItemDescriptionWindow.Instance.ShouldBeDrawnNextGUIFrame; i++ )
+                GameDriver.Click( CraftingButtonStartingWith( CraftingCraftNewMenu.Instance, iceCross.GetAbilityName( 1 ) ) );
+            GameDriver.Click( ButtonStartingWithText( CraftingItemDescriptionWindow.Instance, string.Format( Language.Current.GetValue( "Crafting_LearnNextTier" ), 1 ) ) );
+            Assert.True( GameDriver.RunUntil( () => Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.IceCross ) == 1, 60 ) );
+            Assert.Equal( 1, iceCross.GetTierOnContinent( Character ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+}
