@@ -97,11 +97,12 @@ public class Ability
 
     /// <summary>
     /// Abilities that use up their item: scrolls, single-use objects, grow gems and deployables.
-    /// Infinite objects, spell gems and crests stay in the inventory.
+    /// Infinite objects, spell gems and crests stay in the inventory, and so do upgrade stones,
+    /// which are spent by the upgrade they are used for.
     /// </summary>
     private bool GetConsumesRelatedItem()
     {
-        if ( RelatedItem == null )
+        if ( RelatedItem == null || RelatedItem.CanBeUsedToPerformAbility == AbilityType.UpgradeStone )
             return false;
         switch ( RelatedItem.TypeData.Type )
         {
@@ -376,9 +377,95 @@ public class Ability
                 if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
                     ViewCityNPCsWindow.Instance.ReceiveNotificationFromServerOfOrderPerformed();
                 return true;
+            case AbilityType.UseGrowGem:
+                if ( UsingEntity != null && UsingEntity.CurrentChunk != null && RelatedItem != null && RelatedItem.GrowsOrDeploysInto != GameEntityType.None )
+                    GrowFromGem( RelatedItem.GrowsOrDeploysInto, UsingEntity, Use, Result );
+                return true;
+            case AbilityType.PerformEquipKnown:
+                if ( UsingEntity != null && Use.AbilityTypeToCraft != AbilityType.None )
+                    EquipKnownSpell( AbilityTypeData.Lookup[ (int)Use.AbilityTypeToCraft ], UsingEntity, Result );
+                return true;
+            case AbilityType.ChangeActiveUsablesInventoryRow:
+                PlayerAccount rowOwner = UsingEntity == null ? null : UsingEntity.GetAssociatedPlayerAccount();
+                if ( rowOwner != null )
+                    rowOwner.CurrentlyActiveUsablesInventoryRowIndex = Use.Magnitude;
+                return true;
+            case AbilityType.UpgradeStone:
+                if ( Game.Instance.LocalPlayerAccount != null && UsingEntity == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity )
+                    UpgradeWindow.Instance.ShowForEntity();
+                return true;
+            case AbilityType.UpgradeStone_UsedForHealth:
+            case AbilityType.UpgradeStone_UsedForMagicalAttack:
+            case AbilityType.UpgradeStone_UsedForMaxMana:
+                if ( UsingEntity != null && UsingEntity.CharacterInstanceSubData != null && UsingEntity.Inventory != null )
+                    SpendUpgradeStones( Data.BaseType, UsingEntity, Result );
+                return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// The entity a shrink hit turned into the gem comes back at the target point (at the user when
+    /// the gem is used without one).
+    /// </summary>
+    private static void GrowFromGem( GameEntityType Type, GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
+    {
+        Chunk chunk = UsingEntity.CurrentChunk;
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            ZenmevelPoint spot = Use.TargetPoint == ZenmevelPoint.ZeroZeroPoint ? UsingEntity.CalculateCenterOfMass( 0 ) : Use.TargetPoint;
+            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Type, spot, 1f, Configuration.PermanentRandom ) );
+        }
+        else if ( Result.GetHasMoreNewlySpawnedEntities() )
+            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+    }
+
+    /// <summary>
+    /// A spell the user's account knows on this continent is handed out as a spell gem, as a craft
+    /// hands one out, unless the user already holds one.
+    /// </summary>
+    private static void EquipKnownSpell( AbilityTypeData Spell, GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( !Spell.GetIsAnyTierKnownOnContinent( UsingEntity ) )
+        {
+            if ( Result.IsBeingGeneratedByThisProcess )
+                Result.ResultType = AbilityUseResultType.FailedDueToSpellNotUnlockedOnContinent;
+            return;
+        }
+        if ( UsingEntity.Inventory == null || UsingEntity.Inventory.GetAmountsOfItemsThatCanCastThisSpell( Spell.RawType ) <= 0 )
+            UsingEntity.AddItemToInventory( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, Spell.RawType ) );
+    }
+
+    /// <summary>
+    /// The next step of health, attack or mana costs upgrade stones, twice as many at each step,
+    /// out of ten steps in all; the local player's upgrade window then shows the new values.
+    /// </summary>
+    private static void SpendUpgradeStones( AbilityType Type, GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        GameEntityInstanceCharacterSubData character = UsingEntity.CharacterInstanceSubData;
+        int cost = Type == AbilityType.UpgradeStone_UsedForHealth ? UsingEntity.CalculateNumberOfUpgradeStonesNeededForNextHealthMultiplier()
+            : Type == AbilityType.UpgradeStone_UsedForMaxMana ? UsingEntity.CalculateNumberOfUpgradeStonesNeededForNextMaxManaUpgrade()
+            : UsingEntity.CalculateNumberOfUpgradeStonesNeededForNextMagicalAttackUpgrade();
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            if ( character.GetRemainingUpgrades() <= 0 )
+                Result.ResultType = AbilityUseResultType.FailedDueToMaximumUpgradesAlradyApplied;
+            else if ( UsingEntity.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SingleUseAbilityObject, AbilityType.UpgradeStone ) < cost )
+                Result.ResultType = AbilityUseResultType.FailedDueToNotEnoughUpgradeStones;
+            if ( Result.ResultType != AbilityUseResultType.Success )
+                return;
+        }
+        for ( int i = 0; i < cost; i++ )
+            UsingEntity.Inventory.WithdrawOneOfThisItem( InventoryItemType.SingleUseAbilityObject, AbilityType.UpgradeStone );
+        if ( Type == AbilityType.UpgradeStone_UsedForHealth )
+            character.MaxHealthMultiplier++;
+        else if ( Type == AbilityType.UpgradeStone_UsedForMaxMana )
+            character.UpgradedMaxManaPoints++;
+        else
+            character.UpgradedMagicalAttackPoints++;
+        if ( Game.Instance.LocalPlayerAccount != null && UsingEntity == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity && UpgradeWindow.Instance.ShouldBeDrawnNextGUIFrame )
+            UpgradeWindow.Instance.ShowForEntity();
     }
 
     /// <summary>

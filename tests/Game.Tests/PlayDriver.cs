@@ -181,4 +181,36 @@ public static class PlayDriver
         Assert.True( button != null, "no spell '" + Text + "' in " + Window.GetType() );
         return button;
     }
+
+    /// <summary>
+    /// Walks inward (away from the world map) chunk after chunk until the character stands in a
+    /// chunk of the given node type.
+    /// </summary>
+    public static void WalkInwardTo( DungeonNodeType NodeType )
+    {
+        KeyCode inward = Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow;
+        for ( int i = 0; i < 10 && Character.CurrentChunk.Metadata.DungeonNode.NodeType != NodeType; i++ )
+        {
+            Chunk chunk = Character.CurrentChunk;
+            Assert.True( WalkUntil( inward, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 3000 ) );
+            GameDriver.RunFrames( 30 );
+            CloseHint();
+        }
+        Assert.Equal( NodeType, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+    }
+
+    /// <summary>
+    /// Walks onto the door or passage and goes through it with the interaction key, until the
+    /// character stands in the chunk behind it.
+    /// </summary>
+    public static void GoThrough( GameEntity Passage )
+    {
+        Assert.True( WalkUntil( Passage.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+            () => Math.Abs( Character.CurrentLocation.X - Passage.CurrentLocation.X ) < 20, 1200 ) );
+        Chunk here = Character.CurrentChunk;
+        Interact();
+        Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk != here && GameDriver.IsInChunk(), 1200 ) );
+        GameDriver.RunFrames( 30 );
+        CloseHint();
+    }
 }

@@ -6,21 +6,11 @@ using static PlayDriver;
 [Collection( "Game" )]
 public class TutorialTests
 {
-    /// <summary>
-    /// Walks onto the passage of the given type in the character's chunk and goes through it with
-    /// the interaction key, until the character stands in the chunk behind it.
-    /// </summary>
     private static void GoThrough( GameEntityType Passage )
     {
         GameEntity passage = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == Passage );
         Assert.True( passage != null, "no " + Passage + " in " + Character.CurrentChunk.Metadata.DungeonNode.NodeType );
-        Assert.True( WalkUntil( passage.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-            () => Math.Abs( Character.CurrentLocation.X - passage.CurrentLocation.X ) < 20, 1200 ) );
-        Chunk here = Character.CurrentChunk;
-        Interact();
-        Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk != here && GameDriver.IsInChunk(), 1200 ) );
-        GameDriver.RunFrames( 30 );
-        CloseHint();
+        PlayDriver.GoThrough( passage );
     }
 
     [Fact]
@@ -31,14 +21,7 @@ public class TutorialTests
         {
             GameDriver.CreateWorld( "Tutorial" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
-            KeyCode inward = Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow;
-            while ( Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.GroundLevelTutorial6 )
-            {
-                Chunk chunk = Character.CurrentChunk;
-                Assert.True( WalkUntil( inward, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 3000 ) );
-                GameDriver.RunFrames( 30 );
-                CloseHint();
-            }
+            WalkInwardTo( DungeonNodeType.GroundLevelTutorial6 );
             Assert.Equal( 1, Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
             GoThrough( GameEntityType.DoorStoneArchDown );
             while ( Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.UndergroundTutorial6 )

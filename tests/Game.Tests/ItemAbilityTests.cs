@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class ItemAbilityTests
+{
+    private static InventorySlot[] ActiveAbilityBarRow()
+    {
+        return Character.Inventory.OnHandUsablesSlotRows[ Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory ) ];
+    }
+
+    private static Vector2 ScreenMiddleOf( ZenmevelRawGUIActiveScreenZone Zone )
+    {
+        return new Vector2( Zone.ScreenRectangle.X + Zone.ScreenRectangle.Width / 2, Screen.height - ( Zone.ScreenRectangle.Y + Zone.ScreenRectangle.Height / 2 ) );
+    }
+
+    [Fact]
+    public void EquipKnownSpellsAtAWorkbenchPutsAKnownSpellOnTheAbilityBar()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "EquipKnown" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            // The tutorial's workbenches stand six levels underground (TutorialTests walks there);
+            // this one is set beside the character.
+            Chunk chunk = Character.CurrentChunk;
+            GameEntity bench = null;
+            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
+                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotBesideCharacter( -k ), 1f, Configuration.PermanentRandom );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+            AbilityTypeData fireball = AbilityTypeData.Lookup[ (int)AbilityType.Fireball ];
+            Assert.True( fireball.GetIsAnyTierKnownOnContinent( Character ) );
+            Assert.Equal( 0, Character.Inventory == null ? 0 : Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.Fireball ) );
+
+            Interact();
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, "Craft_EquipKnownSpell_Name" ) );
+            Assert.True( CraftingEquipKnownMenu.Instance.ShouldBeDrawnNextGUIFrame );
+            CloseHint();
+            for ( int i = 0; i < 3 && !CraftingItemDescriptionWindow.Instance.ShouldBeDrawnNextGUIFrame; i++ )
+                GameDriver.Click( CraftingButtonStartingWith( CraftingEquipKnownMenu.Instance, fireball.GetAbilityName( 1 ) ) );
+            GameDriver.Click( ButtonStartingWithText( CraftingItemDescriptionWindow.Instance, string.Format( Language.Current.GetValue( "Crafting_AddToInventory" ), 0 ) ) );
+            Assert.True( GameDriver.RunUntil( () => Character.Inventory != null && ActiveAbilityBarRow().Any( Slot => Slot.Item != null
+                && Slot.Item.TypeData.Type == InventoryItemType.SpellGem && Slot.Item.CanBeUsedToPerformAbility == AbilityType.Fireball ), 60 ) );
+            Assert.Equal( 1, Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.Fireball ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void TheRowKeySwitchesTheAbilityBarToTheNextRowOfTheInventory()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Rows" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            WalkInwardTo( DungeonNodeType.GroundLevelTutorial3 );
+            Assert.Equal( 1, Character.Inventory.OnHandUsablesSlotRows.Count );
+            InventorySlot[] firstRow = Character.Inventory.OnHandUsablesSlotRows[ 0 ];
+            InventoryItem platforms = firstRow[ 1 ].Item;
+            Assert.Equal( InventoryItemType.DeployableItem, platforms.TypeData.Type );
+
+            // The usables inventory drags the second item of the row onto the empty row it offers
+            // above, which makes a second row.
+            GameDriver.PressKey( KeyCode.Z );
+            GameDriver.RunFrames( 5 );
+            Input.SetMousePosition( ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] ).x, ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] ).y );
+            GameDriver.RunFrames( 1 );
+            Input.PressMouseButton( 0 );
+            GameDriver.RunFrames( 2 );
+            Input.SetMousePosition( ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] ).x, ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] ).y );
+            GameDriver.RunFrames( 2 );
+            Input.ReleaseMouseButton( 0 );
+            Assert.True( GameDriver.RunUntil( () => Character.Inventory.OnHandUsablesSlotRows.Count == 2, 30 ) );
+            GameDriver.PressKey( KeyCode.Z );
+            Assert.Same( firstRow, ActiveAbilityBarRow() );
+
+            GameDriver.PressKey( KeyCode.R );
+            Assert.True( GameDriver.RunUntil( () => ActiveAbilityBarRow() != firstRow, 30 ) );
+            Assert.Same( platforms, ActiveAbilityBarRow()[ 0 ].Item );
+            GameDriver.PressKey( KeyCode.R );
+            Assert.True( GameDriver.RunUntil( () => ActiveAbilityBarRow() == firstRow, 30 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void UpgradeStonesFromTheTutorialHouseAreUsedForTheAttackTheirWindowOffers()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Upgrade" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            WalkInwardTo( DungeonNodeType.GroundLevelTutorial4 );
+            GoThrough( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.IceAgeBridgeHouseTutorialA ) );
+            GoThrough( Character.CurrentChunk.GameEntities.FindAll( Entity => Entity.TypeData.StaticObjectSubData != null
+                && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon )[ 4 ] );
+            Assert.Equal( DungeonNodeType.InteriorBedroom2TutorialBuildingA, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+            Func<int> stones = () => Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SingleUseAbilityObject, AbilityType.UpgradeStone );
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => stones() == 8, 1200 ) );
+            Assert.Equal( 8, Character.CalculateNumberOfUpgradeStonesNeededForNextMagicalAttackUpgrade() );
+            float attackAfterUpgrade = Character.GetEffectiveAttackStrengthPercentage( 1 );
+            Assert.True( attackAfterUpgrade > Character.GetEffectiveAttackStrengthPercentage( 0 ) );
+
+            int slot = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.CanBeUsedToPerformAbility == AbilityType.UpgradeStone );
+            GameDriver.PressKey( KeyCode.Alpha1 + slot );
+            Assert.True( GameDriver.RunUntil( () => UpgradeWindow.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
+            Assert.Equal( 8, stones() );
+            string attack = Language.Current.GetValue( "CharacterStats_Attack" );
+            ZenmevelButton upgradeAttack = ButtonStartingWithText( UpgradeWindow.Instance, "[#999999]" + string.Format( Language.Current.GetValue( "CharacterStats_Upgrade" ), attack ) );
+            Assert.Contains( ( attackAfterUpgrade * 100f ).ToString( "0" ) + "%", upgradeAttack.GetText() );
+            GameDriver.Click( upgradeAttack );
+
+            Assert.True( GameDriver.RunUntil( () => Character.CharacterInstanceSubData.UpgradedMagicalAttackPoints == 1, 30 ) );
+            Assert.Equal( 0, stones() );
+            Assert.Equal( attackAfterUpgrade, Character.GetEffectiveAttackStrengthPercentage( 0 ) );
+            Assert.EndsWith( string.Format( Language.Current.GetValue( "CharacterStats_UpgradesApplied" ), 1 ), upgradeAttack.GetText() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AGrowGemPickedUpGrowsItsPlantWhereItIsAimedAndIsUsedUp()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Grow" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            // A grow gem comes from shrinking a plant with the Shrink spell, whose dispersia no vein
+            // of the tutorial gives; the gem is dropped beside the character.
+            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            pickup.AddItemToInventory( InventoryItem.CreateEntityTypeRelated( InventoryItemType.GrowGem, GameEntityType.PlumTree ) );
+            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithType( InventoryItemType.GrowGem ) == 1, 600 ) );
+
+            ZenmevelPoint spot = SeedSpotBesideCharacter( -4 );
+            ZenmevelPoint onScreen = Game.Instance.PointToCursor( spot );
+            Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+            int slot = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.TypeData.Type == InventoryItemType.GrowGem );
+            GameDriver.PressKey( KeyCode.Alpha1 + slot );
+            Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk.GameEntities.Exists( Entity => Entity.TypeData.Type == GameEntityType.PlumTree
+                && Math.Abs( Entity.CurrentLocation.X - spot.X ) < Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS ), 30 ) );
+            Assert.Equal( 0, Character.Inventory.GetCountOfItemWithType( InventoryItemType.GrowGem ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+}
