@@ -12,9 +12,10 @@ public class ItemAbilityTests
         return Character.Inventory.OnHandUsablesSlotRows[ Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory ) ];
     }
 
-    private static Vector2 ScreenMiddleOf( ZenmevelRawGUIActiveScreenZone Zone )
+    private static void PointMouseAt( ZenmevelRawGUIActiveScreenZone Zone )
     {
-        return new Vector2( Zone.ScreenRectangle.X + Zone.ScreenRectangle.Width / 2, Screen.height - ( Zone.ScreenRectangle.Y + Zone.ScreenRectangle.Height / 2 ) );
+        Input.SetMousePosition( Zone.ScreenRectangle.X + Zone.ScreenRectangle.Width / 2, Screen.height - ( Zone.ScreenRectangle.Y + Zone.ScreenRectangle.Height / 2 ) );
+        GameDriver.RunFrames( 1 );
     }
 
     [Fact]
@@ -71,12 +72,10 @@ public class ItemAbilityTests
             // above, which makes a second row.
             GameDriver.PressKey( KeyCode.Z );
             GameDriver.RunFrames( 5 );
-            Input.SetMousePosition( ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] ).x, ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] ).y );
-            GameDriver.RunFrames( 1 );
+            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] );
             Input.PressMouseButton( 0 );
-            GameDriver.RunFrames( 2 );
-            Input.SetMousePosition( ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] ).x, ScreenMiddleOf( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] ).y );
-            GameDriver.RunFrames( 2 );
+            GameDriver.RunFrames( 1 );
+            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] );
             Input.ReleaseMouseButton( 0 );
             Assert.True( GameDriver.RunUntil( () => Character.Inventory.OnHandUsablesSlotRows.Count == 2, 30 ) );
             GameDriver.PressKey( KeyCode.Z );
