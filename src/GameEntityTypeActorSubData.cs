@@ -504,7 +504,7 @@ public class GameEntityTypeActorSubData
 				npcStatusForms.Add( this.MetamorphosesIntoOnDeath );
 		}
 
-		if ( this.canBeFullNPC || this.NonPlayableNPCType == NonPlayableNPCType.Full )
+		if ( ( this.canBeFullNPC || this.NonPlayableNPCType == NonPlayableNPCType.Full ) && ( this.CanBeSeededOnSurface || this.CanBeSeededInUndergrounds || this.CanBeSeededInInteriors ) )
 		{
 			for ( int i = 0; i < AllNPCTypesByTimePeriod.Length; i++ )
 			{
@@ -666,8 +666,9 @@ public class GameEntityTypeActorSubData
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
-			// A player's character in its suit or bat form: on the player team, turning into its
-			// bones on death as the character does.
+			// A player's character in its suit or bat form: a full NPC with its portrait as the
+			// character is (an NPC that put on its suit is still talked to, rescued and listed),
+			// never seeded, on the player team, turning into its bones on death as the character does.
 			case GameEntityType.SnowsuitFemale:
 			case GameEntityType.SnowsuitMale:
 			case GameEntityType.HeatsuitFemale:
@@ -675,7 +676,10 @@ public class GameEntityTypeActorSubData
 			case GameEntityType.HeatsuitAdvancedFemale:
 			case GameEntityType.HeatsuitAdvancedMale:
 			case GameEntityType.PlayerBat:
+				this.canBeFullNPC = true;
 				this.IsFemale = typeName.EndsWith( "Female" );
+				if ( Game.Instance != null )
+					this.PortraitImages = new GameImage[] { Game.Instance.LoadImage( "Portraits/" + TypeData.StringToLoadTypeName, 128, CompressionType.OptionalCompressed, TextureWrapMode.Clamp, false ) };
 				this.IsStandardSizeHuman = TypeData.Type != GameEntityType.PlayerBat;
 				this.canFly = TypeData.Type == GameEntityType.PlayerBat;
 				this.UsesJumpStance = true;
