@@ -431,7 +431,7 @@ public class Ability
                 return true;
             case AbilityType.ConvertBuildingSiteToBuilding:
                 if ( TargetEntity != null && TargetEntity.CurrentChunk != null )
-                    ConvertBuildingSiteToBuilding( TargetEntity, Result );
+                    ReplaceWhereItStands( TargetEntity, TargetEntity.TypeData.CanReceivePlaceableBuilding, Result );
                 return true;
             case AbilityType.TriggerExplorationOfPointOfInterest:
                 if ( UsingEntity != null && UsingEntity.CurrentChunk != null )
@@ -561,7 +561,7 @@ public class Ability
             case AbilityType.UnlockEntityFromPlayerInteraction:
                 if ( TargetEntity != null && TargetEntity.CurrentChunk != null && TargetEntity.TypeData.TransformsIntoUponPlayerInteraction != GameEntityType.None
                     && !TargetEntity.ToBeRemovedAfterShrinks && !TargetEntity.DoNotSetDirectly_ToBeRemovedNow )
-                    TransformUponPlayerInteraction( TargetEntity, Result );
+                    ReplaceWhereItStands( TargetEntity, TargetEntity.TypeData.TransformsIntoUponPlayerInteraction, Result );
                 return true;
             case AbilityType.BeginTelegraphingForAbilityType:
                 if ( UsingEntity != null && UsingEntity.ActorInstanceSubData != null && Use.AbilityTypeToTelegraph != AbilityType.None )
@@ -639,16 +639,17 @@ public class Ability
     }
 
     /// <summary>
-    /// The site gives way to the building it can receive, placed where the site stood.
+    /// The target gives way to the given type, placed where it stood: a building site to the
+    /// building it can receive, a switch or other thing the character worked to what it turns into.
     /// </summary>
-    private static void ConvertBuildingSiteToBuilding( GameEntity Site, AbilityUseResult Result )
+    private static void ReplaceWhereItStands( GameEntity Target, GameEntityType Replacement, AbilityUseResult Result )
     {
-        Chunk chunk = Site.CurrentChunk;
+        Chunk chunk = Target.CurrentChunk;
         if ( Result.IsBeingGeneratedByThisProcess )
-            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Site.TypeData.CanReceivePlaceableBuilding, Site.CurrentLocation, 1f, Configuration.PermanentRandom ) );
+            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Replacement, Target.CurrentLocation, 1f, Configuration.PermanentRandom ) );
         else if ( Result.GetHasMoreNewlySpawnedEntities() )
             Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
-        Site.ProcessFirstStageOfRemoval( new RemovalData( Site, false, false ), true );
+        Target.ProcessFirstStageOfRemoval( new RemovalData( Target, false, false ), true );
     }
 
     /// <summary>
@@ -804,12 +805,8 @@ public class Ability
     {
         if ( !Result.IsBeingGeneratedByThisProcess )
             return;
-        Region region = UsingEntity.CurrentChunk.Region;
-        DungeonMetadata dungeon = UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon;
-        DungeonMetadata parent = region.FindDungeonByID( dungeon.ParentDungeonID );
-        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
-        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
-        GameEntity building = chunk == null ? null : chunk.GetEntityByPrimaryKeyID( dungeon.ContainingGameEntityID );
+        Chunk chunk = LoadOrGenerateChunkEnteredFrom( UsingEntity.CurrentChunk, Result );
+        GameEntity building = chunk == null ? null : chunk.GetEntityByPrimaryKeyID( UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon.ContainingGameEntityID );
         if ( building == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
@@ -930,20 +927,6 @@ public class Ability
     }
 
     /// <summary>
-    /// The switch, exit or other thing the character worked is replaced where it stands by what
-    /// its type turns into.
-    /// </summary>
-    private static void TransformUponPlayerInteraction( GameEntity Target, AbilityUseResult Result )
-    {
-        Chunk chunk = Target.CurrentChunk;
-        if ( Result.IsBeingGeneratedByThisProcess )
-            Result.AddNewlySpawnedEntity( chunk.ResultGenerationOnly_AddNewEntity( Target.TypeData.TransformsIntoUponPlayerInteraction, Target.CurrentLocation, 1f, Configuration.PermanentRandom ) );
-        else if ( Result.GetHasMoreNewlySpawnedEntities() )
-            Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
-        Target.ProcessFirstStageOfRemoval( new RemovalData( Target, false, false ), true );
-    }
-
-    /// <summary>
     /// A spell the user's account knows on this continent is handed out as a spell gem, as a craft
     /// hands one out, unless the user already holds one.
     /// </summary>
@@ -1043,6 +1026,18 @@ public class Ability
     }
 
     /// <summary>
+    /// The chunk of the node the chunk's dungeon (a mission's, an interior) was entered from; null
+    /// when it has none.
+    /// </summary>
+    private static Chunk LoadOrGenerateChunkEnteredFrom( Chunk Inner, AbilityUseResult Result )
+    {
+        DungeonMetadata dungeon = Inner.Metadata.DungeonNode.Dungeon;
+        DungeonMetadata parent = Inner.Region.FindDungeonByID( dungeon.ParentDungeonID );
+        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
+        return node == null ? null : LoadOrGenerateChunk( Inner.Region, node.ChunkID, Result );
+    }
+
+    /// <summary>
     /// Out of a mission's dungeon: back to the chunk of the node it was entered from, at its
     /// mission door.
     /// </summary>
@@ -1050,11 +1045,7 @@ public class Ability
     {
         if ( !Result.IsBeingGeneratedByThisProcess )
             return;
-        Region region = UsingEntity.CurrentChunk.Region;
-        DungeonMetadata dungeon = UsingEntity.CurrentChunk.Metadata.DungeonNode.Dungeon;
-        DungeonMetadata parent = region.FindDungeonByID( dungeon.ParentDungeonID );
-        DungeonNode node = parent == null ? null : parent.FindNodeBySubDungeonID( dungeon.DungeonID );
-        Chunk chunk = node == null ? null : LoadOrGenerateChunk( region, node.ChunkID, Result );
+        Chunk chunk = LoadOrGenerateChunkEnteredFrom( UsingEntity.CurrentChunk, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
