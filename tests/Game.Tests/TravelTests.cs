@@ -58,11 +58,22 @@ public class TravelTests
         GameDriver.Start();
         try
         {
-            GameDriver.CreateWorld( "Ship" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-            GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
-            Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
-            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
-            List<Region> way = FindWayOnFootToAPort( player.WorldMapLocationSim );
+            GameEntityInstancePlayerCharacterSubData player = null;
+            List<Region> way = null;
+            // Ports lie by land that may be beyond four regions from the start's wind shelter, so
+            // under a windstorm, and no canoe puts out from such land. Where the start's land is an
+            // island ringed only by such sea (a few worlds in a hundred), no port is reachable on
+            // foot; up to three worlds are made.
+            for ( int worlds = 0; worlds < 3 && way == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Ship" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                player = Character.PlayerCharacterInstanceSubData;
+                Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+                Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+                way = FindWayOnFootToAPort( player.WorldMapLocationSim );
+            }
             Assert.NotNull( way );
             foreach ( Region step in way )
                 Assert.True( WalkOnWorldMapTo( player, step ) );
@@ -154,7 +165,8 @@ public class TravelTests
 
     /// <summary>
     /// The regions, one step apart, from the start to the nearest deep sea port the character can
-    /// reach on foot (by canoe along coasts included); null when none is reachable.
+    /// reach on foot (by canoe along coasts included) and that has a cell only for ships beside it
+    /// (some have none); null when none is reachable.
     /// </summary>
     private static List<Region> FindWayOnFootToAPort( ZenmevelPoint Start )
     {
@@ -165,7 +177,8 @@ public class TravelTests
         {
             ZenmevelPoint point = open.Dequeue();
             Region region = World.Instance.FindRegionAtWorldMapLocation( point );
-            if ( region.TypeData.Type == RegionType.DeepSeaPort )
+            if ( region.TypeData.Type == RegionType.DeepSeaPort
+                && new[] { KeyCode.W, KeyCode.A, KeyCode.S, KeyCode.D }.Any( Key => GetIsOnlyForShips( Beside( point, Key ) ) ) )
             {
                 List<Region> way = new List<Region>();
                 for ( ; point != Start; point = cameFrom[ point ] )
