@@ -14,12 +14,9 @@ public class AchievementStatisticsTests
         try
         {
             GameDriver.CreateWorld( "Kill" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-            Chunk chunk = Character.CurrentChunk;
             TakeFireTouchFromTheCoffer();
             // The monster is brought before the character: meeting one by walking takes unbounded time.
-            ZenmevelPoint spot = Character.CurrentLocation;
-            spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;
-            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, spot, 1f, Configuration.PermanentRandom );
+            GameEntity monster = AddEntityBeforeCharacter( GameEntityType.Skelebot );
             for ( int i = 0; i < 12 && monster.CurrentStamina > 0; i++ )
             {
                 CastAt( monster, KeyCode.Alpha1 );
@@ -44,7 +41,7 @@ public class AchievementStatisticsTests
             CloseHint();
             GameEntity character = Character;
             // The monster is brought beside the character: meeting one by walking takes unbounded time.
-            GameEntity monster = character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            GameEntity monster = AddEntityBesideCharacter( GameEntityType.Skelebot, -2 );
             GameDriver.RunFrames( 30 );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => monster.ActorInstanceSubData.PursuingTarget == character, 600 ) );
             Assert.True( GameDriver.RunUntil( () => Character != character, 120 * 60 ) );

@@ -21,7 +21,7 @@ public class BuildingSiteTests
             Chunk chunk = Character.CurrentChunk;
             ZenmevelPoint spot = chunk.GetRandomLocationForNewEntityOfType( GameEntityType.PotentialWindShelterSite, FindLocationType.NonBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 500, true, SortMethod.Random, Override.None, Configuration.PermanentRandom );
             GameEntity site = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.PotentialWindShelterSite, spot, 1f, Configuration.PermanentRandom );
-            Assert.True( WalkUntil( site.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == site, 2400 ) );
+            Assert.True( WalkOnto( site, 2400 ) );
 
             Interact();
             Assert.True( GameDriver.RunUntil( () => site.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ), 60 ) );

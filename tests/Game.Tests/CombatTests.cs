@@ -16,9 +16,7 @@ public class CombatTests
             Chunk chunk = Character.CurrentChunk;
             TakeFireTouchFromTheCoffer();
 
-            ZenmevelPoint spot = Character.CurrentLocation;
-            spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;
-            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, spot, 1f, Configuration.PermanentRandom );
+            GameEntity monster = AddEntityBeforeCharacter( GameEntityType.Skelebot );
             float fullHealth = monster.CurrentStamina;
             Assert.Equal( 80 * Configuration.GetMonsterHealthMultiplierForCombatDifficulty( World.Instance.CombatDifficulty ), fullHealth );
             int dummy;
@@ -52,11 +50,7 @@ public class CombatTests
         {
             GameDriver.CreateWorld( "Craft" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
-            Chunk chunk = Character.CurrentChunk;
-            GameEntity bench = null;
-            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
-                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotBesideCharacter( -k ), 1f, Configuration.PermanentRandom );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+            GameEntity bench = WalkOntoAWorkbenchPlacedBesideTheCharacter();
 
             Interact();
             Assert.True( CraftingCategoryMenu.Instance.ShouldBeDrawnNextGUIFrame );
@@ -64,11 +58,8 @@ public class CombatTests
             Assert.NotNull( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewNothingToCraft" ) ) );
             GameDriver.Click( CraftingCategoryMenu.Instance, "CraftingMen_btnClose" );
 
-            GameEntity jade = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
-            jade.AddItemToInventory( InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.GreenJade ) );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) == 1, 600 ) );
-            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 )
-                || WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+            PickUp( () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) == 1, InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, MaterialType.GreenJade ) );
+            Assert.True( WalkOnto( bench, 600 ) );
 
             Interact();
             GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewSpell_Name" ) ) );
@@ -96,19 +87,10 @@ public class CombatTests
         {
             GameDriver.CreateWorld( "Equip" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
-            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
-            pickup.AddItemToInventory( InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant ) );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCountOfEnchantType( InventoryItemType.OutgoingDamageIncreasingEnchant ) == 1, 600 ) );
+            PickUp( () => Character.GetCountOfEnchantType( InventoryItemType.OutgoingDamageIncreasingEnchant ) == 1, InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant ) );
             float damageBefore = Character.GetEffectiveOutgoingDamageMultiplierForElement( MagicElement.RedFire );
 
-            GameDriver.PressKey( KeyCode.X );
-            GameDriver.RunFrames( 5 );
-            ZenmevelRectangle slot = ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 0 ].ScreenRectangle;
-            Input.SetMousePosition( slot.X + slot.Width / 2, Screen.height - ( slot.Y + slot.Height / 2 ) );
-            GameDriver.RunFrames( 1 );
-            Input.PressMouseButton( 1 );
-            GameDriver.RunFrames( 1 );
-            Input.ReleaseMouseButton( 1 );
+            EquipEnchantFromTheEnchantInventory();
             Assert.True( GameDriver.RunUntil( () => Character.CharacterInstanceSubData.EquipmentSlots != null
                 && Character.CharacterInstanceSubData.EquipmentSlots[ (int)EquipmentSlotType.RightArm ] != null
                 && Character.CharacterInstanceSubData.EquipmentSlots[ (int)EquipmentSlotType.RightArm ].EquippedItem != null, 30 ) );
@@ -131,13 +113,12 @@ public class CombatTests
             CloseHint();
             GameEntity character = Character;
             Chunk chunk = character.CurrentChunk;
-            GameEntity monster = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            GameEntity monster = AddEntityBesideCharacter( GameEntityType.Skelebot, -2 );
             GameDriver.RunFrames( 30 );
             Assert.Null( monster.ActorInstanceSubData.PursuingTarget );
             Assert.Equal( character.GetEffectiveMaxStamina( HealthMaxType.Normal ), character.CurrentStamina );
 
-            Assert.True( WalkUntil( monster.CurrentLocation.X < character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => monster.ActorInstanceSubData.PursuingTarget == character, 600 ) );
+            Assert.True( WalkUntil( DirectionTowards( monster ), () => monster.ActorInstanceSubData.PursuingTarget == character, 600 ) );
             Assert.True( GameDriver.RunUntil( () => Character != character, 120 * 60 ) );
             Assert.True( character.CurrentStamina <= 0 );
             Assert.True( Character.TypeData.IsDeadPlayer );

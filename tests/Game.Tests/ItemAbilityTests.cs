@@ -7,17 +7,6 @@ using static PlayDriver;
 [Collection( "Game" )]
 public class ItemAbilityTests
 {
-    private static InventorySlot[] ActiveAbilityBarRow()
-    {
-        return Character.Inventory.OnHandUsablesSlotRows[ Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory ) ];
-    }
-
-    private static void PointMouseAt( ZenmevelRawGUIActiveScreenZone Zone )
-    {
-        Input.SetMousePosition( Zone.ScreenRectangle.X + Zone.ScreenRectangle.Width / 2, Screen.height - ( Zone.ScreenRectangle.Y + Zone.ScreenRectangle.Height / 2 ) );
-        GameDriver.RunFrames( 1 );
-    }
-
     [Fact]
     public void EquipKnownSpellsAtAWorkbenchPutsAKnownSpellOnTheAbilityBar()
     {
@@ -28,11 +17,7 @@ public class ItemAbilityTests
             CloseHint();
             // The tutorial's workbenches stand six levels underground (TutorialTests walks there);
             // this one is set beside the character.
-            Chunk chunk = Character.CurrentChunk;
-            GameEntity bench = null;
-            for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
-                bench = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.WorkbenchSpellgem, SeedSpotBesideCharacter( -k ), 1f, Configuration.PermanentRandom );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 600 ) );
+            WalkOntoAWorkbenchPlacedBesideTheCharacter();
             AbilityTypeData fireball = AbilityTypeData.Lookup[ (int)AbilityType.Fireball ];
             Assert.True( fireball.GetIsAnyTierKnownOnContinent( Character ) );
             Assert.Equal( 0, Character.Inventory == null ? 0 : Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.Fireball ) );
@@ -72,10 +57,10 @@ public class ItemAbilityTests
             // above, which makes a second row.
             GameDriver.PressKey( KeyCode.Z );
             GameDriver.RunFrames( 5 );
-            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ] );
+            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 1 ].ScreenRectangle );
             Input.PressMouseButton( 0 );
             GameDriver.RunFrames( 1 );
-            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ] );
+            PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 0 ][ 0 ].ScreenRectangle );
             Input.ReleaseMouseButton( 0 );
             Assert.True( GameDriver.RunUntil( () => Character.Inventory.OnHandUsablesSlotRows.Count == 2, 30 ) );
             GameDriver.PressKey( KeyCode.Z );
@@ -112,8 +97,7 @@ public class ItemAbilityTests
             float attackAfterUpgrade = Character.GetEffectiveAttackStrengthPercentage( 1 );
             Assert.True( attackAfterUpgrade > Character.GetEffectiveAttackStrengthPercentage( 0 ) );
 
-            int slot = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.CanBeUsedToPerformAbility == AbilityType.UpgradeStone );
-            GameDriver.PressKey( KeyCode.Alpha1 + slot );
+            PressBarKeyOf( InventoryItemType.SingleUseAbilityObject, AbilityType.UpgradeStone );
             Assert.True( GameDriver.RunUntil( () => UpgradeWindow.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
             Assert.Equal( 8, stones() );
             string attack = Language.Current.GetValue( "CharacterStats_Attack" );
@@ -142,15 +126,11 @@ public class ItemAbilityTests
             CloseHint();
             // A grow gem comes from shrinking a plant with the Shrink spell, whose dispersia no vein
             // of the tutorial gives; the gem is dropped beside the character.
-            GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
-            pickup.AddItemToInventory( InventoryItem.CreateEntityTypeRelated( InventoryItemType.GrowGem, GameEntityType.PlumTree ) );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithType( InventoryItemType.GrowGem ) == 1, 600 ) );
+            PickUp( () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithType( InventoryItemType.GrowGem ) == 1, InventoryItem.CreateEntityTypeRelated( InventoryItemType.GrowGem, GameEntityType.PlumTree ) );
 
             ZenmevelPoint spot = SeedSpotBesideCharacter( -4 );
-            ZenmevelPoint onScreen = Game.Instance.PointToCursor( spot );
-            Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
-            int slot = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.TypeData.Type == InventoryItemType.GrowGem );
-            GameDriver.PressKey( KeyCode.Alpha1 + slot );
+            AimAt( spot );
+            PressBarKeyOf( InventoryItemType.GrowGem, AbilityType.None );
             Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk.GameEntities.Exists( Entity => Entity.TypeData.Type == GameEntityType.PlumTree
                 && Math.Abs( Entity.CurrentLocation.X - spot.X ) < Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS ), 30 ) );
             Assert.Equal( 0, Character.Inventory.GetCountOfItemWithType( InventoryItemType.GrowGem ) );

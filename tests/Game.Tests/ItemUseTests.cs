@@ -15,20 +15,15 @@ public class ItemUseTests
         {
             GameDriver.CreateWorld( "Deploy" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
-            Chunk start = Character.CurrentChunk;
-            Assert.True( WalkUntil( start.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != start, 3000 ) );
-            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
-            CloseHint();
-            GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
+            WalkInwardTo( DungeonNodeType.GroundLevelTutorial2 );
             Func<int> platforms = () => Character.Inventory == null ? 0 : Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.DeployableItem, AbilityType.None );
-            Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow, () => platforms() > 0, 2400 ) );
+            TakeFromTheCoffer( () => platforms() > 0 );
             int carried = platforms();
 
             ZenmevelPoint aim = Character.CalculateCenterOfMass( 0 );
             aim.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -300 : 300;
             aim.Y -= 200;
-            ZenmevelPoint onScreen = Game.Instance.PointToCursor( aim );
-            Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+            AimAt( aim );
             GameDriver.PressKey( KeyCode.Y );
             GameEntity platform = null;
             Assert.True( GameDriver.RunUntil( () => ( platform = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.WoodPlatform ) ) != null, 60 ) );
@@ -54,17 +49,13 @@ public class ItemUseTests
             CloseHint();
             InventoryItem enchant = InventoryItem.CreateEnchant( InventoryItemType.OutgoingDamageIncreasingEnchant );
             PickUp( enchant );
-            GameDriver.PressKey( KeyCode.X );
-            GameDriver.RunFrames( 5 );
-            RightClick( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 0 ].ScreenRectangle );
+            EquipEnchantFromTheEnchantInventory();
             EquipmentSlot rightArm = null;
             Assert.True( GameDriver.RunUntil( () => ( rightArm = Character.CharacterInstanceSubData.EquipmentSlots?[ (int)EquipmentSlotType.RightArm ] ) != null && rightArm.EquippedItem != null
                 && Character.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions == 10, 60 ) );
 
             // Dragged from its equipment slot (column: slot type less one) and let go outside every slot.
-            ZenmevelRectangle slot = ChunkNonGUIHUD.EquipmentSlotActiveScreenZones[ (int)EquipmentSlotType.RightArm - 1 ].ScreenRectangle;
-            Input.SetMousePosition( slot.X + slot.Width / 2, Screen.height - ( slot.Y + slot.Height / 2 ) );
-            GameDriver.RunFrames( 1 );
+            PointMouseAt( ChunkNonGUIHUD.EquipmentSlotActiveScreenZones[ (int)EquipmentSlotType.RightArm - 1 ].ScreenRectangle );
             Input.PressMouseButton( 0 );
             GameDriver.RunFrames( 2 );
             Input.SetMousePosition( Screen.width / 2, Screen.height / 2 );
@@ -92,7 +83,7 @@ public class ItemUseTests
             GameDriver.CreateWorld( "Points" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
             // Experience containers stand in interiors and stashes, far from the start.
-            GameEntity container = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ExperiencePointsContainer, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            GameEntity container = AddEntityBesideCharacter( GameEntityType.ExperiencePointsContainer, -2 );
             Assert.Equal( 0f, Game.Instance.LocalPlayerAccount.GetPercentProgressTowardsNextEnchant() );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => Game.Instance.LocalPlayerAccount.GetPercentProgressTowardsNextEnchant() > 0f, 600 ) );
             Assert.Equal( 7, World.Instance.TotalCollectedEnchantPoints - Game.Instance.LocalPlayerAccount.SpentEnchantPoints );
@@ -113,7 +104,7 @@ public class ItemUseTests
             GameDriver.CreateWorld( "Absorb" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
             CloseHint();
             // Nothing in the code leaves an attractive drop yet (a dead player's character drops nothing), so one is placed.
-            GameEntity drop = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemAttractiveDroppedOnDeath, SeedSpotBesideCharacter( -4 ), 1f, Configuration.PermanentRandom );
+            GameEntity drop = AddEntityBesideCharacter( GameEntityType.ItemAttractiveDroppedOnDeath, -4 );
             drop.AddItemToInventory( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
             Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) == 1, 600 ) );
             Assert.True( drop.DoNotSetDirectly_ToBeRemovedNow );
@@ -166,9 +157,7 @@ public class ItemUseTests
             PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.ExitToWorldMapSpell );
             Assert.True( GameDriver.RunUntil( () => player.IsOnWorldMap_DoNotSetDirectly && Character.CurrentChunk == null, 600 ) );
             Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0, 600 ) );
-            CloseHint();
-            GameDriver.PressKey( KeyCode.E );
-            Assert.True( GameDriver.RunUntil( GameDriver.IsInChunk, 1200 ) );
+            InteractUntilInAnotherChunk();
             CloseHint();
 
             PressBarKeyOf( InventoryItemType.SpellScroll, AbilityType.ElusionScroll );
@@ -218,9 +207,9 @@ public class ItemUseTests
             CloseHint();
             Chunk chunk = Character.CurrentChunk;
             // Switches stand in the switch rooms of interiors.
-            GameEntity lever = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Switch, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
+            GameEntity lever = AddEntityBesideCharacter( GameEntityType.Switch, -2 );
             Assert.True( chunk.CalculateIsAtLeastOneUnactivatedSwitchInChunk() );
-            Assert.True( WalkUntil( KeyCode.LeftArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == lever, 600 ) );
+            Assert.True( WalkOnto( lever, 600 ) );
             Interact();
             GameEntity pulled = null;
             Assert.True( GameDriver.RunUntil( () => ( pulled = chunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.SwitchActivated ) ) != null, 60 ) );
@@ -232,36 +221,5 @@ public class ItemUseTests
         {
             BackToMainMenu();
         }
-    }
-
-    /// <summary>
-    /// A pickup holding the items, placed two tiles left of the character, walked over.
-    /// </summary>
-    private static void PickUp( params InventoryItem[] Items )
-    {
-        GameEntity pickup = Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, SeedSpotBesideCharacter( -2 ), 1f, Configuration.PermanentRandom );
-        foreach ( InventoryItem item in Items )
-            pickup.AddItemToInventory( item );
-        Assert.True( WalkUntil( KeyCode.LeftArrow, () => Items.All( Item => Character.Inventory != null && Character.Inventory.GetAmountOfItem( Item ) > 0 ), 600 ) );
-    }
-
-    /// <summary>
-    /// The number key of the ability bar's slot that holds the item.
-    /// </summary>
-    private static void PressBarKeyOf( InventoryItemType Type, AbilityType Ability )
-    {
-        int row = Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory );
-        int column = Array.FindIndex( Character.Inventory.OnHandUsablesSlotRows[ row ], Slot => Slot.Item != null && Slot.Item.TypeData.Type == Type && Slot.Item.CanBeUsedToPerformAbility == Ability );
-        Assert.InRange( column, 0, 9 );
-        GameDriver.PressKey( column == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + column );
-    }
-
-    private static void RightClick( ZenmevelRectangle Zone )
-    {
-        Input.SetMousePosition( Zone.X + Zone.Width / 2, Screen.height - ( Zone.Y + Zone.Height / 2 ) );
-        GameDriver.RunFrames( 1 );
-        Input.PressMouseButton( 1 );
-        GameDriver.RunFrames( 1 );
-        Input.ReleaseMouseButton( 1 );
     }
 }

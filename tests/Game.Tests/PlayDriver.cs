@@ -103,8 +103,7 @@ public static class PlayDriver
     public static void CastAt( GameEntity Target, KeyCode Key )
     {
         CloseHint();
-        ZenmevelPoint onScreen = Game.Instance.PointToCursor( Target.CalculateCenterOfMass( 0 ) );
-        Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+        AimAt( Target.CalculateCenterOfMass( 0 ) );
         Input.PressKey( Key );
         GameDriver.RunFrames( 4 );
         Input.ReleaseKey( Key );
@@ -176,10 +175,17 @@ public static class PlayDriver
     /// </summary>
     public static void TakeFireTouchFromTheCoffer()
     {
+        TakeFromTheCoffer( () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0 );
+    }
+
+    /// <summary>
+    /// Walks to the chunk's coffer until the condition (what it holds is taken) holds.
+    /// </summary>
+    public static void TakeFromTheCoffer( Func<bool> Taken )
+    {
         GameEntity coffer = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.UnlimitedItemCoffer );
         Assert.NotNull( coffer );
-        Assert.True( WalkUntil( coffer.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-            () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.FireTouch ) > 0, 2400 ) );
+        Assert.True( WalkUntil( DirectionTowards( coffer ), Taken, 2400 ) );
     }
 
     /// <summary>
@@ -232,12 +238,137 @@ public static class PlayDriver
     /// </summary>
     public static void GoThrough( GameEntity Passage )
     {
-        Assert.True( WalkUntil( Passage.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-            () => Math.Abs( Character.CurrentLocation.X - Passage.CurrentLocation.X ) < 20, 1200 ) );
-        Chunk here = Character.CurrentChunk;
-        Interact();
-        Assert.True( GameDriver.RunUntil( () => Character.CurrentChunk != null && Character.CurrentChunk != here && GameDriver.IsInChunk(), 1200 ) );
+        Assert.True( WalkUntil( DirectionTowards( Passage ), () => Math.Abs( Character.CurrentLocation.X - Passage.CurrentLocation.X ) < 16, 1200 ) );
+        InteractUntilInAnotherChunk();
         GameDriver.RunFrames( 30 );
         CloseHint();
+    }
+
+    /// <summary>
+    /// Presses the interact key (again after a hint popup took it) until the character has come
+    /// to stand in another chunk (from the world map: in a chunk).
+    /// </summary>
+    public static void InteractUntilInAnotherChunk()
+    {
+        Chunk from = Character.CurrentChunk;
+        for ( int tries = 0; tries < 3 && Character.CurrentChunk == from; tries++ )
+        {
+            CloseHint();
+            Interact();
+            GameDriver.RunUntil( () => Character.CurrentChunk != from, 300 );
+        }
+        Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk != from, 1200 ) );
+    }
+
+    /// <summary>
+    /// The arrow key that walks the character towards the entity.
+    /// </summary>
+    public static KeyCode DirectionTowards( GameEntity Entity )
+    {
+        return Entity.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow;
+    }
+
+    /// <summary>
+    /// Walks towards the entity until it is the one the interaction key reaches.
+    /// </summary>
+    public static bool WalkOnto( GameEntity Entity, int MaxFrames )
+    {
+        return WalkUntil( DirectionTowards( Entity ), () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == Entity, MaxFrames );
+    }
+
+    /// <summary>
+    /// A new entity of the type, seeded on the floor of the tile the given number of tiles right
+    /// (negative: left) of the character.
+    /// </summary>
+    public static GameEntity AddEntityBesideCharacter( GameEntityType Type, int Tiles )
+    {
+        return Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( Type, SeedSpotBesideCharacter( Tiles ), 1f, Configuration.PermanentRandom );
+    }
+
+    /// <summary>
+    /// A new entity of the type 200 pixels before the character, on the side it faces.
+    /// </summary>
+    public static GameEntity AddEntityBeforeCharacter( GameEntityType Type )
+    {
+        ZenmevelPoint spot = Character.CurrentLocation;
+        spot.X += Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -200 : 200;
+        return Character.CurrentChunk.ResultGenerationOnly_AddNewEntity( Type, spot, 1f, Configuration.PermanentRandom );
+    }
+
+    /// <summary>
+    /// A spell gem workbench set on the character's floor, at the nearest tile to its left where it
+    /// stands level with the character, and walked onto.
+    /// </summary>
+    public static GameEntity WalkOntoAWorkbenchPlacedBesideTheCharacter()
+    {
+        GameEntity bench = null;
+        for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
+            bench = AddEntityBesideCharacter( GameEntityType.WorkbenchSpellgem, -k );
+        Assert.True( WalkOnto( bench, 600 ) );
+        return bench;
+    }
+
+    /// <summary>
+    /// A pickup holding the items, placed two tiles left of the character, walked over until all
+    /// are in the inventory.
+    /// </summary>
+    public static void PickUp( params InventoryItem[] Items )
+    {
+        PickUp( () => Items.All( Item => Character.Inventory != null && Character.Inventory.GetAmountOfItem( Item ) > 0 ), Items );
+    }
+
+    /// <summary>
+    /// A pickup holding the items, placed two tiles left of the character, walked over until the
+    /// condition (the items are where they go) holds.
+    /// </summary>
+    public static void PickUp( Func<bool> PickedUp, params InventoryItem[] Items )
+    {
+        GameEntity pickup = AddEntityBesideCharacter( GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist, -2 );
+        foreach ( InventoryItem item in Items )
+            pickup.AddItemToInventory( item );
+        Assert.True( WalkUntil( KeyCode.LeftArrow, PickedUp, 600 ) );
+    }
+
+    public static InventorySlot[] ActiveAbilityBarRow()
+    {
+        return Character.Inventory.OnHandUsablesSlotRows[ Game.Instance.LocalPlayerAccount.GetCurrentlyActiveUsablesInventoryRowIndex( Character.Inventory ) ];
+    }
+
+    /// <summary>
+    /// The number key of the ability bar's slot that holds the item.
+    /// </summary>
+    public static void PressBarKeyOf( InventoryItemType Type, AbilityType Ability )
+    {
+        int column = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.TypeData.Type == Type && Slot.Item.CanBeUsedToPerformAbility == Ability );
+        Assert.InRange( column, 0, 9 );
+        GameDriver.PressKey( column == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + column );
+    }
+
+    /// <summary>
+    /// Points the mouse at the point of the chunk, as items and abilities used by key are aimed.
+    /// </summary>
+    public static void AimAt( ZenmevelPoint Point )
+    {
+        ZenmevelPoint onScreen = Game.Instance.PointToCursor( Point );
+        Input.SetMousePosition( onScreen.X, Screen.height - onScreen.Y );
+    }
+
+    public static void PointMouseAt( ZenmevelRectangle Zone )
+    {
+        Input.SetMousePosition( Zone.X + Zone.Width / 2, Screen.height - ( Zone.Y + Zone.Height / 2 ) );
+        GameDriver.RunFrames( 1 );
+    }
+
+    /// <summary>
+    /// X opens the enchant inventory; a right click on its first slot equips the enchant there.
+    /// </summary>
+    public static void EquipEnchantFromTheEnchantInventory()
+    {
+        GameDriver.PressKey( KeyCode.X );
+        GameDriver.RunFrames( 5 );
+        PointMouseAt( ChunkNonGUIHUD.InventorySlotActiveScreenZones[ 1 ][ 0 ].ScreenRectangle );
+        Input.PressMouseButton( 1 );
+        GameDriver.RunFrames( 1 );
+        Input.ReleaseMouseButton( 1 );
     }
 }

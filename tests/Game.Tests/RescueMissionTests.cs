@@ -13,28 +13,6 @@ public class RescueMissionTests
             && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking );
     }
 
-    /// <summary>
-    /// Presses the interact key (again after a hint popup took it) until the character has come
-    /// to stand in another chunk.
-    /// </summary>
-    private static void InteractUntilInAnotherChunk()
-    {
-        Chunk from = Character.CurrentChunk;
-        for ( int tries = 0; tries < 3 && Character.CurrentChunk == from; tries++ )
-        {
-            CloseHint();
-            Interact();
-            GameDriver.RunUntil( () => Character.CurrentChunk != from, 300 );
-        }
-        Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk != from, 1200 ) );
-    }
-
-    private static void WalkThrough( GameEntity Door )
-    {
-        Assert.True( WalkUntil( Door.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Math.Abs( Door.CurrentLocation.X - Character.CurrentLocation.X ) < 16, 1200 ) );
-        InteractUntilInAnotherChunk();
-    }
-
     [Fact]
     public void AnImprisonedNPCFoundByScanningForSurvivorsIsRescuedAndJoinsTheSettlement()
     {
@@ -78,9 +56,8 @@ public class RescueMissionTests
 
             // Into the region and through its mission gate (brought to the character, as its spot
             // is random) to the staging area; from there by its door into the rescue room.
-            CloseHint();
-            Interact();
-            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            InteractUntilInAnotherChunk();
+            Assert.False( player.IsOnWorldMap_DoNotSetDirectly );
             Assert.Equal( home.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
             home = Character.CurrentChunk;
             home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
@@ -90,7 +67,7 @@ public class RescueMissionTests
             Chunk staging = Character.CurrentChunk;
             Assert.True( staging.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
             Assert.Equal( mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
-            WalkThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
+            GoThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
                 && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
             Chunk room = Character.CurrentChunk;
             Assert.True( room.Metadata.DungeonNode.GetIsNPCRescueMissionNode() );
@@ -126,11 +103,9 @@ public class RescueMissionTests
             Character.SetCurrentLocation( cameInAt, CollisionType.WithActor, true );
             InteractUntilInAnotherChunk();
             Assert.Same( staging, Character.CurrentChunk );
-            WalkThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+            GoThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
             Assert.Equal( home.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
 
-            GameDriver.RunFrames( 30 );
-            CloseHint();
             OpenReferenceSection( ReferenceMenu.ReferenceSection.ContinentStatus );
             GameDriver.Click( ButtonStartingWith( ReferenceMenu.Instance, "Ref_NPCsInSettlement_Name" ) );
             Assert.True( ViewCityNPCsWindow.Instance.ShouldBeDrawnNextGUIFrame );

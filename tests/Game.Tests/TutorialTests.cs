@@ -37,9 +37,8 @@ public class TutorialTests
             }
             Assert.True( vein.CurrentStamina <= 0 );
             GameEntity gem = workshop.GameEntities.Find( Entity => Entity.Inventory != null && Entity.Inventory.GetAmountOfItem( InventoryItemType.RawGem, MaterialType.BlueSapphire ) > 0 );
-            Assert.True( WalkUntil( gem.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.BlueSapphire ) > 0, 600 ) );
-            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.GetCollidingEntityWithInteractionPossibility( PlayerInteractionInterfaceType.None ) == bench, 1200 ) );
+            Assert.True( WalkUntil( DirectionTowards( gem ), () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.BlueSapphire ) > 0, 600 ) );
+            Assert.True( WalkOnto( bench, 1200 ) );
 
             Interact();
             GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, "Craft_CraftNewSpell_Name" ) );
