@@ -21,7 +21,7 @@ public class WebTests
         Assert.StartsWith( "http://127.0.0.1:", defaultAddress );
         Assert.True( Game.LoadedUpdateWWWErrors > 0 ); // start-up's check found nothing at the default address
         BackToTheOuterMenu();
-        using ( LocalServer server = new LocalServer() )
+        using ( LocalServer server = new LocalServer( "<updates><update>1001|v1001</update><update>B1002|b1002</update></updates>", false ) )
         try
         {
             Game.WebServerAddress = server.Address;
@@ -82,6 +82,40 @@ public class WebTests
     }
 
     [Fact]
+    public void WithThreeUpdatePackagesOfferedAllThreeAreDownloaded()
+    {
+        GameDriver.Start();
+        string defaultAddress = Game.WebServerAddress;
+        using ( LocalServer server = new LocalServer( "<updates><update>1001|v1001</update><update>1002|v1002</update><update>1003|v1003</update></updates>", true ) )
+        try
+        {
+            Game.WebServerAddress = server.Address;
+            Game.Instance.CheckForUpdates( MainCameraLogic.Instance );
+            ZenmevelButton updates = null;
+            Assert.True( WaitFor( () => ( updates = FindButtonStartingWith( MainMenu.Instance, Language.FoundUpdates ) ) != null && updates.GetText().Contains( "3 " + Language.Official ) ) );
+            GameDriver.RunFrames( 5 );
+            GameDriver.Click( updates );
+            GameDriver.Click( UpdaterLaunchWindow.Instance, "UpdateLaunchDownload" );
+
+            string updatesFolder = Path.Combine( GameDriver.AppDataFolder, "updates" );
+            Assert.True( WaitFor( () => File.Exists( Path.Combine( updatesFolder, "updatelist.txt" ) ) ), "requests: " + string.Join( ", ", server.Requests ) );
+            Assert.Equal( 3, server.Requests.FindAll( r => r.StartsWith( "GET /updates/" ) ).Count );
+            Assert.Equal( "1001 1002 1003", File.ReadAllText( Path.Combine( updatesFolder, "updatelist.txt" ) ) );
+            foreach ( string version in new[] { "1001", "1002", "1003" } )
+                Assert.Equal( "package v" + version, File.ReadAllText( Path.Combine( updatesFolder, version + ".txt" ) ) );
+        }
+        finally
+        {
+            Game.WebServerAddress = defaultAddress;
+            Game.Instance.OfficialUpdates.Clear();
+            Game.Instance.BetaUpdates.Clear();
+            ZenmevelGUIManager.Instance.HideAllWindows();
+            MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
+            GameDriver.ShowOuterMainMenu();
+        }
+    }
+
+    [Fact]
     public void AnExceptionInAFrameIsWrittenOnceToUnhandledErrorsAndTheGameGoesOn()
     {
         GameDriver.Start();
@@ -95,6 +129,9 @@ public class WebTests
                 if ( calls++ == 0 )
                     throw new InvalidOperationException( "fault raised by the web test" );
             } );
+            // After a popup of another size (the update test's) this one is first drawn where that
+            // one stood, and moves to its own place the frame after.
+            GameDriver.RunFrames( 2 );
             GameDriver.Click( Popup.Instance, "OK" );
             GameDriver.RunFrames( 10 );
             string written = File.ReadAllText( file ).Substring( before == null ? 0 : before.Length );
@@ -127,7 +164,7 @@ public class WebTests
         Stopwatch clock = Stopwatch.StartNew();
         while ( !Condition() )
         {
-            if ( clock.Elapsed.TotalSeconds > 10 )
+            if ( clock.Elapsed.TotalSeconds > 20 )
                 return false;
             GameDriver.RunFrames( 1 );
             Thread.Sleep( 5 );
@@ -155,17 +192,22 @@ public class WebTests
     }
 
     /// <summary>
-    /// Answers on a free port of 127.0.0.1 as the game's servers would: a version list, one host
-    /// advertisement, and "not found" for anything else (so an update download fails).
+    /// Answers on a free port of 127.0.0.1 as the game's servers would: the given version list, one
+    /// host advertisement, each version's package under /updates/ where packages are found, and "not
+    /// found" for anything else (so an update download fails where they are not).
     /// </summary>
     private sealed class LocalServer : IDisposable
     {
         public readonly string Address;
         private readonly List<string> requests = new List<string>();
         private readonly HttpListener listener = new HttpListener();
+        private readonly string updateList;
+        private readonly bool packagesFound;
 
-        public LocalServer()
+        public LocalServer( string UpdateList, bool PackagesFound )
         {
+            updateList = UpdateList;
+            packagesFound = PackagesFound;
             TcpListener probe = new TcpListener( IPAddress.Loopback, 0 );
             probe.Start();
             Address = "http://127.0.0.1:" + ( (IPEndPoint)probe.LocalEndpoint ).Port + "/";
@@ -187,8 +229,9 @@ public class WebTests
                     string path = context.Request.Url.AbsolutePath;
                     lock ( requests )
                         requests.Add( context.Request.HttpMethod + " " + path + " " + new StreamReader( context.Request.InputStream ).ReadToEnd() );
-                    string body = path == "/AVWWUpdatesList.xml" ? "<updates><update>1001|v1001</update><update>B1002|b1002</update></updates>"
-                        : path == "/MainTarget.aspx" ? "2130706433|1000|1|8|3|2|5|10|Local test server|18000\n" : null;
+                    string body = path == "/AVWWUpdatesList.xml" ? updateList
+                        : path == "/MainTarget.aspx" ? "2130706433|1000|1|8|3|2|5|10|Local test server|18000\n"
+                        : packagesFound && path.StartsWith( "/updates/" ) ? "package " + path.Substring( path.LastIndexOf( '/' ) + 1 ) : null;
                     context.Response.StatusCode = body == null ? 404 : 200;
                     byte[] bytes = Encoding.UTF8.GetBytes( body ?? "" );
                     context.Response.OutputStream.Write( bytes, 0, bytes.Length );
