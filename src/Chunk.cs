@@ -874,6 +874,20 @@ public partial class Chunk
         }
         return false;
     }
+
+    public bool CalculateContainsWindShelter()
+    {
+        GameEntity e = null;
+        for (int i = 0; i < GameEntities.Count; ++i)
+        {
+            e = GameEntities[i];
+            if (e.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
+                continue;
+            if (e.TypeData.Type == GameEntityType.WindShelter)
+                return true;
+        }
+        return false;
+    }
     
     /// <summary>
     /// A multiplayer server never sets music. The RNG is reseeded with the dungeon ID, so every

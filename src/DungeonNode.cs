@@ -675,6 +675,10 @@ public class DungeonNode
                 if ( C != null && !C.CalculateContainsGemVein() )
                     this.NodeType = DungeonNodeType.UndergroundFormerGemVein;
                 break;
+            case DungeonNodeType.GroundLevelPotentialWindshelter:
+                if ( C != null && C.CalculateContainsWindShelter() )
+                    this.NodeType = DungeonNodeType.GroundLevelActualWindshelter;
+                break;
             case DungeonNodeType.UndergroundRescueMissionEntrance:
                 if ( C != null && C.Region != null && C.Region.SuperRegion != null && C.Region.SuperRegion.Continent != null
                     && C.Region.SuperRegion.Continent.WorldSecondOfLastSecretMissionConclusionByChunkID.GetItemForKey( C.ChunkPrimaryKeyID ) > 0 )

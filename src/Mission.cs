@@ -136,7 +136,8 @@ public class Mission
 
     /// <summary>
     /// Succeeds once every hostile is gone from the mission's own chunk, the one past its staging
-    /// area. Only the process that simulates the macrogame decides.
+    /// area, where a wind shelter site must first have become the wind shelter. Only the process
+    /// that simulates the macrogame decides.
     /// </summary>
     public void CheckForMissionCompletion( Chunk Chunk )
     {
@@ -144,7 +145,10 @@ public class Mission
             return;
         if ( Chunk.Metadata == null || Chunk.Metadata.DungeonNode == null || Chunk.Metadata.DungeonNode.Dungeon.ParentMissionID != MissionID )
             return;
-        if ( Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() || Chunk.GetHasAnyHostiles() )
+        DungeonNodeType nodeType = Chunk.Metadata.DungeonNode.NodeType;
+        if ( Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() || nodeType == DungeonNodeType.GroundLevelPotentialWindshelter )
+            return;
+        if ( Chunk.GetHasAnyHostiles() )
             return;
         SendMissionSuccessAbilityMessage();
     }
