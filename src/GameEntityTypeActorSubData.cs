@@ -760,6 +760,7 @@ public class GameEntityTypeActorSubData
 				// The remaining actors (Skelebot, SkelebotSniper, Esper, the bats, DesertBurrower,
 				// Octopus, ClingingFetor) are chunk monsters.
 				this.MonsterScale = MonsterScale.Normal;
+				this.MissionAvailability_Anachronism = true;
 				this.PopulationBudgetCost = 1000;
 				TypeData.InherentMaxStamina = 80;
 				TypeData.AddStandardMonsterDeathDropTypes();

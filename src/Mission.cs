@@ -136,8 +136,9 @@ public class Mission
 
     /// <summary>
     /// Succeeds once every hostile is gone from the mission's own chunk, the one past its staging
-    /// area, where a wind shelter site must first have become the wind shelter. Only the process
-    /// that simulates the macrogame decides.
+    /// area; in an anachronisms room once no monster from another time period is left in it, and
+    /// a wind shelter site must first have become the wind shelter. Only the process that
+    /// simulates the macrogame decides.
     /// </summary>
     public void CheckForMissionCompletion( Chunk Chunk )
     {
@@ -148,7 +149,8 @@ public class Mission
         DungeonNodeType nodeType = Chunk.Metadata.DungeonNode.NodeType;
         if ( Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() || nodeType == DungeonNodeType.GroundLevelPotentialWindshelter )
             return;
-        if ( Chunk.GetHasAnyHostiles() )
+        if ( nodeType == DungeonNodeType.InteriorFixTheAnachronismsRoom || nodeType == DungeonNodeType.UndergroundFixTheAnachronismsChamber
+            ? Chunk.GetHasAnyMonsters( Chunk.Region.TypeData.FromTimePeriod ) : Chunk.GetHasAnyHostiles() )
             return;
         SendMissionSuccessAbilityMessage();
     }
