@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class MissionGoalTests
+{
+    [Fact]
+    public void AWindShelterMissionStaysOpenUntilItsSiteIsBuiltAndIsWonWhenItIs()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.BuildWindShelter );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            WalkInwardTo( DungeonNodeType.GroundLevelPotentialWindshelter );
+            Chunk chunk = Character.CurrentChunk;
+            GameDriver.RunFrames( 120 );
+            Assert.Contains( mission, continent.AvailableMissions );
+
+            // The site stands at a random spot of the chunk; it is brought to the character.
+            GameEntity site = chunk.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.PotentialWindShelterSite );
+            site.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( chunk.GameEntities, Entity => Entity.TypeData.Type == GameEntityType.WindShelter );
+            Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void TheInteractionKeyAtThePrisonerOfAnUndergroundRescueBeginsTheRescue()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.RescueNPCUnderground );
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.UndergroundNPCRescueMission, room.Metadata.DungeonNode.NodeType );
+            GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
+            Assert.Same( room, npc.CurrentChunk );
+
+            // The prisoner is held deep below, far from the way in; the character is brought to it.
+            for ( int tries = 0; tries < 3 && !npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ); tries++ )
+            {
+                CloseHint();
+                Character.SetCurrentLocation( npc.CurrentLocation, CollisionType.WithActor, true );
+                Interact();
+                GameDriver.RunUntil( () => npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ), 60 );
+            }
+            Assert.True( npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void AnAnachronismsRoomHoldsMonstersFromOtherTimesAndIsWonOnceTheyAreDefeated()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.FixTheAnachronismsInterior );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.InteriorFixTheAnachronismsRoom, room.Metadata.DungeonNode.NodeType );
+            GameDriver.RunFrames( 60 );
+            Assert.Contains( mission, continent.AvailableMissions );
+
+            // The anachronisms: monsters that no region type of the room's own time period seeds.
+            TimePeriod local = room.Region.TypeData.FromTimePeriod;
+            GameEntity[] anachronisms = room.GameEntities.Where( Entity => Entity.TypeData.Category == GameEntityCategory.Actor
+                && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking )
+                && !RegionTypeData.Lookup.Any( Type => Type.FromTimePeriod == local && Type.GameEntityTypesThatMayBeSeededHere.Contains( Entity.TypeData.Type ) ) ).ToArray();
+            Assert.NotEmpty( anachronisms );
+
+            // They fall as if killed: finding them all in the room takes longer than a test may.
+            foreach ( GameEntity anachronism in anachronisms )
+                anachronism.FromChunkOwner_AddToStamina( -anachronism.CurrentStamina );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.True( room.GetHasAnyHostiles() );
+            Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// A new world's settlement region is given the mission as world generation gives a region its
+    /// missions; its gate in the first chunk (brought to the character, as its spot is random)
+    /// leads to the mission's staging area.
+    /// </summary>
+    private static Mission EnterStagingAreaOf( MissionType Type )
+    {
+        GameDriver.CreateWorld( "Goal" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ), GameStartType.SkipIntroMission );
+        CloseHint();
+        Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+        Chunk home = Character.CurrentChunk;
+        Game.Instance.IsInInitialWorldRegionGenerationOrWorldUpgrade = true;
+        try
+        {
+            continent.AddMissionToRegion( home.Region, MissionTypeData.Lookup[ (int)Type ], MissionCreationType.GuardianPower, 0, -1, true, null );
+        }
+        finally
+        {
+            Game.Instance.IsInInitialWorldRegionGenerationOrWorldUpgrade = false;
+        }
+        Mission mission = home.Region.GetAvailableNonSecretMission();
+        Assert.Equal( Type, mission.TypeData.Type );
+        home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
+            .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+        GameDriver.RunFrames( 10 );
+        InteractUntilInAnotherChunk();
+        Assert.True( Character.CurrentChunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
+        Assert.Equal( mission.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
+        return mission;
+    }
+
+    private static void GoThroughTheDoorInward()
+    {
+        GoThrough( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
+            && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+    }
+}
