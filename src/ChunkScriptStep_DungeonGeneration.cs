@@ -229,6 +229,8 @@ public class ChunkScriptStep_DungeonGeneration
 					AddRooms( lastHallway, roomTypes[ Configuration.PermanentRandom.Next( 0, roomTypes.Length ) ] );
 			}
 		}
+		// The stash room is the one farthest in: the last room of the top floor's last hallway.
+		this.CurrentDungeon.DungeonNodeList[ this.CurrentDungeon.DungeonNodeList.Count - 1 ].HasStash = true;
 
 		DungeonNodeType boss = GetInteriorBossType( Style );
 		if ( boss != DungeonNodeType.Length )
