@@ -10,11 +10,115 @@ using static PlayDriver;
 public class RegionBuildingTests
 {
     [Fact]
+    public void ATownhouseOfASmallTownNearTheStartIsEnteredWalkedToItsStashRoomWhoseFindingUnlocksAndWhoseLootIsTakenAndLeft()
+    {
+        GameDriver.Start();
+        try
+        {
+            string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+            long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+            // A small town lies a few regions from the start in most worlds; its first chunk holds
+            // two to four of its buildings, a townhouse among them in most.
+            GameEntity townhouse = null;
+            for ( int worlds = 0; worlds < 3 && townhouse == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Town" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                townhouse = EnterRegionsNearTheStartUntil( Region => Region.TypeData.Type == RegionType.SmallTown,
+                    () => Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.TypeForUnlockComparisons == GameEntityType.Townhouse ) );
+            }
+            Assert.NotNull( townhouse );
+            Chunk outside = Character.CurrentChunk;
+            Assert.All( outside.GameEntities.Where( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.InteriorGen != null
+                && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkThroughDoor ),
+                Building => Assert.Contains( Building.TypeData.StaticObjectSubData.InteriorGen.InteriorChunkScriptType, new[] { "SmallTownHome", "WoodOutbuilding" } ) );
+
+            // The townhouse stands on a random spot of a wide chunk, so it is brought to the
+            // character; E enters it. Its rooms' monsters (the stash room's twice as many) fall as
+            // if killed on arrival, as fighting them all takes longer than a test may.
+            KillTheMonstersOfTheChunk();
+            townhouse.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            InteractUntilInAnotherChunk();
+            DungeonNode atrium = Character.CurrentChunk.Metadata.DungeonNode;
+            Assert.Equal( DungeonNodeType.InteriorAtrium, atrium.NodeType );
+            Assert.Equal( townhouse.PrimaryKeyID, atrium.Dungeon.ContainingGameEntityID );
+
+            // The stash room is the one farthest in; the character walks there room by room.
+            DungeonNode stash = atrium.Dungeon.DungeonNodeList.Single( Node => Node.HasStash );
+            List<DungeonNode> way = new List<DungeonNode>();
+            for ( DungeonNode node = stash; node != atrium; node = node.ParentNode )
+                way.Insert( 0, node );
+            Assert.Equal( atrium.Dungeon.DungeonNodeList.Max( Node => Node.DistanceFromDungeonExterior ), stash.DistanceFromDungeonExterior );
+            foreach ( DungeonNode node in way )
+            {
+                Assert.False( World.Instance.GetIsConditionUnlocked( UnlockConditionType.FindStashIn_Townhouse_Tier1 ) );
+                KillTheMonstersOfTheChunk();
+                GoThrough( DoorTo( node ) );
+                Assert.Same( node, Character.CurrentChunk.Metadata.DungeonNode );
+            }
+            Assert.True( GameDriver.RunUntil( () => World.Instance.GetIsConditionUnlocked( UnlockConditionType.FindStashIn_Townhouse_Tier1 ), 60 ) );
+
+            // Its loot lies on its floor; the character walks onto a piece of it (a pickup of it
+            // stays for the other players).
+            KillTheMonstersOfTheChunk();
+            Chunk room = Character.CurrentChunk;
+            GameEntity loot = room.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.ItemPickupWithBlacklist || Entity.TypeData.Type == GameEntityType.ExperiencePointsContainer );
+            Assert.NotNull( loot );
+            Func<bool> taken = () => !room.GameEntities.Contains( loot ) || loot.DoNotSetDirectly_ToBeRemovedNow || loot.ToBeRemovedAfterShrinks
+                || loot.GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist( Game.Instance.LocalPlayerAccount.PlayerPrimaryKeyID );
+            for ( int i = 0; i < 3 && !taken(); i++ )
+                WalkUntil( DirectionTowards( loot ), () => taken() || Math.Abs( Character.CurrentLocation.X - loot.CurrentLocation.X ) < 8, 1200 );
+            Assert.True( taken() );
+
+            // Out the way it came, room by room, and out of the townhouse's door.
+            while ( Character.CurrentChunk.Metadata.DungeonNode != atrium )
+                GoThrough( DoorOut( DoorType.IntraDungeon ) );
+            GoThrough( DoorOut( DoorType.InterDungeon ) );
+            Assert.Equal( outside.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    private static void KillTheMonstersOfTheChunk()
+    {
+        foreach ( GameEntity hostile in Character.CurrentChunk.GameEntities.Where( Entity => Entity.TypeData.Category == GameEntityCategory.Actor
+            && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) ).ToArray() )
+            hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads inward to the node.
+    /// </summary>
+    private static GameEntity DoorTo( DungeonNode Node )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon
+            && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance && Entity.GetLinkedDungeonNodeBehindDoorNonSim( 0, false ) == Node );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads back out (intra-dungeon: to the parent node;
+    /// inter-dungeon: out of the building).
+    /// </summary>
+    private static GameEntity DoorOut( DoorType Type )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == Type
+            && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
+    }
+
+    [Fact]
     public void AWalnutTreeGrownInTheGrasslandsNearTheStartDropsItsWalnutWhenBroken()
     {
         GameDriver.Start();
         try
         {
+            string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+            long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
             // The nearest grassland or deciduous forest lies a few regions from the start; its first
             // chunk holds a walnut tree or two among its trees, now and then none (then the next
             // such region is tried, or another world).
@@ -36,9 +140,7 @@ public class RegionBuildingTests
             // brought beside it, on its floor, and casts at it until it falls. The region's
             // monsters (a dozen and more) fall as if killed, as they would take the shots and the
             // character's life first.
-            foreach ( GameEntity hostile in chunk.GameEntities.Where( Entity => Entity.TypeData.Category == GameEntityCategory.Actor
-                && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) ).ToArray() )
-                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            KillTheMonstersOfTheChunk();
             ZenmevelPoint spot = ClearFloorTileBeside( tree ).CalculateEntityLowerCentralSeedSpot( 1 );
             Character.SetCurrentLocation( spot, CollisionType.WithActor, true );
             GameDriver.RunFrames( 60 );
@@ -57,7 +159,7 @@ public class RegionBuildingTests
             for ( int i = 0; i < 3 && !pickedUp(); i++ )
                 WalkUntil( DirectionTowards( drop ), () => pickedUp() || Math.Abs( Character.CurrentLocation.X - drop.CurrentLocation.X ) < 8, 600 );
             Assert.True( pickedUp() );
-            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
         }
         finally
         {
