@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static PlayDriver;
+
+[Collection( "Game" )]
+public class RegionBuildingTests
+{
+    [Fact]
+    public void ATownhouseOfASmallTownNearTheStartIsEnteredWalkedToItsStashRoomWhoseFindingUnlocksAndWhoseLootIsTakenAndLeft()
+    {
+        GameDriver.Start();
+        try
+        {
+            string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+            long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+            // A small town lies a few regions from the start in most worlds; its first chunk holds
+            // two to four of its buildings, a townhouse among them in most.
+            GameEntity townhouse = null;
+            for ( int worlds = 0; worlds < 3 && townhouse == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Town" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                townhouse = EnterRegionsNearTheStartUntil( Region => Region.TypeData.Type == RegionType.SmallTown,
+                    () => Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.TypeForUnlockComparisons == GameEntityType.Townhouse ) );
+            }
+            Assert.NotNull( townhouse );
+            Chunk outside = Character.CurrentChunk;
+            Assert.All( outside.GameEntities.Where( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.InteriorGen != null
+                && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkThroughDoor ),
+                Building => Assert.Contains( Building.TypeData.StaticObjectSubData.InteriorGen.InteriorChunkScriptType, new[] { "SmallTownHome", "WoodOutbuilding" } ) );
+
+            // The townhouse stands on a random spot of a wide chunk, so it is brought to the
+            // character; E enters it. Its rooms' monsters (the stash room's twice as many) fall as
+            // if killed on arrival, as fighting them all takes longer than a test may.
+            KillTheMonstersOfTheChunk();
+            townhouse.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            InteractUntilInAnotherChunk();
+            DungeonNode atrium = Character.CurrentChunk.Metadata.DungeonNode;
+            Assert.Equal( DungeonNodeType.InteriorAtrium, atrium.NodeType );
+            Assert.Equal( townhouse.PrimaryKeyID, atrium.Dungeon.ContainingGameEntityID );
+
+            // The stash room is the one farthest in; the character walks there room by room.
+            DungeonNode stash = atrium.Dungeon.DungeonNodeList.Single( Node => Node.HasStash );
+            List<DungeonNode> way = new List<DungeonNode>();
+            for ( DungeonNode node = stash; node != atrium; node = node.ParentNode )
+                way.Insert( 0, node );
+            Assert.Equal( atrium.Dungeon.DungeonNodeList.Max( Node => Node.DistanceFromDungeonExterior ), stash.DistanceFromDungeonExterior );
+            foreach ( DungeonNode node in way )
+            {
+                Assert.False( World.Instance.GetIsConditionUnlocked( UnlockConditionType.FindStashIn_Townhouse_Tier1 ) );
+                KillTheMonstersOfTheChunk();
+                GoThrough( DoorTo( node ) );
+                Assert.Same( node, Character.CurrentChunk.Metadata.DungeonNode );
+            }
+            Assert.True( GameDriver.RunUntil( () => World.Instance.GetIsConditionUnlocked( UnlockConditionType.FindStashIn_Townhouse_Tier1 ), 60 ) );
+
+            // Its loot lies on its floor; the character walks onto a piece of it (a pickup of it
+            // stays for the other players).
+            KillTheMonstersOfTheChunk();
+            Chunk room = Character.CurrentChunk;
+            GameEntity loot = room.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.ItemPickupWithBlacklist || Entity.TypeData.Type == GameEntityType.ExperiencePointsContainer );
+            Assert.NotNull( loot );
+            Func<bool> taken = () => !room.GameEntities.Contains( loot ) || loot.DoNotSetDirectly_ToBeRemovedNow || loot.ToBeRemovedAfterShrinks
+                || loot.GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist( Game.Instance.LocalPlayerAccount.PlayerPrimaryKeyID );
+            for ( int i = 0; i < 3 && !taken(); i++ )
+                WalkUntil( DirectionTowards( loot ), () => taken() || Math.Abs( Character.CurrentLocation.X - loot.CurrentLocation.X ) < 8, 1200 );
+            Assert.True( taken() );
+
+            // Out the way it came, room by room, and out of the townhouse's door.
+            while ( Character.CurrentChunk.Metadata.DungeonNode != atrium )
+                GoThrough( DoorOut( DoorType.IntraDungeon ) );
+            GoThrough( DoorOut( DoorType.InterDungeon ) );
+            Assert.Equal( outside.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    private static void KillTheMonstersOfTheChunk()
+    {
+        foreach ( GameEntity hostile in Character.CurrentChunk.GameEntities.Where( Entity => Entity.TypeData.Category == GameEntityCategory.Actor
+            && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) ).ToArray() )
+            hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads inward to the node.
+    /// </summary>
+    private static GameEntity DoorTo( DungeonNode Node )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon
+            && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance && Entity.GetLinkedDungeonNodeBehindDoorNonSim( 0, false ) == Node );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads back out (intra-dungeon: to the parent node;
+    /// inter-dungeon: out of the building).
+    /// </summary>
+    private static GameEntity DoorOut( DoorType Type )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == Type
+            && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
+    }
+
+    [Fact]
+    public void AWalnutTreeGrownInTheGrasslandsNearTheStartDropsItsWalnutWhenBroken()
+    {
+        GameDriver.Start();
+        try
+        {
+            string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+            long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+            // The nearest grassland or deciduous forest lies a few regions from the start; its first
+            // chunk holds a walnut tree or two among its trees, now and then none (then the next
+            // such region is tried, or another world).
+            GameEntity tree = null;
+            for ( int worlds = 0; worlds < 3 && tree == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Walnut" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                TakeFireTouchFromTheCoffer();
+                tree = EnterRegionsNearTheStartUntil( Region => Region.TypeData.Type == RegionType.Grasslands || Region.TypeData.Type == RegionType.GrasslandsWithTreeClumps
+                    || Region.TypeData.Type == RegionType.TemperateForestDeciduous,
+                    () => Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.WalnutAutumn && ClearFloorTileBeside( Entity ) != null ) );
+            }
+            Assert.NotNull( tree );
+            Chunk chunk = Character.CurrentChunk;
+
+            // The tree stands somewhere along hundreds of tiles of random ground: the character is
+            // brought beside it, on its floor, and casts at it until it falls. The region's
+            // monsters (a dozen and more) fall as if killed, as they would take the shots and the
+            // character's life first.
+            KillTheMonstersOfTheChunk();
+            ZenmevelPoint spot = ClearFloorTileBeside( tree ).CalculateEntityLowerCentralSeedSpot( 1 );
+            Character.SetCurrentLocation( spot, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 60 );
+            Assert.True( Math.Abs( Character.CurrentLocation.X - spot.X ) < 32 && Math.Abs( Character.CurrentLocation.Y - spot.Y ) < 16 );
+            for ( int i = 0; i < 20 && tree.CurrentStamina > 0; i++ )
+            {
+                CloseHint();
+                CastAt( tree, KeyCode.Alpha1 );
+                GameDriver.RunFrames( 60 );
+            }
+            Assert.True( tree.CurrentStamina <= 0 );
+            GameEntity drop = null;
+            Assert.True( GameDriver.RunUntil( () => ( drop = chunk.GameEntities.Find( Entity => Entity.Inventory != null
+                && Entity.Inventory.GetAmountOfItem( InventoryItemType.Commodity, MaterialType.Walnut ) > 0 ) ) != null, 120 ) );
+            Func<bool> pickedUp = () => Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.Walnut ) == 1;
+            for ( int i = 0; i < 3 && !pickedUp(); i++ )
+                WalkUntil( DirectionTowards( drop ), () => pickedUp() || Math.Abs( Character.CurrentLocation.X - drop.CurrentLocation.X ) < 8, 600 );
+            Assert.True( pickedUp() );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// A floor tile (one on which entities stand) two to four tiles beside the entity in its row,
+    /// with floor tiles all the way between and no other object (a tree, a building, a gate) on
+    /// the way to take the shots; null when there is none.
+    /// </summary>
+    private static Tile ClearFloorTileBeside( GameEntity Entity )
+    {
+        Chunk chunk = Entity.CurrentChunk;
+        int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+        int row = ( Entity.CurrentLocation.Y - 1 ) / size;
+        int column = Entity.CurrentLocation.X / size;
+        foreach ( int side in new[] { -1, 1 } )
+            for ( int tiles = 0; tiles <= 4; tiles++ )
+            {
+                int x = column + side * tiles;
+                if ( x < 0 || x >= chunk.CurrentWidthInTiles || ( chunk.Tiles[ row ][ x ].BehaviorType != TileBehaviorType.EntitySeedSurfaceAny
+                    && chunk.Tiles[ row ][ x ].BehaviorType != TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly ) )
+                    break;
+                ZenmevelRectangle way = ZenmevelRectangle.Create( Math.Min( x, column ) * size - size, ( row - 1 ) * size, ( tiles + 3 ) * size, 2 * size );
+                if ( chunk.GameEntities.Any( Other => Other != Entity && Other.TypeData.StaticObjectSubData != null && Other.TypeData.HasCollisionRectangle
+                    && Other.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).GetIntersectionWith( way ).Width > 0 ) )
+                    break;
+                if ( tiles >= 2 )
+                    return chunk.Tiles[ row ][ x ];
+            }
+        return null;
+    }
+
+    /// <summary>
+    /// From the start's chunk: off its edge onto the world map, then into the regions the
+    /// condition wants, nearest first (on foot), until Found gives something in the chunk entered
+    /// (else back out onto the world map); null when three such regions gave nothing or none is
+    /// near.
+    /// </summary>
+    private static T EnterRegionsNearTheStartUntil<T>( Func<Region, bool> Wanted, Func<T> Found ) where T : class
+    {
+        GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+        Assert.True( WalkUntil( Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
+        Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+        List<Region> tried = new List<Region>();
+        for ( int regions = 0; regions < 3; regions++ )
+        {
+            List<Region> way = FindWayOnFootTo( player.WorldMapLocationSim, Region => Wanted( Region ) && !tried.Contains( Region ), 6 );
+            if ( way == null )
+                return null;
+            foreach ( Region step in way )
+                Assert.True( WalkOnWorldMapTo( player, step ) );
+            tried.Add( way[ way.Count - 1 ] );
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            CloseHint();
+            T found = Found();
+            if ( found != null )
+                return found;
+            Assert.True( WalkUntil( Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The regions, one step apart, from the start to the nearest wanted region the character can
+    /// walk to, at most the given number of steps away; null when there is none.
+    /// </summary>
+    private static List<Region> FindWayOnFootTo( ZenmevelPoint Start, Func<Region, bool> Wanted, int MaxSteps )
+    {
+        Dictionary<ZenmevelPoint, ZenmevelPoint> cameFrom = new Dictionary<ZenmevelPoint, ZenmevelPoint> { { Start, Start } };
+        Dictionary<ZenmevelPoint, int> steps = new Dictionary<ZenmevelPoint, int> { { Start, 0 } };
+        Queue<ZenmevelPoint> open = new Queue<ZenmevelPoint>();
+        open.Enqueue( Start );
+        while ( open.Count > 0 )
+        {
+            ZenmevelPoint point = open.Dequeue();
+            if ( point != Start && Wanted( World.Instance.FindRegionAtWorldMapLocation( point ) ) )
+            {
+                List<Region> way = new List<Region>();
+                for ( ; point != Start; point = cameFrom[ point ] )
+                    way.Insert( 0, World.Instance.FindRegionAtWorldMapLocation( point ) );
+                return way;
+            }
+            if ( steps[ point ] >= MaxSteps )
+                continue;
+            foreach ( ZenmevelPoint next in new[] { ZenmevelPoint.Create( point.X + 1, point.Y ), ZenmevelPoint.Create( point.X - 1, point.Y ),
+                ZenmevelPoint.Create( point.X, point.Y + 1 ), ZenmevelPoint.Create( point.X, point.Y - 1 ) } )
+            {
+                Region nextRegion = World.Instance.FindRegionAtWorldMapLocation( next );
+                if ( nextRegion == null || !nextRegion.GetCanBeEnteredBy( Character ) || cameFrom.ContainsKey( next ) )
+                    continue;
+                cameFrom[ next ] = point;
+                steps[ next ] = steps[ point ] + 1;
+                open.Enqueue( next );
+            }
+        }
+        return null;
+    }
+}
