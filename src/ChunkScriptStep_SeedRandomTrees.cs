@@ -29,9 +29,6 @@ public class ChunkScriptStep_SeedRandomTrees : ChunkScriptStep {
 
     protected override void Execute( Chunk Chunk, ChunkScriptContext Context, MersenneTwister Random ) {
         CollisionProfile forestCollisionType = GameEntityTypeData.Lookup[ (int) GameEntityType.Cedar ].CollisionProfile;
-        // The settlement's ground is kept for the settlement, as it is by the building step.
-        if ( Chunk.Metadata != null && Chunk.Metadata.DungeonNode.NodeType == DungeonNodeType.GroundLevelSettlement )
-            return;
         // Possibilities are parsed on the first execution, using the tier of that chunk, and then
         // reused by later executions.
         if ( this.EntityPossibilities != null && this.EntityPossibilities.Count == 0 ) {
