@@ -473,8 +473,10 @@ public class GameEntityTypeActorSubData
 			TypeData.CanCollideWithCreator = false;
 			TypeData.CanCollideWithActorsOfTheSameAllegianceAsTheCreator = false;
 			// Shots reach objects on the other depths too (gem veins and outcrops stand nearer
-			// than the centre); objects they must fly past are immune to spell actors.
+			// than the centre, trees behind it) and fly past what cannot be destroyed there
+			// (buildings, gates, scenery).
 			profile.CollidesWithAllLayers = true;
+			profile.IsImmuneToInvincibleEntitiesForCollisions = true;
 		}
 		else
 			InitializeNonSpellActor( TypeData, profile );
