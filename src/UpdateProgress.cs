@@ -54,9 +54,9 @@ public class UpdateProgress : AbstractZenmevelWindow
 
   protected override bool SubclassPreRender()
   {
-    // Total = finished + the one in flight + waiting, e.g. 2 done, 1 downloading, 3 queued shows
-    // "2 / 6".
-    int num = Game.Instance.DownloadedUpdates.Count + (Game.Instance.UpdateWWW == null ? 0 : 1) + Game.Instance.UpdatesToDownload.Count;
+    // Total = finished + waiting; the package being downloaded stays among the waiting until it
+    // is written. E.g. 2 done, 1 downloading, 2 more queued shows "2 / 5".
+    int num = Game.Instance.DownloadedUpdates.Count + Game.Instance.UpdatesToDownload.Count;
     string text = Language.Current.GetValue("UpdatePackages") + (object) Game.Instance.DownloadedUpdates.Count + " / " + (object) num + "\n" + Language.Current.GetValue("UpdatePackageDownload") + (Game.Instance.UpdateWWW == null ? "" : (Game.Instance.UpdateWWW.progress * 100f).ToString("##0") + "%");
     // The label is only reset when the text changes, sparing a text update on every frame.
     if (this.lastLabelText != text)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -98,7 +99,15 @@ public class WebTests
             GameDriver.Click( UpdaterLaunchWindow.Instance, "UpdateLaunchDownload" );
 
             string updatesFolder = Path.Combine( GameDriver.AppDataFolder, "updates" );
-            Assert.True( WaitFor( () => File.Exists( Path.Combine( updatesFolder, "updatelist.txt" ) ) ), "requests: " + string.Join( ", ", server.Requests ) );
+            List<string> counts = new List<string>();
+            Assert.True( WaitFor( () =>
+            {
+                string count = Regex.Match( GameDriver.Controls( UpdateProgress.Instance ).OfType<ZenmevelLabel>().First().GetText(), @"\d+ / \d+" ).Value;
+                if ( UpdateProgress.Instance.ShouldBeDrawnNextGUIFrame && count != "" && ( counts.Count == 0 || counts[ counts.Count - 1 ] != count ) )
+                    counts.Add( count );
+                return File.Exists( Path.Combine( updatesFolder, "updatelist.txt" ) );
+            } ), "requests: " + string.Join( ", ", server.Requests ) );
+            Assert.Equal( new[] { "0 / 3", "1 / 3", "2 / 3", "3 / 3" }, counts );
             Assert.Equal( 3, server.Requests.FindAll( r => r.StartsWith( "GET /updates/" ) ).Count );
             Assert.Equal( "1001 1002 1003", File.ReadAllText( Path.Combine( updatesFolder, "updatelist.txt" ) ) );
             foreach ( string version in new[] { "1001", "1002", "1003" } )
