@@ -608,7 +608,6 @@ public partial class Game {
 		case 0:
 			ParticlePatternData.Initialize();
 			NonSimEffectTypeData.Initialize();
-			OngoingConditionTypeData.Initialize();
 			return true;
 		case 1:
 			MissionTypeData.Initialize();
@@ -627,6 +626,7 @@ public partial class Game {
 			return true;
 		case 3:
 			AbilityTypeData.Initialize();
+			OngoingConditionTypeData.Initialize();
 			return true;
 		case 4:
 			GameEntityTypeData.Initialize();

@@ -488,8 +488,8 @@ public class OngoingConditionTypeData
     /// <summary>
     /// Runs only once, and later calls return at once. It builds one entry for every enum value
     /// below Length, including None and the unused values, so after this any index in range has an
-    /// entry. Construction reads ParticlePatternData.Lookup, so that table has to be filled before
-    /// this runs.
+    /// entry. Construction reads ParticlePatternData.Lookup and AbilityTypeData.Lookup, so those
+    /// tables have to be filled before this runs.
     /// </summary>
     public static void Initialize()
     {
