@@ -68,6 +68,8 @@ public class ChunkScriptStep_DungeonGeneration
 	private void BuildGroundLevel( DungeonGenerationStyle Style, string StyleName )
 	{
 		DungeonNodeType missionNode = GetGroundLevelMissionNodeType( Style );
+		// Mission ground levels start from the left, as their styles say.
+		this.CurrentDungeon.ParentDirection = StyleName.Contains( "FromLeft" ) || missionNode != DungeonNodeType.Length ? FourDirection.West : FourDirection.East;
 		if ( missionNode != DungeonNodeType.Length )
 		{
 			this.workingNodeTypes.Add( DungeonNodeType.GroundLevelMissionStagingArea );
@@ -126,6 +128,8 @@ public class ChunkScriptStep_DungeonGeneration
 
 	private void BuildUnderground( DungeonGenerationStyle Style )
 	{
+		// Below its parent, where the region map draws undergrounds.
+		this.CurrentDungeon.ParentDirection = FourDirection.North;
 		DungeonNodeType missionNode = DungeonNodeType.Length;
 		switch ( Style )
 		{
@@ -185,6 +189,8 @@ public class ChunkScriptStep_DungeonGeneration
 
 	private void BuildInterior( DungeonGenerationStyle Style )
 	{
+		// Above its parent, where the region map draws interiors.
+		this.CurrentDungeon.ParentDirection = FourDirection.South;
 		this.creation.MaxDepthPerFloor = 1000;
 		switch ( Style )
 		{

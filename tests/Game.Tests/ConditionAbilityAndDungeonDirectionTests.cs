@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -63,5 +64,75 @@ public class ConditionAbilityAndDungeonDirectionTests
         {
             BackToMainMenu();
         }
+    }
+
+    [Fact]
+    public void TheInteriorMapShowsADungeonsNodesApartAndFromAWarpRoomWarpsToTheNodeClicked()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Nodes" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+            Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+            Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+
+            // The first node past the region's first chunk that has a warp gate, gone to and left by
+            // its gate (brought to the character) for its warp room.
+            DungeonMetadata dungeon = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
+            DungeonNode target = dungeon.DungeonNodeList.Skip( 1 ).First( Node => Node.HasWarpGate );
+            GoInwardTo( target );
+            Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkViaWarpGate )
+                .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            InteractUntilInAnotherChunk();
+            Assert.Equal( DungeonNodeType.InteriorWarpGate, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+
+            GameDriver.PressKey( KeyCode.Period );
+            ClickZone( RegionMap.Instance.NodeActiveScreenZones, dungeon.DungeonID );
+            Assert.True( GameDriver.RunUntil( () => DungeonMap.Instance.NodeActiveScreenZones.Any( Zone => Zone.RelatedEntityID == target.NodeID ), 60 ) );
+            List<ZenmevelRawGUIActiveScreenZone> zones = DungeonMap.Instance.NodeActiveScreenZones;
+            Assert.True( zones.Count >= 2 );
+            for ( int i = 0; i < zones.Count; i++ )
+                for ( int j = i + 1; j < zones.Count; j++ )
+                    Assert.False( zones[ i ].ScreenRectangle.IntersectsWith( zones[ j ].ScreenRectangle ) );
+            ClickZone( zones, target.NodeID );
+            Assert.True( ConfirmPopup.Instance.ShouldBeDrawnNextGUIFrame );
+            GameDriver.Click( ConfirmPopup.Instance, "OK" );
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && Character.CurrentChunk.ChunkPrimaryKeyID == target.ChunkID, 1200 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// Chunk after chunk inward until the character stands in the node's chunk: brought each time to
+    /// the chunk's inward crossing (past cliffs and walls a walk does not get over), from where it
+    /// walks over the edge.
+    /// </summary>
+    private static void GoInwardTo( DungeonNode Node )
+    {
+        for ( int i = 0; i < 15 && Character.CurrentChunk.Metadata.DungeonNode != Node; i++ )
+        {
+            Chunk chunk = Character.CurrentChunk;
+            Character.SetCurrentLocation( chunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint(), CollisionType.WithActor, true );
+            Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 600 ) );
+            GameDriver.RunFrames( 30 );
+            CloseHint();
+        }
+        Assert.Same( Node, Character.CurrentChunk.Metadata.DungeonNode );
+    }
+
+    private static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )
+    {
+        ZenmevelRawGUIActiveScreenZone zone = null;
+        Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
+        GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
     }
 }
