@@ -116,12 +116,13 @@ public class HazardAndConditionTests
             int population = chunk.GetCurrentlyConsumedPopulationBudget();
             Assert.True( population > 0 );
 
-            // One of the chunk's monsters is brought before the character, who casts at it until it dies.
+            // One of the chunk's monsters is brought beside the character on the world map's side,
+            // where the ground is levelled, and the character casts at it until it dies.
             GameEntity monster = chunk.GameEntities.Find( Entity => Entity.TypeData.Category == GameEntityCategory.Actor && Entity.CurrentStamina > 0
                 && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && Entity.TypeData.ActorSubData.PopulationBudgetCost > 0 && Entity.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal );
             for ( int casts = 0; casts < 30 && monster.CurrentStamina > 0; casts++ )
             {
-                monster.SetCurrentLocation( SeedSpotBesideCharacter( Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -2 : 2 ), CollisionType.WithActor, false );
+                monster.SetCurrentLocation( SeedSpotBesideCharacter( chunk.Metadata.IsWorldMapOnLeft ? -2 : 2 ), CollisionType.WithActor, false );
                 CastAt( monster, KeyCode.Alpha1 );
                 GameDriver.RunFrames( 20 );
             }
