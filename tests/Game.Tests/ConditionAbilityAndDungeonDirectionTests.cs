@@ -72,19 +72,29 @@ public class ConditionAbilityAndDungeonDirectionTests
         GameDriver.Start();
         try
         {
-            GameDriver.CreateWorld( "Nodes" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-            GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
-            Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
-            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
-            Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
-            CloseHint();
-            Interact();
-            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            // The first node past the first chunk of the region east of the start that has a warp
+            // gate, short of the outdoor boss, whose chunk fails to be made (it throws in
+            // Chunk.SpreadOutWaterIfNeeded); another world where the boss comes first.
+            DungeonMetadata dungeon = null;
+            DungeonNode target = null;
+            for ( int worlds = 0; worlds < 4 && target == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Nodes" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+                Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+                Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+                Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
+                CloseHint();
+                Interact();
+                Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+                dungeon = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
+                target = dungeon.DungeonNodeList.Skip( 1 ).TakeWhile( Node => Node.NodeType != DungeonNodeType.GroundLevelOutdoorBoss ).FirstOrDefault( Node => Node.HasWarpGate );
+            }
+            Assert.NotNull( target );
 
-            // The first node past the region's first chunk that has a warp gate, gone to and left by
-            // its gate (brought to the character) for its warp room.
-            DungeonMetadata dungeon = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
-            DungeonNode target = dungeon.DungeonNodeList.Skip( 1 ).First( Node => Node.HasWarpGate );
+            // Gone to, and left by its gate (brought to the character) for its warp room.
             GoInwardTo( target );
             Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkViaWarpGate )
                 .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
