@@ -51,8 +51,9 @@ public class ConditionAbilityAndDungeonDirectionTests
             GameDriver.RunFrames( 10 );
             InteractUntilInAnotherChunk();
             Assert.Equal( battleground.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
-            WalkInwardTo( DungeonNodeType.GroundLevelMutualBaseAttackBattleground );
+            GoInwardTo( Character.CurrentChunk.Metadata.DungeonNode.SubChunks[ 0 ] );
             Chunk arena = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.GroundLevelMutualBaseAttackBattleground, arena.Metadata.DungeonNode.NodeType );
             int fighters = arena.GameEntities.Count( Entity => Entity.TypeData.Category == GameEntityCategory.Actor );
 
             Assert.True( RunWhileCasting( () => arena.GameEntities.Count( Entity => Entity.TypeData.Category == GameEntityCategory.Actor ) > fighters + 2, 1200 ) );
