@@ -73,7 +73,7 @@ public class RescueMissionTests
             Assert.True( room.Metadata.DungeonNode.GetIsNPCRescueMissionNode() );
             GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
             Assert.Same( room, npc.CurrentChunk );
-            ZenmevelPoint cameInAt = Character.CurrentLocation;
+            GameEntity cameInBy = room.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
 
             // The prisoner is held at the far end of the room, hundreds of tiles of random layout
             // away, so the character is brought to it; E there begins the rescue.
@@ -98,9 +98,10 @@ public class RescueMissionTests
             Assert.Contains( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
             Assert.Equal( home.ChunkPrimaryKeyID, World.Instance.FindDescriptorForNPC( npc.PrimaryKeyID ).ChunkID );
 
-            // Out by the door it came in by (brought back to it), no longer locked, and the staging
-            // area's mission exit: home, whose NPC list now shows the rescued NPC.
-            Character.SetCurrentLocation( cameInAt, CollisionType.WithActor, true );
+            // Out by the door it came in by (brought back to it: an underground room's passage up can
+            // hang above the floor the character fell to), no longer locked, and the staging area's
+            // mission exit: home, whose NPC list now shows the rescued NPC.
+            Character.SetCurrentLocation( cameInBy.CurrentLocation, CollisionType.WithActor, true );
             InteractUntilInAnotherChunk();
             Assert.Same( staging, Character.CurrentChunk );
             GoThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
