@@ -7,12 +7,6 @@ using static PlayDriver;
 [Collection( "Game" )]
 public class BossRoomMissionTests
 {
-    private static bool IsHostile( GameEntity Entity )
-    {
-        return Entity.TypeData.Category == GameEntityCategory.Actor && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam
-            && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking );
-    }
-
     private static bool IsBoss( GameEntity Entity )
     {
         return IsHostile( Entity ) && Entity.CharacterInstanceSubData != null && Entity.CharacterInstanceSubData.BossType > BossType.None;
@@ -60,8 +54,7 @@ public class BossRoomMissionTests
         Continent continent = Mission.GetRegion().SuperRegion.Continent;
         for ( int rounds = 0; rounds < 20 && continent.AvailableMissions.Contains( Mission ); rounds++ )
         {
-            foreach ( GameEntity hostile in Room.GameEntities.Where( IsHostile ).ToArray() )
-                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            DefeatTheHostilesOf( Room );
             GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( Mission ), 60 );
         }
         return !continent.AvailableMissions.Contains( Mission );

@@ -33,7 +33,7 @@ public class BuildingInteriorTests
                 .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
             GameDriver.RunFrames( 10 );
             InteractUntilInAnotherChunk();
-            WalkInwardTo( DungeonNodeType.GroundLevelBossTower );
+            CrossInwardUntil( Node => Node.NodeType == DungeonNodeType.GroundLevelBossTower );
 
             // The tower stands on a random spot of a large, uneven chunk, so it is brought to the
             // character; E enters it.
@@ -47,13 +47,17 @@ public class BuildingInteriorTests
             Assert.Equal( tower.PrimaryKeyID, atrium.Dungeon.ContainingGameEntityID );
 
             // A room of the large miscellaneous kind may take its map from the boss rooms, so
-            // another room is taken where the tower has one.
+            // another room is taken where the tower has one. Each room's monsters fall as if killed
+            // before the character crosses it.
             DungeonNode room = atrium.SubChunks.SelectMany( Hallway => Hallway.SubChunks ).OrderBy( Node => Node.NodeType == DungeonNodeType.InteriorLargeRoomsMiscellaneous ).First();
+            DefeatTheHostilesOf( Character.CurrentChunk );
             GoThrough( DoorTo( room.ParentNode ) );
             Assert.Equal( DungeonNodeType.InteriorHallway, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+            DefeatTheHostilesOf( Character.CurrentChunk );
             GoThrough( DoorTo( room ) );
             Assert.Same( room, Character.CurrentChunk.Metadata.DungeonNode );
 
+            DefeatTheHostilesOf( Character.CurrentChunk );
             GoThrough( DoorOut( DoorType.IntraDungeon ) );
             Assert.Same( room.ParentNode, Character.CurrentChunk.Metadata.DungeonNode );
             GoThrough( DoorOut( DoorType.IntraDungeon ) );
@@ -66,24 +70,5 @@ public class BuildingInteriorTests
         {
             BackToMainMenu();
         }
-    }
-
-    /// <summary>
-    /// The door of the character's chunk that leads inward to the node.
-    /// </summary>
-    private static GameEntity DoorTo( DungeonNode Node )
-    {
-        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon
-            && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance && Entity.GetLinkedDungeonNodeBehindDoorNonSim( 0, false ) == Node );
-    }
-
-    /// <summary>
-    /// The door of the character's chunk that leads back out (intra-dungeon: to the parent node;
-    /// inter-dungeon: out of the building).
-    /// </summary>
-    private static GameEntity DoorOut( DoorType Type )
-    {
-        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == Type
-            && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
     }
 }

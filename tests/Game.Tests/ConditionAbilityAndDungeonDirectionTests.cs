@@ -51,7 +51,8 @@ public class ConditionAbilityAndDungeonDirectionTests
             GameDriver.RunFrames( 10 );
             InteractUntilInAnotherChunk();
             Assert.Equal( battleground.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
-            GoInwardTo( Character.CurrentChunk.Metadata.DungeonNode.SubChunks[ 0 ] );
+            DungeonNode staging = Character.CurrentChunk.Metadata.DungeonNode;
+            CrossInwardUntil( Node => Node != staging );
             Chunk arena = Character.CurrentChunk;
             Assert.Equal( DungeonNodeType.GroundLevelMutualBaseAttackBattleground, arena.Metadata.DungeonNode.NodeType );
             int fighters = arena.GameEntities.Count( Entity => Entity.TypeData.Category == GameEntityCategory.Actor );
@@ -74,8 +75,8 @@ public class ConditionAbilityAndDungeonDirectionTests
         try
         {
             // The first node past the first chunk of the region east of the start that has a warp
-            // gate, short of the outdoor boss, whose chunk fails to be made (it throws in
-            // Chunk.SpreadOutWaterIfNeeded); another world where the boss comes first.
+            // gate, other than the outdoor boss's (blocked while the boss stands); another world
+            // where none has.
             DungeonMetadata dungeon = null;
             DungeonNode target = null;
             for ( int worlds = 0; worlds < 4 && target == null; worlds++ )
@@ -91,12 +92,12 @@ public class ConditionAbilityAndDungeonDirectionTests
                 Interact();
                 Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
                 dungeon = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
-                target = dungeon.DungeonNodeList.Skip( 1 ).TakeWhile( Node => Node.NodeType != DungeonNodeType.GroundLevelOutdoorBoss ).FirstOrDefault( Node => Node.HasWarpGate );
+                target = dungeon.DungeonNodeList.Skip( 1 ).FirstOrDefault( Node => Node.HasWarpGate && Node.NodeType != DungeonNodeType.GroundLevelOutdoorBoss );
             }
             Assert.NotNull( target );
 
             // Gone to, and left by its gate (brought to the character) for its warp room.
-            GoInwardTo( target );
+            CrossInwardUntil( Node => Node == target );
             Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkViaWarpGate )
                 .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
             GameDriver.RunFrames( 10 );
@@ -120,24 +121,6 @@ public class ConditionAbilityAndDungeonDirectionTests
         {
             BackToMainMenu();
         }
-    }
-
-    /// <summary>
-    /// Chunk after chunk inward until the character stands in the node's chunk: brought each time to
-    /// the chunk's inward crossing (past cliffs and walls a walk does not get over), from where it
-    /// walks over the edge.
-    /// </summary>
-    private static void GoInwardTo( DungeonNode Node )
-    {
-        for ( int i = 0; i < 15 && Character.CurrentChunk.Metadata.DungeonNode != Node; i++ )
-        {
-            Chunk chunk = Character.CurrentChunk;
-            Character.SetCurrentLocation( chunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint(), CollisionType.WithActor, true );
-            Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 600 ) );
-            GameDriver.RunFrames( 30 );
-            CloseHint();
-        }
-        Assert.Same( Node, Character.CurrentChunk.Metadata.DungeonNode );
     }
 
     private static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )

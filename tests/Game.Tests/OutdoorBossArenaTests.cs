@@ -41,16 +41,8 @@ public class OutdoorBossArenaTests
             CloseHint();
             InteractUntilInAnotherChunk();
 
-            // The chunks before the arena are crossed from their inward edge, the character brought
-            // there: their random hills and monsters are no part of this.
             KeyCode inward = Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow;
-            for ( int i = 0; i < 30 && Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.GroundLevelOutdoorBoss; i++ )
-            {
-                Chunk chunk = Character.CurrentChunk;
-                Tile edge = chunk.Tiles.SelectMany( Row => Row ).First( Spot => Spot.BehaviorType == TileBehaviorType.OutdoorCrossChunkInward );
-                Character.SetCurrentLocation( edge.CalculateEntityLowerCentralSeedSpot( 1 ), CollisionType.WithActor, true );
-                Assert.True( WalkUntil( inward, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 600 ) );
-            }
+            CrossInwardUntil( Node => Node.NodeType == DungeonNodeType.GroundLevelOutdoorBoss );
             Chunk arena = Character.CurrentChunk;
             Assert.Equal( DungeonNodeType.GroundLevelOutdoorBoss, arena.Metadata.DungeonNode.NodeType );
             GameEntity boss = arena.GameEntities.Find( Entity => Entity.CharacterInstanceSubData != null && Entity.CharacterInstanceSubData.BossType > BossType.None );

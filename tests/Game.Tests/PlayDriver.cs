@@ -67,8 +67,8 @@ public static class PlayDriver
     }
 
     /// <summary>
-    /// Holds the direction key (jumping where the way is blocked, closing hint popups) until the
-    /// condition holds.
+    /// Holds the direction key (jumping, the jump key held, where the way is blocked; closing hint
+    /// popups) until the condition holds.
     /// </summary>
     public static bool WalkUntil( KeyCode Direction, Func<bool> Condition, int MaxFrames )
     {
@@ -80,10 +80,12 @@ public static class PlayDriver
             {
                 CloseHint();
                 GameDriver.RunFrames( 1 );
+                if ( frame % 20 == 9 )
+                    Input.ReleaseKey( KeyCode.Space );
                 if ( frame % 20 == 19 )
                 {
                     if ( Character.CurrentLocation.X == lastX )
-                        GameDriver.PressKey( KeyCode.Space );
+                        Input.PressKey( KeyCode.Space );
                     lastX = Character.CurrentLocation.X;
                 }
             }
@@ -91,6 +93,7 @@ public static class PlayDriver
         finally
         {
             Input.ReleaseKey( Direction );
+            Input.ReleaseKey( KeyCode.Space );
         }
         GameDriver.RunFrames( 2 );
         CloseHint();
@@ -230,6 +233,61 @@ public static class PlayDriver
             CloseHint();
         }
         Assert.Equal( NodeType, Character.CurrentChunk.Metadata.DungeonNode.NodeType );
+    }
+
+    /// <summary>
+    /// Chunk after chunk inward until the character stands in a chunk whose node is reached: brought
+    /// each time to the chunk's inward crossing (past the random ground and monsters between), from
+    /// where it walks over the edge.
+    /// </summary>
+    public static void CrossInwardUntil( Func<DungeonNode, bool> Reached )
+    {
+        for ( int i = 0; i < 30 && !Reached( Character.CurrentChunk.Metadata.DungeonNode ); i++ )
+        {
+            Chunk chunk = Character.CurrentChunk;
+            Character.SetCurrentLocation( chunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint(), CollisionType.WithActor, true );
+            Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 600 ) );
+            GameDriver.RunFrames( 30 );
+            CloseHint();
+        }
+        Assert.True( Reached( Character.CurrentChunk.Metadata.DungeonNode ) );
+    }
+
+    /// <summary>
+    /// A monster-team actor present in its chunk.
+    /// </summary>
+    public static bool IsHostile( GameEntity Entity )
+    {
+        return Entity.TypeData.Category == GameEntityCategory.Actor && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam
+            && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking );
+    }
+
+    /// <summary>
+    /// The hostiles of the chunk fall as if killed: fighting them all takes longer than a test may.
+    /// </summary>
+    public static void DefeatTheHostilesOf( Chunk Chunk )
+    {
+        foreach ( GameEntity hostile in Chunk.GameEntities.Where( IsHostile ).ToArray() )
+            hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads inward to the node.
+    /// </summary>
+    public static GameEntity DoorTo( DungeonNode Node )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon
+            && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance && Entity.GetLinkedDungeonNodeBehindDoorNonSim( 0, false ) == Node );
+    }
+
+    /// <summary>
+    /// The door of the character's chunk that leads back out (intra-dungeon: to the parent node;
+    /// inter-dungeon: out of the building).
+    /// </summary>
+    public static GameEntity DoorOut( DoorType Type )
+    {
+        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == Type
+            && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ public class RegionBuildingTests
             // The townhouse stands on a random spot of a wide chunk, so it is brought to the
             // character; E enters it. Its rooms' monsters (the stash room's twice as many) fall as
             // if killed on arrival, as fighting them all takes longer than a test may.
-            KillTheMonstersOfTheChunk();
+            DefeatTheHostilesOf( Character.CurrentChunk );
             townhouse.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
             GameDriver.RunFrames( 10 );
             InteractUntilInAnotherChunk();
@@ -54,7 +54,7 @@ public class RegionBuildingTests
             foreach ( DungeonNode node in way )
             {
                 Assert.False( World.Instance.GetIsConditionUnlocked( UnlockConditionType.FindStashIn_Townhouse_Tier1 ) );
-                KillTheMonstersOfTheChunk();
+                DefeatTheHostilesOf( Character.CurrentChunk );
                 GoThrough( DoorTo( node ) );
                 Assert.Same( node, Character.CurrentChunk.Metadata.DungeonNode );
             }
@@ -62,7 +62,7 @@ public class RegionBuildingTests
 
             // Its loot lies on its floor; the character walks onto a piece of it (a pickup of it
             // stays for the other players).
-            KillTheMonstersOfTheChunk();
+            DefeatTheHostilesOf( Character.CurrentChunk );
             Chunk room = Character.CurrentChunk;
             GameEntity loot = room.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.ItemPickupWithBlacklist || Entity.TypeData.Type == GameEntityType.ExperiencePointsContainer );
             Assert.NotNull( loot );
@@ -85,31 +85,6 @@ public class RegionBuildingTests
         }
     }
 
-    private static void KillTheMonstersOfTheChunk()
-    {
-        foreach ( GameEntity hostile in Character.CurrentChunk.GameEntities.Where( Entity => Entity.TypeData.Category == GameEntityCategory.Actor
-            && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) ).ToArray() )
-            hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
-    }
-
-    /// <summary>
-    /// The door of the character's chunk that leads inward to the node.
-    /// </summary>
-    private static GameEntity DoorTo( DungeonNode Node )
-    {
-        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == DoorType.IntraDungeon
-            && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance && Entity.GetLinkedDungeonNodeBehindDoorNonSim( 0, false ) == Node );
-    }
-
-    /// <summary>
-    /// The door of the character's chunk that leads back out (intra-dungeon: to the parent node;
-    /// inter-dungeon: out of the building).
-    /// </summary>
-    private static GameEntity DoorOut( DoorType Type )
-    {
-        return Character.CurrentChunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.DoorType == Type
-            && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
-    }
 
     [Fact]
     public void AWalnutTreeGrownInTheGrasslandsNearTheStartDropsItsWalnutWhenBroken()
@@ -140,7 +115,7 @@ public class RegionBuildingTests
             // brought beside it, on its floor, and casts at it until it falls. The region's
             // monsters (a dozen and more) fall as if killed, as they would take the shots and the
             // character's life first.
-            KillTheMonstersOfTheChunk();
+            DefeatTheHostilesOf( Character.CurrentChunk );
             ZenmevelPoint spot = ClearFloorTileBeside( tree ).CalculateEntityLowerCentralSeedSpot( 1 );
             Character.SetCurrentLocation( spot, CollisionType.WithActor, true );
             GameDriver.RunFrames( 60 );

@@ -7,12 +7,6 @@ using static PlayDriver;
 [Collection( "Game" )]
 public class RescueMissionTests
 {
-    private static bool IsHostile( GameEntity Entity )
-    {
-        return Entity.TypeData.Category == GameEntityCategory.Actor && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam
-            && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking );
-    }
-
     [Fact]
     public void AnImprisonedNPCFoundByScanningForSurvivorsIsRescuedAndJoinsTheSettlement()
     {
@@ -91,8 +85,7 @@ public class RescueMissionTests
 
             // The mission is won once the room holds no hostiles. Its nests and monsters (a hundred
             // and more) fall as if killed: fighting them all down takes far longer than a test may.
-            foreach ( GameEntity hostile in room.GameEntities.Where( IsHostile ).ToArray() )
-                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            DefeatTheHostilesOf( room );
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
             Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
             Assert.Contains( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
