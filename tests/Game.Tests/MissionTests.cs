@@ -22,13 +22,15 @@ public class MissionTests
             int[] materialsBefore = mission.AdditionalRewardMaterials.Select( Reward => city.GetAmountInStockpile( Game.Instance.LocalPlayerAccount, Reward.ResourceType ) ).ToArray();
             int[] scrollsBefore = mission.AdditionalRewardPowers.Select( Power => city.GetAmountInStockpile( Power ) ).ToArray();
 
-            // The chunk's monsters are brought one by one before the character, who casts at them.
+            // The chunk's monsters are brought one by one beside the character, who casts at them: onto
+            // the ground levelled behind the chunk's entrance, since inward the ground may step or
+            // slope, and a shot from the character's centre (actors being 10 high) meets it there.
             for ( int casts = 0; casts < 600 && continent.AvailableMissions.Contains( mission ); casts++ )
             {
                 GameEntity monster = arena.GameEntities.FirstOrDefault( Entity => Entity.TypeData.Category == GameEntityCategory.Actor && Entity.CurrentStamina > 0
                     && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) );
                 if ( monster != null && ( Math.Abs( monster.CurrentLocation.X - Character.CurrentLocation.X ) > 300 || Math.Abs( monster.CurrentLocation.Y - Character.CurrentLocation.Y ) > 200 ) )
-                    monster.SetCurrentLocation( SeedSpotBesideCharacter( Character.ActorInstanceSubData.Facing == ActorFacingDirection.West ? -2 : 2 ), CollisionType.WithActor, false );
+                    monster.SetCurrentLocation( SeedSpotBesideCharacter( arena.Metadata.IsWorldMapOnLeft ? -1 : 1 ), CollisionType.WithActor, false );
                 if ( monster != null )
                     CastAt( monster, KeyCode.Alpha1 );
                 GameDriver.RunFrames( 20 );
