@@ -27,7 +27,9 @@ public class ContinentTests
             Input.PressKey( KeyCode.LeftArrow );
             GameDriver.RunUntil( () => monster.ActorInstanceSubData.PursuingTarget == character, 600 );
             Input.ReleaseKey( KeyCode.LeftArrow );
-            Assert.True( GameDriver.RunUntil( () => Character != character, 120 * 60 ) );
+            // The Skelebot takes a stamina a second, and a new character has up to 127 (all seven
+            // of its stat points on stamina).
+            Assert.True( GameDriver.RunUntil( () => Character != character, 150 * 60 ) );
             string dateOfDeath = Configuration.SecondsToNodeDate( World.Instance.WorldSecondForDateTimePurposes ).GetFormattedAsString();
             CloseHint();
 
