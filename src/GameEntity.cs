@@ -17,7 +17,8 @@ public partial class GameEntity
 	/// <summary>
 	/// Shrinking the height offsets the scale by the remaining fraction of the base height. For
 	/// example, base 100 with offset 30 gives 0.7, and ducking makes it 0.35. An offset below 1, or
-	/// one that reaches the full height or more, leaves the scale at 1.
+	/// one that leaves less than 1 of the height, leaves the scale at 1: a box less than one unit
+	/// high can round to no height and fall through the ground it stands on.
 	/// </summary>
 	public float CalculateTargetHeightOnlyScale()
 	{
@@ -28,7 +29,7 @@ public partial class GameEntity
 				&& this.TypeData.BaseCollisionWithActorHeight > 0 )
 			{
 				float extraMovementValue = (this.TypeData.BaseCollisionWithActorHeight - this.ActorInstanceSubData.AmountToOffsetImagesAndShrinkHeightY);
-				if ( extraMovementValue > 0f )
+				if ( extraMovementValue >= 1f )
 					mod = extraMovementValue / (float)this.TypeData.BaseCollisionWithActorHeight;
 			}
 			if ( this.ActorInstanceSubData.IsDucking )
