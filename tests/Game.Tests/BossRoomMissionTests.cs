@@ -33,14 +33,7 @@ public class BossRoomMissionTests
         mission.CreationType = MissionCreationType.WorldMap;
         continent.AvailableMissions.Add( mission );
 
-        home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
-            .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
-        GameDriver.RunFrames( 10 );
-        InteractUntilInAnotherChunk();
-        Chunk staging = Character.CurrentChunk;
-        Assert.True( staging.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
-        Assert.Equal( mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
-        GoThrough( staging.GameEntities.Find( IsPassage ) );
+        GoThrough( EnterStagingAreaByTheGate( mission ).GameEntities.Find( IsPassage ) );
         Assert.Equal( mission.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
         return mission;
     }

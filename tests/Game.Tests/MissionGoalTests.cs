@@ -49,15 +49,7 @@ public class MissionGoalTests
             GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
             Assert.Same( room, npc.CurrentChunk );
 
-            // The prisoner is held deep below, far from the way in; the character is brought to it.
-            for ( int tries = 0; tries < 3 && !npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ); tries++ )
-            {
-                CloseHint();
-                Character.SetCurrentLocation( npc.CurrentLocation, CollisionType.WithActor, true );
-                Interact();
-                GameDriver.RunUntil( () => npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ), 60 );
-            }
-            Assert.True( npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ) );
+            BeginTheRescueOf( npc );
         }
         finally
         {
@@ -101,8 +93,7 @@ public class MissionGoalTests
 
     /// <summary>
     /// A new world's settlement region is given the mission as world generation gives a region its
-    /// missions; its gate in the first chunk (brought to the character, as its spot is random)
-    /// leads to the mission's staging area.
+    /// missions; its gate in the first chunk leads to the mission's staging area.
     /// </summary>
     private static Mission EnterStagingAreaOf( MissionType Type )
     {
@@ -121,18 +112,7 @@ public class MissionGoalTests
         }
         Mission mission = home.Region.GetAvailableNonSecretMission();
         Assert.Equal( Type, mission.TypeData.Type );
-        home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
-            .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
-        GameDriver.RunFrames( 10 );
-        InteractUntilInAnotherChunk();
-        Assert.True( Character.CurrentChunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
-        Assert.Equal( mission.MissionID, Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID );
+        EnterStagingAreaByTheGate( mission );
         return mission;
-    }
-
-    private static void GoThroughTheDoorInward()
-    {
-        GoThrough( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
-            && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
     }
 }

@@ -319,6 +319,47 @@ public static class PlayDriver
     }
 
     /// <summary>
+    /// Through the mission gate of the character's chunk (brought to the character, as its spot is
+    /// random) to the staging area of the mission.
+    /// </summary>
+    public static Chunk EnterStagingAreaByTheGate( Mission Mission )
+    {
+        Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
+            .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+        GameDriver.RunFrames( 10 );
+        InteractUntilInAnotherChunk();
+        Chunk staging = Character.CurrentChunk;
+        Assert.True( staging.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
+        Assert.Equal( Mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
+        return staging;
+    }
+
+    /// <summary>
+    /// From a mission's staging area by its door (not the mission exit) into the mission's room.
+    /// </summary>
+    public static void GoThroughTheDoorInward()
+    {
+        GoThrough( Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
+            && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+    }
+
+    /// <summary>
+    /// The character is brought to the prisoner (held far from the way in) and presses E there,
+    /// again after a hint took it, until the rescue begins.
+    /// </summary>
+    public static void BeginTheRescueOf( GameEntity Prisoner )
+    {
+        for ( int tries = 0; tries < 3 && !Prisoner.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ); tries++ )
+        {
+            CloseHint();
+            Character.SetCurrentLocation( Prisoner.CurrentLocation, CollisionType.WithActor, true );
+            Interact();
+            GameDriver.RunUntil( () => Prisoner.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ), 60 );
+        }
+        Assert.True( Prisoner.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ) );
+    }
+
+    /// <summary>
     /// The arrow key that walks the character towards the entity.
     /// </summary>
     public static KeyCode DirectionTowards( GameEntity Entity )

@@ -54,15 +54,8 @@ public class RescueMissionTests
             Assert.False( player.IsOnWorldMap_DoNotSetDirectly );
             Assert.Equal( home.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
             home = Character.CurrentChunk;
-            home.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsDoorToMissionArea )
-                .SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
-            GameDriver.RunFrames( 10 );
-            InteractUntilInAnotherChunk();
-            Chunk staging = Character.CurrentChunk;
-            Assert.True( staging.Metadata.DungeonNode.GetIsMissionStagingAreaNode() );
-            Assert.Equal( mission.MissionID, staging.Metadata.DungeonNode.Dungeon.ParentMissionID );
-            GoThrough( staging.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null
-                && !Entity.TypeData.StaticObjectSubData.IsMissionExit ) );
+            Chunk staging = EnterStagingAreaByTheGate( mission );
+            GoThroughTheDoorInward();
             Chunk room = Character.CurrentChunk;
             Assert.True( room.Metadata.DungeonNode.GetIsNPCRescueMissionNode() );
             GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
@@ -70,15 +63,8 @@ public class RescueMissionTests
             GameEntity cameInBy = room.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
 
             // The prisoner is held at the far end of the room, hundreds of tiles of random layout
-            // away, so the character is brought to it; E there begins the rescue.
-            for ( int tries = 0; tries < 3 && !npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ); tries++ )
-            {
-                CloseHint();
-                Character.SetCurrentLocation( npc.CurrentLocation, CollisionType.WithActor, true );
-                Interact();
-                GameDriver.RunUntil( () => npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ), 60 );
-            }
-            Assert.True( npc.GetHasCondition( OngoingConditionType.IsNPCBeingRescued ) );
+            // away; E there begins the rescue.
+            BeginTheRescueOf( npc );
             Assert.True( room.CalculateAreAllDoorsLocked() );
             Assert.Contains( mission, continent.AvailableMissions );
             Assert.DoesNotContain( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
