@@ -242,13 +242,15 @@ public static class GameDriver
     }
 
     /// <summary>
-    /// From in a game: Escape (up to three times, as open windows take it first) opens the escape
-    /// menu, then Exit, Quit (which saves the world) and
+    /// From in a game: frames until any crossing to another chunk has ended (the game takes no
+    /// keys while it fades), then Escape (up to three times, as open windows take it first) opens
+    /// the escape menu, then Exit, Quit (which saves the world) and
     /// the confirmation; then frames until the main menu shows and takes input, and Back there
     /// until its outer display shows.
     /// </summary>
     public static void ReturnToMainMenu()
     {
+        RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0, 600 );
         for ( int i = 0; i < 3 && !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame; i++ )
             PressKey( KeyCode.Escape );
         if ( FindButton( EscapeMenu.Instance, Language.Current.GetValue( "EscapeMen_System_Quit" ) ) == null )

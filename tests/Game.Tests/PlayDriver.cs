@@ -355,13 +355,18 @@ public static class PlayDriver
 
     /// <summary>
     /// A spell gem workbench set on the character's floor, at the nearest tile to its left where it
-    /// stands level with the character, and walked onto.
+    /// stands level with the character (each one pushed off its spot is taken away, so that it
+    /// blocks none of the later tries), and walked onto.
     /// </summary>
     public static GameEntity WalkOntoAWorkbenchPlacedBesideTheCharacter()
     {
         GameEntity bench = null;
         for ( int k = 1; k < 50 && ( bench == null || bench.CurrentLocation.Y != SeedSpotBesideCharacter( -k ).Y ); k++ )
+        {
+            if ( bench != null )
+                bench.ProcessFirstStageOfRemoval( new RemovalData( bench, false, false ), true );
             bench = AddEntityBesideCharacter( GameEntityType.WorkbenchSpellgem, -k );
+        }
         Assert.True( WalkOnto( bench, 600 ) );
         return bench;
     }
