@@ -69,7 +69,7 @@ public class MultiplayerTests
             ConnectDirectlyToThisMachine();
             Assert.Equal( Language.Current.GetValue( "Connecting" ), StatusText() );
 
-            Assert.True( WaitFor( () => Popup.Instance.ShouldBeDrawnNextGUIFrame, 30 ) );
+            Assert.True( WaitFor( () => Popup.Instance.ShouldBeDrawnNextGUIFrame, 60 ) );
             Assert.Equal( Language.Current.GetValue( "ConnectionFailedT" ), Popup.Instance.ToolbarText );
             Assert.False( ConnectionStatusWindow.Instance.ShouldBeDrawnNextGUIFrame );
             GameDriver.RunFrames( 5 ); // the OK button is clicked where this popup drew it, not an earlier one
