@@ -84,13 +84,7 @@ public class ConditionAbilityAndDungeonDirectionTests
                 if ( worlds > 0 )
                     BackToMainMenu();
                 GameDriver.CreateWorld( "Nodes" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-                GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
-                Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
-                Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
-                Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
-                CloseHint();
-                Interact();
-                Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+                EnterTheRegionEastOfTheStart();
                 dungeon = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
                 target = dungeon.DungeonNodeList.Skip( 1 ).FirstOrDefault( Node => Node.HasWarpGate && Node.NodeType != DungeonNodeType.GroundLevelOutdoorBoss );
             }

@@ -319,6 +319,21 @@ public static class PlayDriver
     }
 
     /// <summary>
+    /// From a new world's first chunk: off its edge onto the world map, one region east, and
+    /// confirm to enter it.
+    /// </summary>
+    public static void EnterTheRegionEastOfTheStart()
+    {
+        GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+        Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+        Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+        Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
+        CloseHint();
+        Interact();
+        Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+    }
+
+    /// <summary>
     /// Through the mission gate of the character's chunk (brought to the character, as its spot is
     /// random) to the staging area of the mission.
     /// </summary>

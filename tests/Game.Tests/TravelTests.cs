@@ -100,19 +100,13 @@ public class TravelTests
     }
 
     /// <summary>
-    /// From a new world's first chunk: off its edge onto the world map, one region east, confirm to
-    /// enter it, then confirm at the warp gate its first chunk has (brought to the character).
+    /// From a new world's first chunk into the region east of it, then confirm at the warp gate its
+    /// first chunk has (brought to the character).
     /// </summary>
     private static GameEntity EnterTheWarpRoomOfTheNextRegion()
     {
         GameDriver.CreateWorld( "Warp" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
-        GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
-        Assert.True( WalkUntil( KeyCode.D, () => player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
-        Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
-        Assert.True( WalkOnWorldMapTo( player, World.Instance.FindRegionAtWorldMapLocation( ZenmevelPoint.Create( player.WorldMapLocationSim.X + 1, player.WorldMapLocationSim.Y ) ) ) );
-        CloseHint();
-        Interact();
-        Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+        EnterTheRegionEastOfTheStart();
 
         GameEntity gate = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.StaticObjectSubData != null
             && Entity.TypeData.StaticObjectSubData.EntranceAbilityType == AbilityType.EnterLinkedChunkViaWarpGate );
