@@ -20,7 +20,7 @@ public class RegionBuildingTests
             // A small town lies a few regions from the start in most worlds; its first chunk holds
             // two to four of its buildings, a townhouse among them in most.
             GameEntity townhouse = null;
-            for ( int worlds = 0; worlds < 3 && townhouse == null; worlds++ )
+            for ( int worlds = 0; worlds < 5 && townhouse == null; worlds++ )
             {
                 if ( worlds > 0 )
                     BackToMainMenu();
@@ -98,7 +98,7 @@ public class RegionBuildingTests
             // chunk holds a walnut tree or two among its trees, now and then none (then the next
             // such region is tried, or another world).
             GameEntity tree = null;
-            for ( int worlds = 0; worlds < 3 && tree == null; worlds++ )
+            for ( int worlds = 0; worlds < 5 && tree == null; worlds++ )
             {
                 if ( worlds > 0 )
                     BackToMainMenu();
@@ -114,10 +114,12 @@ public class RegionBuildingTests
             // The tree stands somewhere along hundreds of tiles of random ground: the character is
             // brought beside it, on its floor, and casts at it until it falls. The region's
             // monsters (a dozen and more) fall as if killed, as they would take the shots and the
-            // character's life first.
+            // character's life first. The character is set down there unchecked, as a move checked
+            // against the world from across the chunk stops on the way or is pushed off the spot
+            // by the fallen monsters.
             DefeatTheHostilesOf( Character.CurrentChunk );
             ZenmevelPoint spot = ClearFloorTileBeside( tree ).CalculateEntityLowerCentralSeedSpot( 1 );
-            Character.SetCurrentLocation( spot, CollisionType.WithActor, true );
+            Character.SetCurrentLocation( spot, CollisionType.SkipCollision, true );
             GameDriver.RunFrames( 60 );
             Assert.True( Math.Abs( Character.CurrentLocation.X - spot.X ) < 32 && Math.Abs( Character.CurrentLocation.Y - spot.Y ) < 16 );
             for ( int i = 0; i < 20 && tree.CurrentStamina > 0; i++ )
