@@ -25,10 +25,13 @@ public class ExplorationTests
             CloseHint();
             Chunk chunk = Character.CurrentChunk;
             Tile target = chunk.Tiles.SelectMany( Row => Row ).Where( Tile => Tile.PointOfInterestType == TilePointOfInterestType.Unexplored ).OrderBy( Tile => Math.Abs( Tile.ColumnInChunk - Character.GetTileCol() ) ).First();
-            Assert.Equal( ChunkNonGUIHUD.MinimapUnexploredBaseColor, MinimapPixelOf( target ) );
+            // The minimap's first four and last three columns mark the chunk's ends in their own colours, explored or not,
+            // so a point there (one start chunk in a few hundred has its only unexplored one at column 3) is seen beside them.
+            Tile shown = chunk.Tiles[ target.RowInChunk ][ Math.Max( 4, Math.Min( chunk.CurrentWidthInTiles - 4, target.ColumnInChunk ) ) ];
+            Assert.Equal( ChunkNonGUIHUD.MinimapUnexploredBaseColor, MinimapPixelOf( shown ) );
 
             Assert.True( WalkUntil( target.ColumnInChunk < Character.GetTileCol() ? KeyCode.LeftArrow : KeyCode.RightArrow, () => target.PointOfInterestType == TilePointOfInterestType.Explored, 2400 ) );
-            Assert.True( GameDriver.RunUntil( () => MinimapPixelOf( target ) != ChunkNonGUIHUD.MinimapUnexploredBaseColor, 10 ) );
+            Assert.True( GameDriver.RunUntil( () => MinimapPixelOf( shown ) != ChunkNonGUIHUD.MinimapUnexploredBaseColor, 10 ) );
         }
         finally
         {
