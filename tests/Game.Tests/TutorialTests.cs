@@ -8,6 +8,7 @@ public class TutorialTests
 {
     private static void GoThrough( GameEntityType Passage )
     {
+        DefeatTheHostilesOf( Character.CurrentChunk );
         GameEntity passage = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == Passage );
         Assert.True( passage != null, "no " + Passage + " in " + Character.CurrentChunk.Metadata.DungeonNode.NodeType );
         PlayDriver.GoThrough( passage );
