@@ -102,10 +102,17 @@ public static class PlayDriver
 
     /// <summary>
     /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
+    /// Whatever breakable object stands on the way (the trees that the region scripts plant at
+    /// random, as a shrub between the character and the target takes the shot) is taken away first.
     /// </summary>
     public static void CastAt( GameEntity Target, KeyCode Key )
     {
         CloseHint();
+        ZenmevelPoint from = Character.CalculateCenterOfMass( 0 ), to = Target.CalculateCenterOfMass( 0 );
+        ZenmevelRectangle way = ZenmevelRectangle.Create( Math.Min( from.X, to.X ), Math.Min( from.Y, to.Y ) - 16, Math.Abs( to.X - from.X ) + 1, Math.Abs( to.Y - from.Y ) + 32 );
+        foreach ( GameEntity inTheWay in Character.CurrentChunk.GameEntities.Where( Entity => Entity != Target && Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
+            && Entity.TypeData.HasCollisionRectangle && Entity.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).IntersectsWith( way ) ).ToArray() )
+            inTheWay.ProcessFirstStageOfRemoval( new RemovalData( inTheWay, false, false ), true );
         AimAt( Target.CalculateCenterOfMass( 0 ) );
         Input.PressKey( Key );
         GameDriver.RunFrames( 4 );
