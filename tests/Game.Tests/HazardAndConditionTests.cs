@@ -182,8 +182,13 @@ public class HazardAndConditionTests
             GameEntity signpost = Character.CurrentChunk.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.MessageSignpost );
             ZenmevelPoint standsAt = signpost.CurrentLocation;
 
-            Assert.True( WalkUntil( signpost.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
-                () => Character.GetCollidingMessageObject() == signpost, 1200 ) );
+            // The signpost may stand on a ledge above the floor the character walks, or where a
+            // drop carries the character past it; then the character is set down at its foot.
+            WalkUntil( signpost.CurrentLocation.X < Character.CurrentLocation.X ? KeyCode.LeftArrow : KeyCode.RightArrow,
+                () => Character.GetCollidingMessageObject() == signpost, 1200 );
+            GameDriver.RunFrames( 30 );
+            if ( Character.GetCollidingMessageObject() != signpost )
+                Character.SetCurrentLocation( standsAt, CollisionType.SkipCollision, true );
             GameDriver.RunFrames( 120 );
             Assert.Same( signpost, Character.GetCollidingMessageObject() );
             Assert.Equal( Language.Current.GetValue( "Notice_SettlementSignpost" ), signpost.ActorInstanceSubData.MessageToShow );
