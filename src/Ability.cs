@@ -989,27 +989,33 @@ public class Ability
             Result.ResultType = AbilityUseResultType.TargetMissing;
             return;
         }
-        DungeonMetadata dungeon = null;
-        List<DungeonMetadata> dungeons = region.GetInteriorData().DungeonMetadatas;
-        for ( int i = 0; i < dungeons.Count && dungeon == null; i++ )
-            if ( dungeons[ i ].ParentMissionID == mission.MissionID )
-                dungeon = dungeons[ i ];
-        if ( dungeon == null )
-            dungeon = region.CreateMissionDungeon( UsingEntity.CurrentChunk.Metadata.DungeonNode, mission.MissionID, (int)mission.TypeData.Type, mission.TypeData.RootDungeonGenerationStyle );
-        if ( dungeon == null || dungeon.DungeonNodeList.Count == 0 )
-        {
-            Result.ResultType = AbilityUseResultType.TargetMissing;
-            return;
-        }
-        DungeonNode node = dungeon.DungeonNodeList[ 0 ];
-        ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
-        Chunk chunk = LoadOrGenerateChunk( region, node.ChunkID, Result );
+        Chunk chunk = LoadOrGenerateStagingAreaOf( mission, region, UsingEntity.CurrentChunk.Metadata.DungeonNode, Result );
         if ( chunk == null )
         {
             Result.ResultType = AbilityUseResultType.TargetMissing;
             return;
         }
         UsingEntity.EnqueueSwitchToChunk( chunk, chunk.FindGameEntityToSpawnAt( false, false, false, true, false, Result ) );
+    }
+
+    /// <summary>
+    /// The first chunk of the mission's outermost dungeon in the region, its staging area; the
+    /// dungeon is made under the given node when it was never made (null: it is not made).
+    /// </summary>
+    private static Chunk LoadOrGenerateStagingAreaOf( Mission Mission, Region Region, DungeonNode MadeUnder, AbilityUseResult Result )
+    {
+        DungeonMetadata dungeon = null;
+        List<DungeonMetadata> dungeons = Region.GetInteriorData().DungeonMetadatas;
+        for ( int i = 0; i < dungeons.Count && dungeon == null; i++ )
+            if ( dungeons[ i ].GetIsOutermostDungeonOfMission( Mission.MissionID, Region ) )
+                dungeon = dungeons[ i ];
+        if ( dungeon == null && MadeUnder != null )
+            dungeon = Region.CreateMissionDungeon( MadeUnder, Mission.MissionID, (int)Mission.TypeData.Type, Mission.TypeData.RootDungeonGenerationStyle );
+        if ( dungeon == null || dungeon.DungeonNodeList.Count == 0 )
+            return null;
+        DungeonNode node = dungeon.DungeonNodeList[ 0 ];
+        ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, Region );
+        return LoadOrGenerateChunk( Region, node.ChunkID, Result );
     }
 
     /// <summary>
@@ -1131,8 +1137,9 @@ public class Ability
     }
 
     /// <summary>
-    /// The account takes over the chosen character, which then spawns in the ground-level chunk of
-    /// the first continent's settlement.
+    /// The account takes over the chosen character, which then spawns in the staging area of the
+    /// mission the account's last character died in when death there is no failure and the mission
+    /// is still offered, else in the ground-level chunk of the first continent's settlement.
     /// </summary>
     private static void SelectNewCharacter( GameEntity UsingEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
@@ -1145,16 +1152,23 @@ public class Ability
                 Result.ResultType = AbilityUseResultType.TargetMissing;
             return;
         }
+        Mission mission = null;
+        for ( int i = 0; i < World.Instance.AllContinents.Count && mission == null; i++ )
+            mission = World.Instance.AllContinents[ i ].GetMissionByID( account.ShouldRespawnInAreaOfMissionID );
+        account.ShouldRespawnInAreaOfMissionID = -1;
         account.WorldOwnerOnly_AssignExistingEntity( chosen );
         PickNewCharacterMenu.Instance.AvailableEntities.Clear();
-        Region region = World.Instance.AllContinents.Count > 0 ? World.Instance.AllContinents[ 0 ].GetSettlementRegion() : null;
+        Chunk staging = mission == null || !Result.IsBeingGeneratedByThisProcess ? null : LoadOrGenerateStagingAreaOf( mission, mission.GetRegion(), null, Result );
+        Region region = staging != null ? staging.Region : World.Instance.AllContinents.Count > 0 ? World.Instance.AllContinents[ 0 ].GetSettlementRegion() : null;
         if ( region == null || !Result.IsBeingGeneratedByThisProcess )
             return;
         chosen.PlayerCharacterInstanceSubData.WorldMapLocationSim.X = region.WorldMapCoordinateX;
         chosen.PlayerCharacterInstanceSubData.WorldMapLocationSim.Y = region.WorldMapCoordinateY;
         QueuedAbilityUse spawn = QueuedAbilityUse.Create( chosen.PrimaryKeyID, Ability.Create( AbilityType.SpawnInChunkFromMainMenu ) );
         spawn.TargetRegionID = region.RegionPrimaryKeyID;
-        spawn.TargetChunkID = region.GetGroundLevelChunkIDToSpawnIn( false, Result );
+        spawn.TargetChunkID = staging != null ? staging.ChunkPrimaryKeyID : region.GetGroundLevelChunkIDToSpawnIn( false, Result );
+        if ( staging != null )
+            spawn.TargetPoint = staging.FindGameEntityToSpawnAt( false, false, false, true, false, Result );
         Game.Instance.QueueAbilityUse( spawn );
     }
 
