@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static PlayDriver;
@@ -84,6 +86,37 @@ public class MissionGoalTests
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
             Assert.True( room.GetHasAnyHostiles() );
             Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void ACharacterThatDiesInADraconiteDunkIsFollowedByANewOneThatStartsInItsStagingArea()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.DraconiteDunkUnderground );
+            Chunk staging = Character.CurrentChunk;
+            GoThroughTheDoorInward();
+            Assert.False( mission.TypeData.DeathMeansFailure );
+            GameEntity dead = Character;
+            CloseHint();
+            GameDriver.PressKey( KeyCode.Escape );
+            GameDriver.Click( EscapeMenu.Instance, "EscapeMen_btnAbandonCharacter" );
+            GameDriver.Click( ConfirmPopup.Instance, "OK" );
+            Assert.True( GameDriver.RunUntil( () => PickNewCharacterMenu.Instance.ShouldBeDrawnNextGUIFrame, 120 ) );
+            GameDriver.RunFrames( 30 );
+            GameDriver.Click( ( (ZenmevelButton[])typeof( PickNewCharacterMenu ).GetField( "buttons", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( PickNewCharacterMenu.Instance ) )[ 2 ] );
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !Character.TypeData.IsDeadPlayer && Character.CurrentStamina > 0, 1200 ) );
+            Assert.NotSame( dead, Character );
+            Assert.Equal( staging.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.Contains( mission, Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk().AvailableMissions );
+            Assert.Equal( -1, Game.Instance.LocalPlayerAccount.ShouldRespawnInAreaOfMissionID );
+            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
         }
         finally
         {
