@@ -1737,6 +1737,10 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                 {
                 }
                 break;
+            case DungeonNodeType.InteriorLavaEscapeRoom:
+            case DungeonNodeType.UndergroundLavaEscapeChamber:
+                Chunk.RisingLavaTileLayerTypeData = TileLayerTypeData.Lookup[(int)TileLayerType.LavaFlowing];
+                break;
         }
 
         // A one-shot entrance replaces the ordinary secret entrance; a node never gets both.

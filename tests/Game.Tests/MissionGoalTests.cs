@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -84,6 +85,38 @@ public class MissionGoalTests
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
             Assert.True( room.GetHasAnyHostiles() );
             Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void TheLavaOfALavaEscapeRoomRisesFromItsBottomWhileTheMissionIsOpenAndHurtsTheCharacterItReaches()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.LavaEscapeInterior );
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.InteriorLavaEscapeRoom, room.Metadata.DungeonNode.NodeType );
+            // The hostiles but the highest fall as if killed, as they would wear the character
+            // down before the lava comes; the one left keeps the mission open.
+            GameEntity kept = room.GameEntities.Where( IsHostile ).OrderBy( Entity => Entity.CurrentLocation.Y ).First();
+            foreach ( GameEntity hostile in room.GameEntities.Where( Entity => IsHostile( Entity ) && Entity != kept ).ToArray() )
+                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            // A step ends the protection the character has on entering a chunk.
+            GameDriver.PressKey( KeyCode.RightArrow );
+            float health = Character.CurrentStamina, lava = room.RisingLavaHeight;
+            GameDriver.RunFrames( 60 );
+            Assert.True( room.RisingLavaHeight > lava );
+            Assert.True( GameDriver.RunUntil( () => room.RisingLavaHeight > room.CurrentHeightInPixels - Character.CurrentLocation.Y, 3600 ) );
+            Assert.Equal( health, Character.CurrentStamina );
+            Assert.Contains( mission, Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk().AvailableMissions );
+            Assert.True( GameDriver.RunUntil( () => Character.CurrentStamina < health, 90 ) );
+            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
         }
         finally
         {
