@@ -455,14 +455,14 @@ public class UnlockConditionTypeData
             case UnlockConditionType.FindStashIn_Pyramid_Tier3:
                 Style = UnlockConditionStyle.FindStashRoomInTypeOfBuildingOfTier;
                 RelatedGameEntityType = GameEntityType.Pyramid;
-                RequiredChunkTier = 4;
+                RequiredChunkTier = 3;
                 RelatedSuperRegionType = SuperRegionType.Desert;
                 break;
 
             case UnlockConditionType.FindStashIn_Pyramid_Tier4:
                 Style = UnlockConditionStyle.FindStashRoomInTypeOfBuildingOfTier;
                 RelatedGameEntityType = GameEntityType.Pyramid;
-                RequiredChunkTier = 3;
+                RequiredChunkTier = 4;
                 RelatedSuperRegionType = SuperRegionType.Desert;
                 break;
             case UnlockConditionType.FindStashIn_LavaTower_Tier3:
