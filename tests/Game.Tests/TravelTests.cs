@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -97,6 +98,55 @@ public class TravelTests
         {
             BackToMainMenu();
         }
+    }
+
+    [Fact]
+    public void ATunnelEntranceLeadsDownIntoTheUndergroundItLinksToWhoseOverflowPassageBetweenDungeonsLeadsBackUp()
+    {
+        GameDriver.Start();
+        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+        long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+        try
+        {
+            GameDriver.CreateWorld( "Tunnel" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            EnterTheRegionEastOfTheStart();
+            CrossInwardUntil( Node => Node.NodeType == DungeonNodeType.GroundLevelLinkToSubDungeon );
+            Chunk outside = Character.CurrentChunk;
+            GameEntity tunnel = PassageInPlaceOfTheArch( false, GameEntityType.TunnelEntranceDown );
+            InteractUntilInAnotherChunk();
+            DungeonMetadata underground = Character.CurrentChunk.Metadata.DungeonNode.Dungeon;
+            Assert.True( underground.IsUnderground );
+            Assert.Contains( underground.DungeonID, outside.Metadata.DungeonNode.SubDungeonIDs );
+            Assert.Equal( tunnel.PrimaryKeyID, underground.ContainingGameEntityID );
+
+            PassageInPlaceOfTheArch( true, GameEntityType.HoleOverflowInterUp );
+            InteractUntilInAnotherChunk();
+            Assert.Equal( outside.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.Equal( tunnel.CurrentLocation.X, Character.CurrentLocation.X );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// The chunk's passage to the dungeon above (Up) or below (an arch in most chunks) is taken
+    /// away and one of the type is placed as the generator places one in a chunk that has none,
+    /// then brought to the character.
+    /// </summary>
+    private static GameEntity PassageInPlaceOfTheArch( bool Up, GameEntityType Type )
+    {
+        Chunk chunk = Character.CurrentChunk;
+        GameEntity arch = chunk.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null
+            && Entity.TypeData.StaticObjectSubData.UsesRegionUndergroundPopulationScripts && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance == Up );
+        arch.ProcessFirstStageOfRemoval( new RemovalData( arch, false, false ), true );
+        GameEntity passage = chunk.ResultGenerationOnly_AddNewEntity( Type, chunk.GetRandomLocationForNewEntityOfType( Type, FindLocationType.NonBossORNPC,
+            CollisionFlags.None, PlayerCollisionType.None, 400, false, SortMethod.Random, Override.None, Configuration.PermanentRandom ), 1f, Configuration.PermanentRandom );
+        passage.SetCurrentLocation( Character.CurrentLocation, CollisionType.SkipCollision, true );
+        GameDriver.RunFrames( 10 );
+        return passage;
     }
 
     /// <summary>
