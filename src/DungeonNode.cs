@@ -631,6 +631,9 @@ public class DungeonNode
             case DungeonNodeType.InteriorSwitchRoom4:
             case DungeonNodeType.InteriorSwitchRoom5:
             case DungeonNodeType.InteriorSwitchRoom6:
+            case DungeonNodeType.InteriorLavaEscapeRoom:
+            case DungeonNodeType.InteriorJourneyToPerfection:
+            case DungeonNodeType.InteriorScoutEscape:
                 if ( C != null && !C.CalculateIsAtLeastOneUnactivatedSwitchInChunk() )
                 {
                     this.NodeType = DungeonNodeType.InteriorFormerSwitchRoom;
@@ -638,6 +641,17 @@ public class DungeonNode
                     for ( int i = 0; i < Dungeon.DungeonNodeList.Count; i++ )
                         Dungeon.DungeonNodeList[i].CheckIfCurrentDungeonNodeTypeNeedsToChange( R, null );
                 }
+                break;
+            case DungeonNodeType.UndergroundLavaEscapeChamber:
+            case DungeonNodeType.UndergroundJourneyToPerfection:
+            case DungeonNodeType.UndergroundScoutEscape:
+                if ( C != null && !C.CalculateIsAtLeastOneUnactivatedSwitchInChunk() )
+                    this.NodeType = DungeonNodeType.UndergroundFormerSwitchRoom;
+                break;
+            case DungeonNodeType.GroundLevelJourneyToPerfection:
+            case DungeonNodeType.GroundLevelScoutEscape:
+                if ( C != null && !C.CalculateIsAtLeastOneUnactivatedSwitchInChunk() )
+                    this.NodeType = DungeonNodeType.GroundLevelFormerSwitchArea;
                 break;
             case DungeonNodeType.InteriorGeneralBoss:
             case DungeonNodeType.InteriorStealthBoss:

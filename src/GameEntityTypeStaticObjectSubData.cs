@@ -3025,6 +3025,7 @@ public class GameEntityTypeStaticObjectSubData {
 						this.IsMissionExit = true;
 					break;
 					case GameEntityType.MissionVictoryExitUnactivated:
+						TypeData.CountsAsSwitchForSwitchRoom = true;
 						TypeData.TransformsIntoUponPlayerInteraction = GameEntityType.MissionVictoryExitActivated;
 						TypeData.MessageToShowAboutTransformationUponPlayerInteraction = "PressConfirmToWinTheMission";
 						TypeData.AbilityTypeToUseWhenTransforming = AbilityType.UnlockEntityFromPlayerInteraction;

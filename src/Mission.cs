@@ -136,7 +136,8 @@ public class Mission
 
     /// <summary>
     /// Succeeds once every hostile is gone from the mission's own chunk, the one past its staging
-    /// area; in an anachronisms room once no monster from another time period is left in it, and
+    /// area, or once an escape's victory exit there has been activated and made it a former switch
+    /// node; in an anachronisms room once no monster from another time period is left in it, and
     /// a wind shelter site must first have become the wind shelter. Only the process that
     /// simulates the macrogame decides.
     /// </summary>
@@ -149,8 +150,9 @@ public class Mission
         DungeonNodeType nodeType = Chunk.Metadata.DungeonNode.NodeType;
         if ( Chunk.Metadata.DungeonNode.GetIsMissionStagingAreaNode() || nodeType == DungeonNodeType.GroundLevelPotentialWindshelter )
             return;
-        if ( nodeType == DungeonNodeType.InteriorFixTheAnachronismsRoom || nodeType == DungeonNodeType.UndergroundFixTheAnachronismsChamber
-            ? Chunk.GetHasAnyMonsters( Chunk.Region.TypeData.FromTimePeriod ) : Chunk.GetHasAnyHostiles() )
+        if ( !Chunk.Metadata.DungeonNode.GetIsFormerSwitchNode()
+            && ( nodeType == DungeonNodeType.InteriorFixTheAnachronismsRoom || nodeType == DungeonNodeType.UndergroundFixTheAnachronismsChamber
+            ? Chunk.GetHasAnyMonsters( Chunk.Region.TypeData.FromTimePeriod ) : Chunk.GetHasAnyHostiles() ) )
             return;
         SendMissionSuccessAbilityMessage();
     }
