@@ -763,6 +763,7 @@ public class GameEntityTypeActorSubData
 				// Octopus, ClingingFetor) are chunk monsters.
 				this.MonsterScale = MonsterScale.Normal;
 				this.MissionAvailability_Anachronism = true;
+				this.MissionAvailability_SupplyDepot = true;
 				this.PopulationBudgetCost = 1000;
 				TypeData.InherentMaxStamina = 80;
 				TypeData.AddStandardMonsterDeathDropTypes();
