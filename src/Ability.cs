@@ -1300,20 +1300,21 @@ public class Ability
 
     /// <summary>
     /// The data-driven part every ability shares: an ability with a related entity type spawns it
-    /// from the user, aimed at the target point (or the target, or ahead); an attacking ability with
-    /// a target and no entity hits that target; a related condition goes on the target, or on the
-    /// user when there is none.
+    /// from the user (one without a user, an environmental threat's shot, from the use's origin
+    /// point in the chunk that queued it), aimed at the target point (or the target, or ahead); an
+    /// attacking ability with a target and no entity hits that target; a related condition goes on
+    /// the target, or on the user when there is none.
     /// </summary>
     private void ExecuteStandardAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
-        if ( Data.RelatedGameEntityType != GameEntityType.None && UsingEntity != null && UsingEntity.CurrentChunk != null )
+        Chunk chunk = UsingEntity != null ? UsingEntity.CurrentChunk : World.Instance.GetChunkByPrimaryKeyID( Use.ExecutionContextChunkID, Use.ExecutionContextRegionID, true );
+        if ( Data.RelatedGameEntityType != GameEntityType.None && chunk != null )
         {
-            Chunk chunk = UsingEntity.CurrentChunk;
             if ( Result.IsBeingGeneratedByThisProcess )
             {
-                ZenmevelPoint origin = UsingEntity.CalculateCenterOfMass( 0 );
+                ZenmevelPoint origin = UsingEntity != null ? UsingEntity.CalculateCenterOfMass( 0 ) : Use.OriginPoint;
                 GameEntity spawned = chunk.ResultGenerationOnly_AddNewEntity( Data.RelatedGameEntityType, origin, 1f, Configuration.PermanentRandom, UsingEntity );
-                if ( Data.GetFlatEffectiveAttackStrength() > 0 )
+                if ( UsingEntity != null && Data.GetFlatEffectiveAttackStrength() > 0 )
                     spawned.OverridingAttackPower = Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 );
                 if ( spawned.ActorInstanceSubData != null )
                     AimSpawnedEntity( spawned, UsingEntity, TargetEntity, Use, origin );
