@@ -156,6 +156,66 @@ public class MissionGoalTests
         }
     }
 
+    [Fact]
+    public void TheInteractionKeyAtTheVictoryExitOfAJourneyToPerfectionWinsTheMission()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.JourneyToPerfectionInterior );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.InteriorJourneyToPerfection, room.Metadata.DungeonNode.NodeType );
+            GameDriver.RunFrames( 60 );
+            Assert.Contains( mission, continent.AvailableMissions );
+
+            // The exit stands on the far side of the room, past its monsters; the character is brought to it.
+            Character.SetCurrentLocation( room.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.MissionVictoryExitUnactivated ).CurrentLocation, CollisionType.WithActor, true );
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( room.GameEntities, Entity => Entity.TypeData.Type == GameEntityType.MissionVictoryExitActivated );
+            Assert.True( room.GetHasAnyHostiles() );
+            Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void ASupplyDepotHoldsMonstersUnderAFallingMeteorStormAndIsWonOnceTheyAreDefeated()
+    {
+        GameDriver.Start();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.SurfaceSupplyDepotMeteorStormMission );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            CrossInwardUntil( Node => Node.NodeType == DungeonNodeType.GroundLevelSupplyDepotMeteorStormArea );
+            Chunk depot = Character.CurrentChunk;
+            Assert.Contains( depot.GameEntities, IsHostile );
+
+            GameEntity meteor = null;
+            Assert.True( GameDriver.RunUntil( () => ( meteor = depot.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.MeteorStormShot ) ) != null, 1200 ) );
+            int y = meteor.CurrentLocation.Y;
+            GameDriver.RunFrames( 5 );
+            Assert.True( meteor.CurrentLocation.Y > y );
+            Assert.Contains( mission, continent.AvailableMissions );
+
+            DefeatTheHostilesOf( depot );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
+            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
     /// <summary>
     /// A new world's settlement region is given the mission as world generation gives a region its
     /// missions; its gate in the first chunk leads to the mission's staging area.
