@@ -145,7 +145,20 @@ public static class GameDriver
         Rect bounds = DrawnBounds( Control );
         if ( bounds.width <= 0 )
             throw new Exception( "the control was not drawn" );
+        if ( Control.GetType().IsGenericType && Control.GetType().GetGenericTypeDefinition() == typeof( ZenmevelSingleSelectDropdown<> ) )
+            WaitOut( ZenmevelGUIManager.Instance.LastDropdownExpandedChangedTime, 200 );
         ClickAt( bounds.x + bounds.width / 2, bounds.y + bounds.height / 2 );
+    }
+
+    /// <summary>
+    /// A real wait until more than the milliseconds of wall-clock time have passed since the time, as a
+    /// player's clicks are spaced where the game takes no click sooner (a dropdown none within 200 ms
+    /// of the last opening or closing of one).
+    /// </summary>
+    public static void WaitOut( DateTime Since, int Milliseconds )
+    {
+        while ( ( DateTime.Now - Since ).TotalMilliseconds <= Milliseconds )
+            System.Threading.Thread.Sleep( 10 );
     }
 
     public static void Click( AbstractZenmevelWindow Window, string LanguageKey )
