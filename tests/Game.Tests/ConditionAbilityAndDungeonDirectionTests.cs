@@ -116,11 +116,4 @@ public class ConditionAbilityAndDungeonDirectionTests
             BackToMainMenu();
         }
     }
-
-    private static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )
-    {
-        ZenmevelRawGUIActiveScreenZone zone = null;
-        Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
-        GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
-    }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -163,6 +165,19 @@ public static class PlayDriver
         Input.ReleaseKey( Key );
         GameDriver.RunFrames( 10 );
         return moved;
+    }
+
+    /// <summary>
+    /// Clicks the zone of the region map's dungeon or the interior map's node once it is drawn; on a
+    /// node, after the second of wall-clock time that the interior map keeps between two warp attempts.
+    /// </summary>
+    public static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )
+    {
+        ZenmevelRawGUIActiveScreenZone zone = null;
+        Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
+        if ( Zones == DungeonMap.Instance.NodeActiveScreenZones )
+            GameDriver.WaitOut( (DateTime)typeof( DungeonMap ).GetField( "LastWarpAttemptTime", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( DungeonMap.Instance ), 1000 );
+        GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
     }
 
     /// <summary>

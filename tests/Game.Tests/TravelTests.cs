@@ -134,13 +134,6 @@ public class TravelTests
         Assert.NotEqual( from, Character.CurrentChunk );
     }
 
-    private static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )
-    {
-        ZenmevelRawGUIActiveScreenZone zone = null;
-        Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
-        GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
-    }
-
     private static ZenmevelPoint Beside( ZenmevelPoint Point, KeyCode Key )
     {
         return ZenmevelPoint.Create( Point.X + ( Key == KeyCode.D ? 1 : Key == KeyCode.A ? -1 : 0 ), Point.Y + ( Key == KeyCode.S ? 1 : Key == KeyCode.W ? -1 : 0 ) );
