@@ -104,21 +104,29 @@ public static class PlayDriver
 
     /// <summary>
     /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
-    /// Whatever breakable object stands on the way (the trees that the region scripts plant at
-    /// random, as a shrub between the character and the target takes the shot) is taken away first.
+    /// Whatever breakable object stands on the way (as a shrub between the character and the target
+    /// takes the shot) is taken away first.
     /// </summary>
     public static void CastAt( GameEntity Target, KeyCode Key )
     {
         CloseHint();
         ZenmevelPoint from = Character.CalculateCenterOfMass( 0 ), to = Target.CalculateCenterOfMass( 0 );
-        ZenmevelRectangle way = ZenmevelRectangle.Create( Math.Min( from.X, to.X ), Math.Min( from.Y, to.Y ) - 16, Math.Abs( to.X - from.X ) + 1, Math.Abs( to.Y - from.Y ) + 32 );
-        foreach ( GameEntity inTheWay in Character.CurrentChunk.GameEntities.Where( Entity => Entity != Target && Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
-            && Entity.TypeData.HasCollisionRectangle && Entity.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).IntersectsWith( way ) ).ToArray() )
-            inTheWay.ProcessFirstStageOfRemoval( new RemovalData( inTheWay, false, false ), true );
+        TakeAwayBreakablesIn( ZenmevelRectangle.Create( Math.Min( from.X, to.X ), Math.Min( from.Y, to.Y ) - 16, Math.Abs( to.X - from.X ) + 1, Math.Abs( to.Y - from.Y ) + 32 ), CollisionType.WithActor, Target );
         AimAt( Target.CalculateCenterOfMass( 0 ) );
         Input.PressKey( Key );
         GameDriver.RunFrames( 4 );
         Input.ReleaseKey( Key );
+    }
+
+    /// <summary>
+    /// Takes away the breakable objects but the one given (the trees that the region scripts plant at
+    /// random) whose collision rectangle of the type meets the zone.
+    /// </summary>
+    public static void TakeAwayBreakablesIn( ZenmevelRectangle Zone, CollisionType Type, GameEntity Except )
+    {
+        foreach ( GameEntity inTheWay in Character.CurrentChunk.GameEntities.Where( Entity => Entity != Except && Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
+            && Entity.TypeData.HasCollisionRectangle && Entity.GetCollisionRectangle( Type, CollisionFlavor.Regular ).IntersectsWith( Zone ) ).ToArray() )
+            inTheWay.ProcessFirstStageOfRemoval( new RemovalData( inTheWay, false, false ), true );
     }
 
     /// <summary>
@@ -434,7 +442,9 @@ public static class PlayDriver
     /// <summary>
     /// A spell gem workbench set on the character's floor, at the nearest tile to its left where it
     /// stands level with the character (each one pushed off its spot is taken away, so that it
-    /// blocks none of the later tries), and walked onto.
+    /// blocks none of the later tries), and walked onto. The breakable objects on each spot tried
+    /// are taken away first: the region scripts' trees could leave no spot within reach (two starts
+    /// in a thousand), and the walk went to a given-up bench at 0,0 into the next chunk.
     /// </summary>
     public static GameEntity WalkOntoAWorkbenchPlacedBesideTheCharacter()
     {
@@ -443,6 +453,9 @@ public static class PlayDriver
         {
             if ( bench != null )
                 bench.ProcessFirstStageOfRemoval( new RemovalData( bench, false, false ), true );
+            ZenmevelPoint spot = SeedSpotBesideCharacter( -k );
+            TakeAwayBreakablesIn( GameEntityTypeData.Lookup[ (int)GameEntityType.WorkbenchSpellgem ].GetCollisionRectangle( spot.X, spot.Y, 1f, 1f, CollisionType.WithWorldNoOverlap, CollisionFlavor.Regular ),
+                CollisionType.WithWorldNoOverlap, null );
             bench = AddEntityBesideCharacter( GameEntityType.WorkbenchSpellgem, -k );
         }
         Assert.True( WalkOnto( bench, 600 ) );
