@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -102,21 +104,29 @@ public static class PlayDriver
 
     /// <summary>
     /// Points the mouse at the target's middle, as abilities used by key are aimed, and presses the key.
-    /// Whatever breakable object stands on the way (the trees that the region scripts plant at
-    /// random, as a shrub between the character and the target takes the shot) is taken away first.
+    /// Whatever breakable object stands on the way (as a shrub between the character and the target
+    /// takes the shot) is taken away first.
     /// </summary>
     public static void CastAt( GameEntity Target, KeyCode Key )
     {
         CloseHint();
         ZenmevelPoint from = Character.CalculateCenterOfMass( 0 ), to = Target.CalculateCenterOfMass( 0 );
-        ZenmevelRectangle way = ZenmevelRectangle.Create( Math.Min( from.X, to.X ), Math.Min( from.Y, to.Y ) - 16, Math.Abs( to.X - from.X ) + 1, Math.Abs( to.Y - from.Y ) + 32 );
-        foreach ( GameEntity inTheWay in Character.CurrentChunk.GameEntities.Where( Entity => Entity != Target && Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
-            && Entity.TypeData.HasCollisionRectangle && Entity.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).IntersectsWith( way ) ).ToArray() )
-            inTheWay.ProcessFirstStageOfRemoval( new RemovalData( inTheWay, false, false ), true );
+        TakeAwayBreakablesIn( ZenmevelRectangle.Create( Math.Min( from.X, to.X ), Math.Min( from.Y, to.Y ) - 16, Math.Abs( to.X - from.X ) + 1, Math.Abs( to.Y - from.Y ) + 32 ), CollisionType.WithActor, Target );
         AimAt( Target.CalculateCenterOfMass( 0 ) );
         Input.PressKey( Key );
         GameDriver.RunFrames( 4 );
         Input.ReleaseKey( Key );
+    }
+
+    /// <summary>
+    /// Takes away the breakable objects but the one given (the trees that the region scripts plant at
+    /// random) whose collision rectangle of the type meets the zone.
+    /// </summary>
+    public static void TakeAwayBreakablesIn( ZenmevelRectangle Zone, CollisionType Type, GameEntity Except )
+    {
+        foreach ( GameEntity inTheWay in Character.CurrentChunk.GameEntities.Where( Entity => Entity != Except && Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
+            && Entity.TypeData.HasCollisionRectangle && Entity.GetCollisionRectangle( Type, CollisionFlavor.Regular ).IntersectsWith( Zone ) ).ToArray() )
+            inTheWay.ProcessFirstStageOfRemoval( new RemovalData( inTheWay, false, false ), true );
     }
 
     /// <summary>
@@ -163,6 +173,19 @@ public static class PlayDriver
         Input.ReleaseKey( Key );
         GameDriver.RunFrames( 10 );
         return moved;
+    }
+
+    /// <summary>
+    /// Clicks the zone of the region map's dungeon or the interior map's node once it is drawn; on a
+    /// node, after the second of wall-clock time that the interior map keeps between two warp attempts.
+    /// </summary>
+    public static void ClickZone( List<ZenmevelRawGUIActiveScreenZone> Zones, int RelatedEntityID )
+    {
+        ZenmevelRawGUIActiveScreenZone zone = null;
+        Assert.True( GameDriver.RunUntil( () => ( zone = Zones.FirstOrDefault( Zone => Zone.RelatedEntityID == RelatedEntityID ) ) != null, 60 ) );
+        if ( Zones == DungeonMap.Instance.NodeActiveScreenZones )
+            GameDriver.WaitOut( (DateTime)typeof( DungeonMap ).GetField( "LastWarpAttemptTime", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( DungeonMap.Instance ), 1000 );
+        GameDriver.ClickAt( zone.ScreenRectangle.X + zone.ScreenRectangle.Width / 2f, zone.ScreenRectangle.Y + zone.ScreenRectangle.Height / 2f );
     }
 
     /// <summary>
@@ -419,7 +442,9 @@ public static class PlayDriver
     /// <summary>
     /// A spell gem workbench set on the character's floor, at the nearest tile to its left where it
     /// stands level with the character (each one pushed off its spot is taken away, so that it
-    /// blocks none of the later tries), and walked onto.
+    /// blocks none of the later tries), and walked onto. The breakable objects on each spot tried
+    /// are taken away first: the region scripts' trees could leave no spot within reach (two starts
+    /// in a thousand), and the walk went to a given-up bench at 0,0 into the next chunk.
     /// </summary>
     public static GameEntity WalkOntoAWorkbenchPlacedBesideTheCharacter()
     {
@@ -428,6 +453,9 @@ public static class PlayDriver
         {
             if ( bench != null )
                 bench.ProcessFirstStageOfRemoval( new RemovalData( bench, false, false ), true );
+            ZenmevelPoint spot = SeedSpotBesideCharacter( -k );
+            TakeAwayBreakablesIn( GameEntityTypeData.Lookup[ (int)GameEntityType.WorkbenchSpellgem ].GetCollisionRectangle( spot.X, spot.Y, 1f, 1f, CollisionType.WithWorldNoOverlap, CollisionFlavor.Regular ),
+                CollisionType.WithWorldNoOverlap, null );
             bench = AddEntityBesideCharacter( GameEntityType.WorkbenchSpellgem, -k );
         }
         Assert.True( WalkOnto( bench, 600 ) );
