@@ -750,6 +750,24 @@ public class GameEntityTypeActorSubData
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.IAmOnTheMonsterTeam;
 				break;
+			// A battleground's bases and towers stand where the generator puts them (giving each
+			// tower an element through its character data) and fall to attacks; the ally ones are
+			// on the player team.
+			case GameEntityType.EnemyMissionBase:
+			case GameEntityType.AllyMissionBase:
+			case GameEntityType.AllyMissionTower:
+			case GameEntityType.EnemyMissionTower_RedFire:
+			case GameEntityType.EnemyMissionTower_GreenEarth:
+			case GameEntityType.EnemyMissionTower_BlueWater:
+			case GameEntityType.EnemyMissionTower_YellowAir:
+			case GameEntityType.EnemyMissionTower_WhiteLight:
+			case GameEntityType.EnemyMissionTower_PurpleEntropy:
+				this.MonsterScale = MonsterScale.Normal;
+				this.MaximumMovementRate = 0f;
+				this.CanFlipImageBasedOnFacing = false;
+				Profile.IsCharacterOrMonsterForCollisions = true;
+				Profile.AttackStance = typeName.StartsWith( "Ally" ) ? AttackStance.IAmOnThePlayerTeam : AttackStance.IAmOnTheMonsterTeam;
+				break;
 			case GameEntityType.BearTrap:
 				this.MonsterScale = MonsterScale.Minor;
 				this.MaximumMovementRate = 0f;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,12 +8,6 @@ using static PlayDriver;
 [Collection( "Game" )]
 public class ConditionAbilityAndDungeonDirectionTests
 {
-    private static long ErrorsWritten()
-    {
-        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
-        return File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
-    }
-
     /// <summary>
     /// The battleground's bases make their fighters by their conditions' pulses.
     /// </summary>

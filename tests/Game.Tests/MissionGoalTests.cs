@@ -92,6 +92,58 @@ public class MissionGoalTests
     }
 
     /// <summary>
+    /// The generator puts the enemy base at the right with its towers before it, the ally base at
+    /// the left, by the way in.
+    /// </summary>
+    [Fact]
+    public void ABattlegroundsBasesAndTowersStandAndItIsWonOnceTheEnemyBaseTowersAndHostilesFallWhileTheAllyBaseStands()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.Battleground );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            DungeonNode staging = Character.CurrentChunk.Metadata.DungeonNode;
+            CrossInwardUntil( Node => Node != staging );
+            Chunk arena = Character.CurrentChunk;
+            GameEntity enemyBase = arena.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.EnemyMissionBase );
+            GameEntity allyBase = arena.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.AllyMissionBase );
+            GameEntity[] towers = arena.GameEntities.Where( Entity => Entity.TypeData.Type >= GameEntityType.EnemyMissionTower_RedFire && Entity.TypeData.Type <= GameEntityType.EnemyMissionTower_PurpleEntropy ).ToArray();
+            Assert.NotEmpty( towers );
+            GameEntity[] standing = towers.Concat( new[] { enemyBase, allyBase } ).ToArray();
+            ZenmevelPoint[] spots = standing.Select( Entity => Entity.CurrentLocation ).ToArray();
+            GameDriver.RunFrames( 600 );
+            Assert.Equal( spots, standing.Select( Entity => Entity.CurrentLocation ) );
+
+            // Fire Touch is picked up on the way to the enemy base, whose ground a tower is then
+            // brought onto.
+            Character.SetCurrentLocation( ZenmevelPoint.Create( enemyBase.CurrentLocation.X - 128, enemyBase.CurrentLocation.Y ), CollisionType.WithActor, true );
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            foreach ( GameEntity target in new[] { enemyBase, towers[ 0 ] } )
+            {
+                if ( target != enemyBase )
+                    target.SetCurrentLocation( enemyBase.CurrentLocation, CollisionType.WithActor, false );
+                for ( int casts = 0; casts < 20 && target.CurrentStamina > 0; casts++ )
+                {
+                    CastAt( target, KeyCode.Alpha1 );
+                    GameDriver.RunFrames( 20 );
+                }
+                Assert.True( target.CurrentStamina <= 0 );
+            }
+            DefeatTheHostilesOf( arena );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( allyBase, arena.GameEntities );
+            Assert.True( allyBase.CurrentStamina > 0 );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
     /// A new world's settlement region is given the mission as world generation gives a region its
     /// missions; its gate in the first chunk leads to the mission's staging area.
     /// </summary>

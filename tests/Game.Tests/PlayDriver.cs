@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,15 @@ public static class PlayDriver
     public static GameEntity Character
     {
         get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+    }
+
+    /// <summary>
+    /// The length of UnhandledErrors.txt, 0 while there is none.
+    /// </summary>
+    public static long ErrorsWritten()
+    {
+        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+        return File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
     }
 
     public static void CloseHint()
