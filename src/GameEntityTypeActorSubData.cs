@@ -744,9 +744,16 @@ public class GameEntityTypeActorSubData
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			case GameEntityType.MonsterNest:
+			case GameEntityType.MonsterNest2:
+			case GameEntityType.UnderwaterMonsterNest:
+			case GameEntityType.MonsterNestBird:
+			case GameEntityType.InvincibleMonsterNest:
 				this.MonsterSpawnerType = MonsterSpawnerType.StandardForChunk;
 				this.MaximumMovementRate = 0f;
 				this.CanFlipImageBasedOnFacing = false;
+				// Nests fall to attacks: a boss or Draconite Dunk room is won once every hostile,
+				// nests included, is gone.
+				TypeData.CanBeDestroyed = true;
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.IAmOnTheMonsterTeam;
 				break;
@@ -795,6 +802,8 @@ public class GameEntityTypeActorSubData
 					this.ColdResistance = 100;
 				if ( TypeData.Type == GameEntityType.Octopus )
 					this.FloatsInWater = true;
+				if ( typeName.StartsWith( "AntiAirRoboticTower" ) )
+					this.MaximumMovementRate = 0f;
 				// A type with a melee attack of its own name ("BatMeleeAttack") uses it.
 				AbilityType melee;
 				if ( !Enum.TryParse( typeName + "MeleeAttack", out melee ) )

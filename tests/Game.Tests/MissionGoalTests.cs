@@ -144,6 +144,35 @@ public class MissionGoalTests
     }
 
     /// <summary>
+    /// A Draconite Dunk's room has no monsters but its three Draconites other than those its nests
+    /// spawn.
+    /// </summary>
+    [Fact]
+    public void ADraconiteDunksNestsStandWhereTheyArePutAndSpawnTheRoomsMonsters()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            EnterStagingAreaOf( MissionType.DraconiteDunkUnderground );
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.UndergroundDraconiteDunk, room.Metadata.DungeonNode.NodeType );
+            GameEntity[] nests = room.GameEntities.Where( Entity => Entity.TypeData.Type == GameEntityType.InvincibleMonsterNest ).ToArray();
+            Assert.NotEmpty( nests );
+            Assert.Contains( room.GameEntities, Entity => IsHostile( Entity ) && !nests.Contains( Entity ) && Entity.TypeData.Type != GameEntityType.Draconite );
+            ZenmevelPoint[] spots = nests.Select( Nest => Nest.CurrentLocation ).ToArray();
+            GameDriver.RunFrames( 1200 );
+            Assert.Equal( spots, nests.Select( Nest => Nest.CurrentLocation ) );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
     /// A new world's settlement region is given the mission as world generation gives a region its
     /// missions; its gate in the first chunk leads to the mission's staging area.
     /// </summary>
