@@ -744,11 +744,36 @@ public class GameEntityTypeActorSubData
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			case GameEntityType.MonsterNest:
+			case GameEntityType.MonsterNest2:
+			case GameEntityType.UnderwaterMonsterNest:
+			case GameEntityType.MonsterNestBird:
+			case GameEntityType.InvincibleMonsterNest:
 				this.MonsterSpawnerType = MonsterSpawnerType.StandardForChunk;
 				this.MaximumMovementRate = 0f;
 				this.CanFlipImageBasedOnFacing = false;
+				// Nests fall to attacks: a boss or Draconite Dunk room is won once every hostile,
+				// nests included, is gone.
+				TypeData.CanBeDestroyed = true;
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.IAmOnTheMonsterTeam;
+				break;
+			// A battleground's bases and towers stand where the generator puts them (giving each
+			// tower an element through its character data) and fall to attacks; the ally ones are
+			// on the player team.
+			case GameEntityType.EnemyMissionBase:
+			case GameEntityType.AllyMissionBase:
+			case GameEntityType.AllyMissionTower:
+			case GameEntityType.EnemyMissionTower_RedFire:
+			case GameEntityType.EnemyMissionTower_GreenEarth:
+			case GameEntityType.EnemyMissionTower_BlueWater:
+			case GameEntityType.EnemyMissionTower_YellowAir:
+			case GameEntityType.EnemyMissionTower_WhiteLight:
+			case GameEntityType.EnemyMissionTower_PurpleEntropy:
+				this.MonsterScale = MonsterScale.Normal;
+				this.MaximumMovementRate = 0f;
+				this.CanFlipImageBasedOnFacing = false;
+				Profile.IsCharacterOrMonsterForCollisions = true;
+				Profile.AttackStance = typeName.StartsWith( "Ally" ) ? AttackStance.IAmOnThePlayerTeam : AttackStance.IAmOnTheMonsterTeam;
 				break;
 			case GameEntityType.BearTrap:
 				this.MonsterScale = MonsterScale.Minor;
@@ -778,6 +803,8 @@ public class GameEntityTypeActorSubData
 					this.ColdResistance = 100;
 				if ( TypeData.Type == GameEntityType.Octopus )
 					this.FloatsInWater = true;
+				if ( typeName.StartsWith( "AntiAirRoboticTower" ) )
+					this.MaximumMovementRate = 0f;
 				// A type with a melee attack of its own name ("BatMeleeAttack") uses it.
 				AbilityType melee;
 				if ( !Enum.TryParse( typeName + "MeleeAttack", out melee ) )

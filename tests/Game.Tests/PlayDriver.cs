@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -15,6 +16,15 @@ public static class PlayDriver
     public static GameEntity Character
     {
         get { return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+    }
+
+    /// <summary>
+    /// The length of UnhandledErrors.txt, 0 while there is none.
+    /// </summary>
+    public static long ErrorsWritten()
+    {
+        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+        return File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
     }
 
     public static void CloseHint()
