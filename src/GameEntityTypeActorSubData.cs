@@ -672,8 +672,9 @@ public class GameEntityTypeActorSubData
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
 			// A player's character in its suit or bat form: a full NPC with its portrait as the
-			// character is (an NPC that put on its suit is still talked to, rescued and listed),
-			// never seeded, on the player team, turning into its bones on death as the character does.
+			// character is (an NPC that put on its suit is still talked to, rescued and listed, and
+			// in a suit behaves as the NPCs do), never seeded, on the player team, turning into its
+			// bones on death as the character does.
 			case GameEntityType.SnowsuitFemale:
 			case GameEntityType.SnowsuitMale:
 			case GameEntityType.HeatsuitFemale:
@@ -693,6 +694,8 @@ public class GameEntityTypeActorSubData
 					this.ColdResistance = 100;
 				if ( typeName.StartsWith( "Heatsuit" ) )
 					this.HeatResistance = 100;
+				if ( TypeData.Type != GameEntityType.PlayerBat )
+					this.BehaviorPatterns = new List<BehaviorPattern> { BehaviorPattern.CreateAITypeOnly( MonsterAIType.NPCGeneral ) };
 				this.CanBeSeededOnSurface = false;
 				this.CanBeSeededInUndergrounds = false;
 				this.CanBeSeededInInteriors = false;

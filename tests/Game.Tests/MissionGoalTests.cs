@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -37,19 +38,43 @@ public class MissionGoalTests
     }
 
     [Fact]
-    public void TheInteractionKeyAtThePrisonerOfAnUndergroundRescueBeginsTheRescue()
+    public void ThePrisonerOfAnUndergroundRescueBegunWithTheInteractionKeyFollowsTheCharacterInItsSuitUntilTheMissionIsWon()
     {
         GameDriver.Start();
+        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
+        long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
         try
         {
             Mission mission = EnterStagingAreaOf( MissionType.RescueNPCUnderground );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
             GoThroughTheDoorInward();
             Chunk room = Character.CurrentChunk;
             Assert.Equal( DungeonNodeType.UndergroundNPCRescueMission, room.Metadata.DungeonNode.NodeType );
             GameEntity npc = World.Instance.FindDescriptorForNPC( mission.RescuableNPCID ).Entity;
             Assert.Same( room, npc.CurrentChunk );
-
             BeginTheRescueOf( npc );
+
+            // The room's monsters fall as if killed; its nests stand, so the mission stays open. In
+            // the cold of the start's region (or the heat deep under it) the prisoner is in its suit.
+            foreach ( GameEntity monster in room.GameEntities.Where( Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None ).ToArray() )
+                monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
+            Assert.True( GameDriver.RunUntil( () => npc.TypeData.ActorSubData.ColdResistance + npc.TypeData.ActorSubData.HeatResistance > 0, 600 ) );
+
+            // The character walks off, to a side where no drop of more than a tile opens (the other
+            // such side where a wall stands in the way), and the prisoner comes after it.
+            Func<int, int, bool> solid = ( X, Y ) => room.GetTileAtPoint( X, Y ).GetBasicWouldEntityCollideWithLayers( Character.TypeData.CollisionProfile, Character.CalculatePlayerCollisionType() );
+            ZenmevelPoint from = Character.CurrentLocation, npcFrom = npc.CurrentLocation;
+            foreach ( int side in new[] { -1, 1 }.Where( Side => Enumerable.Range( 1, 2 ).All( Tiles => solid( from.X + Side * Tiles * 64, from.Y + 1 ) || solid( from.X + Side * Tiles * 64, from.Y + 65 ) ) ) )
+                if ( WalkUntil( side < 0 ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Math.Abs( Character.CurrentLocation.X - from.X ) >= 128, 300 ) )
+                    break;
+            Assert.True( Math.Abs( Character.CurrentLocation.X - from.X ) >= 128 );
+            Assert.True( GameDriver.RunUntil( () => Math.Abs( npc.CurrentLocation.X - npcFrom.X ) >= 96 && Math.Abs( npc.CurrentLocation.X - Character.CurrentLocation.X ) < 96
+                && Math.Abs( npc.CurrentLocation.Y - Character.CurrentLocation.Y ) < 64, 600 ) );
+
+            DefeatTheHostilesOf( room );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.True( npc.CurrentStamina > 0 );
+            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
         }
         finally
         {
