@@ -1319,6 +1319,9 @@ public class Ability
                 if ( spawned.ActorInstanceSubData != null )
                     AimSpawnedEntity( spawned, UsingEntity, TargetEntity, Use, origin );
                 Result.AddNewlySpawnedEntity( spawned );
+                Mission mission = Data.ContributesToMissionEnvironmentalShotsFiredCounter ? chunk.GetContainingMissionOrNull() : null;
+                if ( mission != null )
+                    mission.NumberOfMissionRelatedEnvironmentalAttackProfileEntriesTriggered++;
             }
             else if ( Result.GetHasMoreNewlySpawnedEntities() )
                 Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );

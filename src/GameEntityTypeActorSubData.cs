@@ -462,7 +462,7 @@ public class GameEntityTypeActorSubData
 			this.CanBeSeededInInteriors = false;
 			this.IsMonsterSpell = typeName.StartsWith( "Monster" ) || typeName.StartsWith( "NPC" ) ||
 				typeName.StartsWith( "UrbanCrawler" ) || typeName.StartsWith( "Giant" ) ||
-				typeName.StartsWith( "IcePirate" ) || typeName.StartsWith( "SmallMiasma" ) ||
+				typeName.StartsWith( "IcePirate" ) || typeName.StartsWith( "MeteorStorm" ) || typeName.StartsWith( "SmallMiasma" ) ||
 				typeName.StartsWith( "SmallFireball" );
 			profile.AttackStance = this.IsMonsterSpell ? AttackStance.IAmOnTheMonsterTeam : AttackStance.IAmOnThePlayerTeam;
 			if ( typeName.EndsWith( "Shrapnel" ) )
