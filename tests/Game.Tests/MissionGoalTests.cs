@@ -322,6 +322,56 @@ public class MissionGoalTests
     }
 
     /// <summary>
+    /// An Umbra Vortex chamber's nests spawn its monsters while it is generated, each at a twentieth
+    /// of its size on a spot beside a nest, from where it grows to its full size on the floor (not
+    /// inside the chamber's bottom row). Fire Touch is picked up in the staging area.
+    /// </summary>
+    [Fact]
+    public void TheMonstersAnUmbraVortexsNestsSpawnStandOnItsFloorAndFallToFireTouchAsANestDoesUntilTheMissionIsWon()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.UmbraVortexUnderground );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            GoThroughTheDoorInward();
+            Chunk chamber = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.UndergroundUmbraVortexChamber, chamber.Metadata.DungeonNode.NodeType );
+            GameEntity nest = chamber.GameEntities.First( Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType != MonsterSpawnerType.None );
+            GameEntity[] spawned = chamber.GameEntities.Where( Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None
+                && Entity.CharacterInstanceSubData.BossType == BossType.None ).ToArray();
+            Assert.NotEmpty( spawned );
+            Assert.True( GameDriver.RunUntil( () => spawned.All( Monster => Monster.CurrentScaleSim == 1 ), 600 ) );
+            Assert.All( spawned, Monster => Assert.True( Monster.CurrentLocation.Y <= chamber.CurrentHeightInPixels - Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS
+                && !chamber.GetTileAtPoint( Monster.CurrentLocation.X, Monster.CurrentLocation.Y - 1 ).GetBasicWouldEntityCollideWithLayers( Monster.TypeData.CollisionProfile, PlayerCollisionType.None ) ) );
+
+            // The other hostiles fall as if killed, as they would take the shots; a monster, then the
+            // nest, is brought beside the character, who casts at it until it falls.
+            foreach ( GameEntity hostile in chamber.GameEntities.Where( Entity => IsHostile( Entity ) && Entity != spawned[ 0 ] && Entity != nest ).ToArray() )
+                hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
+            foreach ( GameEntity target in new[] { spawned[ 0 ], nest } )
+            {
+                target.SetCurrentLocation( SeedSpotBesideCharacter( 2 ), CollisionType.WithActor, false );
+                for ( int casts = 0; casts < 20 && target.CurrentStamina > 0; casts++ )
+                {
+                    CastAt( target, KeyCode.Alpha1 );
+                    GameDriver.RunFrames( 20 );
+                }
+                Assert.True( target.CurrentStamina <= 0 );
+            }
+            DefeatTheHostilesOf( chamber );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
     /// A new world's settlement region is given the mission as world generation gives a region its
     /// missions; its gate in the first chunk leads to the mission's staging area.
     /// </summary>
