@@ -42,8 +42,7 @@ public class MissionGoalTests
     public void ThePrisonerOfAnUndergroundRescueBegunWithTheInteractionKeyFollowsTheCharacterInItsSuitUntilTheMissionIsWon()
     {
         GameDriver.Start();
-        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
-        long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+        long errorsBefore = ErrorsWritten();
         try
         {
             Mission mission = EnterStagingAreaOf( MissionType.RescueNPCUnderground );
@@ -61,21 +60,28 @@ public class MissionGoalTests
                 monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
             Assert.True( GameDriver.RunUntil( () => npc.TypeData.ActorSubData.ColdResistance + npc.TypeData.ActorSubData.HeatResistance > 0, 600 ) );
 
-            // The character walks off, to a side where no drop of more than a tile opens (the other
-            // such side where a wall stands in the way), and the prisoner comes after it.
-            Func<int, int, bool> solid = ( X, Y ) => room.GetTileAtPoint( X, Y ).GetBasicWouldEntityCollideWithLayers( Character.TypeData.CollisionProfile, Character.CalculatePlayerCollisionType() );
-            ZenmevelPoint from = Character.CurrentLocation, npcFrom = npc.CurrentLocation;
-            foreach ( int side in new[] { -1, 1 }.Where( Side => Enumerable.Range( 1, 2 ).All( Tiles => solid( from.X + Side * Tiles * 64, from.Y + 1 ) || solid( from.X + Side * Tiles * 64, from.Y + 65 ) ) ) )
-                if ( WalkUntil( side < 0 ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Math.Abs( Character.CurrentLocation.X - from.X ) >= 128, 300 ) )
-                    break;
-            Assert.True( Math.Abs( Character.CurrentLocation.X - from.X ) >= 128 );
+            // The prisoner and the character are set down on the level floor nearest to the prisoner
+            // (its own, but where it stands on a short ledge or in a pit), with two free rows above
+            // it for five tiles and a sixth beyond; the character walks four tiles along it (its
+            // first move ends the invincibility it came in with, until which no NPC follows it) and
+            // the prisoner comes after it.
+            int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+            Func<int, int, bool> solid = ( Column, Row ) => room.GetTileAtTileCoordinate( Column, Row ) == null
+                || room.GetTileAtTileCoordinate( Column, Row ).GetBasicWouldEntityCollideWithLayers( npc.TypeData.CollisionProfile, npc.CalculatePlayerCollisionType() );
+            var floor = ( from Row in Enumerable.Range( 0, room.CurrentHeightInTiles ) from Column in Enumerable.Range( 0, room.CurrentWidthInTiles ) from Side in new[] { -1, 1 }
+                where Enumerable.Range( 0, 6 ).All( Tiles => !solid( Column + Side * Tiles, Row ) && !solid( Column + Side * Tiles, Row - 1 ) && solid( Column + Side * Tiles, Row + 1 ) )
+                orderby Math.Abs( Column * size + 32 - npc.CurrentLocation.X ) + Math.Abs( ( Row + 1 ) * size - npc.CurrentLocation.Y ) select new { Row, Column, Side } ).First();
+            ZenmevelPoint npcFrom = ZenmevelPoint.Create( floor.Column * size + 32, ( floor.Row + 1 ) * size );
+            npc.SetCurrentLocation( npcFrom, CollisionType.SkipCollision, false );
+            Character.SetCurrentLocation( npcFrom, CollisionType.SkipCollision, true );
+            Assert.True( WalkUntil( floor.Side < 0 ? KeyCode.LeftArrow : KeyCode.RightArrow, () => Math.Abs( Character.CurrentLocation.X - npcFrom.X ) >= 4 * size, 300 ) );
             Assert.True( GameDriver.RunUntil( () => Math.Abs( npc.CurrentLocation.X - npcFrom.X ) >= 96 && Math.Abs( npc.CurrentLocation.X - Character.CurrentLocation.X ) < 96
                 && Math.Abs( npc.CurrentLocation.Y - Character.CurrentLocation.Y ) < 64, 600 ) );
 
             DefeatTheHostilesOf( room );
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
             Assert.True( npc.CurrentStamina > 0 );
-            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
         }
         finally
         {
