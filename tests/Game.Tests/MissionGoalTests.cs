@@ -194,8 +194,10 @@ public class MissionGoalTests
             GameDriver.RunFrames( 60 );
             Assert.Contains( mission, continent.AvailableMissions );
 
-            // The exit stands on the far side of the room, past its monsters; the character is brought to it.
-            Character.SetCurrentLocation( room.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.MissionVictoryExitUnactivated ).CurrentLocation, CollisionType.WithActor, true );
+            // The exit stands on the far side of the room, past its monsters; the character is set
+            // down at it unchecked, as a move checked from across the room stops short at a monster
+            // standing there (or stays at the arrival door, whose E leaves the room).
+            Character.SetCurrentLocation( room.GameEntities.Single( Entity => Entity.TypeData.Type == GameEntityType.MissionVictoryExitUnactivated ).CurrentLocation, CollisionType.SkipCollision, true );
             CloseHint();
             Interact();
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
