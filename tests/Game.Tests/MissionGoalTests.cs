@@ -323,8 +323,9 @@ public class MissionGoalTests
 
     /// <summary>
     /// An Umbra Vortex chamber's nests spawn its monsters while it is generated, each at a twentieth
-    /// of its size on a spot beside a nest, from where it grows to its full size on the floor (not
-    /// inside the chamber's bottom row). Fire Touch is picked up in the staging area.
+    /// of its size on a spot beside a nest, from where it stands on the floor (not inside the
+    /// chamber's bottom row), growing as far as the monsters around it leave room. Fire Touch is
+    /// picked up in the staging area.
     /// </summary>
     [Fact]
     public void TheMonstersAnUmbraVortexsNestsSpawnStandOnItsFloorAndFallToFireTouchAsANestDoesUntilTheMissionIsWon()
@@ -342,16 +343,18 @@ public class MissionGoalTests
             GameEntity nest = chamber.GameEntities.First( Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType != MonsterSpawnerType.None );
             GameEntity[] spawned = chamber.GameEntities.Where( Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None
                 && Entity.CharacterInstanceSubData.BossType == BossType.None ).ToArray();
-            Assert.NotEmpty( spawned );
-            Assert.True( GameDriver.RunUntil( () => spawned.All( Monster => Monster.CurrentScaleSim == 1 ), 600 ) );
+            // The character has not moved since it came in, so it keeps its arrival invincibility
+            // and no monster pursues it; a flyer goes on its way and the shots aimed at it pass
+            // over it, so a walker is the one cast at.
+            GameEntity walker = spawned.First( Monster => !Monster.GetEffectiveCanFly( false ) );
             Assert.All( spawned, Monster => Assert.True( Monster.CurrentLocation.Y <= chamber.CurrentHeightInPixels - Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS
                 && !chamber.GetTileAtPoint( Monster.CurrentLocation.X, Monster.CurrentLocation.Y - 1 ).GetBasicWouldEntityCollideWithLayers( Monster.TypeData.CollisionProfile, PlayerCollisionType.None ) ) );
 
             // The other hostiles fall as if killed, as they would take the shots; a monster, then the
             // nest, is brought beside the character, who casts at it until it falls.
-            foreach ( GameEntity hostile in chamber.GameEntities.Where( Entity => IsHostile( Entity ) && Entity != spawned[ 0 ] && Entity != nest ).ToArray() )
+            foreach ( GameEntity hostile in chamber.GameEntities.Where( Entity => IsHostile( Entity ) && Entity != walker && Entity != nest ).ToArray() )
                 hostile.FromChunkOwner_AddToStamina( -hostile.CurrentStamina );
-            foreach ( GameEntity target in new[] { spawned[ 0 ], nest } )
+            foreach ( GameEntity target in new[] { walker, nest } )
             {
                 target.SetCurrentLocation( SeedSpotBesideCharacter( 2 ), CollisionType.WithActor, false );
                 for ( int casts = 0; casts < 20 && target.CurrentStamina > 0; casts++ )
