@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -104,8 +103,7 @@ public class TravelTests
     public void ATunnelEntranceLeadsDownIntoTheUndergroundItLinksToWhoseOverflowPassageBetweenDungeonsLeadsBackUp()
     {
         GameDriver.Start();
-        string errors = Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" );
-        long errorsBefore = File.Exists( errors ) ? new FileInfo( errors ).Length : 0;
+        long errorsBefore = ErrorsWritten();
         try
         {
             GameDriver.CreateWorld( "Tunnel" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
@@ -123,7 +121,7 @@ public class TravelTests
             InteractUntilInAnotherChunk();
             Assert.Equal( outside.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
             Assert.Equal( tunnel.CurrentLocation.X, Character.CurrentLocation.X );
-            Assert.Equal( errorsBefore, File.Exists( errors ) ? new FileInfo( errors ).Length : 0 );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
         }
         finally
         {
