@@ -671,6 +671,23 @@ public class GameEntityTypeActorSubData
 				Profile.IsImmobileObjectForCollisions = true;
 				Profile.AttackStance = AttackStance.LovesEveryone;
 				break;
+			// What the command flare and the douse spell put down: it stays where it is put, on
+			// the player team. The douse keeps the nests within 300 of it from spawning, the
+			// distance from a player that Chunk.SeedMonsterNestsInChunk and SpawnMonstersWithBudget
+			// give for nests and their spawns.
+			case GameEntityType.BattlefieldCommandFlare:
+			case GameEntityType.DouseMonsterNest:
+				this.MaximumMovementRate = 0f;
+				this.CanBeTargetedByMonsters = false;
+				this.CanFlipImageBasedOnFacing = false;
+				this.CanBeSeededOnSurface = false;
+				this.CanBeSeededInUndergrounds = false;
+				this.CanBeSeededInInteriors = false;
+				if ( TypeData.Type == GameEntityType.DouseMonsterNest )
+					TypeData.SuppressesMonsterSpawnersAtRange = 300;
+				Profile.IsImmobileObjectForCollisions = true;
+				Profile.AttackStance = AttackStance.IAmOnThePlayerTeam;
+				break;
 			// A player's character in its suit or bat form: a full NPC with its portrait as the
 			// character is (an NPC that put on its suit is still talked to, rescued and listed, and
 			// in a suit behaves as the NPCs do), never seeded, on the player team, turning into its

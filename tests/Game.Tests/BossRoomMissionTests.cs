@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -10,6 +11,11 @@ public class BossRoomMissionTests
     private static bool IsBoss( GameEntity Entity )
     {
         return IsHostile( Entity ) && Entity.CharacterInstanceSubData != null && Entity.CharacterInstanceSubData.BossType > BossType.None;
+    }
+
+    private static double Distance( ZenmevelPoint From, ZenmevelPoint To )
+    {
+        return Math.Sqrt( (double)( To.X - From.X ) * ( To.X - From.X ) + (double)( To.Y - From.Y ) * ( To.Y - From.Y ) );
     }
 
     private static bool IsPassage( GameEntity Entity )
@@ -102,6 +108,77 @@ public class BossRoomMissionTests
             Assert.Equal( mission.RegionID, Character.CurrentChunk.Region.RegionPrimaryKeyID );
             Assert.True( Character.CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionID < 0 );
             Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// The douse is cast beside one of a boss gang room's nests; the room's other nests are set
+    /// down, where the room seeds a nest, well out of its range. The room's monsters (its bosses
+    /// first) fall as they come, as they would wear the character down; the nests stand. The
+    /// character's mana is raised, as upgrade stones raise it, to the spell's cost.
+    /// </summary>
+    [Fact]
+    public void TheDouseCastBesideABossGangRoomsNestStandsHarmlessAndKeepsThatNestFromSpawningWhileANestOutOfItsRangeSpawns()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            EnterTheRoomOfANewMission( MissionType.BossGangInterior );
+            Chunk room = Character.CurrentChunk;
+            Func<GameEntity, bool> isNest = Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType != MonsterSpawnerType.None;
+            foreach ( GameEntity monster in room.GameEntities.Where( Entity => IsHostile( Entity ) && !isNest( Entity ) ).ToArray() )
+                monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
+            GameEntity[] nests = room.GameEntities.Where( isNest ).ToArray();
+            Assert.True( nests.Length >= 2 );
+            GameEntity doused = nests[ 0 ];
+            foreach ( GameEntity other in nests.Skip( 1 ) )
+            {
+                for ( int tries = 0; tries < 50 && Distance( other.CurrentLocation, doused.CurrentLocation ) < 900; tries++ )
+                {
+                    ZenmevelPoint elsewhere = room.GetRandomLocationForNewEntityOfType( other.TypeData.Type, FindLocationType.NonBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 300, true,
+                        SortMethod.Random, Override.None, Configuration.PermanentRandom );
+                    if ( elsewhere.X > 0 )
+                        other.SetCurrentLocation( elsewhere, CollisionType.WithActor, true );
+                }
+                Assert.True( Distance( other.CurrentLocation, doused.CurrentLocation ) >= 900 );
+            }
+
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.DouseMonsterNest ) );
+            while ( Character.GetEffectiveMaxMana() < AbilityTypeData.Lookup[ (int)AbilityType.DouseMonsterNest ].GetManaCost( 1, false, Character ) )
+                Character.CharacterInstanceSubData.UpgradedMaxManaPoints++;
+            Character.SetManaToMax();
+            Character.SetCurrentLocation( doused.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.DouseMonsterNest );
+            GameEntity douse = null;
+            Assert.True( GameDriver.RunUntil( () => ( douse = room.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.DouseMonsterNest ) ) != null, 60 ) );
+            Assert.False( IsHostile( douse ) );
+            GameDriver.RunFrames( 30 );
+            ZenmevelPoint spot = douse.CurrentLocation;
+            float health = Character.CurrentStamina;
+
+            // Where each monster is first seen tells the nest it came from.
+            HashSet<GameEntity> seen = new HashSet<GameEntity>( room.GameEntities );
+            List<ZenmevelPoint> spawnedAt = new List<ZenmevelPoint>();
+            Assert.True( GameDriver.RunUntil( () =>
+            {
+                foreach ( GameEntity monster in room.GameEntities.Where( Entity => seen.Add( Entity ) && IsHostile( Entity ) ).ToArray() )
+                {
+                    spawnedAt.Add( monster.CurrentLocation );
+                    monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
+                }
+                return spawnedAt.Count > 0;
+            }, 6000 ) );
+            Assert.DoesNotContain( spawnedAt, Spot => Distance( Spot, doused.CurrentLocation ) < 300 );
+            Assert.Equal( health, Character.CurrentStamina );
+            Assert.Contains( douse, room.GameEntities );
+            Assert.Equal( spot, douse.CurrentLocation );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
         }
         finally
         {

@@ -301,6 +301,53 @@ public class MissionGoalTests
     }
 
     /// <summary>
+    /// The flare is taken from the coffer of the staging area and Fire Touch picked up there after
+    /// it: key 1 puts the flare down where the character stands, key 2 casts Fire Touch.
+    /// </summary>
+    [Fact]
+    public void ABattlegroundsCommandFlareStandsOnThePlayersSideUntouchedByTheCharactersCastsAndTheMissionIsWonWithItStanding()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            Mission mission = EnterStagingAreaOf( MissionType.Battleground );
+            Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
+            DungeonNode staging = Character.CurrentChunk.Metadata.DungeonNode;
+            TakeFromTheCoffer( () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.BattlefieldCommandFlare ) > 0 );
+            PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            CrossInwardUntil( Node => Node != staging );
+            Chunk arena = Character.CurrentChunk;
+            PressBarKeyOf( InventoryItemType.SpellGem, AbilityType.BattlefieldCommandFlare );
+            GameEntity flare = null;
+            Assert.True( GameDriver.RunUntil( () => ( flare = arena.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.BattlefieldCommandFlare ) ) != null, 60 ) );
+            Assert.False( IsHostile( flare ) );
+
+            // The character steps off and casts Fire Touch at the flare, whose shots pass it.
+            GameDriver.RunFrames( 30 );
+            ZenmevelPoint spot = flare.CurrentLocation;
+            float health = flare.CurrentStamina;
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.CurrentLocation.X - spot.X >= 128, 300 ) );
+            for ( int casts = 0; casts < 5; casts++ )
+            {
+                CastAt( flare, KeyCode.Alpha2 );
+                GameDriver.RunFrames( 20 );
+            }
+            Assert.Equal( health, flare.CurrentStamina );
+
+            DefeatTheHostilesOf( arena );
+            Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
+            Assert.Contains( flare, arena.GameEntities );
+            Assert.Equal( spot, flare.CurrentLocation );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    /// <summary>
     /// A Draconite Dunk's room has no monsters but its three Draconites other than those its nests
     /// spawn.
     /// </summary>
