@@ -1299,20 +1299,28 @@ public class Ability
     }
 
     /// <summary>
-    /// The data-driven part every ability shares: an ability with a related entity type spawns it
-    /// from the user (one without a user, an environmental threat's shot, from the use's origin
-    /// point in the chunk that queued it), aimed at the target point (or the target, or ahead); an
-    /// attacking ability with a target and no entity hits that target; a related condition goes on
-    /// the target, or on the user when there is none.
+    /// The data-driven part every ability shares: an ability that auto-targets an entity type takes
+    /// the closest one in the chunk as its target and target point, when there is one; an ability
+    /// with a related entity type spawns it from the user (one without a user, an environmental
+    /// threat's shot, from the use's origin point in the chunk that queued it), aimed at the target
+    /// point (or the target, or ahead); an attacking ability with a target and no entity hits that
+    /// target; a related condition goes on the target, or on the user when there is none.
     /// </summary>
     private void ExecuteStandardAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
         Chunk chunk = UsingEntity != null ? UsingEntity.CurrentChunk : World.Instance.GetChunkByPrimaryKeyID( Use.ExecutionContextChunkID, Use.ExecutionContextRegionID, true );
+        ZenmevelPoint origin = UsingEntity != null ? UsingEntity.CalculateCenterOfMass( 0 ) : Use.OriginPoint;
+        GameEntity closest = Data.AutoTargetsGameEntityType == GameEntityType.None || chunk == null ? null
+            : chunk.FindClosestGameEntityOfType( Data.AutoTargetsGameEntityType, origin, AbsenteeType.MostPessimisticForTargeting );
+        if ( closest != null )
+        {
+            TargetEntity = closest;
+            Use.TargetPoint = closest.CalculateCenterOfMass( 0 );
+        }
         if ( Data.RelatedGameEntityType != GameEntityType.None && chunk != null )
         {
             if ( Result.IsBeingGeneratedByThisProcess )
             {
-                ZenmevelPoint origin = UsingEntity != null ? UsingEntity.CalculateCenterOfMass( 0 ) : Use.OriginPoint;
                 GameEntity spawned = chunk.ResultGenerationOnly_AddNewEntity( Data.RelatedGameEntityType, origin, 1f, Configuration.PermanentRandom, UsingEntity );
                 if ( UsingEntity != null && Data.GetFlatEffectiveAttackStrength() > 0 )
                     spawned.OverridingAttackPower = Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 );

@@ -194,6 +194,29 @@ public partial class Chunk
         return null;
     }
 
+    /// <summary>
+    /// Returns the entity that matches Type and is not absent under AbsenteeType whose centre of
+    /// mass is nearest to Point. Returns null if there is none.
+    /// </summary>
+    public GameEntity FindClosestGameEntityOfType(GameEntityType Type, ZenmevelPoint Point, AbsenteeType AbsenteeType)
+    {
+        GameEntity closest = null;
+        int shortestDistanceFound = -1;
+        for (int i = 0; i < GameEntities.Count; ++i)
+        {
+            GameEntity e = GameEntities[i];
+            if (e.TypeData.Type != Type || e.GetIsConsideredAbsentFromChunk(AbsenteeType))
+                continue;
+            int distance = Mat.ApproxDistanceBetweenPointsFast(Point, e.CalculateCenterOfMass(0));
+            if (closest == null || distance < shortestDistanceFound)
+            {
+                closest = e;
+                shortestDistanceFound = distance;
+            }
+        }
+        return closest;
+    }
+
     public int GetCountOfEntitiesOfType(GameEntityType Type, AbsenteeType AbsenteeType)
     {
         int ReturnValue = 0;
