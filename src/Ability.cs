@@ -1302,9 +1302,10 @@ public class Ability
     /// The data-driven part every ability shares: an ability that auto-targets an entity type takes
     /// the closest one in the chunk as its target and target point, when there is one; an ability
     /// with a related entity type spawns it from the user (one without a user, an environmental
-    /// threat's shot, from the use's origin point in the chunk that queued it), aimed at the target
-    /// point (or the target, or ahead); an attacking ability with a target and no entity hits that
-    /// target; a related condition goes on the target, or on the user when there is none.
+    /// threat's shot, from the use's origin point in the chunk that queued it, with the use's
+    /// magnitude as its attack power in place of the user's), aimed at the target point (or the
+    /// target, or ahead); an attacking ability with a target and no entity hits that target; a
+    /// related condition goes on the target, or on the user when there is none.
     /// </summary>
     private void ExecuteStandardAbility( AbilityTypeData Data, GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse Use, AbilityUseResult Result )
     {
@@ -1322,8 +1323,8 @@ public class Ability
             if ( Result.IsBeingGeneratedByThisProcess )
             {
                 GameEntity spawned = chunk.ResultGenerationOnly_AddNewEntity( Data.RelatedGameEntityType, origin, 1f, Configuration.PermanentRandom, UsingEntity );
-                if ( UsingEntity != null && Data.GetFlatEffectiveAttackStrength() > 0 )
-                    spawned.OverridingAttackPower = Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 );
+                if ( Data.GetFlatEffectiveAttackStrength() > 0 )
+                    spawned.OverridingAttackPower = UsingEntity != null ? Data.GetEffectiveAttackStrengthForEntity( UsingEntity, -1 ) : Use.FloatMagnitude;
                 if ( spawned.ActorInstanceSubData != null )
                     AimSpawnedEntity( spawned, UsingEntity, TargetEntity, Use, origin );
                 Result.AddNewlySpawnedEntity( spawned );
