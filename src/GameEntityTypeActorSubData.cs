@@ -469,6 +469,10 @@ public class GameEntityTypeActorSubData
 				this.StartingTimeToLive = 1f;
 			if ( typeName.EndsWith( "Canister" ) )
 				this.ExplosionHalfRadius = 128;
+			// A meteor storm's shots fall from high over its depot to the crates on the ground,
+			// further than a shot flies in three seconds.
+			if ( TypeData.Type == GameEntityType.MeteorStormShot )
+				this.StartingTimeToLive = 10f;
 			this.AbilityToApplyOnExplosion = GetShotHitAbility( TypeData.Type, typeName );
 			TypeData.CanCollideWithCreator = false;
 			TypeData.CanCollideWithActorsOfTheSameAllegianceAsTheCreator = false;
