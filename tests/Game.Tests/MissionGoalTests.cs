@@ -219,9 +219,10 @@ public class MissionGoalTests
     }
 
     [Fact]
-    public void ASupplyDepotHoldsMonstersUnderAFallingMeteorStormAndIsWonOnceTheyAreDefeated()
+    public void ASupplyDepotsMeteorsFallOnTheNearestCratesAndHurtTheCharacterAndItIsWonOnceItsMonstersAreDefeated()
     {
         GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
         try
         {
             Mission mission = EnterStagingAreaOf( MissionType.SurfaceSupplyDepotMeteorStormMission );
@@ -230,17 +231,46 @@ public class MissionGoalTests
             Chunk depot = Character.CurrentChunk;
             Assert.Contains( depot.GameEntities, IsHostile );
 
-            GameEntity meteor = null;
-            Assert.True( GameDriver.RunUntil( () => ( meteor = depot.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.MeteorStormShot ) ) != null, 1200 ) );
-            int y = meteor.CurrentLocation.Y;
-            GameDriver.RunFrames( 5 );
-            Assert.True( meteor.CurrentLocation.Y > y );
+            // The trees and shrubs planted at random would take a meteor on its way; the character
+            // steps off the spot it came in on, which ends its arrival invincibility.
+            foreach ( GameEntity tree in depot.GameEntities.Where( Entity => Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.CanBeDestroyed
+                && Entity.TypeData.Type != GameEntityType.SupplyDepotMissionCrate ).ToArray() )
+                tree.ProcessFirstStageOfRemoval( new RemovalData( tree, false, false ), true );
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => !Character.ActorInstanceSubData.IsInvincibleThisFrame, 300 ) );
+
+            // A meteor just started, high over the depot, is aimed at the centre of the crate
+            // nearest to it (of two as near, one) and carries the storm's shot magnitude as its
+            // attack power. The character, set down on that crate where the meteor's way meets its
+            // top, is hit with that power, which a new character does not survive. A meteor whose
+            // step of fall ends right on the character's head comes to rest there, as a shot does
+            // on solid ground; then the next one is taken.
+            float power = MacrogameEnvironmentalThreatTypeData.Lookup[ (int)MacrogameEnvironmentalThreatType.MeteorStorm ].BaseShotMagnitude;
+            float stamina = Character.CurrentStamina;
+            for ( int meteors = 0; meteors < 3 && !Character.TypeData.IsDeadPlayer && Character.CurrentStamina > stamina - power; meteors++ )
+            {
+                GameEntity meteor = null;
+                Assert.True( GameDriver.RunUntil( () => ( meteor = depot.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.MeteorStormShot
+                    && !Entity.DoNotSetDirectly_ToBeRemovedNow && Entity.CurrentLocation.Y < 400 ) ) != null, 1200 ) );
+                Assert.Equal( power, meteor.OverridingAttackPower );
+                ZenmevelPoint start = meteor.CurrentLocation;
+                float dx = meteor.ActorInstanceSubData.TargetMovementDeltaX, dy = meteor.ActorInstanceSubData.TargetMovementDeltaY;
+                GameEntity[] crates = depot.GameEntities.Where( Entity => Entity.TypeData.Type == GameEntityType.SupplyDepotMissionCrate
+                    && !Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.MostPessimisticForTargeting ) ).ToArray();
+                int nearest = crates.Min( Crate => Mat.ApproxDistanceBetweenPointsFast( start, Crate.CalculateCenterOfMass( 0 ) ) );
+                GameEntity crate = crates.Single( Crate => Mat.ApproxDistanceBetweenPointsFast( start, Crate.CalculateCenterOfMass( 0 ) ) == nearest
+                    && Math.Abs( dx * ( Crate.CalculateCenterOfMass( 0 ).Y - start.Y ) - dy * ( Crate.CalculateCenterOfMass( 0 ).X - start.X ) ) < 2 * Math.Sqrt( dx * dx + dy * dy ) );
+                int top = crate.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).Top;
+                Character.SetCurrentLocation( ZenmevelPoint.Create( start.X + (int)( ( top - start.Y ) * dx / dy ), top ), CollisionType.SkipCollision, true );
+                stamina = Character.CurrentStamina;
+                Assert.True( GameDriver.RunUntil( () => meteor.DoNotSetDirectly_ToBeRemovedNow, 900 ) );
+            }
+            Assert.True( Character.TypeData.IsDeadPlayer || Character.CurrentStamina <= stamina - power );
             Assert.Contains( mission, continent.AvailableMissions );
 
             DefeatTheHostilesOf( depot );
             Assert.True( GameDriver.RunUntil( () => !continent.AvailableMissions.Contains( mission ), 600 ) );
             Assert.Contains( continent.ContinentEvents, Event => Event.TypeData.Type == ContinentEventType.GuardianPowerMissionComplete );
-            Assert.False( File.Exists( Path.Combine( GameDriver.AppDataFolder, "UnhandledErrors.txt" ) ) );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
         }
         finally
         {
