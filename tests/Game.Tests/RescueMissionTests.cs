@@ -77,9 +77,9 @@ public class RescueMissionTests
             Assert.Contains( npc.PrimaryKeyID, settlement.ResidentNPCIDs );
             Assert.Equal( home.ChunkPrimaryKeyID, World.Instance.FindDescriptorForNPC( npc.PrimaryKeyID ).ChunkID );
 
-            // Out by the door it came in by (brought back to it: an underground room's passage up can
-            // hang above the floor the character fell to), no longer locked, and the staging area's
-            // mission exit: home, whose NPC list now shows the rescued NPC.
+            // Out by the door it came in by (brought back to it from the prisoner's end of the room),
+            // no longer locked, and the staging area's mission exit: home, whose NPC list now shows
+            // the rescued NPC.
             Character.SetCurrentLocation( cameInBy.CurrentLocation, CollisionType.WithActor, true );
             InteractUntilInAnotherChunk();
             Assert.Same( staging, Character.CurrentChunk );
