@@ -374,6 +374,75 @@ public static class PlayDriver
     }
 
     /// <summary>
+    /// From the start's chunk: off its edge onto the world map, then into the regions the
+    /// condition wants, nearest first (on foot), until Found gives something in the chunk entered
+    /// (else back out onto the world map); null when three such regions gave nothing or none is
+    /// near.
+    /// </summary>
+    public static T EnterRegionsNearTheStartUntil<T>( Func<Region, bool> Wanted, Func<T> Found ) where T : class
+    {
+        GameEntityInstancePlayerCharacterSubData player = Character.PlayerCharacterInstanceSubData;
+        Assert.True( WalkUntil( Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
+        Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+        List<Region> tried = new List<Region>();
+        for ( int regions = 0; regions < 3; regions++ )
+        {
+            List<Region> way = FindWayOnFootTo( player.WorldMapLocationSim, Region => Wanted( Region ) && !tried.Contains( Region ), 6 );
+            if ( way == null )
+                return null;
+            foreach ( Region step in way )
+                Assert.True( WalkOnWorldMapTo( player, step ) );
+            tried.Add( way[ way.Count - 1 ] );
+            CloseHint();
+            Interact();
+            Assert.True( GameDriver.RunUntil( () => GameDriver.IsInChunk() && !player.IsOnWorldMap_DoNotSetDirectly, 1200 ) );
+            CloseHint();
+            T found = Found();
+            if ( found != null )
+                return found;
+            Assert.True( WalkUntil( Character.CurrentChunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
+            Assert.True( GameDriver.RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0 && Game.Instance.LoadingItems <= 0, 600 ) );
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The regions, one step apart, from the start to the nearest wanted region the character can
+    /// walk to, at most the given number of steps away; null when there is none.
+    /// </summary>
+    private static List<Region> FindWayOnFootTo( ZenmevelPoint Start, Func<Region, bool> Wanted, int MaxSteps )
+    {
+        Dictionary<ZenmevelPoint, ZenmevelPoint> cameFrom = new Dictionary<ZenmevelPoint, ZenmevelPoint> { { Start, Start } };
+        Dictionary<ZenmevelPoint, int> steps = new Dictionary<ZenmevelPoint, int> { { Start, 0 } };
+        Queue<ZenmevelPoint> open = new Queue<ZenmevelPoint>();
+        open.Enqueue( Start );
+        while ( open.Count > 0 )
+        {
+            ZenmevelPoint point = open.Dequeue();
+            if ( point != Start && Wanted( World.Instance.FindRegionAtWorldMapLocation( point ) ) )
+            {
+                List<Region> way = new List<Region>();
+                for ( ; point != Start; point = cameFrom[ point ] )
+                    way.Insert( 0, World.Instance.FindRegionAtWorldMapLocation( point ) );
+                return way;
+            }
+            if ( steps[ point ] >= MaxSteps )
+                continue;
+            foreach ( ZenmevelPoint next in new[] { ZenmevelPoint.Create( point.X + 1, point.Y ), ZenmevelPoint.Create( point.X - 1, point.Y ),
+                ZenmevelPoint.Create( point.X, point.Y + 1 ), ZenmevelPoint.Create( point.X, point.Y - 1 ) } )
+            {
+                Region nextRegion = World.Instance.FindRegionAtWorldMapLocation( next );
+                if ( nextRegion == null || !nextRegion.GetCanBeEnteredBy( Character ) || cameFrom.ContainsKey( next ) )
+                    continue;
+                cameFrom[ next ] = point;
+                steps[ next ] = steps[ point ] + 1;
+                open.Enqueue( next );
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Through the mission gate of the character's chunk (brought to the character, as its spot is
     /// random) to the staging area of the mission.
     /// </summary>
