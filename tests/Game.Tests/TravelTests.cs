@@ -129,6 +129,53 @@ public class TravelTests
         }
     }
 
+    [Fact]
+    public void FromTheWayDownOfAGrasslandOrForestRegionTheCharacterLandsOnSolidGroundUnderTheWayUpOfItsUndergroundAndLeavesByIt()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            // These regions take the general underground; one lies a few regions from the start in
+            // most worlds.
+            Chunk entered = null;
+            for ( int worlds = 0; worlds < 5 && entered == null; worlds++ )
+            {
+                if ( worlds > 0 )
+                    BackToMainMenu();
+                GameDriver.CreateWorld( "Underground" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+                entered = EnterRegionsNearTheStartUntil( Region => Region.TypeData.Type == RegionType.Grasslands || Region.TypeData.Type == RegionType.GrasslandsWithTreeClumps
+                    || Region.TypeData.Type == RegionType.TemperateForestDeciduous || Region.TypeData.Type == RegionType.TemperateForestEvergreen, () => Character.CurrentChunk );
+            }
+            Assert.NotNull( entered );
+            CrossInwardUntil( Node => Node.NodeType == DungeonNodeType.GroundLevelLinkToSubDungeon );
+            Chunk outside = Character.CurrentChunk;
+            GameEntity down = outside.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null
+                && Entity.TypeData.StaticObjectSubData.UsesRegionUndergroundPopulationScripts && !Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
+            down.SetCurrentLocation( Character.CurrentLocation, CollisionType.WithActor, true );
+            GameDriver.RunFrames( 10 );
+            InteractUntilInAnotherChunk();
+            Chunk underground = Character.CurrentChunk;
+            Assert.Equal( "GeneralUnderground", underground.Metadata.ChunkScriptType );
+            GameEntity up = underground.GameEntities.Single( Entity => Entity.TypeData.StaticObjectSubData != null
+                && Entity.TypeData.StaticObjectSubData.UsesRegionUndergroundPopulationScripts && Entity.TypeData.StaticObjectSubData.IsInteriorSideEntrance );
+
+            DefeatTheHostilesOf( underground );
+            GameDriver.RunFrames( 60 );
+            Assert.True( Character.ActorInstanceSubData.IsStandingOnSolidGround );
+            Assert.Equal( up.CurrentLocation.X, Character.CurrentLocation.X );
+            Assert.True( Math.Abs( up.CurrentLocation.Y - Character.CurrentLocation.Y ) < Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS );
+            InteractUntilInAnotherChunk();
+            Assert.Equal( outside.ChunkPrimaryKeyID, Character.CurrentChunk.ChunkPrimaryKeyID );
+            Assert.Equal( down.CurrentLocation.X, Character.CurrentLocation.X );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
     /// <summary>
     /// The chunk's passage to the dungeon above (Up) or below (an arch in most chunks) is taken
     /// away and one of the type is placed as the generator places one in a chunk that has none,
