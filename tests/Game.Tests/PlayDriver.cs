@@ -278,13 +278,16 @@ public static class PlayDriver
     /// <summary>
     /// Chunk after chunk inward until the character stands in a chunk whose node is reached: brought
     /// each time to the chunk's inward crossing (past the random ground and monsters between), from
-    /// where it walks over the edge.
+    /// where it walks over the edge. The chunk's hostiles fall first: a flyer hovering at the
+    /// crossing held the character off it (set back where it came in) and hurt it on the long walk.
     /// </summary>
     public static void CrossInwardUntil( Func<DungeonNode, bool> Reached )
     {
         for ( int i = 0; i < 30 && !Reached( Character.CurrentChunk.Metadata.DungeonNode ); i++ )
         {
             Chunk chunk = Character.CurrentChunk;
+            DefeatTheHostilesOf( chunk );
+            GameDriver.RunFrames( 10 );
             Character.SetCurrentLocation( chunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint(), CollisionType.WithActor, true );
             Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow, () => Character.CurrentChunk != chunk && GameDriver.IsInChunk(), 600 ) );
             GameDriver.RunFrames( 30 );
