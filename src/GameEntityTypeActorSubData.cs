@@ -483,6 +483,7 @@ public class GameEntityTypeActorSubData
 		if ( profile.IsCharacterOrMonsterForCollisions && !this.ShouldAlwaysBeInvincible )
 			TypeData.CanBeDestroyed = true;
 		profile.SetBothStancesFromAttackStance( profile.AttackStance );
+		profile.MonsterCollisionScale = (MonsterCollisionScale)this.MonsterScale;
 
 		this.ImageSet = new ActorImageSet( TypeData.StringToLoadTypeName, this.HasEmptyMainImage );
 
