@@ -137,6 +137,59 @@ public class CombatTests
         }
     }
 
+    [Fact]
+    public void MonstersPassThroughAJustArrivedCharacterUntilItsFirstStepThenStopAgainstItAndHurtItAndATrapAndAMonsterPassThroughEachOther()
+    {
+        GameDriver.Start();
+        long errorsBefore = ErrorsWritten();
+        try
+        {
+            GameDriver.CreateWorld( "Through" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            Chunk chunk = Character.CurrentChunk;
+            DefeatTheHostilesOf( chunk );
+            Assert.True( Character.GetHasCondition( OngoingConditionType.JustEnteredChunkInvincibility ) );
+            ZenmevelPoint arrival = Character.CurrentLocation;
+            float fullHealth = Character.CurrentStamina;
+            KeyCode inward = chunk.Metadata.IsWorldMapOnLeft ? KeyCode.RightArrow : KeyCode.LeftArrow;
+            Func<GameEntity, GameEntity, bool> overlap = ( A, B ) => A.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular )
+                .IntersectsWith( B.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ) );
+
+            // Until the character first moves, its arrival invincibility lets monsters through it: one
+            // set on its spot stands in it and walks out of it, and the character stays unmoved and
+            // unhurt. A Minor monster (the bear trap) and a Normal one pass through each other.
+            GameEntity onTheCharacter = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, arrival, 1f, Configuration.PermanentRandom );
+            GameEntity trap = AddEntityBesideCharacter( GameEntityType.BearTrap, inward == KeyCode.RightArrow ? 3 : -3 );
+            GameEntity onTheTrap = chunk.ResultGenerationOnly_AddNewEntity( GameEntityType.Skelebot, trap.CurrentLocation, 1f, Configuration.PermanentRandom );
+            Assert.True( overlap( onTheCharacter, Character ) );
+            Assert.True( overlap( onTheTrap, trap ) );
+            Assert.True( GameDriver.RunUntil( () => !overlap( onTheCharacter, Character ), 600 ) );
+            Assert.Equal( arrival, Character.CurrentLocation );
+            Assert.Equal( fullHealth, Character.CurrentStamina );
+
+            // Its first step ends the invincibility: from there the monsters stop against it, none
+            // coming into it, and hurt it.
+            GameEntity[] monsters = { onTheCharacter, trap, onTheTrap };
+            Input.PressKey( inward );
+            for ( int frame = 0; frame < 600 && Character.CurrentStamina >= fullHealth; frame++ )
+            {
+                CloseHint();
+                GameDriver.RunFrames( 1 );
+                Assert.DoesNotContain( monsters, Monster => overlap( Monster, Character ) );
+            }
+            Input.ReleaseKey( inward );
+            Assert.False( Character.GetHasCondition( OngoingConditionType.JustEnteredChunkInvincibility ) );
+            Assert.True( Character.CurrentStamina < fullHealth );
+            Assert.Equal( errorsBefore, ErrorsWritten() );
+        }
+        finally
+        {
+            Input.ReleaseKey( KeyCode.LeftArrow );
+            Input.ReleaseKey( KeyCode.RightArrow );
+            BackToMainMenu();
+        }
+    }
+
     private static AbstractZenmevelControl ButtonStartingWith( AbstractZenmevelWindow Window, string Text )
     {
         AbstractZenmevelControl found = null;
