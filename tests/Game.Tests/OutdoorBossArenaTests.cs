@@ -60,7 +60,9 @@ public class OutdoorBossArenaTests
             Assert.True( Character.CurrentStamina > 0 );
 
             // On across the arena and out of its far side into the next chunk; the last chunk of a
-            // ground level has none, so from there the way is back.
+            // ground level has none, so from there the way is back. The arena's other hostiles fall
+            // first: a character rolled with little stamina fell to them on the way (one run in three).
+            DefeatTheHostilesOf( arena );
             DungeonNode node = arena.Metadata.DungeonNode;
             bool onward = node.SubChunks.Count > 0;
             Assert.True( WalkUntil( onward ? inward : inward == KeyCode.LeftArrow ? KeyCode.RightArrow : KeyCode.LeftArrow,
