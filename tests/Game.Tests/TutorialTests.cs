@@ -28,7 +28,11 @@ public class TutorialTests
             while ( Character.CurrentChunk.Metadata.DungeonNode.NodeType != DungeonNodeType.UndergroundTutorial6 )
                 GoThrough( GameEntityType.DoorUndergroundHoleDown );
 
+            // The workshop's monsters fall first: one wandering through the character, unmoved and so
+            // invincible since it came in, stood between it and the dropped gems, and the jump over it
+            // carried the character past them.
             Chunk workshop = Character.CurrentChunk;
+            DefeatTheHostilesOf( workshop );
             GameEntity vein = workshop.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.BlueSapphireVein );
             GameEntity bench = workshop.GameEntities.Find( Entity => Entity.TypeData.Type == GameEntityType.WorkbenchSpellgem );
             for ( int i = 0; i < 20 && vein.CurrentStamina > 0; i++ )
