@@ -345,6 +345,10 @@ public class MissionGoalTests
             Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
             DungeonNode staging = Character.CurrentChunk.Metadata.DungeonNode;
             TakeFromTheCoffer( () => Character.Inventory != null && Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.BattlefieldCommandFlare ) > 0 );
+            // Fire Touch goes on the inward crossing, whose ground is levelled to the area's edge: the
+            // coffer can stand against the area's sealed side, where two tiles left is in the cliff.
+            ZenmevelPoint crossing = Character.CurrentChunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint();
+            Character.SetCurrentLocation( ZenmevelPoint.Create( crossing.X + 128, crossing.Y ), CollisionType.WithActor, true );
             PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
             CrossInwardUntil( Node => Node != staging );
             Chunk arena = Character.CurrentChunk;
