@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 using static PlayDriver;
 
@@ -118,8 +119,10 @@ public class BossRoomMissionTests
     /// <summary>
     /// The douse is cast beside one of a boss gang room's nests; the room's other nests are set
     /// down, where the room seeds a nest, well out of its range. The room's monsters (its bosses
-    /// first) fall as they come, as they would wear the character down; the nests stand. The
-    /// character's mana is raised, as upgrade stones raise it, to the spell's cost.
+    /// first) fall as they come, as they would wear the character down; the nests stand. A boss
+    /// may stand again as it falls, with the twentieth more stamina that rebuilding its stats can
+    /// give it (GameEntity.7.cs), so they fall again while any stands. The character's mana is
+    /// raised, as upgrade stones raise it, to the spell's cost.
     /// </summary>
     [Fact]
     public void TheDouseCastBesideABossGangRoomsNestStandsHarmlessAndKeepsThatNestFromSpawningWhileANestOutOfItsRangeSpawns()
@@ -131,8 +134,13 @@ public class BossRoomMissionTests
             EnterTheRoomOfANewMission( MissionType.BossGangInterior );
             Chunk room = Character.CurrentChunk;
             Func<GameEntity, bool> isNest = Entity => IsHostile( Entity ) && Entity.TypeData.ActorSubData.MonsterSpawnerType != MonsterSpawnerType.None;
-            foreach ( GameEntity monster in room.GameEntities.Where( Entity => IsHostile( Entity ) && !isNest( Entity ) ).ToArray() )
-                monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
+            Assert.True( GameDriver.RunUntil( () =>
+            {
+                GameEntity[] standing = room.GameEntities.Where( Entity => IsHostile( Entity ) && !isNest( Entity ) ).ToArray();
+                foreach ( GameEntity monster in standing )
+                    monster.FromChunkOwner_AddToStamina( -monster.CurrentStamina );
+                return standing.Length == 0;
+            }, 60 ) );
             GameEntity[] nests = room.GameEntities.Where( isNest ).ToArray();
             Assert.True( nests.Length >= 2 );
             GameEntity doused = nests[ 0 ];
@@ -148,6 +156,9 @@ public class BossRoomMissionTests
                 Assert.True( Distance( other.CurrentLocation, doused.CurrentLocation ) >= 900 );
             }
 
+            // The way in may stand by the room's left wall, with no floor two tiles left of it
+            // for the pick-up.
+            Assert.True( WalkUntil( KeyCode.RightArrow, () => Character.CurrentLocation.X >= 4 * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS, 300 ) );
             PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.DouseMonsterNest ) );
             while ( Character.GetEffectiveMaxMana() < AbilityTypeData.Lookup[ (int)AbilityType.DouseMonsterNest ].GetManaCost( 1, false, Character ) )
                 Character.CharacterInstanceSubData.UpgradedMaxManaPoints++;
