@@ -14,11 +14,6 @@ public class BossRoomMissionTests
         return IsHostile( Entity ) && Entity.CharacterInstanceSubData != null && Entity.CharacterInstanceSubData.BossType > BossType.None;
     }
 
-    private static double Distance( ZenmevelPoint From, ZenmevelPoint To )
-    {
-        return Math.Sqrt( (double)( To.X - From.X ) * ( To.X - From.X ) + (double)( To.Y - From.Y ) * ( To.Y - From.Y ) );
-    }
-
     private static bool IsPassage( GameEntity Entity )
     {
         return Entity.TypeData.StaticObjectSubData != null && Entity.TypeData.StaticObjectSubData.EntranceDefinitions != null && !Entity.TypeData.StaticObjectSubData.IsMissionExit;
@@ -146,14 +141,14 @@ public class BossRoomMissionTests
             GameEntity doused = nests[ 0 ];
             foreach ( GameEntity other in nests.Skip( 1 ) )
             {
-                for ( int tries = 0; tries < 50 && Distance( other.CurrentLocation, doused.CurrentLocation ) < 900; tries++ )
+                for ( int tries = 0; tries < 50 && Mat.ApproxDistanceBetweenPointsFast( other.CurrentLocation, doused.CurrentLocation ) < 900; tries++ )
                 {
                     ZenmevelPoint elsewhere = room.GetRandomLocationForNewEntityOfType( other.TypeData.Type, FindLocationType.NonBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 300, true,
                         SortMethod.Random, Override.None, Configuration.PermanentRandom );
                     if ( elsewhere.X > 0 )
                         other.SetCurrentLocation( elsewhere, CollisionType.WithActor, true );
                 }
-                Assert.True( Distance( other.CurrentLocation, doused.CurrentLocation ) >= 900 );
+                Assert.True( Mat.ApproxDistanceBetweenPointsFast( other.CurrentLocation, doused.CurrentLocation ) >= 900 );
             }
 
             // The way in may stand by the room's left wall, with no floor two tiles left of it
@@ -185,7 +180,7 @@ public class BossRoomMissionTests
                 }
                 return spawnedAt.Count > 0;
             }, 6000 ) );
-            Assert.DoesNotContain( spawnedAt, Spot => Distance( Spot, doused.CurrentLocation ) < 300 );
+            Assert.DoesNotContain( spawnedAt, Spot => Mat.ApproxDistanceBetweenPointsFast( Spot, doused.CurrentLocation ) < 300 );
             Assert.Equal( health, Character.CurrentStamina );
             Assert.Contains( douse, room.GameEntities );
             Assert.Equal( spot, douse.CurrentLocation );
