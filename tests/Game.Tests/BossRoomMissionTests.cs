@@ -113,11 +113,12 @@ public class BossRoomMissionTests
 
     /// <summary>
     /// The douse is cast beside one of a boss gang room's nests; the room's other nests are set
-    /// down, where the room seeds a nest, well out of its range. The room's monsters (its bosses
-    /// first) fall as they come, as they would wear the character down; the nests stand. A boss
-    /// may stand again as it falls, with the twentieth more stamina that rebuilding its stats can
-    /// give it (GameEntity.7.cs), so they fall again while any stands. The character's mana is
-    /// raised, as upgrade stones raise it, to the spell's cost.
+    /// down, where the room seeds a nest, well out of its range, and no nest stays by the way in,
+    /// where the spell is picked up. The room's monsters (its bosses first) fall as they come, as
+    /// they would wear the character down; the nests stand. A boss may stand again as it falls,
+    /// with the twentieth more stamina that rebuilding its stats can give it (GameEntity.7.cs), so
+    /// they fall again while any stands. The character's mana is raised, as upgrade stones raise
+    /// it, to the spell's cost.
     /// </summary>
     [Fact]
     public void TheDouseCastBesideABossGangRoomsNestStandsHarmlessAndKeepsThatNestFromSpawningWhileANestOutOfItsRangeSpawns()
@@ -139,16 +140,21 @@ public class BossRoomMissionTests
             GameEntity[] nests = room.GameEntities.Where( isNest ).ToArray();
             Assert.True( nests.Length >= 2 );
             GameEntity doused = nests[ 0 ];
-            foreach ( GameEntity other in nests.Skip( 1 ) )
+            foreach ( GameEntity nest in nests )
             {
-                for ( int tries = 0; tries < 50 && Mat.ApproxDistanceBetweenPointsFast( other.CurrentLocation, doused.CurrentLocation ) < 900; tries++ )
+                // A nest by the way in may stand on the pick-up's spot, two tiles left of the
+                // character: held off by the nest, the character jumped over both and never
+                // reached the pick-up.
+                Func<bool> misplaced = () => Mat.ApproxDistanceBetweenPointsFast( nest.CurrentLocation, Character.CurrentLocation ) < 300
+                    || ( nest != doused && Mat.ApproxDistanceBetweenPointsFast( nest.CurrentLocation, doused.CurrentLocation ) < 900 );
+                for ( int tries = 0; tries < 50 && misplaced(); tries++ )
                 {
-                    ZenmevelPoint elsewhere = room.GetRandomLocationForNewEntityOfType( other.TypeData.Type, FindLocationType.NonBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 300, true,
+                    ZenmevelPoint elsewhere = room.GetRandomLocationForNewEntityOfType( nest.TypeData.Type, FindLocationType.NonBossORNPC, CollisionFlags.None, PlayerCollisionType.None, 300, true,
                         SortMethod.Random, Override.None, Configuration.PermanentRandom );
                     if ( elsewhere.X > 0 )
-                        other.SetCurrentLocation( elsewhere, CollisionType.WithActor, true );
+                        nest.SetCurrentLocation( elsewhere, CollisionType.WithActor, true );
                 }
-                Assert.True( Mat.ApproxDistanceBetweenPointsFast( other.CurrentLocation, doused.CurrentLocation ) >= 900 );
+                Assert.False( misplaced() );
             }
 
             // The way in may stand by the room's left wall, with no floor two tiles left of it
