@@ -256,16 +256,20 @@ public static class GameDriver
 
     /// <summary>
     /// From in a game: frames until any crossing to another chunk has ended (the game takes no
-    /// keys while it fades), then Escape (up to three times, as open windows take it first) opens
-    /// the escape menu, then Exit, Quit (which saves the world) and
-    /// the confirmation; then frames until the main menu shows and takes input, and Back there
-    /// until its outer display shows.
+    /// keys while it fades), then Escape (up to five times, as open windows take it first: a
+    /// settlement's NPC list takes four) opens the escape menu, then Exit, Quit (which saves the
+    /// world) and the confirmation; then frames until the main menu shows and takes input, and
+    /// Back there until its outer display shows. Throws when the escape menu does not open.
     /// </summary>
     public static void ReturnToMainMenu()
     {
         RunUntil( () => Game.Instance.QueuedCrossChunkEffects.Count == 0, 600 );
-        for ( int i = 0; i < 3 && !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame; i++ )
+        for ( int i = 0; i < 5 && !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame; i++ )
             PressKey( KeyCode.Escape );
+        // A hidden window's buttons still count as visible where they were last drawn, so clicks on
+        // the escape menu's and the confirmation's buttons would land on whatever is drawn there now.
+        if ( !EscapeMenu.Instance.ShouldBeDrawnNextGUIFrame )
+            throw new Exception( "the escape menu did not open" );
         if ( FindButton( EscapeMenu.Instance, Language.Current.GetValue( "EscapeMen_System_Quit" ) ) == null )
             Click( EscapeMenu.Instance, "EscapeMen_btnExit" );
         Click( EscapeMenu.Instance, "EscapeMen_System_Quit" );
