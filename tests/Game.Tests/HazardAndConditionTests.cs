@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static PlayDriver;
@@ -130,6 +131,17 @@ public class HazardAndConditionTests
             Assert.True( GameDriver.RunUntil( () => !chunk.GameEntities.Contains( monster ), 120 ) );
             EngineLoop.SimulatedFrameSeconds = frameSeconds;
             Assert.True( chunk.GetCurrentlyConsumedPopulationBudget() < population );
+
+            // While the kill is waited out the character stands unmoved, still invincible from its
+            // arrival, and the chunk's other monsters come to stand in it and beside it. Once the walk's
+            // first key ends that invincibility, one of them on the world map's side holds it off the
+            // edge and one in it or over its head keeps its jump from lifting it over, and there they
+            // hurt it until it falls. They are set down at the inward crossing, far from the way out,
+            // so that the chunk's population stays as it is.
+            ZenmevelPoint farSide = chunk.FindTileWithBehaviorType( TileBehaviorType.OutdoorCrossChunkInward, 2 ).CalculateBottomCenterPoint();
+            foreach ( GameEntity hostile in chunk.GameEntities.Where( Entity => IsHostile( Entity ) && Entity.CurrentStamina > 0
+                && Math.Abs( Entity.CurrentLocation.X - Character.CurrentLocation.X ) < 400 ).ToArray() )
+                hostile.SetCurrentLocation( farSide, CollisionType.SkipCollision, false );
 
             // The world clock runs while the character acts in a chunk: it waits in its first one, casting.
             Assert.True( WalkUntil( chunk.Metadata.IsWorldMapOnLeft ? KeyCode.LeftArrow : KeyCode.RightArrow, () => player.IsOnWorldMap_DoNotSetDirectly, 2400 ) );
