@@ -307,16 +307,26 @@ public class MissionGoalTests
             Assert.Equal( spots, standing.Select( Entity => Entity.CurrentLocation ) );
 
             // Fire Touch is picked up on the way to the enemy base, whose ground a tower is then
-            // brought onto.
+            // brought onto. Where the base's floor ends in a slope two tiles left of the base, the
+            // walk to the pick-up takes the character down it, below the base's floor, from where
+            // its casts strike the step; so once the walk's slide has ended (else it carries the
+            // character 19 pixels on from where it is set), it is set down on the tile left of the
+            // base's, on the base's floor.
             Character.SetCurrentLocation( ZenmevelPoint.Create( enemyBase.CurrentLocation.X - 128, enemyBase.CurrentLocation.Y ), CollisionType.WithActor, true );
             PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
+            GameDriver.RunFrames( 30 );
+            int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+            Character.SetCurrentLocation( arena.Tiles[ ( enemyBase.CurrentLocation.Y - 1 ) / size ][ enemyBase.CurrentLocation.X / size - 1 ].CalculateEntityLowerCentralSeedSpot( 1 ), CollisionType.WithActor, true );
+            // The staging area's coffer can stand where the character comes in by the gate, and the
+            // flare the character then takes from it goes on key 1, before Fire Touch.
+            KeyCode fireTouch = BarKeyOf( InventoryItemType.SpellGem, AbilityType.FireTouch );
             foreach ( GameEntity target in new[] { enemyBase, towers[ 0 ] } )
             {
                 if ( target != enemyBase )
                     target.SetCurrentLocation( enemyBase.CurrentLocation, CollisionType.WithActor, false );
                 for ( int casts = 0; casts < 20 && target.CurrentStamina > 0; casts++ )
                 {
-                    CastAt( target, KeyCode.Alpha1 );
+                    CastAt( target, fireTouch );
                     GameDriver.RunFrames( 20 );
                 }
                 Assert.True( target.CurrentStamina <= 0 );

@@ -573,11 +573,19 @@ public static class PlayDriver
     /// <summary>
     /// The number key of the ability bar's slot that holds the item.
     /// </summary>
-    public static void PressBarKeyOf( InventoryItemType Type, AbilityType Ability )
+    public static KeyCode BarKeyOf( InventoryItemType Type, AbilityType Ability )
     {
         int column = Array.FindIndex( ActiveAbilityBarRow(), Slot => Slot.Item != null && Slot.Item.TypeData.Type == Type && Slot.Item.CanBeUsedToPerformAbility == Ability );
         Assert.InRange( column, 0, 9 );
-        GameDriver.PressKey( column == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + column );
+        return column == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + column;
+    }
+
+    /// <summary>
+    /// Presses the number key of the ability bar's slot that holds the item.
+    /// </summary>
+    public static void PressBarKeyOf( InventoryItemType Type, AbilityType Ability )
+    {
+        GameDriver.PressKey( BarKeyOf( Type, Ability ) );
     }
 
     /// <summary>
