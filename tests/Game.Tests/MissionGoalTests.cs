@@ -66,11 +66,15 @@ public class MissionGoalTests
             // four tiles along it (its first move ends the invincibility it came in with, until which
             // no NPC follows it and no nest stops it) and the prisoner comes after it. A nest met
             // while the character still climbs the snow slope a floor may start with holds it there.
+            // The floor runs on for two tiles behind them as well: for its first frames the prisoner
+            // keeps walking the way it wandered, up to some 40 pixels, and set down on the body of a
+            // killed monster it is lifted off the floor and passes the first tile's edge still in the
+            // air, so a pit beside that tile would take it, and it does not climb out in time.
             int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
             Func<int, int, bool> solid = ( Column, Row ) => room.GetTileAtTileCoordinate( Column, Row ) == null
                 || room.GetTileAtTileCoordinate( Column, Row ).GetBasicWouldEntityCollideWithLayers( npc.TypeData.CollisionProfile, npc.CalculatePlayerCollisionType() );
             var floor = ( from Row in Enumerable.Range( 0, room.CurrentHeightInTiles ) from Column in Enumerable.Range( 0, room.CurrentWidthInTiles ) from Side in new[] { -1, 1 }
-                where Enumerable.Range( 0, 6 ).All( Tiles => !solid( Column + Side * Tiles, Row ) && !solid( Column + Side * Tiles, Row - 1 ) && solid( Column + Side * Tiles, Row + 1 ) )
+                where Enumerable.Range( -2, 8 ).All( Tiles => !solid( Column + Side * Tiles, Row ) && !solid( Column + Side * Tiles, Row - 1 ) && solid( Column + Side * Tiles, Row + 1 ) )
                     && !room.GameEntities.Any( Entity => IsHostile( Entity ) && Entity.CurrentStamina > 0 && Entity.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular )
                     .IntersectsWith( ZenmevelRectangle.Create( Math.Min( Column, Column + Side * 5 ) * size, ( Row - 1 ) * size, 6 * size, 2 * size ) ) )
                 orderby Math.Abs( Column * size + 32 - npc.CurrentLocation.X ) + Math.Abs( ( Row + 1 ) * size - npc.CurrentLocation.Y ) select new { Row, Column, Side } ).First();
