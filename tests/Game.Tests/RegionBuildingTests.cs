@@ -145,9 +145,9 @@ public class RegionBuildingTests
     }
 
     /// <summary>
-    /// A floor tile (one on which entities stand) two to four tiles beside the entity in its row,
-    /// with floor tiles all the way between and no other object (a tree, a building, a gate) on
-    /// the way to take the shots; null when there is none.
+    /// A level floor tile (one on which entities stand, not a slope's) two to four tiles beside the
+    /// entity in its row, with level floor tiles all the way between and no other object (a tree, a
+    /// building, a gate) on the way to take the shots; null when there is none.
     /// </summary>
     private static Tile ClearFloorTileBeside( GameEntity Entity )
     {
@@ -161,6 +161,12 @@ public class RegionBuildingTests
                 int x = column + side * tiles;
                 if ( x < 0 || x >= chunk.CurrentWidthInTiles || ( chunk.Tiles[ row ][ x ].BehaviorType != TileBehaviorType.EntitySeedSurfaceAny
                     && chunk.Tiles[ row ][ x ].BehaviorType != TileBehaviorType.EntitySeedSurfaceNonInteractiveOnly ) )
+                    break;
+                // The foot of a slope is a floor tile too, but its seeding spot lies inside the
+                // slope: the character set down there unchecked stands in it, and each shot it
+                // casts starts in the slope and is gone at once.
+                TileLayer wall = chunk.Tiles[ row ][ x ].GetLayerOrNull( TileLayerFunction.CenterWalls );
+                if ( wall != null && wall.TypeData.UsesAngledCollisions )
                     break;
                 ZenmevelRectangle way = ZenmevelRectangle.Create( Math.Min( x, column ) * size - size, ( row - 1 ) * size, ( tiles + 3 ) * size, 2 * size );
                 if ( chunk.GameEntities.Any( Other => Other != Entity && Other.TypeData.StaticObjectSubData != null && Other.TypeData.HasCollisionRectangle
