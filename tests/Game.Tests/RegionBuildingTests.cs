@@ -98,7 +98,7 @@ public class RegionBuildingTests
             // chunk holds a walnut tree or two among its trees, now and then none (then the next
             // such region is tried, or another world).
             GameEntity tree = null;
-            for ( int worlds = 0; worlds < 5 && tree == null; worlds++ )
+            for ( int worlds = 0; worlds < 8 && tree == null; worlds++ )
             {
                 if ( worlds > 0 )
                     BackToMainMenu();
