@@ -118,9 +118,14 @@ public class HazardAndConditionTests
             Assert.True( population > 0 );
 
             // One of the chunk's monsters is brought beside the character on the world map's side,
-            // where the ground is levelled, and the character casts at it until it dies.
+            // where the ground is levelled, and the character casts at it until it dies. It is one that
+            // does not fly: no monster pursues the character while it is invincible from its arrival,
+            // so a bat flies on towards the point it wanders to, and where that point lies a few tiles
+            // up near the chunk's edge the bat climbs out of the spell's line before the spell has
+            // crossed the two tiles to it, and no cast hits.
             GameEntity monster = chunk.GameEntities.Find( Entity => Entity.TypeData.Category == GameEntityCategory.Actor && Entity.CurrentStamina > 0
-                && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && Entity.TypeData.ActorSubData.PopulationBudgetCost > 0 && Entity.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal );
+                && Entity.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam && Entity.TypeData.ActorSubData.PopulationBudgetCost > 0 && Entity.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal
+                && !Entity.GetEffectiveCanFly( false ) );
             for ( int casts = 0; casts < 30 && monster.CurrentStamina > 0; casts++ )
             {
                 monster.SetCurrentLocation( SeedSpotBesideCharacter( chunk.Metadata.IsWorldMapOnLeft ? -2 : 2 ), CollisionType.WithActor, false );
