@@ -319,8 +319,7 @@ public class MissionGoalTests
             Character.SetCurrentLocation( ZenmevelPoint.Create( enemyBase.CurrentLocation.X - 128, enemyBase.CurrentLocation.Y ), CollisionType.WithActor, true );
             PickUp( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.FireTouch ) );
             GameDriver.RunFrames( 30 );
-            int size = Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
-            Character.SetCurrentLocation( arena.Tiles[ ( enemyBase.CurrentLocation.Y - 1 ) / size ][ enemyBase.CurrentLocation.X / size - 1 ].CalculateEntityLowerCentralSeedSpot( 1 ), CollisionType.WithActor, true );
+            Character.SetCurrentLocation( arena.GetTileAtPoint( enemyBase.CurrentLocation.X - Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS, enemyBase.CurrentLocation.Y - 1 ).CalculateEntityLowerCentralSeedSpot( 1 ), CollisionType.WithActor, true );
             // The staging area's coffer can stand where the character comes in by the gate, and the
             // flare the character then takes from it goes on key 1, before Fire Touch.
             KeyCode fireTouch = BarKeyOf( InventoryItemType.SpellGem, AbilityType.FireTouch );
