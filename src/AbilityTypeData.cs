@@ -45,10 +45,9 @@ public partial class AbilityTypeData
     int tierIndex = ForTier - 1;
     this.CraftingMaterialCostsByTier[tierIndex] = new List<MaterialTypeData>();
     List<MaterialTypeData> list = this.CraftingMaterialCostsByTier[tierIndex];
-    // Every lower tier is scanned, not just the one directly below, so a material flagged for
-    // copying appears once for each lower tier that lists it. With a flagged material on tiers 1
-    // and 2, tier 3 gets it twice.
-    for (int lowerTierIndex = 0; lowerTierIndex < tierIndex; ++lowerTierIndex)
+    // Only the tier directly below is scanned; it already holds the flagged materials inherited
+    // from the tiers beneath it, so each flagged material appears once.
+    for (int lowerTierIndex = System.Math.Max(0, tierIndex - 1); lowerTierIndex < tierIndex; ++lowerTierIndex)
     {
       if (this.CraftingMaterialCostsByTier[lowerTierIndex] != null)
       {
