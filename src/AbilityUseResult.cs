@@ -432,9 +432,11 @@ public class AbilityUseResult
                 playerAccount.SetCurrentlyControlledEntity(entity);
                 // Index i assumes the locations list was filled alongside the entity list, which
                 // happens in DeserializeFrom. The locations list has no other writer, so a result
-                // built locally with player entities reaches this line with that list still null.
+                // built locally uses the entity's current location instead.
                 playerAccount.CurrentlyControlledEntity.ActuallyPerformSwitchToChunk(RequestedChunk,
-                    DoNotWriteDirectly_SpawningPlayerControlledGameEntitiesInRequestedChunkLocations[i],
+                    DoNotWriteDirectly_SpawningPlayerControlledGameEntitiesInRequestedChunkLocations != null
+                        ? DoNotWriteDirectly_SpawningPlayerControlledGameEntitiesInRequestedChunkLocations[i]
+                        : entity.CurrentLocation,
                     null);
             }
         }
