@@ -87,10 +87,14 @@ public class AlphanumComparator : IComparer<string>
             // If both chunks contain numeric characters, sort them numerically
             if (char.IsDigit(thisChunk[0]) && char.IsDigit(thatChunk[0]))
             {
-                // Digit runs longer than Int32 allows make Convert throw an overflow. Leading
-                // zeros compare as equal, so "007" ties with "7".
-                thisNumericChunk = Convert.ToInt32(thisChunk.ToString());
-                thatNumericChunk = Convert.ToInt32(thatChunk.ToString());
+                // Digit runs compare by significant length, then digit by digit, so any length
+                // works. Leading zeros compare as equal, so "007" ties with "7".
+                string thisDigits = thisChunk.ToString().TrimStart('0');
+                string thatDigits = thatChunk.ToString().TrimStart('0');
+                thisNumericChunk = thisDigits.Length != thatDigits.Length
+                    ? thisDigits.Length - thatDigits.Length
+                    : string.CompareOrdinal(thisDigits, thatDigits);
+                thatNumericChunk = 0;
 
                 if (thisNumericChunk < thatNumericChunk)
                 {
