@@ -256,6 +256,9 @@ public class BehaviorPattern {
             PursuitStopRange = this.PursuitStopRange,
             PursuitStartRangeWhenDamaged = this.PursuitStartRangeWhenDamaged,
             PursuitStopRangeWhenDamaged = this.PursuitStopRangeWhenDamaged,
+            ChangesIntoForm = this.ChangesIntoForm,
+            TargetScaleSim = this.TargetScaleSim,
+            PrecalculatedIndex = this.PrecalculatedIndex,
         };
     }
 }
