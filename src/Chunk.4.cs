@@ -594,6 +594,8 @@ public partial class Chunk
                 return Output;
             }
         }
+        else
+            return Output;
 
         ZenmevelDebugging.TellTheDeveloper("Unable to find spawn point in FindOutdoorPointToSpawnAt!");
         Output = FindFallbackSpawnPoint();
