@@ -784,8 +784,9 @@ public partial class Chunk
             return;
         Tile Starting = this.Tiles[Y][X];
 
-        // A point off the chunk, or on a tile that cannot be seeded, leaves the focal list empty.
-        if ( !tileRefList.Contains( Starting ) )
+        // A point off the chunk, a tile that cannot be seeded, or a seeding type with no tile list
+        // (seeding anywhere) leaves the focal list empty.
+        if ( tileRefList == null || !tileRefList.Contains( Starting ) )
             return;
 
         //first, let's fill a whole list with our candidate spots that are adjacent to put if accepted
@@ -860,7 +861,7 @@ public partial class Chunk
                     continue;
                 Starting = this.Tiles[loopY][loopX];
 
-                if ( tileRefList.Contains( Starting ) )
+                if ( tileRefList == null || tileRefList.Contains( Starting ) )
                     TilesNearFocalPoint.Add( Starting );
             }
         }
