@@ -75,9 +75,9 @@ public partial class Chunk {
             if (entity.ParentEntity == Entity) continue;
             ZenmevelRectangle potentiallyCollidingRectangle = Entity.GetCollisionIntersectionWithEntity(ProposedLocation, Collision, entity);
 
-            // Either a positive width or a positive height counts as an overlap here, unlike the
-            // helpers below that need both.
-            if (potentiallyCollidingRectangle.Width > 0 || potentiallyCollidingRectangle.Height > 0) {
+            // Both a positive width and a positive height are needed to count as an overlap here,
+            // as in the helpers below.
+            if (potentiallyCollidingRectangle.Width > 0 && potentiallyCollidingRectangle.Height > 0) {
                if (Entity.IsValidToCollideWithOtherEntity(entity, ProposedLocation, CanBeFallingFromAbove, CollisionType.WithActor, CollisionFlags, ref LowestTopSolidY)) {
                   EntityCollidedWith = entity;
                   if ((CollisionFlags & global::CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith) != global::CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith)
