@@ -277,12 +277,10 @@ public partial class Chunk
         else if (Y < 0)
             return ColorMath.Transparent;
 
-        // This must mirror the FlipY fill order above. Tile row Y sits at array row 255 - Y, but
-        // this uses 256 - Y, so reads land one row lower. For example, Y = 10 with width 256 gives
-        // offset 246 * 256 + X.
-        int OffsetIndex = (256 - Y) * Width + X;
-        // With Y = 0 the offset is 65536 + X, which is past the 65536-entry array, so the bounds
-        // check turns it into a no-op. Offset 0 is also excluded.
+        // This must mirror the FlipY fill order above. Tile row Y sits at array row 255 - Y. For
+        // example, Y = 10 with width 256 gives offset 245 * 256 + X.
+        int OffsetIndex = (255 - Y) * Width + X;
+        // Offsets outside the array are treated as transparent. Offset 0 is also excluded.
         if (OffsetIndex > 0 && OffsetIndex < ColorsArray.Length)
             return ColorsArray[OffsetIndex];
 
@@ -298,9 +296,9 @@ public partial class Chunk
             return;
         else if (Y < 0)
             return;
-        // This uses the same 256 - Y row mapping as GetMinimapColorInArray, so reads and writes
+        // This uses the same 255 - Y row mapping as GetMinimapColorInArray, so reads and writes
         // agree on which cell a door or blip occupies.
-        int OffsetIndex = (256 - Y) * Width + X;
+        int OffsetIndex = (255 - Y) * Width + X;
         // An offset that falls outside the array is silently dropped rather than wrapped, so
         // markers at the extreme edges may simply not appear.
         if (OffsetIndex > 0 && OffsetIndex < ColorsArray.Length)
@@ -331,7 +329,7 @@ public partial class Chunk
 
     /// <summary>
     /// Saves only when the section has been simulated since its last save. Both the .dat and .datc
-    /// files are removed first, so only the compressed file exists afterward.
+    /// files are replaced once the new data is written, so only the compressed file exists afterward.
     /// </summary>
     public void SaveToDisk()
     {
@@ -363,15 +361,17 @@ public partial class Chunk
         this.SerializeTo(Buffer, false);
 
         String FileName = this.Region.GetRegionDirectory() + "Chunk_" + this.ChunkPrimaryKeyID + ".dat";
-        if (File.Exists(FileName))
-            File.Delete(FileName);
+        String UncompressedFileName = FileName;
         FileName += "c";
-        if (File.Exists(FileName))
-            File.Delete(FileName);
         
         try
         {
-            Compressor.CompressStringGZipToFile(FileName, Buffer.ToString());
+            Compressor.CompressStringGZipToFile(FileName + ".tmp", Buffer.ToString());
+            if (File.Exists(UncompressedFileName))
+                File.Delete(UncompressedFileName);
+            if (File.Exists(FileName))
+                File.Delete(FileName);
+            File.Move(FileName + ".tmp", FileName);
 
             // The flags are cleared only after a successful write. If access is denied, the
             // section stays dirty and is retried later.
@@ -606,6 +606,8 @@ public partial class Chunk
             // stamina.
             if (NPCDescriptor.Entity.CurrentChunk == this)
             {
+                if (NPCDescriptor.Entity.ActorInstanceSubData != null)
+                    NPCDescriptor.Entity.ActorInstanceSubData.Cooldowns = null;
                 if (NPCDescriptor.Entity.GetAssociatedPlayerAccount() == null)
                 {
                     NPCDescriptor.Entity.LargestNumberOfPlayersPresentInDungeonAtTheSameTime = 0;
@@ -613,8 +615,6 @@ public partial class Chunk
                     NPCDescriptor.Entity.SetCurrentChunk(null, false, false);
                 }
             }
-            if (NPCDescriptor.Entity.ActorInstanceSubData != null)
-                NPCDescriptor.Entity.ActorInstanceSubData.Cooldowns = null;
         }
     }
     public void PerformPostDropToDiskLogic()
