@@ -542,9 +542,9 @@ public partial class Chunk {
             if ( this.Tiles == null ) return -1;
             int Output = -1;
 
-            // This shifts X left by 6, which multiplies it by 64. The result is used as a tile
+            // This shifts X right by 6, which divides it by 64. The result is used as a tile
             // coordinate.
-            int TileX = X << 6; //fast multiply by 64
+            int TileX = X >> 6; //fast divide by 64
 
             // The loop keeps overwriting Output, so the result is the last qualifying row, and -1
             // if there is none.
