@@ -411,12 +411,13 @@ public class ChunkNonGUIHUD
 
         //Draw each actor
         {
-            bool isTestChunk = C.Metadata.IsTestChunk;
+            bool isTestChunk = C.Metadata != null && C.Metadata.IsTestChunk;
             float radius = ChunkNonGUIHUD.CurrentMinimapDrawScale;
             float radiusBorder = ChunkNonGUIHUD.PlayerSizeOffset * ChunkNonGUIHUD.CurrentMinimapDrawScale;
             bool isSpecialEvenAtNight4 = false;
             // On these node types, medium-or-larger monsters are marked on the minimap. Elsewhere
             // that only happens in test chunks.
+            if (C.Metadata != null)
             switch (C.Metadata.DungeonNode.NodeType)
             {
                 case DungeonNodeType.GroundLevelMutualBaseAttackBattleground:
@@ -543,7 +544,7 @@ public class ChunkNonGUIHUD
         }
 
         string ChunkMapString = "";
-        if (C.Metadata.DungeonNode.Floor != 0)
+        if (C.Metadata != null && C.Metadata.DungeonNode.Floor != 0)
         {
             if (ChunkMapString != "")
                 ChunkMapString += " ";
