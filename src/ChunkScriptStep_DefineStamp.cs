@@ -109,11 +109,11 @@ public class ChunkScriptStep_DefineStamp : ChunkScriptStep
         {
             row = new List<ChunkScriptStampCell>();
             stamp.Cells.Add( row );
-            // Loops to the longest row's width, so every row must be that long and Chunk.Tiles
-            // must cover the grid, or the indexing throws.
+            // Loops to the longest row's width; cells past a shorter row's end count as unknown
+            // symbols, and Chunk.Tiles must cover the grid, or the indexing throws.
             for ( int x = 0; x < this.WidthInCells; x++ )
             {
-                variable = Context.GetVariableByCharacter( this.Cells[y][x] );
+                variable = x < this.Cells[y].Count ? Context.GetVariableByCharacter( this.Cells[y][x] ) : null;
                 // Unknown symbols and tiles marked DoNotAlterTilesFurther get an empty cell, so
                 // the stamp keeps its full grid shape.
                 if ( variable == null || Chunk.Tiles[ y ][ x ].BehaviorType == TileBehaviorType.DoNotAlterTilesFurther )
