@@ -862,8 +862,8 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                         //left intentionally blank
                         break;
                 }
-                //not allowed for this subzone, stop here
-                if (!allowed) break;
+                //not allowed for this subzone, skip to the next one
+                if (!allowed) continue;
 
                 //Attempt to give it its contained commodity
                 if (loc.ContainedCommodityType != MaterialType.None)
@@ -1286,14 +1286,14 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                               CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                               false, SortMethod.Random, Override.None, Random);
                             // The forced retry is only used in strict-range nodes. A result of
-                            // exactly zero is treated as failure in this routine.
-                            if (loc.X == 0 && useStrictRangesForModifiedCharacators)
+                            // zero or less is treated as failure in this routine.
+                            if (loc.X <= 0 && useStrictRangesForModifiedCharacators)
                                 loc =
                                     Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                   typeThatCanBeAnyLocation,
                                                                                   CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                   false, SortMethod.Random, Override.ForceAbsolutelyAnywhere, Random);
-                            if (loc.X == 0)
+                            if (loc.X <= 0)
                             {
                                 //Can't just evaluate as loop condition, as type is a local var
                                 type = GameEntityType.None;
@@ -1319,14 +1319,14 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                                       typeThatCanBeAnyLocation,
                                                                                       CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                       false, SortMethod.Random, Override.None, Random);
-                                    if (loc.X == 0 && useStrictRangesForModifiedCharacators)
+                                    if (loc.X <= 0 && useStrictRangesForModifiedCharacators)
                                         loc =
                                             Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                           typeThatCanBeAnyLocation,
                                                                                           CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                           false, SortMethod.Random, Override.ForceAbsolutelyAnywhere, Random);
                                     //if it fails to find a spot, just overlap
-                                    if (loc.X == 0) loc = firstPoint;
+                                    if (loc.X <= 0) loc = firstPoint;
                                 }
                                 if (loc.X != 0)
                                 {
@@ -1426,13 +1426,13 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                               FindLocationType.ForBossORNPC,
                                                                               CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                               false, SortMethod.Random, Override.None, Random);
-                            if (loc.X == 0 && useStrictRangesForModifiedCharacators)
+                            if (loc.X <= 0 && useStrictRangesForModifiedCharacators)
                                 loc =
                                     Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                   FindLocationType.ForBossORNPC,
                                                                                   CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                   false, SortMethod.Random, Override.ForceAbsolutelyAnywhere, Random);
-                            if (loc.X == 0)
+                            if (loc.X <= 0)
                             {
                                 //Can't just evaluate as loop condition, as type is a local var
                                 type = GameEntityType.None;
@@ -1454,14 +1454,14 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                                       FindLocationType.ForBossORNPC,
                                                                                       CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                       false, SortMethod.Random, Override.None, Random);
-                                    if (loc.X == 0 && useStrictRangesForModifiedCharacators)
+                                    if (loc.X <= 0 && useStrictRangesForModifiedCharacators)
                                     loc =
                                         Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                       FindLocationType.ForBossORNPC,
                                                                                       CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                                       false, SortMethod.Random, Override.ForceAbsolutelyAnywhere, Random);
                                     //if it fails to find a spot, just overlap
-                                    if (loc.X == 0) loc = firstPoint;
+                                    if (loc.X <= 0) loc = firstPoint;
                                 }
                                 if (loc.X != 0)
                                 {
@@ -1511,7 +1511,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                               FindLocationType.ForBossORNPC,
                                                                               CollisionFlags.None, PlayerCollisionType.None, 1000,
                                                                               false, SortMethod.Random, Override.None, Random);
-                            if (loc.X == 0 && useStrictRangesForModifiedCharacators)
+                            if (loc.X <= 0 && useStrictRangesForModifiedCharacators)
                                 loc =
                                     Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                   FindLocationType.ForBossORNPC,
@@ -1558,7 +1558,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                               false, sortMethod, Override.None, Random);
                             // Scouts always get the forced retry, whatever the strict-range flag,
                             // and use the node's boundary sort.
-                            if (loc.X == 0) loc =
+                            if (loc.X <= 0) loc =
                                     Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                   FindLocationType.NonBossORNPC,
                                                                                   CollisionFlags.None, PlayerCollisionType.None, 1000,
@@ -1605,7 +1605,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                                                                               false, sortMethod, Override.None, Random);
                             // Draconites share the scout sort method, which stays Random outside
                             // the scout-escape nodes.
-                            if (loc.X == 0) loc =
+                            if (loc.X <= 0) loc =
                                     Chunk.GetRandomLocationForNewEntityOfType(type,
                                                                                   FindLocationType.NonBossORNPC,
                                                                                   CollisionFlags.None, PlayerCollisionType.None, 1000,
@@ -1683,7 +1683,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                     for (int i = 0; i < World.Instance.NPCStateDescriptors.Count; i++)
                     {
                         NPCStateDescriptor desc = World.Instance.NPCStateDescriptors[i];
-                        if (desc.ChunkID == Chunk.ChunkPrimaryKeyID || desc.Entity.CurrentChunk == Chunk)
+                        if (desc.ChunkID == Chunk.ChunkPrimaryKeyID || (desc.Entity != null && desc.Entity.CurrentChunk == Chunk))
                         {
                             //we need to remove the NPC from this chunk so there is room for the Ilari stone
                             World.Instance.NPCStateDescriptors.RemoveAt(i);
