@@ -237,7 +237,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep {
             InteriorHangingTrap, InteriorLadder,
             InteriorDoorInward, InteriorDoorOutward, 
             InteriorDoorToExterior, InteriorGoodieLocation,
-            BackgroundWall, BackgroundWallBlockedToBosses);
+            BackgroundWall, BackgroundWallBlockedToBosses, EntitySeedAny);
 
         int highestDistance = 0;
         ChunkScriptStampCell bestCell = null;
