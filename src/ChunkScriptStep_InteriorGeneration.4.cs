@@ -378,7 +378,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 			    TileMatches(cell, 1, 0, BackgroundWall, BackgroundWallBlockedToBosses) &&
 			    !TileRangeAnyMatches(cell.X - 1, cell.X + 1, cell.Y + 1, cell.Y + 3, InteriorDoorInward, InteriorDoorOutward, InteriorDoorToExterior) &&
 			    !TileRangeAnyMatches(cell.X, cell.X, cell.Y + 1, cell.Y + 2, Crates) &&
-			    !TileRangeAnyMatches(cell.X - this.InteriorHangingLampsSeedEveryNumberOfTiles, cell.X, cell.Y - 2, cell.Y + 2, InteriorHangingLamp))
+			    !TileRangeAnyMatches(cell.X - this.InteriorHangingLampsSeedEveryNumberOfTiles, cell.X, cell.Y - 2, cell.Y + 2, InteriorHangingLamp, InteriorHangingTrap))
 			{
 				SetTile(cell, placeHere, true);
 			}
