@@ -96,13 +96,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 				diggingTile = diggers[i];
 				FourDirection dir = (FourDirection)Random.Next(0, 4);
 				
-				// firstDir is captured before the downward override. With the override, the scan
-				// below still ends once dir wraps back to the original random pick, so not every
-				// direction is always tried.
-				FourDirection firstDir = (FourDirection)dir;
-				
+				// firstDir is captured after the downward override, so the scan below tries every
+				// direction before giving up.
 				if( ExtraChanceOfDiggingDownward > 0 && Random.Next(0, 100) < ExtraChanceOfDiggingDownward )
 					dir = FourDirection.South;
+				
+				FourDirection firstDir = (FourDirection)dir;
 				
 				ChunkScriptStampCell next = null;
 				
@@ -1130,8 +1129,10 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 			}
 		}
 		
-		// If every cell is Ground, the sentinels survive. minX and minY are then clamped to 0 and
-		// maxX and maxY become 1.
+		// If every cell is Ground, the sentinels survive and the map is left as it is.
+		if( maxX < 0 )
+			return;
+		
 		minX -= 1;
 		minY -= 1;
 		maxX += 2;
