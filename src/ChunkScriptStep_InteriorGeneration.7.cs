@@ -198,18 +198,14 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 workingCells.RemoveAt(i);
             }
 
-            // Trims the list further until NumberOfInteriorDoorsInward cells remain. Because
-            // numberToSeed already includes that count, only the door count survives this branch,
-            // all still marked IntraDown.
+            // Cells drawn at random become goodie locations until NumberOfInteriorDoorsInward
+            // cells remain; those are still marked IntraDown.
             while (NumberOfInteriorDoorsInward < workingCells.Count)
             {
                 i = Random.Next(0, workingCells.Count);
 
                 c2 = workingCells[i];
-                if (TileMatches(c2, 0, -1, WaterOrLava))
-                    c2.Variable = WaterOrLava;
-                else
-                    c2.Variable = GroundBackground;
+                c2.Variable = UndergroundGoodieLocation;
 
                 workingCells.RemoveAt(i);
             }
