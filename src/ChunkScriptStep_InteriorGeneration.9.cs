@@ -298,13 +298,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep {
                                 }
                                 break;
                             case FourDirection.West:
-                                // The west cut tests the line for Floor tiles but digs only Ground
-                                // tiles below, so a cut can pass this test and still dig nothing
-                                // if the tiles differ.
+                                // The west cut mirrors east: the same side-cell test and two rows
+                                // of rock that both reach another group, walking left.
                                 if (GetTile(incoming, 0, 1).GroupNumber != incoming.GroupNumber
                                         && GetTile(incoming, 0, -1).GroupNumber != incoming.GroupNumber
-                                    || !TileInLineMatchesUntilGroupNumberChanges(incoming, -1, 0, -1, 0, incoming.GroupNumber, Floor, FloorAngledWithStairs)
-                                    || !TileInLineMatchesUntilGroupNumberChanges(incoming, -1, 1, -1, 0, incoming.GroupNumber, Floor, FloorAngledWithStairs))
+                                    || !TileInLineMatchesUntilGroupNumberChanges(incoming, -1, 0, -1, 0, incoming.GroupNumber, Ground, GroundNotToDig)
+                                    || !TileInLineMatchesUntilGroupNumberChanges(incoming, -1, 1, -1, 0, incoming.GroupNumber, Ground, GroundNotToDig))
                                     break;
                                 lightComing = true;
                                 lightCell = GetTile(incoming, -1, 0);
