@@ -624,6 +624,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 			int CurrentDistance = 1;
 			workingCells.Clear();
 			workingCells.Add(StartingCell);
+			StartingCell.WorkingInt = 0;
 			// Direct neighbours of StartingCell get distance 1, theirs get 2, and so on. The loop
 			// stops after a pass that adds no cell.
 			int WorkingCellsAdded = 1; // Just start at 1 and it'll be set to 0 if we somehow don't find anything
