@@ -202,9 +202,18 @@ public class ChunkScriptStep_InvokeUnboundedSubChunkScript : ChunkScriptStep
 		ChunkScriptContext InnerContext = OuterContext.CreateCopy();
 
 		// Each sub-script works on a copy of the context, so its focal point and settings do not
-		// leak into the outer context or into sibling runs.
-		InnerContext.IntraChunkFocalPoint = ZenmevelPoint.ZeroZeroPoint;
-		InnerContext.ShouldSetIntraChunkFocalPoint = true;
+		// leak into the outer context. Within a batch, later runs start from the focal point that
+		// the batch's first run recorded.
+		if ( topLeftOfRectangle.X >= 0 )
+		{
+			InnerContext.IntraChunkFocalPoint = ZenmevelPoint.Create( topLeftOfRectangle.X, topLeftOfRectangle.Y );
+			InnerContext.ShouldSetIntraChunkFocalPoint = false;
+		}
+		else
+		{
+			InnerContext.IntraChunkFocalPoint = ZenmevelPoint.ZeroZeroPoint;
+			InnerContext.ShouldSetIntraChunkFocalPoint = true;
+		}
 		for (int i = 0; i < ScriptToExecute.Steps.Count; i++)
 		{
 			ChunkScriptStep intraStep = ScriptToExecute.Steps[i];
@@ -219,6 +228,8 @@ public class ChunkScriptStep_InvokeUnboundedSubChunkScript : ChunkScriptStep
 					Debug.Log(intraStep.OriginalNodeName + " Elapsed MS: " + stepLengthMS);
 			}
 		}
+		if ( topLeftOfRectangle.X < 0 && InnerContext.IntraChunkFocalPoint.X > 0 )
+			topLeftOfRectangle = ZenmevelPoint.Create( InnerContext.IntraChunkFocalPoint.X, InnerContext.IntraChunkFocalPoint.Y );
 		// A focal X of 0 or less means no step moved the focal point from (0,0), so no point of
 		// interest is set.
 		if ( AddPOI && !Chunk.IsDisplayOnlyChunk && InnerContext.IntraChunkFocalPoint.X > 0 )
