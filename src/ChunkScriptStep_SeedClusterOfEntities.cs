@@ -59,9 +59,9 @@ public class ChunkScriptStep_SeedClusterOfEntities : ChunkScriptStep
         if (this.EntityPossibilities != null && this.EntityPossibilities.Count == 0)
             ChunkScript.ParseCommaDelimitedStringIntoEntityPossibilitiesList(entityTypesToParse, this.EntityPossibilities, Chunk.GetEffectiveChunkTier());
 
-        // This adds to the field every time Execute runs, so the roll range grows with repeated
-        // runs on the same step.
-        RandomMaxRange += this.EntityPossibilities.Count;
+        // The roll range is the configured added range plus the possibility count, computed per
+        // run.
+        int rollRange = RandomMaxRange + this.EntityPossibilities.Count;
         if (this.EntityPossibilities == null || this.EntityPossibilities.Count <= 0)
             return;
 
@@ -103,7 +103,7 @@ public class ChunkScriptStep_SeedClusterOfEntities : ChunkScriptStep
             {
                 // Example: with 3 possibilities and random_added_range 5, the range is 8, so a
                 // roll of 3 to 7 seeds nothing.
-                int entityChance = Random.Next(0, RandomMaxRange);
+                int entityChance = Random.Next(0, rollRange);
                 if (entityChance >= EntityPossibilities.Count)
                     continue;
 
