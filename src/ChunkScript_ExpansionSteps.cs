@@ -77,8 +77,9 @@ public class ChunkScriptEntityTypeGroup
 		// Draws from Count + ExtraRandomRange slots, and any index past the real entries yields
 		// None. Example: 3 possibilities and a range of 2 give a 2 in 5 chance of None. If both
 		// are zero, the range is empty.
-		int numToDraw = Random.Next( 0, this.EntityPossibilities.Count + ExtraRandomRange );
-		if ( numToDraw < this.EntityPossibilities.Count )
+		int possibilityCount = this.EntityPossibilities != null ? this.EntityPossibilities.Count : 0;
+		int numToDraw = Random.Next( 0, possibilityCount + ExtraRandomRange );
+		if ( numToDraw < possibilityCount )
 		{
 			return this.EntityPossibilities[ numToDraw ].DrawTypeOutOfBag( Context, Random );
 		}
