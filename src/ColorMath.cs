@@ -78,8 +78,8 @@ public class ColorMath
     public static readonly Color SemiBlack = new Color(0.3f, 0.3f, 0.3f);
     public static readonly int SemiBlackSerialized = SerializeToInt(SemiBlack);
     public static readonly Color Gray = Color.gray;
-    public static readonly Color A120Crimson = FromARGB(120, Crimson);
-    public static readonly Color A120DarkSlateGray = FromARGB(120, DarkSlateGray);
+    public static readonly Color A120Crimson = FromARGB(120, 220, 20, 60);
+    public static readonly Color A120DarkSlateGray = FromARGB(120, 47, 79, 79);
     public static readonly Color A140Gray = FromARGB(140, Color.gray);
     public static readonly Color A150Gray = FromARGB(150, Color.gray);
     public static readonly Color A160Gray = FromARGB(160, Color.gray);
@@ -90,7 +90,7 @@ public class ColorMath
     public static readonly Color A230Gray30 = FromARGB(230, 30, 30, 30);
     public static readonly Color A160White = FromARGB(160, 255, 255, 255);
     public static readonly Color A140White = FromARGB(140, 255, 255, 255);
-    public static readonly Color A60Plum = FromARGB(60, Plum);
+    public static readonly Color A60Plum = FromARGB(60, 221, 160, 221);
     public static readonly Color A80Brown = FromARGB(80, 93, 64, 40);
     public static readonly Color YouBlue = FromRGB(110, 180, 252);
     public static readonly Color AlliesYellow = FromRGB(246, 221, 80);
@@ -432,8 +432,11 @@ public class ColorMath
         var c2 = new Vector3(delta * 3f, delta * 3f, delta * 3f);
         var bignum = delta * 6f;
 
-        // The same delta is used for saturation and for the hue terms below. When M equals C,
-        // bignum is zero.
+        if (delta == 0f)
+            return HSV;
+
+        // The same delta is used for saturation and for the hue terms below. A gray (M equals C)
+        // has returned above with zero hue and saturation, so bignum is not zero here.
         HSV.y = delta / HSV.z;
 
         var rgbC = (new Vector3(HSV.z, HSV.z, HSV.z) - RGB) + (c2);
@@ -449,6 +452,8 @@ public class ColorMath
             HSV.x = 1f / 3f + rgbC.x - rgbC.z;
         if (RGB.z == HSV.z)
             HSV.x = 2f / 3f + rgbC.y - rgbC.x;
+        if (HSV.x < 0f)
+            HSV.x += 1f;
 
         return HSV;
     }
@@ -697,7 +702,7 @@ public class ColorMath
 
         // generals
         var row = 0;
-        var column = 0;
+        var column = -1;
         var cords1 = 0;
         var cords2 = 0;
         int size1idx;
