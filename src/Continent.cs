@@ -1354,6 +1354,8 @@ public class Continent
 		for ( int i = 0; i < World.Instance.AllSuperRegions.Count; i++ )
 		{
 			SuperRegion superRegion = World.Instance.AllSuperRegions[i];
+			if ( superRegion.ContinentID != this.ContinentPrimaryKeyID )
+				continue;
 			if ( superRegion.RegionMappings == null )
 				continue;
 			if ( superRegion.TypeData.Type == SuperRegionType.DeepSeaPort )
