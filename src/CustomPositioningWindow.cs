@@ -236,7 +236,7 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow {
     /// <summary>
     /// Places the control, then grows whichever extent is active. Outside a row that is the running
     /// y. Inside a row it is the row's bottom and next x. Inside a vertical group it is the group's
-    /// right edge and next y.
+    /// right edge and next y, and the row's bottom.
     /// </summary>
     public void CustomPositioning_PositionControl(AbstractZenmevelControl Control, CustomPositioning_Justification JustificationToUse) {
         CustomPositioning_PositionControlJustifyHelper(Control, JustificationToUse, null);
@@ -251,12 +251,13 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow {
         } else {
             if (customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow < controlXMax) customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow = controlXMax;
             if (customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow < controlYMax) customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = controlYMax;
+            if (customPositioning_yToPutNextControlAtAfterEndingCurrentRow < controlYMax) customPositioning_yToPutNextControlAtAfterEndingCurrentRow = controlYMax;
         }
     }
 
     private void CustomPositioning_PositionControlJustifyHelper(AbstractZenmevelControl Control, CustomPositioning_Justification JustificationToUse, AbstractZenmevelControl OtherControl) {
         int actualXStart = 0;
-        int actualYStart = 0;
+        int actualYStart = customPositioning_currentY;
         if (customPositioning_inRow) actualXStart = customPositioning_xToPutNextControlAtDuringCurrentRow;
         if (customPositioning_inVerticalGroupWithinRow) actualYStart = customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow;
 
@@ -265,17 +266,17 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow {
                 // Centers within the space to the right of the row's current x, not across the
                 // whole window.
                 Control.childBounds.x = actualXStart + ((this.Bounds.width - actualXStart) / 2) - (Control.childBounds.width / 2);
-                // Center, Left and Right all use the running y even inside a vertical group. In
-                // those cases actualYStart goes unused.
-                Control.childBounds.y = customPositioning_currentY;
+                // Center, Left and Right use the group's y cursor inside a vertical group, and the
+                // running y otherwise.
+                Control.childBounds.y = actualYStart;
                 break;
             case CustomPositioning_Justification.Left:
                 Control.childBounds.x = actualXStart;
-                Control.childBounds.y = customPositioning_currentY;
+                Control.childBounds.y = actualYStart;
                 break;
             case CustomPositioning_Justification.Right:
                 Control.childBounds.x = Bounds.width - Control.childBounds.width;
-                Control.childBounds.y = customPositioning_currentY;
+                Control.childBounds.y = actualYStart;
                 break;
             case CustomPositioning_Justification.LeftJustifiedAgainstLastControlAlignVertically:
                 // Places the control to the right of the previously positioned control with a
@@ -317,7 +318,7 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow {
     }
     public void CustomPositioning_BeginVerticalGroupWithinRow() {
         customPositioning_inVerticalGroupWithinRow = true;
-        customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = 0;
+        customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = customPositioning_currentY;
         // The group's right edge starts at the row's current x, and the x advances past the widest
         // control when the group ends.
         customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow = customPositioning_xToPutNextControlAtDuringCurrentRow;
