@@ -20,8 +20,8 @@ public class DialogueTypeData
     {
         this.Type = Type;
 
-        // The three switches run in order and each AddEntry replaces the whole list for its
-        // condition, so later calls override earlier ones for the same condition.
+        // The three switches run in order and each AddEntry replaces any entry with the same topic
+        // for its condition, so later calls override earlier ones for the same condition and topic.
         switch ( this.Type )
         {
             case DialogueType.IceAgeNPC:
@@ -53,8 +53,8 @@ public class DialogueTypeData
             break;
         }
 
-        // Because this runs after the villain switch, AddEntryForAllConditions here wipes the
-        // villain topics added above for every condition.
+        // This runs after the villain switch and adds its topics beside the villain topics added
+        // above for every condition.
         switch ( this.Type )
         {
             case DialogueType.NeutralSkelebots:
@@ -72,8 +72,8 @@ public class DialogueTypeData
                 //prison
                 this.AddEntryForAllConditions( DialogueTopic.ImprisonedNPC, "ImprisonedNPC" );
 
-                // This replaces everything in the ForDraconite slot, so a Draconite listener only
-                // ever gets this one entry for these types.
+                // This sets the general entry in the ForDraconite slot, so a Draconite listener
+                // gets these general lines for these types.
                 this.AddEntry( DialogueCondition.ForDraconite, DialogueTopic.GeneralForTimePeriod, "NonDraconiteToDraconite" );
             }
             break;
@@ -90,7 +90,7 @@ public class DialogueTypeData
             break;
         }
 
-        // Runs last, so for each condition it names, the entry set here is the only one left in
+        // Runs last, so for each condition it names, the general entry set here is the one left in
         // that slot.
         switch ( this.Type )
         {
@@ -216,8 +216,8 @@ public class DialogueTypeData
     }
 
     /// <summary>
-    /// Clears the list before adding, so each condition holds at most one entry and a second call
-    /// replaces the first.
+    /// Removes any entry with the same topic before adding, so each condition holds at most one
+    /// entry per topic and a second call for that topic replaces the first.
     /// </summary>
     private void AddEntry( DialogueCondition Condition, DialogueTopic Topic, string SubdirectoryToFindLines )
     {
@@ -225,7 +225,7 @@ public class DialogueTypeData
             this.EntriesByCondition[ (int)Condition ] = new List<DialogueEntry>();
 
         List<DialogueEntry> working = this.EntriesByCondition[ (int)Condition ];
-        working.Clear();
+        working.RemoveAll( existing => existing.Topic == Topic );
 
         DialogueEntry entry = new DialogueEntry();
         entry.Topic = Topic;
