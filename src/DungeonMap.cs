@@ -1055,8 +1055,7 @@ public class DungeonMap
 
 
 		bool didPlayerNameHeader = false;
-		// CurrentlyControlledEntity is dereferenced without a null check here.
-		if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.Region != null )
+		if ( Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.Region != null )
 		{
 			for ( int i = 0 ; i < World.Instance.AllPlayerAccounts.Count ; i++ )
 			{
