@@ -595,9 +595,9 @@ public void CalculatePositionRelativeToParent( Region CurrentRegion, int ParentX
 	DungeonMetadata child = null;
 	int IncrementToApplyToWestChildren = 0;
 	int IncrementToApplyToSouthChildren = 0;
-	// The side run starts 2 units past this area's right edge. It is then added to DrawX again in
-	// the call below, so DrawX counts twice.
-	int RunningSideCountForFlippingPlacementSideways = this.DrawX + this.DrawWidth + 2;
+	// The side run is an offset that starts 2 units past this area's right edge. The call below
+	// adds it to DrawX.
+	int RunningSideCountForFlippingPlacementSideways = this.DrawWidth + 2;
 	RegionInteriorData d = CurrentRegion.GetInteriorData();
 	for ( int i = 0; i < d.DungeonMetadatas.Count; i++ ) {
 		child = d.DungeonMetadatas[i];
