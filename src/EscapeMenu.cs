@@ -262,13 +262,15 @@ public class EscapeMenu : AbstractZenmevelWindow
 
         // True only when the entity is inside a chunk and the outer menu is showing. Inventories
         // and abandon depend on it.
-        bool isInEscapeModeAndWantsMainMenu = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && menuDisplay == EscapeMenuDisplay.OuterMenu;
+        bool isInEscapeModeAndWantsMainMenu = Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null
+            && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && menuDisplay == EscapeMenuDisplay.OuterMenu;
 
         this.btnOpenInventoriesMenu.IsEnabled = this.btnOpenInventoriesMenu.IsVisible = isInEscapeModeAndWantsMainMenu;
         this.btnAbandonCharacter.IsEnabled = this.btnAbandonCharacter.IsVisible = isInEscapeModeAndWantsMainMenu;
-        // On the outer menu, warp appears exactly when the entity has no current chunk. This makes
-        // it the alternative to the inventory and abandon buttons.
-        this.btnWarpToOrigin.IsEnabled = this.btnWarpToOrigin.IsVisible = ( !isInEscapeModeAndWantsMainMenu && menuDisplay == EscapeMenuDisplay.OuterMenu );
+        // On the outer menu, warp appears exactly when there is an entity with no current chunk.
+        // This makes it the alternative to the inventory and abandon buttons.
+        this.btnWarpToOrigin.IsEnabled = this.btnWarpToOrigin.IsVisible = ( !isInEscapeModeAndWantsMainMenu && menuDisplay == EscapeMenuDisplay.OuterMenu
+            && Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null );
 
         // Layout uses only visible controls, so hidden ones leave no gap.
         List<AbstractZenmevelControl> buttons = MenuDisplayControls[(int)menuDisplay];
