@@ -148,6 +148,9 @@ public class FindInternetGames : AbstractZenmevelWindow {
 			// Copied so each header's delegate captures its own sort option.
 			HostAdvertisementSortOption sortOptionForDelegate = SortOption;	// To be used in delegate below
 			ch.ClickDelegate = () => {
+				if( this.GetInternetServersWaitingOnResult )
+					return;
+
 				// Clicking the current sort column flips direction; clicking another column resets
 				// to ascending.
 				if (this.LastSortOption == sortOptionForDelegate) {
