@@ -40,6 +40,10 @@ public partial class Game {
             }
           }
 
+          if ( World.Instance.BannedCustomerIDs.Contains( customerID ) ) {
+            NetworkServerWrapper.Instance.SendPerConnectionIndexMessage( false, NetworkMessageType.C_NotifyOfRefusedLoginDueToBan, "", ConnectionIndex );
+            return;
+          }
           PlayerAccount account = World.Instance.FindPlayerAccountByCustomerIDAndUsername( customerID, username );
           if ( account != null ) {
             if ( World.Instance.BannedCustomerIDs.Contains( account.CustomerID ) ) {
