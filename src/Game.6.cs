@@ -778,6 +778,8 @@ public partial class Game
                 {
                     renderer.DrawSpriteText( this.versionMessageBufferBottom.GetStringAndResetForNextUpdate(), 2, 24, 13f, ColorMath.White, BitmapFontType.SommetBlackOutline, DrawIn.ScreenUnits, DrawLayer.GUI_LowestFreestandingStuff );
                 }
+                else
+                    this.versionMessageBufferBottom.GetStringAndResetForNextUpdate();
             }
 
             // Line batches are only registered here. They are drawn when DelayedRenderer processes
