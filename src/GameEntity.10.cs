@@ -258,7 +258,7 @@ public partial class GameEntity {
                 useTypeData = GameEntityTypeData.Lookup[ (int)this.CharacterInstanceSubData.TypeAsUntransformedCharacter ];
             }
         }
-        if ( useTypeData.ActorSubData == null || this.CharacterInstanceSubData == null )
+        if ( useTypeData.ActorSubData == null )
             return;
 
         bool wasChunkUnderIlariProtection;
