@@ -375,10 +375,10 @@ public partial class GameEntity
                                     break;
                             }
                             int startingY = this.CurrentLocation.Y + this.GetMainImageOffsetY();
-                            // The X start takes the main image's Y offset, not its X offset, and
+                            // The X start takes the main image's X offset, and
                             // half of xInc is added so tiles start right of the anchor and step
                             // leftward.
-                            int startingX = this.CurrentLocation.X + this.GetMainImageOffsetY() + (xInc >> 1);
+                            int startingX = this.CurrentLocation.X + this.GetMainImageOffsetX() + (xInc >> 1);
                             int currentX = startingX;
                             int count = 0;
 
