@@ -220,7 +220,8 @@ public partial class GameEntity
 	public bool GetShouldPlaySounds( bool MustBeOnscreenToPlay, bool MustBeNearScreenIfNotOnscreen )
 	{
 		if( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ||
-		    Game.Instance.RunStatus == RunStatus.GameStart )
+		    Game.Instance.RunStatus == RunStatus.GameStart ||
+		    Game.Instance.LocalPlayerAccount == null )
 			return false;
 
 		GameEntity LocalPlayerCharacter = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
@@ -228,6 +229,9 @@ public partial class GameEntity
 		// viewport test.
 		if( LocalPlayerCharacter == this )
 			return true;
+
+		if( LocalPlayerCharacter == null )
+			return false;
 
 		// When the local character has no chunk, for example while on the world map, sounds from
 		// other entities are muted.
