@@ -602,6 +602,7 @@ public partial class GameEntity
     public bool GetIsStillOnCooldown( AbilityTypeData AbilityTypeData )
     {
         if ( AbilityTypeData == null || AbilityTypeData.Cooldowns == null ) return false;
+        if ( ActorInstanceSubData == null || ActorInstanceSubData.Cooldowns == null ) return false;
 
         AbilityTypeCooldownEntry Cooldown;
         CooldownListEntry CooldownListEntry;
