@@ -728,9 +728,9 @@ public partial class GameEntity
 
                         //cut off anything that would nudge us out of the map
                         if ( nextTryX < staticKillBox.X )
-                            nextTryX = staticKillBox.X - ( nextTryX + nextTryX + nextTryX );
+                            nextTryX = staticKillBox.X + ( staticKillBox.X - nextTryX ) + ( staticKillBox.X - nextTryX ) + ( staticKillBox.X - nextTryX );
                         if ( nextTryY < staticKillBox.Y )
-                            nextTryY = staticKillBox.Y - ( nextTryY + nextTryY + nextTryY );
+                            nextTryY = staticKillBox.Y + ( staticKillBox.Y - nextTryY ) + ( staticKillBox.Y - nextTryY ) + ( staticKillBox.Y - nextTryY );
                         if ( nextTryX > staticKillBox.Right )
                             nextTryX = staticKillBox.Right - ( nextTryX - staticKillBox.Right ) - ( nextTryX - staticKillBox.Right ) - ( nextTryX - staticKillBox.Right );
                         if ( nextTryY > staticKillBox.Bottom )
