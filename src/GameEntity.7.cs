@@ -1139,11 +1139,11 @@ public partial class GameEntity
 												float num30 = this.ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn / this.TypeData.ActorSubData.SecondsToReachIncreasedMaximumHomingRadiansFromTurning;
 												num27 = num28 + num29 * num30;
 											}
-											// The result multiplies num25, which still holds the
-											// base rate. With a base of 2, an increase to 4 and
-											// half the ramp time elapsed, num27 = 3 and num25 = 6
+											// The result replaces the base rate held in num25.
+											// With a base of 2, an increase to 4 and half the
+											// ramp time elapsed, num27 = 3 and num25 = 3
 											// rad/s.
-											num25 *= num27;
+											num25 = num27;
 										}
 									}
 									else
