@@ -278,7 +278,7 @@ public partial class GameEntity
         int x = workPoint.X >> 6;
         int y = workPoint.Y >> 6;
         // Out-of-chunk probes report no water rather than indexing outside the tile array.
-        if ( x < 0 || y < 0
+        if ( this.CurrentChunk == null || x < 0 || y < 0
             || x >= this.CurrentChunk.CurrentWidthInTiles || y >= this.CurrentChunk.CurrentHeightInTiles )
             return WaterType.None;
         TileLayerTypeData centerLayer = CurrentChunk.Tiles[y][x].GetLayerTypeData(TileLayerFunction.CenterWater);
