@@ -288,8 +288,7 @@ public class GameEntityInstanceCharacterSubData
         // same kind of thing.
         if (this.DialogueType == DialogueType.None)
         {
-            // Read without a null check on ActorSubData, unlike the guard above.
-            DialogueType[] allDialogues = Entity.TypeData.ActorSubData.AvailableDialogueTypes;
+            DialogueType[] allDialogues = Entity.TypeData.ActorSubData != null ? Entity.TypeData.ActorSubData.AvailableDialogueTypes : null;
             if (this.TypeAsUntransformedCharacter != GameEntityType.None && this.TypeAsUntransformedCharacter != Entity.TypeData.Type)
                 allDialogues = GameEntityTypeData.Lookup[(int)this.TypeAsUntransformedCharacter].ActorSubData.AvailableDialogueTypes;
             
