@@ -103,6 +103,7 @@ public class GameImage: IGameImage
                 clampTexture = new Texture2D( rootTexture.width, rootTexture.height, rootTexture.format, false );
                 clampTexture.SetPixels( rootTexture.GetPixels() );
                 clampTexture.Apply();
+                clampTexture.wrapMode = TextureWrapMode.Clamp;
             }
             else
             { //no copy necessary
