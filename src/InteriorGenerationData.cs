@@ -123,9 +123,9 @@ public class InteriorGenerationData
     // the checks stop at the first match.
     if (DungeonNode.Floor < 0 || DungeonNode.Dungeon.IsUnderground)
       BeesArePresent = true;
-    if (!BeesArePresent)
+    if (!BeesArePresent && Region != null)
     {
-      // Region is dereferenced here before the null check on Region further down.
+      // The parent dungeon lookup needs a Region, so it is skipped when Region is null.
       DungeonMetadata ParentDungeon = Region.FindDungeonByID(DungeonNode.Dungeon.ParentDungeonID);
       if (ParentDungeon != null && (ParentDungeon.IsUnderground || ParentDungeon.IsInterior))
         BeesArePresent = true;
