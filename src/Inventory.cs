@@ -489,6 +489,12 @@ public class Inventory
           for ( int j = 0; j < row.Length; j++ )
           {
             InventorySlot slot = row[j];
+            if ( NumberToSkip > 0 )
+            {
+              if ( slot.Item != null && slot.NumberOfItems > 0 )
+                --NumberToSkip;
+              continue;
+            }
             InventoryItem item = slot.Withdraw();
             if ( slot.NumberOfItems <= 0 )
               slot.Item = null;//extra check to make sure we're clear here
