@@ -292,10 +292,10 @@ public class InventoryItem {
         return Total;
     }
     public void UpdateBonusStats(GameEntityInstanceCharacterSubData CharacterSubData, bool IsAddingInsteadOfRemoving) {
-        if ( EquipEffects is null ) return;
-
-        for ( int i = 0; i < EquipEffects.Count; i++ ) {//this gets called only once when items are equipped, or socketing effects adjusted (not each sim frame)
-            EquipEffects[i].UpdateBonusStats( CharacterSubData, IsAddingInsteadOfRemoving );
+        if ( EquipEffects is object ) {
+            for ( int i = 0; i < EquipEffects.Count; i++ ) {//this gets called only once when items are equipped, or socketing effects adjusted (not each sim frame)
+                EquipEffects[i].UpdateBonusStats( CharacterSubData, IsAddingInsteadOfRemoving );
+            }
         }
 
         if ( GemSockets is object ) {
