@@ -26,7 +26,7 @@ public class MacrogameLocationTypeData
     public Color MinimapBlipColor;
     public bool DisplayXOverIconIfNotSecured = false;
     public int ProducesAmountOfCommodityPerStrategyTurn = 0;
-    public bool DoesNotAllowNonSecretMissionsToBeSeededInSameRegion = true;
+    public bool DoesNotAllowNonSecretMissionsToBeSeededInSameRegion = false;
 
     public static GameImage imgSettlement = null;
     public static GameImage imgWindShelter = null;

@@ -30,6 +30,8 @@ public class BossRoomMissionTests
         CloseHint();
         Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
         Chunk home = Character.CurrentChunk;
+        // World generation may have given the settlement's region a mission of its own.
+        continent.AvailableMissions.RemoveAll( Other => Other.RegionID == home.Region.RegionPrimaryKeyID );
         Mission mission = Mission.CreateBrandNew( Type );
         mission.RegionID = home.Region.RegionPrimaryKeyID;
         mission.CreationType = MissionCreationType.WorldMap;

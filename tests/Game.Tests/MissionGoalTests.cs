@@ -489,6 +489,8 @@ public class MissionGoalTests
         CloseHint();
         Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
         Chunk home = Character.CurrentChunk;
+        // World generation may have given the settlement's region a mission of its own.
+        continent.AvailableMissions.RemoveAll( Other => Other.RegionID == home.Region.RegionPrimaryKeyID );
         Game.Instance.IsInInitialWorldRegionGenerationOrWorldUpgrade = true;
         try
         {

@@ -18,6 +18,8 @@ public class RescueMissionTests
             Continent continent = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk();
             MacrogameLocation settlement = continent.GetSettlement();
             CityManagementSubData city = settlement.CitySubData;
+            // World generation may have given the settlement's region a mission of its own.
+            continent.AvailableMissions.RemoveAll( Other => Other.RegionID == Character.CurrentChunk.Region.RegionPrimaryKeyID );
             // Scan For Survivors needs a tier-3 healer (Apothekinesis, with a residential tower and
             // an apothekinesis tower in the settlement), its scroll and 100 white shards: all far
             // into a game, so the settlement is given them.
