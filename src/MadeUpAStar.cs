@@ -198,8 +198,9 @@ public static class MadeUpAStar {
                 pathfindingResult.Path.Add(intermediateCurrent.NextNode.Region);
                 intermediateCurrent = intermediateCurrent.NextNode;
             }
-            //Always add the goal
-            pathfindingResult.Path.Add(current.Region);
+            //Add the goal unless the forward walk already ended on it
+            if (intermediateCurrent != current)
+                pathfindingResult.Path.Add(current.Region);
         }
 
         openSet.Clear();
