@@ -64,8 +64,7 @@ public class MainCameraLogic : MonoBehaviour
         String[] args = System.Environment.GetCommandLineArgs();
 
         // When true, the next argument that is neither "-server" nor "-world" becomes the world
-        // name. The flag is never cleared, so every later such argument overwrites it and the last
-        // one wins.
+        // name. The flag is then cleared, so later arguments leave the name alone.
         bool nextArgIsWorld = false;
         for (int i = 0; i < args.Length; i++)
         {
@@ -81,6 +80,7 @@ public class MainCameraLogic : MonoBehaviour
             else if (nextArgIsWorld)
             {
                 Game.Instance.ServerModeWorldNameFromCommandLine = args[i];
+                nextArgIsWorld = false;
             }
         }
 
