@@ -449,14 +449,14 @@ public class MaterialTypeData
 						if ( this.Class == MaterialClass.ArcaneIngredient && !this.IsTierOrb )
 						{
 								this.Description += "\n";
-								// Zero-chance entries are still named in this list, since every
-								// entry is appended regardless of its amount.
+								// Zero-chance entries sort last and are not named in this list,
+								// since appending stops at the first of them.
 								if ( this.ArcaneIngredientUnlocksByRegionType != null && this.ArcaneIngredientUnlocksByRegionType.Count > 0 )
 								{
 										this.Description += "\n";
 										this.Description += Language.Current.GetValue( "MaterialType_BestChances" );
 										int num = 0;
-										while ( num < this.ArcaneIngredientUnlocksByRegionType.Count )
+										while ( num < this.ArcaneIngredientUnlocksByRegionType.Count && this.ArcaneIngredientUnlocksByRegionType[ num ].RightItem > 0 )
 										{
 												if ( num == 0 )
 												{
