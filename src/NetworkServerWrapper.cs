@@ -150,7 +150,10 @@ public sealed class NetworkServerWrapper
   private void StartServerInternal()
   {
     if (this.IsServerRunning)
+    {
+      this.TryingToStartAttemptNumber = -1;
       return;
+    }
     try
     {
       // Clears any earlier half-started server so a retry begins from nothing.
@@ -248,7 +251,7 @@ public sealed class NetworkServerWrapper
       // Dead connections are collected first and removed afterwards, because KillConnection
       // changes the list being enumerated.
       this.ConnectionsToRemove.Clear();
-      using (List<NetworkServerWrapper.NetConnectionData>.Enumerator enumerator = this.connections.GetEnumerator())
+      using (List<NetworkServerWrapper.NetConnectionData>.Enumerator enumerator = new List<NetworkServerWrapper.NetConnectionData>(this.connections).GetEnumerator())
       {
         NetworkServerWrapper.NetConnectionData dat;
         while (enumerator.MoveNext())
@@ -394,7 +397,7 @@ public sealed class NetworkServerWrapper
         bool flag = false;
         foreach (NetworkServerWrapper.NetConnectionData connection in this.connections)
         {
-          if (connection.PlayerNumber == num)
+          if (connection != Connection && connection.PlayerNumber == num)
           {
             flag = true;
             break;
