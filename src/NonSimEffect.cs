@@ -167,8 +167,7 @@ public class NonSimEffect
         }
 
         // Fade-in runs first. Fade-out can only begin once fade-in has reached MaximumFadeInAlpha
-        // and cleared IsFadingIn. With a zero fade-in speed, IsFadingIn stays true, so fade-out
-        // never starts.
+        // and cleared IsFadingIn. With a zero fade-in speed, fade-out starts straight away.
         if(this.AlphaFadeInSpeed > 0f
             && this.IsFadingIn)
         {
@@ -180,7 +179,7 @@ public class NonSimEffect
             }
         }
         else if(this.AlphaFadeOutSpeed > 0f
-            && !this.IsFadingIn)
+            && (!this.IsFadingIn || this.AlphaFadeInSpeed <= 0f))
         {
             this.CurrentAlpha -= this.AlphaFadeOutSpeed * Game.Instance.GameDeltaTime;
             // Fading out only clamps at MinimumFadeOutAlpha. Reaching it never removes the effect.
@@ -852,10 +851,9 @@ public class NonSimEffectSpawningProfile
             Location.Y += Mathf.RoundToInt(this.OffsetInFrontOf * UnityEngine.Mathf.Sin(MovementDegreeRadians));
         }
 
-        // RotationInDegreesRad holds degrees but is passed to Cos and Sin as radians. The effect
-        // is only that the angle range maps to directions this way.
-        DXPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Cos((double)RotationInDegreesRad));
-        DYPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Sin((double)RotationInDegreesRad));
+        // RotationInDegreesRad holds degrees and is converted to radians for Cos and Sin.
+        DXPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Cos((double)RotationInDegreesRad * System.Math.PI / 180.0));
+        DYPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Sin((double)RotationInDegreesRad * System.Math.PI / 180.0));
 
         NonSimEffect toReturn = NonSimEffect.Create(
              this.TypeData.Type,
@@ -942,7 +940,11 @@ public class NonSimEffectSpawningProfile
         {
             toSet = NewlyCreatedNonSimEffects[i];
             if(toSet != null)
+            {
                 toSet.PositionedRelativeToEntity = RelativeToEntity;
+                toSet.OffsetFromEntity.x = toSet.CurrentLocation.X - RelativeToEntity.CurrentLocation.X;
+                toSet.OffsetFromEntity.y = toSet.CurrentLocation.Y - RelativeToEntity.CurrentLocation.Y;
+            }
         }
     }
 
