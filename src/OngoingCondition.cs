@@ -351,8 +351,8 @@ public class OngoingCondition
                         if (AffectedEntity.CurrentChunk != null) {
                             if (AffectedEntity.GetRoleOfThisProcessInSimulatingThisEntity().GetMayRequestAbilityUsesForThisEntity())
                                 AffectedEntity.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(AffectedEntity.PrimaryKeyID, Ability.Create(AbilityType.ContinuousFireSpellCrestPulse)));
-                            AccumulatedMagnitude -= timeBetweenStepsAfterBuildUp;
                         }
+                        AccumulatedMagnitude -= timeBetweenStepsAfterBuildUp;
                     }
 
                     if (TotalDurationThusFar >= timeOfBuildup) {
@@ -381,7 +381,7 @@ public class OngoingCondition
                     if (!AffectedEntity.GetIsHostileTo(ActorForGravityWell))
                         continue; //player spell wells only affect enemies, monster spell wells only hurt the player
 
-                    bool IsCharacterOrMonster = !ActorForGravityWell.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions;
+                    bool IsCharacterOrMonster = ActorForGravityWell.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions;
                     
 
                     int dist = Mat.ApproxDistanceBetweenPointsFast(AffectedEntity.CurrentLocation, ActorForGravityWell.CurrentLocation, GravityWellRadius);
@@ -608,7 +608,7 @@ public class OngoingCondition
                         NeedsToBeRemoved = true;
                 }
             }
-            if (!NeedsToBeRemoved && TypeData.ComesFromMissionEffect) {
+            if (!NeedsToBeRemoved && TypeData.ComesFromMissionEffect && Entity.CurrentChunk != null) {
                 bool missionSaysThisShouldComeHere = false;
                 Continent Continent = Entity.GetContinentIAmOnEvenIfNotInChunk();
                 if (Continent != null) {
