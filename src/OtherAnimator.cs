@@ -88,8 +88,7 @@ public class OtherAnimator
             AddImagesFromDictionary( 1024, SpriteImageSize, Compression, WrapMode, ref currentIndex, LoadImmediately );
             AddImagesFromDictionary( 1024, SpriteImageSize, Compression, WrapMode, ref currentIndex, LoadImmediately );
             break;
-            // With BaseImageName empty, Images stays unassigned, so the Counter line below would
-            // be reading a null array.
+            // With BaseImageName empty, Images is an empty array.
             case SpriteDict.None:
             if ( this.BaseImageName != "" )
             {
@@ -124,8 +123,12 @@ public class OtherAnimator
                 }
                 Image = Images[0];
             }
+            else
+                this.Images = new IGameImage[0];
             break;
         }
+        if ( this.Image == null && this.Images.Length > 0 )
+            this.Image = this.Images[0];
         // A counter that doesn't loop stops at the end of the frames instead of wrapping.
         this.Counter = new Counter( AnimationSpeed, 0, this.Images.Length, !IsAnimationLooping );
     }
