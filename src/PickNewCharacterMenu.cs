@@ -211,7 +211,7 @@ public class PickNewCharacterMenu : AbstractZenmevelWindow {
             || Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == null )
             return;
 
-        if ( this.centralButtonEntityIndex < 0 )
+        if ( this.centralButtonEntityIndex < 0 || this.centralButtonEntityIndex >= this.AvailableEntities.Count )
             return;
         GameEntity entity = this.AvailableEntities[this.centralButtonEntityIndex];
 
