@@ -528,7 +528,7 @@ public class PlayerAccount
         if ( Game.Instance.LocalPlayerAccount.PlayerPrimaryKeyID != this.PlayerPrimaryKeyID )
             return;
         // An entity without a chunk is not in playable space, so its position is not reported.
-        if ( this.CurrentlyControlledEntity.CurrentChunk == null )
+        if ( this.CurrentlyControlledEntity == null || this.CurrentlyControlledEntity.CurrentChunk == null )
             return;
 
         client_SecondsSinceLastUpdateSentToServerOnEntityControlledByThisAccount += Game.Instance.GameDeltaTime;
