@@ -14,6 +14,7 @@ public class Popup : AbstractZenmevelWindow
     public bool ShouldApplyDoNotWorryConditions = false;
     private OptOutType OptOutType = OptOutType.None;
     private ZenmevelButtonClickDelegate OkClickedDelegate = null;
+    private int showCount = 0;
 
     public static Popup Instance = new Popup();
     private Popup()
@@ -101,6 +102,7 @@ public class Popup : AbstractZenmevelWindow
         this.ToolbarText = Caption;
         content = Content;
         this.OkClickedDelegate = OkClickedDelegate;
+        this.showCount++;
 
         this.ShouldBeDrawnNextGUIFrame = true;
         this.ShouldApplyDoNotWorryConditions = ApplyDoNotWorryConditions;
@@ -124,11 +126,13 @@ public class Popup : AbstractZenmevelWindow
 
     public void HandleOKClick()
     {
+        int shownBefore = this.showCount;
         if(this.OkClickedDelegate != null)
             OkClickedDelegate();
         // Closing after the delegate runs lets the delegate still read this popup's state; a
-        // delegate that calls Show again has its new popup closed here.
-        Instance.Close();
+        // delegate that calls Show again keeps its new popup open.
+        if (this.showCount == shownBefore)
+            Instance.Close();
     }
     private WindowKeyNavigationMap GetKeyboardNavigationMap()
     {
