@@ -1193,7 +1193,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
 	{
 		// The window closes when this is a multiplayer server or the game is not running, or
 		// whenever a multi-stage process is active.
-		bool shouldClose = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.Running) ||
+		bool shouldClose = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus == RunStatus.Running) ||
 			Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
 		
 		if ( shouldClose )
