@@ -87,19 +87,26 @@ public class Region {
 		fileString.Clear();
 		this.interiorData.SerializeTo( fileString, false, this );
 
-		// AppendTextToFile adds to whatever is already there, so the old file is deleted first.
-		// Otherwise the new data would be tacked onto the old.
-		if ( File.Exists(fileNamePlusPath) ) {
-			File.Delete(fileNamePlusPath);
+		// AppendTextToFile adds to whatever is already there, so the data is written to a fresh
+		// temporary file first, and the old file is only replaced once that write succeeded.
+		string tempFileNamePlusPath = fileNamePlusPath + ".tmp";
+		if ( File.Exists(tempFileNamePlusPath) ) {
+			File.Delete(tempFileNamePlusPath);
 		}
-		// Only an access-denied error is caught. On failure the needs-save flag stays set, so a
-		// later pass retries, but the old file has already been deleted by then.
+		// On failure the needs-save flag stays set, so a later pass retries, and the old file is
+		// left in place.
 		try {
-			Configuration.AppendTextToFile( fileNamePlusPath, fileString.ToString() );
+			Configuration.AppendTextToFile( tempFileNamePlusPath, fileString.ToString() );
+			if ( File.Exists(fileNamePlusPath) ) {
+				File.Delete(fileNamePlusPath);
+			}
+			File.Move( tempFileNamePlusPath, fileNamePlusPath );
 			this.NeedsInteriorToBeSavedToDisk = false; //if everything went ok, then this is false
 			this.HasInteriorEverBeenSavedToDisk = true;
 		} catch ( UnauthorizedAccessException e) {
 			ZenmevelDebugging.ProcessAssertionFailure( "The operating system is preventing the game from writing to " + fileNamePlusPath + "!" + Environment.NewLine + "Reason given: " + e.Message );
+		} catch ( IOException e ) {
+			ZenmevelDebugging.ProcessAssertionFailure( "The game could not write to " + fileNamePlusPath + "!" + Environment.NewLine + "Reason given: " + e.Message );
 		}
 	}//SaveInteriorDataToDisk
 
@@ -1488,13 +1495,14 @@ public class Region {
 		//now, are we adjacent to it?
 		ZenmevelPoint Adjacency;
 		Region FoundRegion;
-		// Index 1 holds the offsets at distance 1. This returns true when any neighbouring region
-		// exists at all, whatever its ID.
+		// Index 1 holds the offsets at distance 1. This returns true when a neighbouring region
+		// has the requested ID.
 		List<ZenmevelPoint> FourDistance = Configuration.FourCardinalAdjacencyArrays[1];
 		for ( int i = 0; i < FourDistance.Count; i++ ) {
 			Adjacency = FourDistance[i];
 			FoundRegion = World.Instance.FindRegionAtWorldMapLocation( this.WorldMapCoordinateX + Adjacency.X, this.WorldMapCoordinateY + Adjacency.Y );
 			if ( FoundRegion == null ) { continue; }
+			if ( FoundRegion.RegionPrimaryKeyID != OtherRegionID ) { continue; }
 			return true;
 		}
 		return false;
