@@ -366,12 +366,12 @@ public class SpriteObject
 				colors[ r3 ] = Diffuse;
 				break;
 			// Fades corners 0 and 3 (top in the unflipped layout) to transparent; the indices
-			// follow the X flip, so the faded edge moves with flipping.
+			// follow the Y flip, so the faded edge moves with flipping.
 			case FadeType.Top:  //these pretty much have to change with the flips
-				colors[ r0 ] = ColorMath.Transparent;
-				colors[ r1 ] = Diffuse;
-				colors[ r2 ] = Diffuse;
-				colors[ r3 ] = ColorMath.Transparent;
+				colors[ i0 ] = ColorMath.Transparent;
+				colors[ i1 ] = Diffuse;
+				colors[ i2 ] = Diffuse;
+				colors[ i3 ] = ColorMath.Transparent;
 				break;
 		}
 
