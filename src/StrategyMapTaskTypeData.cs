@@ -250,9 +250,10 @@ public class StrategyMapTaskTypeData
                     Result.TransitioningToChunkID = RegionToDestinateToo.GetOutermostGroundLevelChunkID(true);
                 NPC.ChunkID = Result.TransitioningToChunkID;
 
-                // NPC.Entity is dereferenced here before the null check below, so the entity must
-                // already be set at this point.
-                DestinationLocation.AddResidentNPCID(NPC.Entity.PrimaryKeyID);
+                // The resident ID is read from NPC.Entity, so it is added only when the entity is
+                // set.
+                if (NPC.Entity != null)
+                    DestinationLocation.AddResidentNPCID(NPC.Entity.PrimaryKeyID);
 
                 if (NPC.Entity != null)
                 {
