@@ -30,7 +30,6 @@ public class TextLine
         if (this.DrawnText == "")
         {
             this.TextSize = ZenmevelSize.Create( 0, 24 );
-            this.MaxTextWidth = 0;
         }
         else
         {
@@ -54,7 +53,6 @@ public class TextLine
         if ( this.DrawnText == "" )
         {
             this.TextSize = ZenmevelSize.Create( 0, 24 );
-            this.MaxTextWidth = 0;
         }
         else
         {
@@ -77,7 +75,6 @@ public class TextLine
         if ( this.DrawnText == "" )
         {
             this.TextSize = ZenmevelSize.Create( 0, 24 );
-            this.MaxTextWidth = 0;
         }
         else
         {
