@@ -311,6 +311,8 @@ public class ViewCityNPCsWindow : AbstractZenmevelWindow
                 if ( Popup.Instance.ShouldBeDrawnNextGUIFrame )
                     return;
                 NPCStateDescriptor narg = World.Instance.FindDescriptorForNPC( idForMouseover );
+                if ( narg == null )
+                    return;
                 // A right click opens the rename window; any other click shows the NPC's
                 // statistics in a popup, only if it still has an entity.
                 if ( ZenmevelMouseInput.Instance.ForGUI_GetClickType() == ClickType.Right )
