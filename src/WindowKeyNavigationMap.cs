@@ -169,7 +169,7 @@ public class WindowKeyNavigationMap {
         List<WindowKeyNavigationMapEntry> list;
         for ( int y = 0; y < this.ControlsByPosition.Count; y++ ) {
             list = this.ControlsByPosition[y];
-            while ( list.Count <= endingColumn )
+            while ( list.Count <= endingColumn || list.Count < this.ControlsByPosition[0].Count )
                 list.Add( WindowKeyNavigationMapEntry.EmptyInstance );
         }
 
