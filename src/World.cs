@@ -544,8 +544,7 @@ public class World {
 
     /// <summary>
     /// Runs after UpgradeOldWorlds. Each block fixes data written by versions older than the one it
-    /// checks against; the block that compares with WORLD_SERIALIZATION_VERSION runs on every world
-    /// older than the current version.
+    /// checks against.
     /// </summary>
     private void PerformPostWorldDeserializationRepair(int LoadedWorldSerializationVersion) {
         if (LoadedWorldSerializationVersion < 50) {
@@ -584,7 +583,7 @@ public class World {
         }
         // An evil outpost that is not yet destroyed is marked destroyed when no living lieutenant
         // unit stands on its region's map coordinates.
-        if (LoadedWorldSerializationVersion < WORLD_SERIALIZATION_VERSION) {
+        if (LoadedWorldSerializationVersion < 52) {
             for (int i = 0; i < Instance.RegionsWithEvilOutposts.Count; i++) {
                 Region Region = Instance.RegionsWithEvilOutposts[i];
                 MacrogameLocation Outpost = Region.FindFirstMacrogameLocationOfType(MacrogameLocationType.EvilOutpost);
@@ -1454,6 +1453,7 @@ public class World {
             // If game is not started, we need to skip this
             // Additionally, the players may not have spawned yet on the client
             if ((int)Game.Instance.RunStatus != (int)RunStatus.GameStart && 
+                Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null && 
                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && 
                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.ChunkPrimaryKeyID == ChunkPrimaryKeyID)
                 return Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk;
@@ -2755,9 +2755,8 @@ public class World {
     }
 
     /// <summary>
-    /// Actors are made either by the server or by clients, depending on their multiplayer model; on
-    /// a client, any actor counts as server-made. A process that is not allowed to make the ID
-    /// throws. Other entity types can be made anywhere.
+    /// Actors are made either by the server or by clients, depending on their multiplayer model. A
+    /// process that is not allowed to make the ID throws. Other entity types can be made anywhere.
     /// </summary>
     public long GetNextGameEntityPrimaryKeyID(GameEntityType Type)
     {
@@ -2765,7 +2764,7 @@ public class World {
         bool AllowGenerationByServer = true;
         GameEntityTypeData TypeData = GameEntityTypeData.Lookup[(int)Type];
         if (TypeData.Category == GameEntityCategory.Actor) {
-            if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient || TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient || TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClient || TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer) {
+            if (TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient || TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClient || TypeData.ActorSubData.MultiplayerModelType == EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer) {
                 AllowGenerationByClient = false;
                 AllowGenerationByServer = true;
             } else {
