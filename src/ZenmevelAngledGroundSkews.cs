@@ -31,7 +31,15 @@ public class ZenmevelAngledGroundSkews : IZenmevelSkews
 	
 	public override int GetHashCode()
 	{
-		return base.GetHashCode ();
+		unchecked
+		{
+			int hash = 17;
+			hash = hash * 31 + this.NWYSkew;
+			hash = hash * 31 + this.SWYSkew;
+			hash = hash * 31 + this.NEYSkew;
+			hash = hash * 31 + this.SEYSkew;
+			return hash;
+		}
 	}
 
 	public void CalculateSkews()
