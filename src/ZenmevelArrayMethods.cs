@@ -16,13 +16,13 @@ public static class ZenmevelArrayMethods
       Array[i] = default(T);
   }
   /// <summary>
-  /// Calls Equals on each element, so a null element throws NullReferenceException before a match
-  /// is found.
+  /// Calls Equals on each element; a null element is compared without throwing and matches only a
+  /// null item.
   /// </summary>
   public static bool Contains<T>(T[] Array, T Item)
   {
     for (int i = 0; i < Array.Length; i++)
-      if (Array[i].Equals(Item))
+      if (object.Equals(Array[i], Item))
         return true;
     return false;
   }
