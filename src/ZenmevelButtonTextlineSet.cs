@@ -176,7 +176,8 @@ public class ZenmevelButtonTextlineSet : AbstractZenmevelControl {
                     heightToUse = rowInfo.TextSize.Height;
             }
 
-            Rect childBounds = new Rect( adjustedScreenBounds.x + childXLeft, adjustedScreenBounds.y + childYTop, childWidth, heightToUse );
+            Rect childBounds = this.NeverShowScrollbar ? new Rect( childXLeft, childYTop, childWidth, heightToUse ) :
+                new Rect( adjustedScreenBounds.x + childXLeft, adjustedScreenBounds.y + childYTop, childWidth, heightToUse );
 
             // Ends as the bottom of the last line; with no items it stays 0 until TopOffsetY is
             // added below.
@@ -206,9 +207,12 @@ public class ZenmevelButtonTextlineSet : AbstractZenmevelControl {
             renderedLines++;
             childYTop += childBounds.height;
 
-            rowInfo.LastAdjustedScreenBounds = childBounds;
+            Rect hitBounds = childBounds;
+            if ( !this.NeverShowScrollbar )
+                hitBounds.y -= this.Scrollbar.CurrentScrollingOffset;
+            rowInfo.LastAdjustedScreenBounds = hitBounds;
             if ( this.CanReceiveMouseInput && isMouseInBounds && itemMouseoverDelegate != null ) {
-                if ( childBounds.Contains( MousePositionFromTopLeft ) )
+                if ( hitBounds.Contains( MousePositionFromTopLeft ) )
                     itemMouseoverDelegate( rowInfo );
             }
         }
