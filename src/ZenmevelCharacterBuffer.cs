@@ -139,16 +139,28 @@ public class ZenmevelCharacterBuffer {
 	private ZenmevelCharacterBuffer Add( float Item, int NumberOfPlacesAfterTheDecimal ) {
         switch ( NumberOfPlacesAfterTheDecimal ) {
             case 4: {
+                if ( Item < 0 ) {
+                    Add( '-' );
+                    Item = -Item;
+                }
                 float temp = Mathf.Floor( Item );
                 int leftOfDecimal = Mathf.RoundToInt( temp );
-				// The fraction is scaled to a whole number and written without leading zeros, so
-				// 1.05 comes out as "1.500" rather than "1.0500". Negative values are floored, so
-				// -1.25 becomes -2 and 7500.
+				// The fraction is scaled to a whole number and padded with leading zeros, so
+				// 1.05 comes out as "1.0500". Negative values are written as a sign followed by
+				// the magnitude, so -1.25 becomes "-1.2500".
 				int rightOfDecimal = Mathf.RoundToInt( ( Item - temp ) * 10000 );
 				
-				// Rounding can turn the fractional part into 10000, as with 2.99999, which gives
-				// "2.10000".
-				Add( leftOfDecimal ).Add( '.' ).Add( rightOfDecimal );
+				// Rounding can turn the fractional part into 10000, as with 2.99999, so it is
+				// carried into the whole part, giving "3.0000".
+				if ( rightOfDecimal >= 10000 ) {
+					leftOfDecimal++;
+					rightOfDecimal -= 10000;
+				}
+				Add( leftOfDecimal ).Add( '.' );
+				if ( rightOfDecimal < 1000 ) Add( '0' );
+				if ( rightOfDecimal < 100 ) Add( '0' );
+				if ( rightOfDecimal < 10 ) Add( '0' );
+				Add( rightOfDecimal );
                 return this;
             }
             default:
