@@ -107,7 +107,7 @@ public class ZenmevelCharacterDoubleBuffer
 							}
 							// A separator goes in before every fourth, seventh and tenth digit
 							// counted from the right. Example: 1234567 becomes "1,234,567".
-							switch ( commaCounter )
+							switch ( commas ? commaCounter : 0 )
 							{
 								case 3:
 								case 6:
