@@ -198,10 +198,10 @@ public class ZenmevelDoubleBufferedLabel : AbstractZenmevelControl
         else
         {
             if ( CenterHorizontally )
-                innerRect.x = ( innerRect.width - image.SpriteWidth ) / 2.0f;
+                innerRect.x += ( innerRect.width - image.SpriteWidth ) / 2.0f;
 
             if ( CenterVertically )
-                innerRect.y = ( innerRect.height - image.SpriteHeight ) / 2.0f;
+                innerRect.y += ( innerRect.height - image.SpriteHeight ) / 2.0f;
 
             innerRect.x += TextureOffsetX;
             innerRect.y += TextureOffsetY;
