@@ -187,7 +187,7 @@ public class ZenmevelGUIManager
         else if ( toConsider != null && toConsider.IsInterruptWindow && !window.IsInterruptWindow )
           continue;
         else
-          return toConsider;
+          continue;
       }
     }
     return toConsider;
