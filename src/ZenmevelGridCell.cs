@@ -175,6 +175,8 @@ public class ZenmevelGridCell
                     //And setup the rect position, as well
                     xyr.x = currentRowMaxWidth;
                     xyr.y = effectiveHeight;
+                    currentRowMaxWidth += image.SpriteWidth + ZenmevelGrid.GRID_COLUMN_DIVIDER_WIDTH;
+                    currentRowMaxHeight = image.SpriteHeight;
                 }
                 else
                 {
