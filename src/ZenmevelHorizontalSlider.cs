@@ -49,8 +49,8 @@ public class ZenmevelHorizontalSlider<ItemType> : AbstractZenmevelControl
 	public void SetSelectedItemToRandom()
 	{
 		if ( this.items.Count == 0 ) return;
-		// The upper bound is passed as Count-1, so for one item the result is always 0.
-		this.selectedIndex = Configuration.PermanentRandom.Next( 0, this.items.Count - 1 );
+		// The upper bound is exclusive, so for one item the result is always 0.
+		this.selectedIndex = Configuration.PermanentRandom.Next( 0, this.items.Count );
 	}
 
 	public void SetSelectionToFirstItemIfCurrentlyNull()
