@@ -86,10 +86,10 @@ public class ZenmevelRandomDrawBag<T> //don't kill unreferenced declarations, we
         if ( internalList.Count == 0 )
             return default( T );
 
-        // Draws from 0 to totalCount inclusive, so both ends land on the first and last entry. For
-        // counts {A:2, B:3} and total 5, values 0 to 2 give A and 3 to 5 give B, so the first and
-        // last entry get one extra outcome each.
-        var toPick = RandomToUse.NextWithInclusiveUpperBound( 0, totalCount );
+        // Draws from 1 to totalCount inclusive, so each entry gets as many outcomes as its count. For
+        // counts {A:2, B:3} and total 5, values 1 to 2 give A and 3 to 5 give B, so every
+        // entry is weighted exactly by its count.
+        var toPick = RandomToUse.NextWithInclusiveUpperBound( 1, totalCount );
 
         RefPair<T, int> thisItem;
 
@@ -115,7 +115,7 @@ public class ZenmevelRandomDrawBag<T> //don't kill unreferenced declarations, we
         if ( internalList.Count == 0 )
             return default( T );
 
-        var toPick = RandomToUse.NextWithInclusiveUpperBound( 0, totalCount );
+        var toPick = RandomToUse.NextWithInclusiveUpperBound( 1, totalCount );
 
         T toReturn;
         RefPair<T, int> thisItem;
