@@ -139,9 +139,9 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
 	{
 		if ( items.Count == 0 )
 			return;
-		// The upper bound passed to Next is exclusive, so with this value the last item is never
+		// The upper bound passed to Next is exclusive, so passing the count lets every item be
 		// chosen, and with one item the result is always 0.
-		selectedIndex = Configuration.PermanentRandom.Next( 0, items.Count - 1 );
+		selectedIndex = Configuration.PermanentRandom.Next( 0, items.Count );
 	}
 
 	public void SetSelectionToFirstItemIfCurrentlyNull()
@@ -288,7 +288,7 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
 		{
 			if ( itemDelegate == null )
 			{
-				item = items[ selectedIndex ].ToString(); //use the actual selection
+				item = items[ selectedIndex ] == null ? null : items[ selectedIndex ].ToString(); //use the actual selection
 			}
 			else
 			{
