@@ -39,15 +39,16 @@ public static class ZenmevelXML {
 
 
     /// <summary>
-    /// The foreach casts every child node to XmlElement, so a comment or text node among the
-    /// children makes the cast throw. An empty list comes back when nothing matches.
+    /// Child nodes that are not elements, such as comments or text nodes, are skipped.
+    /// An empty list comes back when nothing matches.
     /// </summary>
     public static List<XmlElement> ZenmevelGetChildrenOfType( this XmlElement Element, string Type ) {
         List<XmlElement> returnList = new List<XmlElement>();
 		if ( Element.ChildNodes == null )
 			return returnList;
-		foreach ( XmlElement childElement in Element.ChildNodes ) {
-			if ( childElement.Name == Type )
+		foreach ( XmlNode childNode in Element.ChildNodes ) {
+			XmlElement childElement = childNode as XmlElement;
+			if ( childElement != null && childElement.Name == Type )
 				returnList.Add( childElement );
 		}
 		return returnList;
@@ -56,9 +57,11 @@ public static class ZenmevelXML {
 
     public static List<XmlElement> ZenmevelGetChildren( this XmlElement Element ) {
         List<XmlElement> returnList = new List<XmlElement>();
-		// This carries the same cast as above, so only element children are expected here.
-		foreach ( XmlElement childElement in Element.ChildNodes ) {
-			returnList.Add( childElement );
+		// As above, comments and text nodes among the children are skipped.
+		foreach ( XmlNode childNode in Element.ChildNodes ) {
+			XmlElement childElement = childNode as XmlElement;
+			if ( childElement != null )
+				returnList.Add( childElement );
 		}
 		return returnList;
     }
