@@ -2345,8 +2345,9 @@ public class World {
     }
 
     /// <summary>
-    /// Replaces world.dat by deleting and then writing it, so a failed write leaves no file. The
-    /// failure is caught, and the world is marked dirty so the save is tried again.
+    /// Writes world.dat to a temporary file and replaces the old file only once that write
+    /// succeeded, so a failed write leaves the old file. The failure is caught, and the world is
+    /// marked dirty so the save is tried again.
     /// </summary>
     public void SaveWorldToDisk() {
         if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient) return; //the client does not handle this
@@ -2363,9 +2364,11 @@ public class World {
         SerializeWorldMetadataTo(OutputBuffer, false);
 
         string FilePath = FullDir + "world.dat";
-        if (File.Exists(FilePath)) File.Delete(FilePath);
+        if (File.Exists(FilePath + ".tmp")) File.Delete(FilePath + ".tmp");
         try {
-            Configuration.AppendTextToFile(FilePath, OutputBuffer.ToString());
+            Configuration.AppendTextToFile(FilePath + ".tmp", OutputBuffer.ToString());
+            if (File.Exists(FilePath)) File.Delete(FilePath);
+            File.Move(FilePath + ".tmp", FilePath);
             Game.Instance.NeedToSaveWorldToDisk = false;
         } catch (Exception e) {
             UnityEngine.Debug.Log(e);
@@ -2495,9 +2498,11 @@ public class World {
             AllRegions[i].SerializeTo(OutputBuffer, false);
         }
 
-        if (File.Exists(FilePath)) File.Delete(FilePath);
+        if (File.Exists(FilePath + ".tmp")) File.Delete(FilePath + ".tmp");
         try {
-            Configuration.AppendTextToFile(FilePath, OutputBuffer.ToString());
+            Configuration.AppendTextToFile(FilePath + ".tmp", OutputBuffer.ToString());
+            if (File.Exists(FilePath)) File.Delete(FilePath);
+            File.Move(FilePath + ".tmp", FilePath);
             Game.Instance.NeedToSaveRegionsToDisk = false;
         } catch (UnauthorizedAccessException e) {
             ZenmevelDebugging.ProcessAssertionFailure("The operating system is preventing the game from writing to " + FilePath + "!" + Environment.NewLine + "Reason given: " + e.Message);
