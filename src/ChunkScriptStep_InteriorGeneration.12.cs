@@ -287,7 +287,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         FindDistanceBetweenContiguousPoints(doorCell, true,
             InteriorEntitySeedAny, InteriorLadder,
             InteriorDoorInward, InteriorDoorOutward, InteriorDoorToExterior, InteriorGoodieLocation,
-            BackgroundWall, BackgroundWallBlockedToBosses);
+            BackgroundWall, BackgroundWallBlockedToBosses, EntitySeedAny);
 
         var longest = 0;
         ChunkScriptStampCell longestCell = null;
@@ -359,7 +359,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         FindDistanceBetweenContiguousPoints(doorCell, true,
             InteriorEntitySeedAny, InteriorLadder,
             InteriorDoorInward, InteriorDoorOutward, InteriorDoorToExterior, InteriorGoodieLocation,
-            BackgroundWall, BackgroundWallBlockedToBosses);
+            BackgroundWall, BackgroundWallBlockedToBosses, EntitySeedAny);
 
         var longest = 0;
         ChunkScriptStampCell longestCell = null;
