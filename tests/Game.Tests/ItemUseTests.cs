@@ -116,6 +116,37 @@ public class ItemUseTests
     }
 
     [Fact]
+    public void AnItemOfADropThatTheFullCharacterCannotHoldStaysInTheDropWhileTheOthersAreTaken()
+    {
+        GameDriver.Start();
+        try
+        {
+            GameDriver.CreateWorld( "Full" + Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) );
+            CloseHint();
+            // Every on-hand slot holds a crest: more crests stack there, a spell gem has no room.
+            if ( Character.Inventory == null )
+                Character.Inventory = Inventory.Create();
+            Inventory inventory = Character.Inventory;
+            while ( inventory.OnHandUsablesSlotRows.Count < Inventory.MAXIMUM_ROWS_IN_ONHAND_ROWLIST )
+                inventory.AddRowTo( inventory.OnHandUsablesSlotRows, -1 );
+            foreach ( InventorySlot slot in inventory.OnHandUsablesSlotRows.SelectMany( Row => Row ).Where( Slot => Slot.Item == null ) )
+                slot.Store( InventoryItem.Create( InventoryItemType.Crest ) );
+            InventoryItem crest = InventoryItem.Create( InventoryItemType.Crest );
+            int crests = inventory.GetAmountOfItem( crest );
+            GameEntity drop = AddEntityBesideCharacter( GameEntityType.ItemAttractiveDroppedOnDeath, 0 );
+            drop.AddItemToInventory( InventoryItem.CreateAbilityRelated( InventoryItemType.SpellGem, AbilityType.Fireball ) );
+            drop.AddItemToInventory( InventoryItem.Create( InventoryItemType.Crest ) );
+            drop.AddItemToInventory( InventoryItem.Create( InventoryItemType.Crest ) );
+            Assert.True( GameDriver.RunUntil( () => inventory.GetAmountOfItem( crest ) == crests + 2, 60 ) );
+            Assert.Equal( 1, drop.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.Fireball ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
     public void ASnowsuitPutsTheCharacterIntoItsSuitAndTakesItOffAgain()
     {
         GameDriver.Start();
