@@ -301,7 +301,7 @@ public class ZenmevelSingleSelectDropdownPopup<ItemType> : AbstractZenmevelContr
       // Without itemDelegate an entry shows ToString(); the delegate can return a GameImage, a
       // GameImage array or a string.
       if ( Dropdown.itemDelegate == null )
-        ElementAsItem = SelectedItem.ToString();
+        ElementAsItem = SelectedItem == null ? null : SelectedItem.ToString();
       else
       {
         ElementAsItem = Dropdown.itemDelegate( SelectedItem );
