@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static PlayDriver;
@@ -72,6 +74,36 @@ public class CombatTests
             Assert.True( GameDriver.RunUntil( () => Character.Inventory.GetCountOfItemWithTypeAndAbilityType( InventoryItemType.SpellGem, AbilityType.LaunchRock ) == 1, 60 ) );
             Assert.Equal( 1, launchRock.GetTierOnContinent( Character ) );
             Assert.Equal( 0, Character.GetCountOfMaterialInRelevantSettlementInventory( MaterialType.GreenJade ) );
+
+            // Tier 2 learned as tier 1 was; the grimoire then shows the tier 3 costs. Each tier after
+            // the first adds what tier 2 added to tier 1 (and its own orb), so tier 3 lists each
+            // material of tier 2 as often as tier 2 does plus as often as tier 2 added it: tier 1's
+            // Green Jade once.
+            List<MaterialTypeData> tier1 = launchRock.GetCraftingCostsForTier( 1 ), tier2 = launchRock.GetCraftingCostsForTier( 2 );
+            CloseHint();
+            GameDriver.Click( CraftingCraftNewMenu.Instance, "CraftingMen_btnClose" );
+            PickUp( () => launchRock.CanCraftingBePerformed( Character ), tier2.Select( Material => InventoryItem.CreateWithBaseMaterial( InventoryItemType.Commodity, Material.Type ) ).ToArray() );
+            Assert.True( WalkOnto( bench, 600 ) );
+            Interact();
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_CraftNewSpell_Name" ) ) );
+            CloseHint();
+            GameDriver.Click( ButtonStartingWith( CraftingCraftNewMenu.Instance, launchRock.GetAbilityName( 2 ) ) );
+            GameDriver.Click( ButtonStartingWith( CraftingItemDescriptionWindow.Instance, string.Format( Language.Current.GetValue( "Crafting_LearnNextTier" ), 2 ) ) );
+            Assert.True( GameDriver.RunUntil( () => launchRock.GetTierOnContinent( Character ) == 2, 60 ) );
+            CloseHint();
+            GameDriver.Click( CraftingCraftNewMenu.Instance, "CraftingMen_btnClose" );
+            OpenReferenceSection( ReferenceMenu.ReferenceSection.GiantEncyclopedia );
+            GameDriver.Click( ButtonStartingWith( ReferenceMenu.Instance, Language.Current.GetValue( "Ref_CraftingGrimoire_Name" ) ) );
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, CraftingCategoryMenu.CraftingCategoryData.Lookup[ (int)CraftingCategoryMenu.CraftingCategory.GrimoreSpells_ByTier ].SectionTitle ) );
+            GameDriver.Click( ButtonStartingWith( CraftingCategoryMenu.Instance, Language.Current.GetValue( "Craft_GrimoreSpells_Tier3ReadyToBeLearned_Name" ) ) );
+            GameDriver.Click( ButtonStartingWith( CraftingCraftNewMenu.Instance, launchRock.GetAbilityName( 3 ) ) );
+            Assert.True( CraftingItemDescriptionWindow.Instance.ShouldBeDrawnNextGUIFrame );
+            GameDriver.RunFrames( 2 );
+            List<ZenmevelLabel> shown = GameDriver.Controls( CraftingItemDescriptionWindow.Instance ).OfType<ZenmevelLabel>().ToList();
+            GameDriver.Click( CraftingItemDescriptionWindow.Instance, "Close" );
+            GameDriver.Click( CraftingCraftNewMenu.Instance, "CraftingMen_btnClose" );
+            foreach ( MaterialTypeData material in tier2.Where( Material => !Material.IsTierOrb ).Distinct() )
+                Assert.Equal( 2 * tier2.Count( Material => Material == material ) - tier1.Count( Material => Material == material ), shown.Count( Label => Label.Image == material.GetStaticIcon() ) );
         }
         finally
         {
