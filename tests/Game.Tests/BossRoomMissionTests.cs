@@ -118,7 +118,7 @@ public class BossRoomMissionTests
     /// down, where the room seeds a nest, well out of its range, and no nest stays by the way in,
     /// where the spell is picked up. The room's monsters (its bosses first) fall as they come, as
     /// they would wear the character down; the nests stand. A boss may stand again as it falls,
-    /// with the twentieth more stamina that rebuilding its stats can give it (GameEntity.7.cs), so
+    /// with the twentieth more stamina that rebuilding its stats can give it (GameEntity.ProcessSimStep.cs), so
     /// they fall again while any stands. The character's mana is raised, as upgrade stones raise
     /// it, to the spell's cost.
     /// </summary>
