@@ -13,8 +13,7 @@ public partial class GameEntity
 		// it is placed at the entity named for that purpose, if any.
 		if (this.ActorInstanceSubData != null && this.ActorInstanceSubData.TimeLeftBeforeAppearing > 0f)
 		{
-			GameEntityInstanceActorSubData actorInstanceSubData = this.ActorInstanceSubData;
-			actorInstanceSubData.TimeLeftBeforeAppearing -= Game.Instance.GameDeltaTime;
+			this.ActorInstanceSubData.TimeLeftBeforeAppearing -= Game.Instance.GameDeltaTime;
 			if (this.ActorInstanceSubData.TimeLeftBeforeAppearing > 0f)
 			{
 				return;
@@ -416,8 +415,7 @@ public partial class GameEntity
 						if (this.ActorInstanceSubData.RemainingTelegraphingTime > 0f)
 						{
 							this.ActorInstanceSubData.Stance = ActorImageStance.Magic;
-							GameEntityInstanceActorSubData actorInstanceSubData2 = this.ActorInstanceSubData;
-							actorInstanceSubData2.RemainingTelegraphingTime -= Game.Instance.GameDeltaTime;
+							this.ActorInstanceSubData.RemainingTelegraphingTime -= Game.Instance.GameDeltaTime;
 						}
 						if (this.GetHasCondition(OngoingConditionType.IsNPCBeingRescued))
 						{
@@ -500,20 +498,18 @@ public partial class GameEntity
 					{
 						if (this.PlayerCharacterInstanceSubData != null && this.CurrentMana < this.GetEffectiveMaxMana() && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && this.GetAssociatedPlayerAccount() == Game.Instance.LocalPlayerAccount)
 						{
-							Game instance = Game.Instance;
 							// Mana is earned at 83.333336 per second, and the fraction carries
 							// over between steps in Game. At dt = 1/60 each step adds about 1.389.
 							// RoundToInt grants 1 and carries 0.389. Because the value is rounded
 							// rather than floored, a carry of 0.5 or more is granted early and the
 							// carry can briefly go negative.
-							instance.PartialManaRechargeSavedFromPreviousSteps += 83.333336f * Game.Instance.GameDeltaTime;
+							Game.Instance.PartialManaRechargeSavedFromPreviousSteps += 83.333336f * Game.Instance.GameDeltaTime;
 							// The accumulator lives on Game rather than on the entity, so only the
 							// locally owned player character feeds it.
 							int num3 = Mathf.RoundToInt(Game.Instance.PartialManaRechargeSavedFromPreviousSteps);
 							if (num3 > 0)
 							{
-								Game instance2 = Game.Instance;
-								instance2.PartialManaRechargeSavedFromPreviousSteps -= (float)num3;
+								Game.Instance.PartialManaRechargeSavedFromPreviousSteps -= (float)num3;
 								this.AddToMana(num3);
 							}
 						}
@@ -558,8 +554,7 @@ public partial class GameEntity
 								}
 							}
 						}
-						GameEntityInstanceActorSubData actorInstanceSubData5 = this.ActorInstanceSubData;
-						actorInstanceSubData5.TimeSinceLastLocationalDamageCheck += Game.Instance.GameDeltaTime;
+						this.ActorInstanceSubData.TimeSinceLastLocationalDamageCheck += Game.Instance.GameDeltaTime;
 						bool flag5;
 						// Position correction runs on exactly one process per entity. In single
 						// player it runs everywhere. The server corrects non-player entities, and
@@ -1194,8 +1189,7 @@ public partial class GameEntity
 						{
 							if (this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn > 0f)
 							{
-								GameEntityInstanceActorSubData actorInstanceSubData6 = this.ActorInstanceSubData;
-								actorInstanceSubData6.SecondsRemainingForPoorAngularTurn -= Game.Instance.GameDeltaTime;
+								this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn -= Game.Instance.GameDeltaTime;
 								if (this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn < 0f)
 								{
 									this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn = 0f;
@@ -1252,8 +1246,7 @@ public partial class GameEntity
 								{
 									if (this.ActorInstanceSubData.WindblownRate > 0f)
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData7 = this.ActorInstanceSubData;
-										actorInstanceSubData7.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+										this.ActorInstanceSubData.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 										if (this.ActorInstanceSubData.WindblownRate < 1f)
 										{
 											this.ActorInstanceSubData.WindblownRate = 1f;
@@ -1261,8 +1254,7 @@ public partial class GameEntity
 									}
 									else if (this.ActorInstanceSubData.WindblownRate < 0f)
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData8 = this.ActorInstanceSubData;
-										actorInstanceSubData8.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+										this.ActorInstanceSubData.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 										if (this.ActorInstanceSubData.WindblownRate > -1f)
 										{
 											this.ActorInstanceSubData.WindblownRate = -1f;
@@ -1282,14 +1274,12 @@ public partial class GameEntity
 										}
 										else
 										{
-											GameEntityInstanceActorSubData actorInstanceSubData9 = this.ActorInstanceSubData;
-											actorInstanceSubData9.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+											this.ActorInstanceSubData.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 										}
 									}
 									else
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData10 = this.ActorInstanceSubData;
-										actorInstanceSubData10.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+										this.ActorInstanceSubData.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 									}
 								}
 								else if (fourDirection == FourDirection.East)
@@ -1302,14 +1292,12 @@ public partial class GameEntity
 										}
 										else
 										{
-											GameEntityInstanceActorSubData actorInstanceSubData11 = this.ActorInstanceSubData;
-											actorInstanceSubData11.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+											this.ActorInstanceSubData.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 										}
 									}
 									else
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData12 = this.ActorInstanceSubData;
-										actorInstanceSubData12.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+										this.ActorInstanceSubData.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 									}
 								}
 							}
@@ -1319,8 +1307,7 @@ public partial class GameEntity
 								// acceleration, clamped so it does not cross zero.
 								if (this.ActorInstanceSubData.WindblownRate > 0f)
 								{
-									GameEntityInstanceActorSubData actorInstanceSubData13 = this.ActorInstanceSubData;
-									actorInstanceSubData13.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+									this.ActorInstanceSubData.WindblownRate -= this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 									if (this.ActorInstanceSubData.WindblownRate < 0f)
 									{
 										this.ActorInstanceSubData.WindblownRate = 0f;
@@ -1328,8 +1315,7 @@ public partial class GameEntity
 								}
 								else if (this.ActorInstanceSubData.WindblownRate < 0f)
 								{
-									GameEntityInstanceActorSubData actorInstanceSubData14 = this.ActorInstanceSubData;
-									actorInstanceSubData14.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
+									this.ActorInstanceSubData.WindblownRate += this.TypeData.ActorSubData.PersonalWindblownAcceleration * Game.Instance.GameDeltaTime;
 									if (this.ActorInstanceSubData.WindblownRate > 0f)
 									{
 										this.ActorInstanceSubData.WindblownRate = 0f;
@@ -1436,8 +1422,7 @@ public partial class GameEntity
 								{
 									num34 = num40;
 								}
-								GameEntityInstanceActorSubData actorInstanceSubData15 = this.ActorInstanceSubData;
-								actorInstanceSubData15.ElapsedJumpTimeThisJump += Game.Instance.GameDeltaTime;
+								this.ActorInstanceSubData.ElapsedJumpTimeThisJump += Game.Instance.GameDeltaTime;
 							}
 							if (this.ActorInstanceSubData.CurrentMovementRateX != 0f || this.ActorInstanceSubData.CurrentMovementRateY != 0f || flag11 || num37 != 0f || num38 != 0f)
 							{
@@ -1531,15 +1516,13 @@ public partial class GameEntity
 										}
 										else
 										{
-											GameEntityInstanceActorSubData actorInstanceSubData16 = this.ActorInstanceSubData;
-											actorInstanceSubData16.CurrentMovementRateX += (num45 + num45 + num45) * num35;
+											this.ActorInstanceSubData.CurrentMovementRateX += (num45 + num45 + num45) * num35;
 										}
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
 									{
 										float num46 = num41;
-										GameEntityInstanceActorSubData actorInstanceSubData17 = this.ActorInstanceSubData;
-										actorInstanceSubData17.CurrentMovementRateX -= num46 * num35;
+										this.ActorInstanceSubData.CurrentMovementRateX -= num46 * num35;
 										if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = num37;
@@ -1548,8 +1531,7 @@ public partial class GameEntity
 									else
 									{
 										float num47 = num41;
-										GameEntityInstanceActorSubData actorInstanceSubData18 = this.ActorInstanceSubData;
-										actorInstanceSubData18.CurrentMovementRateX += num47 * num35;
+										this.ActorInstanceSubData.CurrentMovementRateX += num47 * num35;
 										if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = num37;
@@ -1566,15 +1548,13 @@ public partial class GameEntity
 										}
 										else
 										{
-											GameEntityInstanceActorSubData actorInstanceSubData19 = this.ActorInstanceSubData;
-											actorInstanceSubData19.CurrentMovementRateX -= (num45 + num45 + num45) * num35;
+											this.ActorInstanceSubData.CurrentMovementRateX -= (num45 + num45 + num45) * num35;
 										}
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
 									{
 										float num48 = num41;
-										GameEntityInstanceActorSubData actorInstanceSubData20 = this.ActorInstanceSubData;
-										actorInstanceSubData20.CurrentMovementRateX += num48 * num35;
+										this.ActorInstanceSubData.CurrentMovementRateX += num48 * num35;
 										if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = num37;
@@ -1583,8 +1563,7 @@ public partial class GameEntity
 									else
 									{
 										float num49 = num41;
-										GameEntityInstanceActorSubData actorInstanceSubData21 = this.ActorInstanceSubData;
-										actorInstanceSubData21.CurrentMovementRateX -= num49 * num35;
+										this.ActorInstanceSubData.CurrentMovementRateX -= num49 * num35;
 										if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = num37;
@@ -1597,8 +1576,7 @@ public partial class GameEntity
 								}
 								else if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 								{
-									GameEntityInstanceActorSubData actorInstanceSubData22 = this.ActorInstanceSubData;
-									actorInstanceSubData22.CurrentMovementRateX -= num45 * num35;
+									this.ActorInstanceSubData.CurrentMovementRateX -= num45 * num35;
 									if (this.ActorInstanceSubData.CurrentMovementRateX < 0f)
 									{
 										this.ActorInstanceSubData.CurrentMovementRateX = 0f;
@@ -1606,8 +1584,7 @@ public partial class GameEntity
 								}
 								else
 								{
-									GameEntityInstanceActorSubData actorInstanceSubData23 = this.ActorInstanceSubData;
-									actorInstanceSubData23.CurrentMovementRateX += num45 * num35;
+									this.ActorInstanceSubData.CurrentMovementRateX += num45 * num35;
 									if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 									{
 										this.ActorInstanceSubData.CurrentMovementRateX = 0f;
@@ -1629,8 +1606,7 @@ public partial class GameEntity
 									{
 										this.ActorInstanceSubData.CurrentMovementRateY = 0f;
 									}
-									GameEntityInstanceActorSubData actorInstanceSubData24 = this.ActorInstanceSubData;
-									actorInstanceSubData24.CurrentMovementRateY -= num42 * num34;
+									this.ActorInstanceSubData.CurrentMovementRateY -= num42 * num34;
 									// The upward speed is kept between the minimum jump rate
 									// (−num44) and the target (num38). For example, with a minimum
 									// of 300 and a target of −800, a speed of −100 becomes −300,
@@ -1656,8 +1632,7 @@ public partial class GameEntity
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateY > 0f)
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData25 = this.ActorInstanceSubData;
-										actorInstanceSubData25.CurrentMovementRateY -= (num41 + num41) * num34;
+										this.ActorInstanceSubData.CurrentMovementRateY -= (num41 + num41) * num34;
 										if (this.ActorInstanceSubData.CurrentMovementRateY < 0f)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = 0f;
@@ -1665,8 +1640,7 @@ public partial class GameEntity
 									}
 									else
 									{
-										GameEntityInstanceActorSubData actorInstanceSubData26 = this.ActorInstanceSubData;
-										actorInstanceSubData26.CurrentMovementRateY += (num41 + num41) * num34;
+										this.ActorInstanceSubData.CurrentMovementRateY += (num41 + num41) * num34;
 										if (this.ActorInstanceSubData.CurrentMovementRateY > 0f)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = 0f;
@@ -1941,8 +1915,7 @@ public partial class GameEntity
 								this.AddToCurrentLocation((double)num53, (double)num54, CollisionType.WithActor, MovementType.ActorMovement);
 								if (this.ActorInstanceSubData.LastXPosition == this.CurrentLocation.X)
 								{
-									GameEntityInstanceActorSubData actorInstanceSubData29 = this.ActorInstanceSubData;
-									actorInstanceSubData29.AmountOfTimeAtLastXPosition += Game.Instance.GameDeltaTime;
+									this.ActorInstanceSubData.AmountOfTimeAtLastXPosition += Game.Instance.GameDeltaTime;
 								}
 								else
 								{
@@ -2310,8 +2283,7 @@ public partial class GameEntity
 					// Movement that rounds to 0 px on both axes counts as stationary.
 					if ((int)Math.Round(Math.Max(Math.Abs(this.ActorInstanceSubData.LastMovedX), Math.Abs(this.ActorInstanceSubData.LastMovedY))) == 0)
 					{
-						GameEntityInstanceActorSubData actorInstanceSubData30 = this.ActorInstanceSubData;
-						actorInstanceSubData30.TimeHasBeenStationary += Game.Instance.GameDeltaTime;
+						this.ActorInstanceSubData.TimeHasBeenStationary += Game.Instance.GameDeltaTime;
 					}
 					else
 					{
