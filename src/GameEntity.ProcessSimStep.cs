@@ -148,20 +148,20 @@ public partial class GameEntity
 		}
 		else
 		{
-			float num = this.GetEffectiveMaxScaleSim();
-			if (this.CurrentScaleSim > num)
+			float maxScale = this.GetEffectiveMaxScaleSim();
+			if (this.CurrentScaleSim > maxScale)
 			{
-				this.CurrentScaleSim = num;
+				this.CurrentScaleSim = maxScale;
 			}
-			else if (this.CurrentScaleSim < num && !this.IsPulledOutOfTime)
+			else if (this.CurrentScaleSim < maxScale && !this.IsPulledOutOfTime)
 			{
 				float currentScaleSim = this.CurrentScaleSim;
 				// Growth runs at 6 per second. It is undone when the larger size would overlap
 				// something, so an entity never grows into a wall.
 				this.CurrentScaleSim += 6f * Game.Instance.GameDeltaTime;
-				if (this.CurrentScaleSim > num)
+				if (this.CurrentScaleSim > maxScale)
 				{
-					this.CurrentScaleSim = num;
+					this.CurrentScaleSim = maxScale;
 				}
 				if (this.CurrentChunk.GetIsValidLocationForExistingEntity(this, this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false) > InvalidLocationTypeFlags.None)
 				{
@@ -169,29 +169,29 @@ public partial class GameEntity
 				}
 			}
 		}
-		float num2 = this.CalculateTargetHeightOnlyScale();
+		float targetHeightOnlyScale = this.CalculateTargetHeightOnlyScale();
 		float currentHeightOnlyScaleSim = this.CurrentHeightOnlyScaleSim;
-		bool flag = false;
+		bool isHeightScaleChanging = false;
 		// The height-only scale moves at 8 per second and is reverted by the same overlap check.
-		if (this.CurrentHeightOnlyScaleSim < num2)
+		if (this.CurrentHeightOnlyScaleSim < targetHeightOnlyScale)
 		{
-			flag = true;
+			isHeightScaleChanging = true;
 			this.CurrentHeightOnlyScaleSim += 8f * Game.Instance.GameDeltaTime;
-			if (this.CurrentHeightOnlyScaleSim > num2)
+			if (this.CurrentHeightOnlyScaleSim > targetHeightOnlyScale)
 			{
-				this.CurrentHeightOnlyScaleSim = num2;
+				this.CurrentHeightOnlyScaleSim = targetHeightOnlyScale;
 			}
 		}
-		else if (this.CurrentHeightOnlyScaleSim > num2)
+		else if (this.CurrentHeightOnlyScaleSim > targetHeightOnlyScale)
 		{
-			flag = true;
+			isHeightScaleChanging = true;
 			this.CurrentHeightOnlyScaleSim -= 8f * Game.Instance.GameDeltaTime;
-			if (this.CurrentHeightOnlyScaleSim < num2)
+			if (this.CurrentHeightOnlyScaleSim < targetHeightOnlyScale)
 			{
-				this.CurrentHeightOnlyScaleSim = num2;
+				this.CurrentHeightOnlyScaleSim = targetHeightOnlyScale;
 			}
 		}
-		if (flag && this.CurrentChunk.GetIsValidLocationForExistingEntity(this, this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false) > InvalidLocationTypeFlags.None)
+		if (isHeightScaleChanging && this.CurrentChunk.GetIsValidLocationForExistingEntity(this, this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false) > InvalidLocationTypeFlags.None)
 		{
 			this.CurrentHeightOnlyScaleSim = currentHeightOnlyScaleSim;
 		}
@@ -276,8 +276,8 @@ public partial class GameEntity
 					this.ActorInstanceSubData.CurrentCalculatedSpeedModifier = this.TypeData.CalculateMonsterSpellSpeedPercent();
 					if (this.TypeData.ActorSubData.SlowingWhenInContactWithType != GameEntityType.None)
 					{
-						bool flag2 = false;
-						bool flag3 = false;
+						bool isSlowedByLowerID = false;
+						bool isOverlappingHigherID = false;
 						for (int j = 0; j < this.CurrentChunk.GameEntities.Count; j++)
 						{
 							GameEntity gameEntity = this.CurrentChunk.GameEntities[j];
@@ -289,11 +289,11 @@ public partial class GameEntity
 								// breaks at once because that result cannot change.
 								if (gameEntity.PrimaryKeyID > this.PrimaryKeyID)
 								{
-									flag3 = true;
+									isOverlappingHigherID = true;
 								}
 								else if (gameEntity.PrimaryKeyID < this.PrimaryKeyID)
 								{
-									flag2 = true;
+									isSlowedByLowerID = true;
 									break;
 								}
 							}
@@ -301,31 +301,31 @@ public partial class GameEntity
 						// Being overlapped by a lower ID takes priority and cuts speed to 25%. If
 						// only higher IDs overlap, speed rises to 125%. If nothing overlaps, the
 						// modifier stays as calculated.
-						if (flag2)
+						if (isSlowedByLowerID)
 						{
 							this.ActorInstanceSubData.CurrentCalculatedSpeedModifier *= 0.25f;
 						}
-						else if (flag3)
+						else if (isOverlappingHigherID)
 						{
 							this.ActorInstanceSubData.CurrentCalculatedSpeedModifier *= 1.25f;
 						}
 					}
 					if (this.CurrentChunk != null && this.CurrentChunk.GameEntities != null)
 					{
-						GameEntity gameEntity2 = null;
+						GameEntity other = null;
 						int lowestTopSolidY = 0;
 						for (int k = 0; k < this.CurrentChunk.GameEntities.Count; k++)
 						{
-							gameEntity2 = this.CurrentChunk.GameEntities[k];
-							if (gameEntity2 != this)
+							other = this.CurrentChunk.GameEntities[k];
+							if (other != this)
 							{
-								ZenmevelRectangle collisionIntersectionWithEntity = this.GetCollisionIntersectionWithEntity(this.CurrentLocation, CollisionType.WithActor, 4, gameEntity2);
-								if (collisionIntersectionWithEntity.Width > 0 && collisionIntersectionWithEntity.Height > 0 && this.IsValidToCollideWithOtherEntity(gameEntity2, this.CurrentLocation, false, CollisionType.WithActor, CollisionFlags.IgnoreGhostlyConstraints, ref lowestTopSolidY))
+								ZenmevelRectangle collisionIntersectionWithEntity = this.GetCollisionIntersectionWithEntity(this.CurrentLocation, CollisionType.WithActor, 4, other);
+								if (collisionIntersectionWithEntity.Width > 0 && collisionIntersectionWithEntity.Height > 0 && this.IsValidToCollideWithOtherEntity(other, this.CurrentLocation, false, CollisionType.WithActor, CollisionFlags.IgnoreGhostlyConstraints, ref lowestTopSolidY))
 								{
 									// Melee is tried in both directions for every overlapping
 									// pair.
-									this.TryToMeleeOtherEntity(gameEntity2);
-									gameEntity2.TryToMeleeOtherEntity(this);
+									this.TryToMeleeOtherEntity(other);
+									other.TryToMeleeOtherEntity(this);
 								}
 							}
 						}
@@ -333,14 +333,14 @@ public partial class GameEntity
 				}
 				if (this.CreatedByEntityWithID != -1L)
 				{
-					GameEntity gameEntity3 = null;
+					GameEntity creator = null;
 					if (this.CurrentChunk != null)
 					{
-						gameEntity3 = this.CurrentChunk.GetEntityByPrimaryKeyID(this.CreatedByEntityWithID);
+						creator = this.CurrentChunk.GetEntityByPrimaryKeyID(this.CreatedByEntityWithID);
 					}
 					// A creator that is gone or being removed is forgotten, so later lookups do
 					// not find it.
-					if (gameEntity3 == null || gameEntity3.DoNotSetDirectly_ToBeRemovedNow || gameEntity3.ToBeRemovedAfterShrinks)
+					if (creator == null || creator.DoNotSetDirectly_ToBeRemovedNow || creator.ToBeRemovedAfterShrinks)
 					{
 						this.CreatedByEntityWithID = -1L;
 					}
@@ -358,7 +358,7 @@ public partial class GameEntity
 						this.CurrentChunk.QueueAbilityUse(queuedAbilityUse);
 					}
 				}
-				bool flag4 = true;
+				bool canMove = true;
 				if (this.TypeData.Category == GameEntityCategory.Actor)
 				{
 					// The time to live may wait for the first contact with the ground. The visual
@@ -443,42 +443,42 @@ public partial class GameEntity
 						}
 						if (this.ActorInstanceSubData.KnockbackRate > 0f)
 						{
-							GameEntityInstanceActorSubData actorInstanceSubData3 = this.ActorInstanceSubData;
+							GameEntityInstanceActorSubData actorData = this.ActorInstanceSubData;
 							// Above 400 the knockback decays in proportion to its size, by 5 ×
 							// rate per second. At 1000 with dt = 0.02 it loses 100, leaving 900.
 							// At or below 400 it drops by a fixed 3000 per second, so 300 with dt
 							// = 0.02 becomes 240.
-							if (actorInstanceSubData3.KnockbackRate > 400f)
+							if (actorData.KnockbackRate > 400f)
 							{
-								actorInstanceSubData3.KnockbackRate -= actorInstanceSubData3.KnockbackRate * 5f * Game.Instance.GameDeltaTime;
+								actorData.KnockbackRate -= actorData.KnockbackRate * 5f * Game.Instance.GameDeltaTime;
 							}
 							else
 							{
-								actorInstanceSubData3.KnockbackRate -= 3000f * Game.Instance.GameDeltaTime;
+								actorData.KnockbackRate -= 3000f * Game.Instance.GameDeltaTime;
 							}
 							// Once the rate passes below zero, the rate and the angle are both
 							// reset, so the next knockback starts clean.
-							if (actorInstanceSubData3.KnockbackRate < 0f)
+							if (actorData.KnockbackRate < 0f)
 							{
-								actorInstanceSubData3.KnockbackRate = 0f;
-								actorInstanceSubData3.KnockbackAngle = 0f;
+								actorData.KnockbackRate = 0f;
+								actorData.KnockbackAngle = 0f;
 							}
 						}
 						if (this.ActorInstanceSubData.KnockbackRate > 0f)
 						{
-							GameEntityInstanceActorSubData actorInstanceSubData4 = this.ActorInstanceSubData;
+							GameEntityInstanceActorSubData actorData = this.ActorInstanceSubData;
 							// On ground-level chunks, knockback within 192 px of either side edge
 							// is cancelled instead of applied. This keeps an entity from being
 							// pushed into the exit bands.
 							if (this.CurrentChunk.GetIsGroundLevelChunk() && (this.CurrentLocation.X < 192 || this.CurrentLocation.X > this.CurrentChunk.CurrentWidthInPixels - 192))
 							{
-								actorInstanceSubData4.KnockbackRate = 0f;
-								actorInstanceSubData4.KnockbackAngle = 0f;
+								actorData.KnockbackRate = 0f;
+								actorData.KnockbackAngle = 0f;
 							}
 							else
 							{
-								double xChangeToAdd = (double)(actorInstanceSubData4.KnockbackRate * (float)Math.Cos((double)actorInstanceSubData4.KnockbackAngle) * Game.Instance.GameDeltaTime);
-								double yChangeToAdd = (double)(actorInstanceSubData4.KnockbackRate * (float)Math.Sin((double)actorInstanceSubData4.KnockbackAngle) * Game.Instance.GameDeltaTime);
+								double xChangeToAdd = (double)(actorData.KnockbackRate * (float)Math.Cos((double)actorData.KnockbackAngle) * Game.Instance.GameDeltaTime);
+								double yChangeToAdd = (double)(actorData.KnockbackRate * (float)Math.Sin((double)actorData.KnockbackAngle) * Game.Instance.GameDeltaTime);
 								this.AddToCurrentLocation(xChangeToAdd, yChangeToAdd, CollisionType.WithActor, MovementType.ActorMovement);
 							}
 						}
@@ -506,11 +506,11 @@ public partial class GameEntity
 							Game.Instance.PartialManaRechargeSavedFromPreviousSteps += 83.333336f * Game.Instance.GameDeltaTime;
 							// The accumulator lives on Game rather than on the entity, so only the
 							// locally owned player character feeds it.
-							int num3 = Mathf.RoundToInt(Game.Instance.PartialManaRechargeSavedFromPreviousSteps);
-							if (num3 > 0)
+							int wholeManaPoints = Mathf.RoundToInt(Game.Instance.PartialManaRechargeSavedFromPreviousSteps);
+							if (wholeManaPoints > 0)
 							{
-								Game.Instance.PartialManaRechargeSavedFromPreviousSteps -= (float)num3;
-								this.AddToMana(num3);
+								Game.Instance.PartialManaRechargeSavedFromPreviousSteps -= (float)wholeManaPoints;
+								this.AddToMana(wholeManaPoints);
 							}
 						}
 						if (this.TypeData.Category == GameEntityCategory.Actor && this.TilesUnderCollisionFootprint != null && this.TypeData.ActorSubData.GetCanBeNPC(true, true) && this.GetRoleOfThisProcessInSimulatingThisEntity().GetMayIssueTouchingStaticObjectAbilitiesForThisEntity())
@@ -523,10 +523,10 @@ public partial class GameEntity
 								{
 									for (int m = 0; m < tile.GameEntitiesWithCollisionFootprintOnThisTile.Count; m++)
 									{
-										GameEntity gameEntity4 = tile.GameEntitiesWithCollisionFootprintOnThisTile[m];
-										if (gameEntity4.TypeData.Category == GameEntityCategory.StaticObject && gameEntity4.TypeData.StaticObjectSubData.TouchingPlayersUseThisOnThemselves != AbilityType.None && !gameEntity4.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && collisionRectangle.IntersectsWith(gameEntity4.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular)))
+										GameEntity entityOnTile = tile.GameEntitiesWithCollisionFootprintOnThisTile[m];
+										if (entityOnTile.TypeData.Category == GameEntityCategory.StaticObject && entityOnTile.TypeData.StaticObjectSubData.TouchingPlayersUseThisOnThemselves != AbilityType.None && !entityOnTile.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && collisionRectangle.IntersectsWith(entityOnTile.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular)))
 										{
-											this.TryToUseAbility(Ability.Create(gameEntity4.TypeData.StaticObjectSubData.TouchingPlayersUseThisOnThemselves), null);
+											this.TryToUseAbility(Ability.Create(entityOnTile.TypeData.StaticObjectSubData.TouchingPlayersUseThisOnThemselves), null);
 										}
 									}
 								}
@@ -534,138 +534,138 @@ public partial class GameEntity
 						}
 						if (this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.UsesSpecialAbilityOnTouchingThisEntityType != GameEntityType.None && (this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan <= 0f || this.ActorInstanceSubData.TimeToLive < this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan))
 						{
-							ZenmevelRectangle collisionRectangle2 = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
+							ZenmevelRectangle collisionRectangle = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
 							for (int n = 0; n < this.TilesUnderCollisionFootprint.Count; n++)
 							{
-								Tile tile2 = this.TilesUnderCollisionFootprint[n];
-								if (tile2.GameEntitiesWithCollisionFootprintOnThisTile != null)
+								Tile tile = this.TilesUnderCollisionFootprint[n];
+								if (tile.GameEntitiesWithCollisionFootprintOnThisTile != null)
 								{
-									for (int num4 = 0; num4 < tile2.GameEntitiesWithCollisionFootprintOnThisTile.Count; num4++)
+									for (int entityOnTileIndex = 0; entityOnTileIndex < tile.GameEntitiesWithCollisionFootprintOnThisTile.Count; entityOnTileIndex++)
 									{
-										GameEntity gameEntity5 = tile2.GameEntitiesWithCollisionFootprintOnThisTile[num4];
-										if (gameEntity5.TypeData.Type == this.TypeData.ActorSubData.UsesSpecialAbilityOnTouchingThisEntityType && !gameEntity5.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && collisionRectangle2.IntersectsWith(gameEntity5.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular)) && !Game.Instance.GetAreThereAnyPendingAbilityUsesForEntity(this, new AbilityType[]
+										GameEntity entityOnTile = tile.GameEntitiesWithCollisionFootprintOnThisTile[entityOnTileIndex];
+										if (entityOnTile.TypeData.Type == this.TypeData.ActorSubData.UsesSpecialAbilityOnTouchingThisEntityType && !entityOnTile.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && collisionRectangle.IntersectsWith(entityOnTile.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular)) && !Game.Instance.GetAreThereAnyPendingAbilityUsesForEntity(this, new AbilityType[]
 										{
 											this.TypeData.ActorSubData.SpecialAbilityTypeForTouchingSpecialEntityType
 										}))
 										{
-											this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this.PrimaryKeyID, gameEntity5.PrimaryKeyID, Ability.Create(this.TypeData.ActorSubData.SpecialAbilityTypeForTouchingSpecialEntityType)));
+											this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this.PrimaryKeyID, entityOnTile.PrimaryKeyID, Ability.Create(this.TypeData.ActorSubData.SpecialAbilityTypeForTouchingSpecialEntityType)));
 										}
 									}
 								}
 							}
 						}
 						this.ActorInstanceSubData.TimeSinceLastLocationalDamageCheck += Game.Instance.GameDeltaTime;
-						bool flag5;
+						bool mayCorrectPosition;
 						// Position correction runs on exactly one process per entity. In single
 						// player it runs everywhere. The server corrects non-player entities, and
 						// a client corrects only the entity it controls.
 						switch (Game.Instance.ProcessMode)
 						{
 						case ProcessMode.SinglePlayer:
-							flag5 = true;
+							mayCorrectPosition = true;
 							break;
 						case ProcessMode.MultiplayerServer:
-							flag5 = (this.PlayerCharacterInstanceSubData == null);
+							mayCorrectPosition = (this.PlayerCharacterInstanceSubData == null);
 							break;
 						case ProcessMode.MultiplayerClient:
-							flag5 = (Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this);
+							mayCorrectPosition = (Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this);
 							break;
 						default:
-							flag5 = false;
+							mayCorrectPosition = false;
 							break;
 						}
-						if (flag5 && this.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions && this.TypeData.ActorSubData.CanCorrectInvalidPositions && !this.TypeData.SkipsAllCollisionsFromSelf)
+						if (mayCorrectPosition && this.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions && this.TypeData.ActorSubData.CanCorrectInvalidPositions && !this.TypeData.SkipsAllCollisionsFromSelf)
 						{
-							GameEntity gameEntity6 = null;
+							GameEntity blocker = null;
 							this.ActorInstanceSubData.IsCurrentlyTrappedInInvalidPosition = false;
 							// An X of 0 or less counts as trapped even when the chunk reports the
 							// spot as valid.
-							if (this.CurrentLocation.X <= 0 || this.CurrentChunk.GetIsValidLocationForExistingEntity(this, this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false, out gameEntity6) > InvalidLocationTypeFlags.None)
+							if (this.CurrentLocation.X <= 0 || this.CurrentChunk.GetIsValidLocationForExistingEntity(this, this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false, out blocker) > InvalidLocationTypeFlags.None)
 							{
-								int num5 = -1;
-								int num6 = 0;
-								int num7 = 10;
+								int stepY = -1;
+								int stepX = 0;
+								int maxSteps = 10;
 								// A blocker that is a character or monster, a floater, or missing
 								// gets a search of up to 256 one-pixel steps. Any other blocker
 								// allows only 10.
-								if (gameEntity6 == null || gameEntity6.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions || (gameEntity6.TypeData.ActorSubData != null && gameEntity6.TypeData.ActorSubData.FloatsInWater))
+								if (blocker == null || blocker.TypeData.CollisionProfile.IsCharacterOrMonsterForCollisions || (blocker.TypeData.ActorSubData != null && blocker.TypeData.ActorSubData.FloatsInWater))
 								{
-									num7 = 256;
+									maxSteps = 256;
 								}
-								bool flag6 = this.TypeData.ActorSubData.GetCanBeNPC(true, true) || this.TypeData.ActorSubData.FloatsInWater;
+								bool searchesOnlyVertically = this.TypeData.ActorSubData.GetCanBeNPC(true, true) || this.TypeData.ActorSubData.FloatsInWater;
 								// NPCs and floaters only ever search vertically. They move down
 								// (+1) when the blocker is above them and not a floater, and
 								// otherwise keep the default of up (−1).
-								if (flag6)
+								if (searchesOnlyVertically)
 								{
-									if (gameEntity6 != null && gameEntity6.CurrentLocation.Y < this.CurrentLocation.Y && (gameEntity6.TypeData.ActorSubData == null || !gameEntity6.TypeData.ActorSubData.FloatsInWater))
+									if (blocker != null && blocker.CurrentLocation.Y < this.CurrentLocation.Y && (blocker.TypeData.ActorSubData == null || !blocker.TypeData.ActorSubData.FloatsInWater))
 									{
-										num5 = 1;
+										stepY = 1;
 									}
 								}
-								else if (gameEntity6 != null)
+								else if (blocker != null)
 								{
 									// Other entities first slide sideways, one pixel per step,
 									// away from the blocker's X, with no vertical movement.
-									if (gameEntity6.CurrentLocation.X < this.CurrentLocation.X)
+									if (blocker.CurrentLocation.X < this.CurrentLocation.X)
 									{
-										num6 = 1;
+										stepX = 1;
 									}
 									else
 									{
-										num6 = -1;
+										stepX = -1;
 									}
-									num5 = 0;
+									stepY = 0;
 								}
 								this.ActorInstanceSubData.IsCurrentlyTrappedInInvalidPosition = true;
-								bool flag7 = false;
+								bool foundValidSpot = false;
 								ZenmevelPoint currentLocation = this.CurrentLocation;
-								int num8 = 0;
-								while (!flag7 && num8 < num7)
+								int step = 0;
+								while (!foundValidSpot && step < maxSteps)
 								{
-									currentLocation.Y += num5;
-									currentLocation.X += num6;
-									InvalidLocationTypeFlags isValidLocationForExistingEntity = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
-									if (isValidLocationForExistingEntity == InvalidLocationTypeFlags.None)
+									currentLocation.Y += stepY;
+									currentLocation.X += stepX;
+									InvalidLocationTypeFlags invalidFlags = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
+									if (invalidFlags == InvalidLocationTypeFlags.None)
 									{
-										flag7 = true;
+										foundValidSpot = true;
 									}
-									else if ((isValidLocationForExistingEntity & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles || (isValidLocationForExistingEntity & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles)
+									else if ((invalidFlags & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles || (invalidFlags & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles)
 									{
 										break;
 									}
-									num8++;
+									step++;
 								}
 								// A failed sideways search gets one more try, vertical only: down
 								// if the blocker is above, otherwise up. It starts again from the
 								// original location.
-								if (!flag6 && !flag7 && num5 == 0)
+								if (!searchesOnlyVertically && !foundValidSpot && stepY == 0)
 								{
-									num6 = 0;
-									num5 = -1;
+									stepX = 0;
+									stepY = -1;
 									currentLocation = this.CurrentLocation;
-									if (gameEntity6 != null && gameEntity6.CurrentLocation.Y < this.CurrentLocation.Y)
+									if (blocker != null && blocker.CurrentLocation.Y < this.CurrentLocation.Y)
 									{
-										num5 = 1;
+										stepY = 1;
 									}
-									num8 = 0;
-									while (!flag7 && num8 < num7)
+									step = 0;
+									while (!foundValidSpot && step < maxSteps)
 									{
-										currentLocation.Y += num5;
-										currentLocation.X += num6;
-										InvalidLocationTypeFlags isValidLocationForExistingEntity2 = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
-										if (isValidLocationForExistingEntity2 == InvalidLocationTypeFlags.None)
+										currentLocation.Y += stepY;
+										currentLocation.X += stepX;
+										InvalidLocationTypeFlags invalidFlags = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
+										if (invalidFlags == InvalidLocationTypeFlags.None)
 										{
-											flag7 = true;
+											foundValidSpot = true;
 										}
-										else if ((isValidLocationForExistingEntity2 & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles || (isValidLocationForExistingEntity2 & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles)
+										else if ((invalidFlags & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles || (invalidFlags & InvalidLocationTypeFlags.CollidedWithTiles) == InvalidLocationTypeFlags.CollidedWithTiles)
 										{
 											break;
 										}
-										num8++;
+										step++;
 									}
 								}
-								if (flag7)
+								if (foundValidSpot)
 								{
 									this.ActorInstanceSubData.IsCurrentlyTrappedInInvalidPosition = false;
 									this.ActorInstanceSubData.IsCurrentlyTrappedInInvalidPosition = false;
@@ -742,9 +742,9 @@ public partial class GameEntity
 								{
 									if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID == this.PrimaryKeyID)
 									{
-										QueuedAbilityUse queuedAbilityUse2 = QueuedAbilityUse.Create(this.PrimaryKeyID, Ability.Create(AbilityType.PlayerEntityTakeAmbientColdDamage));
-										queuedAbilityUse2.Magnitude = this.CurrentChunk.ColdSeverity - this.TypeData.ActorSubData.ColdResistance;
-										this.CurrentChunk.QueueAbilityUse(queuedAbilityUse2);
+										QueuedAbilityUse coldDamageUse = QueuedAbilityUse.Create(this.PrimaryKeyID, Ability.Create(AbilityType.PlayerEntityTakeAmbientColdDamage));
+										coldDamageUse.Magnitude = this.CurrentChunk.ColdSeverity - this.TypeData.ActorSubData.ColdResistance;
+										this.CurrentChunk.QueueAbilityUse(coldDamageUse);
 									}
 									if (this.TypeData.ActorSubData.GetCanBeNPC(true, true) && this.TypeData.ActorSubData.IsStandardSizeHuman && !this.CalculateIsThisAPlayerControlledEntity())
 									{
@@ -755,9 +755,9 @@ public partial class GameEntity
 								{
 									if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID == this.PrimaryKeyID)
 									{
-										QueuedAbilityUse queuedAbilityUse3 = QueuedAbilityUse.Create(this.PrimaryKeyID, Ability.Create(AbilityType.PlayerEntityTakeAmbientHeatDamage));
-										queuedAbilityUse3.Magnitude = this.CurrentChunk.HeatSeverity - this.TypeData.ActorSubData.HeatResistance;
-										this.CurrentChunk.QueueAbilityUse(queuedAbilityUse3);
+										QueuedAbilityUse heatDamageUse = QueuedAbilityUse.Create(this.PrimaryKeyID, Ability.Create(AbilityType.PlayerEntityTakeAmbientHeatDamage));
+										heatDamageUse.Magnitude = this.CurrentChunk.HeatSeverity - this.TypeData.ActorSubData.HeatResistance;
+										this.CurrentChunk.QueueAbilityUse(heatDamageUse);
 									}
 									if (this.TypeData.ActorSubData.GetCanBeNPC(true, true) && this.TypeData.ActorSubData.IsStandardSizeHuman && !this.CalculateIsThisAPlayerControlledEntity())
 									{
@@ -772,8 +772,8 @@ public partial class GameEntity
 						PlayerAccount playerAccount = (this.PlayerCharacterInstanceSubData == null) ? null : this.GetAssociatedPlayerAccount();
 						if (Game.Instance.RunStatus > RunStatus.GameStart && playerAccount != null && (Game.Instance.ProcessMode != ProcessMode.MultiplayerClient || playerAccount == Game.Instance.LocalPlayerAccount))
 						{
-							ZenmevelRectangle collisionRectangle3 = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
-							List<GameEntity> allCollidingEntitiesOfType = this.CurrentChunk.GetAllCollidingEntitiesOfType(collisionRectangle3, CollisionType.WithActor, new GameEntityType[]
+							ZenmevelRectangle collisionRectangle = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
+							List<GameEntity> allCollidingEntitiesOfType = this.CurrentChunk.GetAllCollidingEntitiesOfType(collisionRectangle, CollisionType.WithActor, new GameEntityType[]
 							{
 								GameEntityType.ItemPickupWithBlacklist,
 								GameEntityType.ItemPickupThatDoesNotUseWhitelistOrBlacklist,
@@ -785,12 +785,12 @@ public partial class GameEntity
 								GameEntityType.RareEnchantContainer,
 								GameEntityType.CatchupEnchantContainer
 							});
-							for (int num9 = 0; num9 < allCollidingEntitiesOfType.Count; num9++)
+							for (int collidingIndex = 0; collidingIndex < allCollidingEntitiesOfType.Count; collidingIndex++)
 							{
-								GameEntity gameEntity7 = allCollidingEntitiesOfType[num9];
-								if (!gameEntity7.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && !gameEntity7.GetDoesLocalPlayerAlreadyHaveItemNonSim() && !gameEntity7.GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist(playerAccount.PlayerPrimaryKeyID))
+								GameEntity collidingEntity = allCollidingEntitiesOfType[collidingIndex];
+								if (!collidingEntity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && !collidingEntity.GetDoesLocalPlayerAlreadyHaveItemNonSim() && !collidingEntity.GetIsPlayerIDExcludedFromPickingThisUpByBlacklistOrWhitelist(playerAccount.PlayerPrimaryKeyID))
 								{
-									GameEntityType type = gameEntity7.TypeData.Type;
+									GameEntityType type = collidingEntity.TypeData.Type;
 									AbilityType abilityType;
 									switch (type)
 									{
@@ -807,7 +807,7 @@ public partial class GameEntity
 										// An attractive healing drop goes only to the
 										// lowest-health player or NPC within 1000. Other players
 										// skip it.
-										if (gameEntity7.FindLowestHealthPlayerOrNPCInRange(1000) != this)
+										if (collidingEntity.FindLowestHealthPlayerOrNPCInRange(1000) != this)
 										{
 											continue;
 										}
@@ -816,12 +816,12 @@ public partial class GameEntity
 										abilityType = AbilityType.GetAllItemsFromContainer;
 										break;
 									}
-									this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this, gameEntity7, Ability.Create(abilityType)));
+									this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this, collidingEntity, Ability.Create(abilityType)));
 									// Clients fade the pickup out straight away so it does not
 									// linger while the request is in flight.
-									if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && gameEntity7.TypeData.ActorSubData != null && !gameEntity7.TypeData.ActorSubData.InventoryCanNeverBeReduced)
+									if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && collidingEntity.TypeData.ActorSubData != null && !collidingEntity.TypeData.ActorSubData.InventoryCanNeverBeReduced)
 									{
-										gameEntity7.DoPreemptiveVisualFadeOutAfterDetectingDeath(false);
+										collidingEntity.DoPreemptiveVisualFadeOutAfterDetectingDeath(false);
 									}
 								}
 							}
@@ -841,47 +841,47 @@ public partial class GameEntity
 							// A missing or empty required item slot queues the type's penalty
 							// ability.
 							InventorySlot inventorySlot = this.Inventory.FindSlotWithOneOfThisItem(InventoryItemType.InfiniteAbilityObject, this.TypeData.MustHaveInfiniteUseAbilityObjectOfTypeInInventoryIfPlayer);
-							bool flag8 = false;
+							bool isMissingRequiredItem = false;
 							if (inventorySlot == null || inventorySlot.Item == null || inventorySlot.NumberOfItems <= 0)
 							{
-								flag8 = true;
+								isMissingRequiredItem = true;
 							}
-							if (flag8)
+							if (isMissingRequiredItem)
 							{
 								this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this, this, Ability.Create(this.TypeData.MustHaveInfiniteUseAbilityObjectOfTypeInInventoryIfPlayer_PenaltyAbility)));
 							}
 						}
 						if (this.PlayerCharacterInstanceSubData == null && this.TypeData.ActorSubData != null && this.TypeData.ActorSubData.GetCanBeNPC(true, true) && this.GetRoleOfThisProcessInSimulatingThisEntity().GetMayRequestAbilityUsesForThisEntity())
 						{
-							ZenmevelRectangle collisionRectangle4 = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
-							List<GameEntity> allCollidingEntitiesOfType2 = this.CurrentChunk.GetAllCollidingEntitiesOfType(collisionRectangle4, CollisionType.WithActor, new GameEntityType[]
+							ZenmevelRectangle collisionRectangle = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
+							List<GameEntity> collidingDrops = this.CurrentChunk.GetAllCollidingEntitiesOfType(collisionRectangle, CollisionType.WithActor, new GameEntityType[]
 							{
 								GameEntityType.MinorHealingAttractiveDrop
 							});
-							for (int num10 = 0; num10 < allCollidingEntitiesOfType2.Count; num10++)
+							for (int dropIndex = 0; dropIndex < collidingDrops.Count; dropIndex++)
 							{
-								GameEntity gameEntity8 = allCollidingEntitiesOfType2[num10];
-								if (!gameEntity8.ToBeRemovedAfterShrinks && !gameEntity8.DoNotSetDirectly_ToBeRemovedNow)
+								GameEntity drop = collidingDrops[dropIndex];
+								if (!drop.ToBeRemovedAfterShrinks && !drop.DoNotSetDirectly_ToBeRemovedNow)
 								{
-									GameEntityType type2 = gameEntity8.TypeData.Type;
-									if (type2 == GameEntityType.MinorHealingAttractiveDrop)
+									GameEntityType dropType = drop.TypeData.Type;
+									if (dropType == GameEntityType.MinorHealingAttractiveDrop)
 									{
-										AbilityType abilityType2 = AbilityType.MinorHealFromAttractiveDrop_HealingNonPlayerEntity;
-										if (gameEntity8.FindLowestHealthPlayerOrNPCInRange(1000) == this)
+										AbilityType healAbility = AbilityType.MinorHealFromAttractiveDrop_HealingNonPlayerEntity;
+										if (drop.FindLowestHealthPlayerOrNPCInRange(1000) == this)
 										{
-											if (AbilityTypeData.Lookup[(int)abilityType2].DoesNotRequireTargetingPermissionNetworkingPurposes || gameEntity8.GetRoleOfThisProcessInSimulatingThisEntity().GetMayRequestAbilityUsesTargetingThisEntity())
+											if (AbilityTypeData.Lookup[(int)healAbility].DoesNotRequireTargetingPermissionNetworkingPurposes || drop.GetRoleOfThisProcessInSimulatingThisEntity().GetMayRequestAbilityUsesTargetingThisEntity())
 											{
-												this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this, gameEntity8, Ability.Create(abilityType2)));
+												this.CurrentChunk.QueueAbilityUse(QueuedAbilityUse.Create(this, drop, Ability.Create(healAbility)));
 											}
-											if (gameEntity8.TypeData.ActorSubData != null && !gameEntity8.TypeData.ActorSubData.InventoryCanNeverBeReduced)
+											if (drop.TypeData.ActorSubData != null && !drop.TypeData.ActorSubData.InventoryCanNeverBeReduced)
 											{
-												gameEntity8.DoPreemptiveVisualFadeOutAfterDetectingDeath(false);
+												drop.DoPreemptiveVisualFadeOutAfterDetectingDeath(false);
 											}
 										}
 									}
 								}
 							}
-							allCollidingEntitiesOfType2.Clear();
+							collidingDrops.Clear();
 						}
 					}
 				}
@@ -899,10 +899,10 @@ public partial class GameEntity
 						// An entity of this type stays invincible while another present one of the
 						// same type is further right. Only the rightmost one can be hit. The
 						// mirrored rule follows, skipping entities at X ≤ 0.
-						for (int num11 = 0; num11 < this.CurrentChunk.GameEntities.Count; num11++)
+						for (int entityIndex = 0; entityIndex < this.CurrentChunk.GameEntities.Count; entityIndex++)
 						{
-							GameEntity gameEntity9 = this.CurrentChunk.GameEntities[num11];
-							if (gameEntity9.TypeData.Category == GameEntityCategory.Actor && gameEntity9.TypeData.ActorSubData.IsInvincibleIfAnotherUnitWithThisFlagExistsToTheRight && gameEntity9.CurrentLocation.X > this.CurrentLocation.X && !gameEntity9.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
+							GameEntity otherEntity = this.CurrentChunk.GameEntities[entityIndex];
+							if (otherEntity.TypeData.Category == GameEntityCategory.Actor && otherEntity.TypeData.ActorSubData.IsInvincibleIfAnotherUnitWithThisFlagExistsToTheRight && otherEntity.CurrentLocation.X > this.CurrentLocation.X && !otherEntity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
 							{
 								this.ActorInstanceSubData.IsInvincibleThisFrame = true;
 								break;
@@ -911,10 +911,10 @@ public partial class GameEntity
 					}
 					if (!this.ActorInstanceSubData.IsInvincibleThisFrame && this.TypeData.ActorSubData.IsInvincibleIfAnotherUnitWithThisFlagExistsToTheLeft)
 					{
-						for (int num12 = 0; num12 < this.CurrentChunk.GameEntities.Count; num12++)
+						for (int entityIndex = 0; entityIndex < this.CurrentChunk.GameEntities.Count; entityIndex++)
 						{
-							GameEntity gameEntity10 = this.CurrentChunk.GameEntities[num12];
-							if (gameEntity10.TypeData.Category == GameEntityCategory.Actor && gameEntity10.TypeData.ActorSubData.IsInvincibleIfAnotherUnitWithThisFlagExistsToTheLeft && gameEntity10.CurrentLocation.X < this.CurrentLocation.X && !gameEntity10.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && gameEntity10.CurrentLocation.X > 0)
+							GameEntity otherEntity = this.CurrentChunk.GameEntities[entityIndex];
+							if (otherEntity.TypeData.Category == GameEntityCategory.Actor && otherEntity.TypeData.ActorSubData.IsInvincibleIfAnotherUnitWithThisFlagExistsToTheLeft && otherEntity.CurrentLocation.X < this.CurrentLocation.X && !otherEntity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) && otherEntity.CurrentLocation.X > 0)
 							{
 								this.ActorInstanceSubData.IsInvincibleThisFrame = true;
 								break;
@@ -928,20 +928,20 @@ public partial class GameEntity
 					// for the entity controlled by this client.
 					if (this.CharacterInstanceSubData.EquipmentSlots != null && (Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || !this.GetIsDirectlyControlledByAnyPlayer() || this == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity))
 					{
-						for (int num13 = 0; num13 < this.CharacterInstanceSubData.EquipmentSlots.Length; num13++)
+						for (int slotIndex = 0; slotIndex < this.CharacterInstanceSubData.EquipmentSlots.Length; slotIndex++)
 						{
-							EquipmentSlot equipmentSlot = this.CharacterInstanceSubData.EquipmentSlots[num13];
+							EquipmentSlot equipmentSlot = this.CharacterInstanceSubData.EquipmentSlots[slotIndex];
 							if (equipmentSlot != null)
 							{
 								InventoryItem equippedItem = equipmentSlot.EquippedItem;
 								if (equippedItem != null && equippedItem.EnchantActualConditionTypes != null)
 								{
-									for (int num14 = 0; num14 < equippedItem.EnchantActualConditionTypes.Count; num14++)
+									for (int conditionIndex = 0; conditionIndex < equippedItem.EnchantActualConditionTypes.Count; conditionIndex++)
 									{
-										OngoingConditionType type3 = equippedItem.EnchantActualConditionTypes[num14];
-										if (!this.GetHasCondition(type3))
+										OngoingConditionType conditionType = equippedItem.EnchantActualConditionTypes[conditionIndex];
+										if (!this.GetHasCondition(conditionType))
 										{
-											this.AddOngoingCondition(OngoingCondition.Create(type3));
+											this.AddOngoingCondition(OngoingCondition.Create(conditionType));
 										}
 									}
 								}
@@ -951,15 +951,15 @@ public partial class GameEntity
 					Continent continentIAmOnEvenIfNotInChunk = this.GetContinentIAmOnEvenIfNotInChunk();
 					if (continentIAmOnEvenIfNotInChunk != null && continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions.Count > 0 && this.GetIsDirectlyControlledByAnyPlayer())
 					{
-						for (int num15 = 0; num15 < continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions.Count; num15++)
+						for (int conditionIndex = 0; conditionIndex < continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions.Count; conditionIndex++)
 						{
-							ContinentWideOngoingConditionEntry continentWideOngoingConditionEntry = continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions[num15];
+							ContinentWideOngoingConditionEntry continentWideOngoingConditionEntry = continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions[conditionIndex];
 							if (continentWideOngoingConditionEntry.GetRemainingWorldSeconds() <= 0f)
 							{
 								// Expired continent-wide conditions are removed from the continent
 								// itself. The index is stepped back to account for RemoveAt.
-								continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions.RemoveAt(num15);
-								num15--;
+								continentIAmOnEvenIfNotInChunk.CurrentContinentWidePlayerConditions.RemoveAt(conditionIndex);
+								conditionIndex--;
 							}
 							else if (!this.GetHasCondition(continentWideOngoingConditionEntry.ConditionType))
 							{
@@ -974,45 +974,45 @@ public partial class GameEntity
 						{
 							if (missionTypeData.ConditionsAppliedToPlayersInsideMissionArea.Count > 0 && this.GetIsDirectlyControlledByAnyPlayer())
 							{
-								for (int num16 = 0; num16 < missionTypeData.ConditionsAppliedToPlayersInsideMissionArea.Count; num16++)
+								for (int conditionIndex = 0; conditionIndex < missionTypeData.ConditionsAppliedToPlayersInsideMissionArea.Count; conditionIndex++)
 								{
-									OngoingConditionType type4 = missionTypeData.ConditionsAppliedToPlayersInsideMissionArea[num16];
-									if (!this.GetHasCondition(type4))
+									OngoingConditionType conditionType = missionTypeData.ConditionsAppliedToPlayersInsideMissionArea[conditionIndex];
+									if (!this.GetHasCondition(conditionType))
 									{
-										this.AddOngoingCondition(OngoingCondition.Create(type4));
+										this.AddOngoingCondition(OngoingCondition.Create(conditionType));
 									}
 								}
 							}
 							if (missionTypeData.ConditionsAppliedToAlliedMinionsInsideMissionArea.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.GetIsHostileTo(AttackStance.IAmOnTheMonsterTeam))
 							{
-								for (int num17 = 0; num17 < missionTypeData.ConditionsAppliedToAlliedMinionsInsideMissionArea.Count; num17++)
+								for (int conditionIndex = 0; conditionIndex < missionTypeData.ConditionsAppliedToAlliedMinionsInsideMissionArea.Count; conditionIndex++)
 								{
-									OngoingConditionType type5 = missionTypeData.ConditionsAppliedToAlliedMinionsInsideMissionArea[num17];
-									if (!this.GetHasCondition(type5))
+									OngoingConditionType conditionType = missionTypeData.ConditionsAppliedToAlliedMinionsInsideMissionArea[conditionIndex];
+									if (!this.GetHasCondition(conditionType))
 									{
-										this.AddOngoingCondition(OngoingCondition.Create(type5));
+										this.AddOngoingCondition(OngoingCondition.Create(conditionType));
 									}
 								}
 							}
 							if (missionTypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.CharacterInstanceSubData.BossType == BossType.None && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
 							{
-								for (int num18 = 0; num18 < missionTypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea.Count; num18++)
+								for (int conditionIndex = 0; conditionIndex < missionTypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea.Count; conditionIndex++)
 								{
-									OngoingConditionType type6 = missionTypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea[num18];
-									if (!this.GetHasCondition(type6))
+									OngoingConditionType conditionType = missionTypeData.ConditionsAppliedToEnemyNonBossMonstersInsideMissionArea[conditionIndex];
+									if (!this.GetHasCondition(conditionType))
 									{
-										this.AddOngoingCondition(OngoingCondition.Create(type6));
+										this.AddOngoingCondition(OngoingCondition.Create(conditionType));
 									}
 								}
 							}
 							if (missionTypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.CharacterInstanceSubData.BossType != BossType.None && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
 							{
-								for (int num19 = 0; num19 < missionTypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea.Count; num19++)
+								for (int conditionIndex = 0; conditionIndex < missionTypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea.Count; conditionIndex++)
 								{
-									OngoingConditionType type7 = missionTypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea[num19];
-									if (!this.GetHasCondition(type7))
+									OngoingConditionType conditionType = missionTypeData.ConditionsAppliedToEnemyBossMonstersInsideMissionArea[conditionIndex];
+									if (!this.GetHasCondition(conditionType))
 									{
-										this.AddOngoingCondition(OngoingCondition.Create(type7));
+										this.AddOngoingCondition(OngoingCondition.Create(conditionType));
 									}
 								}
 							}
@@ -1022,15 +1022,15 @@ public partial class GameEntity
 				this.ResetPerStepOngoingConditionEffects();
 				if (this.OngoingConditions != null)
 				{
-					for (int num20 = 0; num20 < this.OngoingConditions.Count; num20++)
+					for (int conditionIndex = 0; conditionIndex < this.OngoingConditions.Count; conditionIndex++)
 					{
 						// A condition whose per-step logic returns false is cleaned up and
 						// removed. The index is stepped back so the next condition is not skipped.
-						if (!this.OngoingConditions[num20].ProcessPerStepLogic(this))
+						if (!this.OngoingConditions[conditionIndex].ProcessPerStepLogic(this))
 						{
-							this.OngoingConditions[num20].PerformCleanupBeforeRemovalFromAffectedEntity(this);
-							this.OngoingConditions.RemoveAt(num20);
-							num20--;
+							this.OngoingConditions[conditionIndex].PerformCleanupBeforeRemovalFromAffectedEntity(this);
+							this.OngoingConditions.RemoveAt(conditionIndex);
+							conditionIndex--;
 						}
 					}
 				}
@@ -1049,14 +1049,14 @@ public partial class GameEntity
 							this.ActorInstanceSubData.FiringAtTarget = null;
 						}
 					}
-					bool flag9 = false;
+					bool isAIMoving = false;
 					if (this.PlayerCharacterInstanceSubData == null && !this.ActorInstanceSubData.aiIsBlockedFromActualMovement && !this.ActorInstanceSubData.aiIsGuarding && (Mathf.RoundToInt(this.ActorInstanceSubData.CurrentMovementRateX) != 0 || Mathf.RoundToInt(this.ActorInstanceSubData.CurrentMovementRateY) < 0))
 					{
-						flag9 = true;
+						isAIMoving = true;
 					}
 					if (this.ActorInstanceSubData.SoftOutlineStance != ActorImageStance.Standing && (this.TypeData.ActorSubData.IsStoppedFromMovingByActionStances || (this.TypeData.ActorSubData.GetCanBeNPC(true, true) && this.ActorInstanceSubData.SoftOutlineStance == ActorImageStance.Hit)))
 					{
-						flag4 = false;
+						canMove = false;
 					}
 					// A paused step (delta 0) skips all movement.
 					if (Game.Instance.GameDeltaTime != 0f)
@@ -1070,75 +1070,75 @@ public partial class GameEntity
 							}
 							else
 							{
-								// Homing works in radians. num21 is the current heading from the
-								// target movement delta, and num22 is the bearing to the target's
-								// centre of mass.
-								double num21 = Mat.AngleBetweenPointsRadiansDouble((float)this.CurrentLocation.X, (float)this.CurrentLocation.Y, this.CurrentLocation.X + this.ActorInstanceSubData.TargetMovementDeltaX, this.CurrentLocation.Y + this.ActorInstanceSubData.TargetMovementDeltaY);
-								bool flag10 = false;
+								// Homing works in radians. headingRadians is the current heading from
+								// the target movement delta, and bearingRadians is the bearing to the
+								// target's centre of mass.
+								double headingRadians = Mat.AngleBetweenPointsRadiansDouble((float)this.CurrentLocation.X, (float)this.CurrentLocation.Y, this.CurrentLocation.X + this.ActorInstanceSubData.TargetMovementDeltaX, this.CurrentLocation.Y + this.ActorInstanceSubData.TargetMovementDeltaY);
+								bool isTurnBeyondOneStep = false;
 								ZenmevelPoint zenmevelPoint = this.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass(this.GetEffectiveCollisionWithActorHeight());
-								double num22 = Mat.AngleBetweenPointsRadiansDouble((float)this.CurrentLocation.X, (float)this.CurrentLocation.Y, (float)zenmevelPoint.X, (float)zenmevelPoint.Y);
-								double num23 = num22 - num21;
+								double bearingRadians = Mat.AngleBetweenPointsRadiansDouble((float)this.CurrentLocation.X, (float)this.CurrentLocation.Y, (float)zenmevelPoint.X, (float)zenmevelPoint.Y);
+								double turnRadians = bearingRadians - headingRadians;
 								// The difference is wrapped into [−π, π] so the turn takes the
 								// short way round. For example, a bearing of 3.0 against a heading
 								// of −3.0 gives 6.0, which wraps to −(2π − 6) ≈ −0.283.
-								if (num23 > 3.1415926535897931)
+								if (turnRadians > 3.1415926535897931)
 								{
-									num23 = -(6.2831853071795862 - num23);
+									turnRadians = -(6.2831853071795862 - turnRadians);
 								}
-								else if (num23 < -3.1415926535897931)
+								else if (turnRadians < -3.1415926535897931)
 								{
-									num23 = 6.2831853071795862 + num23;
+									turnRadians = 6.2831853071795862 + turnRadians;
 								}
 								// A positive per-instance override replaces the type's turn rate.
 								// Zero or a negative value keeps the type value.
-								float num24 = this.TypeData.ActorSubData.MaximumHomingRadiansChangePerSecond;
+								float baseTurnRate = this.TypeData.ActorSubData.MaximumHomingRadiansChangePerSecond;
 								if (this.ActorInstanceSubData.OverridingMaximumHomingRadiansChangePerSecond > 0f)
 								{
-									num24 = this.ActorInstanceSubData.OverridingMaximumHomingRadiansChangePerSecond;
+									baseTurnRate = this.ActorInstanceSubData.OverridingMaximumHomingRadiansChangePerSecond;
 								}
-								float num25 = num24;
+								float turnRate = baseTurnRate;
 								if (this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn <= 0f)
 								{
-									float num26 = num24 * Game.Instance.GameDeltaTime;
-									if (Math.Abs(num23) <= (double)num26)
+									float baseTurnThisStep = baseTurnRate * Game.Instance.GameDeltaTime;
+									if (Math.Abs(turnRadians) <= (double)baseTurnThisStep)
 									{
 									}
-									else if (num23 < 0.0)
+									else if (turnRadians < 0.0)
 									{
-										flag10 = true;
+										isTurnBeyondOneStep = true;
 									}
-									else if (num23 > 0.0)
+									else if (turnRadians > 0.0)
 									{
-										flag10 = true;
+										isTurnBeyondOneStep = true;
 									}
-									if (flag10)
+									if (isTurnBeyondOneStep)
 									{
 										// Time spent turning at the limit builds up while the
 										// target stays outside one step's reach, and resets as
 										// soon as the turn fits within a single step.
 										this.ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn += Game.Instance.GameDeltaTime;
-										if (this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond > num24)
+										if (this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond > baseTurnRate)
 										{
-											float num27;
+											float rampedTurnRate;
 											if (this.ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn >= this.TypeData.ActorSubData.SecondsToReachIncreasedMaximumHomingRadiansFromTurning)
 											{
-												num27 = this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond;
+												rampedTurnRate = this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond;
 											}
 											else
 											{
 												// The ramp is linear from the base rate up to the
 												// increased rate over
 												// SecondsToReachIncreasedMaximumHomingRadiansFromTurning.
-												float num28 = num24;
-												float num29 = this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond - num24;
-												float num30 = this.ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn / this.TypeData.ActorSubData.SecondsToReachIncreasedMaximumHomingRadiansFromTurning;
-												num27 = num28 + num29 * num30;
+												float rampStart = baseTurnRate;
+												float rampRange = this.TypeData.ActorSubData.IncreasedMaximumHomingRadiansChangePerSecond - baseTurnRate;
+												float rampFraction = this.ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn / this.TypeData.ActorSubData.SecondsToReachIncreasedMaximumHomingRadiansFromTurning;
+												rampedTurnRate = rampStart + rampRange * rampFraction;
 											}
-											// The result replaces the base rate held in num25.
+											// The result replaces the base rate held in turnRate.
 											// With a base of 2, an increase to 4 and half the
-											// ramp time elapsed, num27 = 3 and num25 = 3
+											// ramp time elapsed, rampedTurnRate = 3 and turnRate = 3
 											// rad/s.
-											num25 = num27;
+											turnRate = rampedTurnRate;
 										}
 									}
 									else
@@ -1150,36 +1150,36 @@ public partial class GameEntity
 								{
 									// During a poor angular turn the rate is cut to one fifth and
 									// the ramp is left untouched.
-									num25 /= 5f;
+									turnRate /= 5f;
 								}
-								float num31 = num25 * Game.Instance.GameDeltaTime;
-								double num32;
+								float turnThisStep = turnRate * Game.Instance.GameDeltaTime;
+								double newHeadingRadians;
 								// When the remaining angle fits in this step, the heading snaps
 								// straight to the bearing so it does not overshoot and oscillate.
-								if (Math.Abs(num23) <= (double)num31)
+								if (Math.Abs(turnRadians) <= (double)turnThisStep)
 								{
-									num32 = num22;
+									newHeadingRadians = bearingRadians;
 								}
-								else if (num23 < 0.0)
+								else if (turnRadians < 0.0)
 								{
-									num32 = num21 - (double)num31;
+									newHeadingRadians = headingRadians - (double)turnThisStep;
 								}
-								else if (num23 > 0.0)
+								else if (turnRadians > 0.0)
 								{
-									num32 = num21 + (double)num31;
+									newHeadingRadians = headingRadians + (double)turnThisStep;
 								}
 								else
 								{
-									num32 = num21;
+									newHeadingRadians = headingRadians;
 								}
 								// The target deltas are rebuilt only when the heading changed. The
 								// speed is set to the full effective maximum, whatever length the
 								// old delta had.
-								if (num32 != num21)
+								if (newHeadingRadians != headingRadians)
 								{
-									float num33 = this.GetEffectiveBaseMaximumMovementRate() * this.GetEffectiveMaximumMovementRateMultiplier();
-									this.ActorInstanceSubData.TargetMovementDeltaX = (float)(num33 * Math.Cos(num32));
-									this.ActorInstanceSubData.TargetMovementDeltaY = (float)(num33 * Math.Sin(num32));
+									float maxSpeed = this.GetEffectiveBaseMaximumMovementRate() * this.GetEffectiveMaximumMovementRateMultiplier();
+									this.ActorInstanceSubData.TargetMovementDeltaX = (float)(maxSpeed * Math.Cos(newHeadingRadians));
+									this.ActorInstanceSubData.TargetMovementDeltaY = (float)(maxSpeed * Math.Sin(newHeadingRadians));
 								}
 							}
 						}
@@ -1195,11 +1195,11 @@ public partial class GameEntity
 									this.ActorInstanceSubData.SecondsRemainingForPoorAngularTurn = 0f;
 								}
 							}
-							float num34 = Game.Instance.GameDeltaTime;
-							float num35 = Game.Instance.GameDeltaTime;
-							WaterType waterType2 = this.CalculateIsInWater();
+							float verticalDeltaTime = Game.Instance.GameDeltaTime;
+							float horizontalDeltaTime = Game.Instance.GameDeltaTime;
+							WaterType waterType = this.CalculateIsInWater();
 							FourDirection fourDirection = this.CalculateIsBeingBlownInWindstorm();
-							if (waterType2 != WaterType.None || this.IsPulledOutOfTime)
+							if (waterType != WaterType.None || this.IsPulledOutOfTime)
 							{
 								// FourDirection.Length means "no wind". Water and being pulled out
 								// of time both cancel wind.
@@ -1207,20 +1207,20 @@ public partial class GameEntity
 							}
 							if (fourDirection != FourDirection.Length)
 							{
-								int num36 = GAME_ENTITY_SERIALIZATION_VERSION;
+								int windCap = GAME_ENTITY_SERIALIZATION_VERSION;
 								if (this.TypeData.CollisionProfile.IsSpellActorForCollisions)
 								{
-									num36 = 800;
+									windCap = 800;
 									// Spell actors get a wind cap of 800. That cap becomes 0 while
 									// the spell moves against an east wind below 50, or against a
 									// west wind above 50.
 									if (fourDirection == FourDirection.East && this.ActorInstanceSubData.CurrentMovementRateX < 50f)
 									{
-										num36 = 0;
+										windCap = 0;
 									}
 									else if (fourDirection == FourDirection.West && this.ActorInstanceSubData.CurrentMovementRateX > 50f)
 									{
-										num36 = 0;
+										windCap = 0;
 									}
 								}
 								else
@@ -1235,7 +1235,7 @@ public partial class GameEntity
 									default:
 										// Stances other than Standing, Moving, Hit and Magic cap
 										// wind at 200.
-										num36 = 200;
+										windCap = 200;
 										break;
 									}
 								}
@@ -1263,14 +1263,14 @@ public partial class GameEntity
 								}
 								else if (fourDirection == FourDirection.West)
 								{
-									if (this.ActorInstanceSubData.WindblownRate < -num36)
+									if (this.ActorInstanceSubData.WindblownRate < -windCap)
 									{
 										// A rate within 10 of the cap snaps onto the cap. Beyond
 										// that it eases back by one acceleration step. This keeps
 										// a large overshoot from jumping down in a single step.
-										if (this.ActorInstanceSubData.WindblownRate > -(num36 + 10))
+										if (this.ActorInstanceSubData.WindblownRate > -(windCap + 10))
 										{
-											this.ActorInstanceSubData.WindblownRate = -num36;
+											this.ActorInstanceSubData.WindblownRate = -windCap;
 										}
 										else
 										{
@@ -1284,11 +1284,11 @@ public partial class GameEntity
 								}
 								else if (fourDirection == FourDirection.East)
 								{
-									if (this.ActorInstanceSubData.WindblownRate > num36)
+									if (this.ActorInstanceSubData.WindblownRate > windCap)
 									{
-										if (this.ActorInstanceSubData.WindblownRate < num36 + 10)
+										if (this.ActorInstanceSubData.WindblownRate < windCap + 10)
 										{
-											this.ActorInstanceSubData.WindblownRate = num36;
+											this.ActorInstanceSubData.WindblownRate = windCap;
 										}
 										else
 										{
@@ -1323,10 +1323,10 @@ public partial class GameEntity
 								}
 							}
 							bool effectiveCanFly = this.GetEffectiveCanFly(false);
-							// flag11 marks entities subject to gravity. Floaters in water are
+							// hasGravity marks entities subject to gravity. Floaters in water are
 							// switched to it below, even when they could fly.
-							bool flag11 = !effectiveCanFly;
-							bool flag12 = flag4 && this.GetEffectiveCanJump(false);
+							bool hasGravity = !effectiveCanFly;
+							bool canJump = canMove && this.GetEffectiveCanJump(false);
 							if (effectiveCanFly)
 							{
 								// Flying resets the jump count, so an entity that lands after
@@ -1337,18 +1337,18 @@ public partial class GameEntity
 							{
 								this.ActorInstanceSubData.TargetMovementDeltaY += this.TypeData.ActorSubData.YMovementDegradation * Game.Instance.GameDeltaTime;
 							}
-							if (this.TypeData.ActorSubData.FloatsInWater && waterType2 != WaterType.None)
+							if (this.TypeData.ActorSubData.FloatsInWater && waterType != WaterType.None)
 							{
 								effectiveCanFly = false;
-								flag11 = true;
+								hasGravity = true;
 							}
-							float num37 = this.ActorInstanceSubData.TargetMovementDeltaX;
+							float targetDeltaX = this.ActorInstanceSubData.TargetMovementDeltaX;
 							// When the current jump is disabled, the vertical target is ignored
 							// for this step only. TargetMovementDeltaY itself is left unchanged.
-							float num38 = (!flag12 || !this.GetIsCurrentJumpDisabled()) ? this.ActorInstanceSubData.TargetMovementDeltaY : 0f;
+							float targetDeltaY = (!canJump || !this.GetIsCurrentJumpDisabled()) ? this.ActorInstanceSubData.TargetMovementDeltaY : 0f;
 							if (this.CharacterInstanceSubData != null && this.CharacterInstanceSubData.CurrentExtraYVelocityFromOngoingConditions != 0)
 							{
-								num38 += (float)this.CharacterInstanceSubData.CurrentExtraYVelocityFromOngoingConditions;
+								targetDeltaY += (float)this.CharacterInstanceSubData.CurrentExtraYVelocityFromOngoingConditions;
 							}
 							this.ActorInstanceSubData.aiIsGuarding = false;
 							if (this.TypeData.ActorSubData.BecomesInvincibleAndStopsMovingWhenChasingTargetThatIsTooFarAboveOrBelow && this.ActorInstanceSubData.PursuingTarget != null && this.ActorInstanceSubData.IsStandingOnSolidGround && this.CalculateIsValidSpaceForMeForNumberOfTilesAbove(3))
@@ -1360,17 +1360,17 @@ public partial class GameEntity
 									// GAME_ENTITY_SERIALIZATION_VERSION pixels horizontally, and
 									// the two are separated vertically by more than one body
 									// height.
-									int num39 = Math.Abs(this.CurrentLocation.X - pursuingTarget.CurrentLocation.X);
-									bool flag13 = false;
+									int distanceX = Math.Abs(this.CurrentLocation.X - pursuingTarget.CurrentLocation.X);
+									bool isVerticallyApart = false;
 									if (pursuingTarget.CurrentLocation.Y < this.CurrentLocation.Y - this.TypeData.BaseCollisionWithActorHeight)
 									{
-										flag13 = true;
+										isVerticallyApart = true;
 									}
 									else if (this.CurrentLocation.Y < pursuingTarget.CurrentLocation.Y - pursuingTarget.TypeData.BaseCollisionWithActorHeight)
 									{
-										flag13 = true;
+										isVerticallyApart = true;
 									}
-									if (num39 < GAME_ENTITY_SERIALIZATION_VERSION && flag13)
+									if (distanceX < GAME_ENTITY_SERIALIZATION_VERSION && isVerticallyApart)
 									{
 										this.ActorInstanceSubData.aiIsGuarding = true;
 										if (!this.GetHasCondition(OngoingConditionType.JustEnteredChunkInvincibility))
@@ -1383,7 +1383,7 @@ public partial class GameEntity
 							// Guarding is copied into the blocked flag here, and the falling check
 							// below may then also set the blocked flag.
 							this.ActorInstanceSubData.aiIsBlockedFromActualMovement = this.ActorInstanceSubData.aiIsGuarding;
-							if (!this.ActorInstanceSubData.aiIsBlockedFromActualMovement && this.PlayerCharacterInstanceSubData == null && flag4 && this.GetShouldCareAboutMovingForwardWithoutFalling() && !this.CalculateCanMoveForwardWithoutFalling())
+							if (!this.ActorInstanceSubData.aiIsBlockedFromActualMovement && this.PlayerCharacterInstanceSubData == null && canMove && this.GetShouldCareAboutMovingForwardWithoutFalling() && !this.CalculateCanMoveForwardWithoutFalling())
 							{
 								// An AI that cannot move forward without falling either leaps
 								// anyway, if its type allows that, or stops. Stopping can also
@@ -1403,53 +1403,53 @@ public partial class GameEntity
 							}
 							if (this.ActorInstanceSubData.aiIsBlockedFromActualMovement)
 							{
-								num37 = 0f;
+								targetDeltaX = 0f;
 								this.ActorInstanceSubData.CurrentMovementRateX = 0f;
 							}
-							if (!flag4)
+							if (!canMove)
 							{
-								num37 = 0f;
-								num38 = 0f;
+								targetDeltaX = 0f;
+								targetDeltaY = 0f;
 							}
-							if (flag12 && this.ActorInstanceSubData.TargetMovementDeltaY < 0f && !this.GetIsCurrentJumpDisabled())
+							if (canJump && this.ActorInstanceSubData.TargetMovementDeltaY < 0f && !this.GetIsCurrentJumpDisabled())
 							{
 								// The vertical time step is cut so that jump acceleration does not
 								// run past the maximum jump time. With a maximum of 0.3, 0.29
 								// already elapsed and dt = 0.02, only 0.01 s is applied.
 								// ElapsedJumpTimeThisJump still grows by the full dt.
-								float num40 = this.GetEffectiveMaximumElapsedJumpTime() - this.ActorInstanceSubData.ElapsedJumpTimeThisJump;
-								if (num34 > num40)
+								float remainingJumpTime = this.GetEffectiveMaximumElapsedJumpTime() - this.ActorInstanceSubData.ElapsedJumpTimeThisJump;
+								if (verticalDeltaTime > remainingJumpTime)
 								{
-									num34 = num40;
+									verticalDeltaTime = remainingJumpTime;
 								}
 								this.ActorInstanceSubData.ElapsedJumpTimeThisJump += Game.Instance.GameDeltaTime;
 							}
-							if (this.ActorInstanceSubData.CurrentMovementRateX != 0f || this.ActorInstanceSubData.CurrentMovementRateY != 0f || flag11 || num37 != 0f || num38 != 0f)
+							if (this.ActorInstanceSubData.CurrentMovementRateX != 0f || this.ActorInstanceSubData.CurrentMovementRateY != 0f || hasGravity || targetDeltaX != 0f || targetDeltaY != 0f)
 							{
 								float effectiveMaximumMovementRateMultiplier = this.GetEffectiveMaximumMovementRateMultiplier();
-								num37 *= effectiveMaximumMovementRateMultiplier;
+								targetDeltaX *= effectiveMaximumMovementRateMultiplier;
 								if (this.TypeData.ActorSubData.ForwardMovementSpeedMultiplier != 1f || this.TypeData.ActorSubData.BackwardMovementSpeedMultiplier != 1f)
 								{
 									if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 									{
 										if (this.ActorInstanceSubData.Facing == ActorFacingDirection.East)
 										{
-											num37 *= this.TypeData.ActorSubData.ForwardMovementSpeedMultiplier;
+											targetDeltaX *= this.TypeData.ActorSubData.ForwardMovementSpeedMultiplier;
 										}
 										else
 										{
-											num37 *= this.TypeData.ActorSubData.BackwardMovementSpeedMultiplier;
+											targetDeltaX *= this.TypeData.ActorSubData.BackwardMovementSpeedMultiplier;
 										}
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateX < 0f)
 									{
 										if (this.ActorInstanceSubData.Facing == ActorFacingDirection.West)
 										{
-											num37 *= this.TypeData.ActorSubData.ForwardMovementSpeedMultiplier;
+											targetDeltaX *= this.TypeData.ActorSubData.ForwardMovementSpeedMultiplier;
 										}
 										else
 										{
-											num37 *= this.TypeData.ActorSubData.BackwardMovementSpeedMultiplier;
+											targetDeltaX *= this.TypeData.ActorSubData.BackwardMovementSpeedMultiplier;
 										}
 									}
 								}
@@ -1457,42 +1457,42 @@ public partial class GameEntity
 								{
 									if (this.TypeData.ActorSubData.MaximumMovementRate <= 0f)
 									{
-										num38 = 0f;
+										targetDeltaY = 0f;
 										this.ActorInstanceSubData.CurrentMovementRateY = 0f;
 									}
 									else
 									{
-										num38 *= effectiveMaximumMovementRateMultiplier;
+										targetDeltaY *= effectiveMaximumMovementRateMultiplier;
 									}
 								}
-								float num41 = this.GetEffectiveMaximumLateralMovementAcceleration();
-								// num42 is the upward acceleration: the jump value when the entity
-								// can jump, the lateral value when it is flying, and otherwise 0.
-								// num43 is the downward acceleration: gravity for grounded movers,
-								// the lateral value for flyers.
-								float num42 = (flag12 ? this.TypeData.ActorSubData.JumpAcceleration : (effectiveCanFly ? num41 : 0f));
-								float num43 = flag11 ? this.GetEffectivePersonalGravityAcceleration() : (effectiveCanFly ? num41 : 0f);
-								float num44 = flag12 ? this.TypeData.ActorSubData.MinimumJumpRate : 0f;
-								bool flag14 = effectiveCanFly && this.TypeData.ActorSubData.CanMakeAbruptTurnsWhileFlying;
+								float lateralAcceleration = this.GetEffectiveMaximumLateralMovementAcceleration();
+								// upwardAcceleration is the jump value when the entity can jump, the
+								// lateral value when it is flying, and otherwise 0.
+								// downwardAcceleration is gravity for grounded movers, the lateral value
+								// for flyers.
+								float upwardAcceleration = (canJump ? this.TypeData.ActorSubData.JumpAcceleration : (effectiveCanFly ? lateralAcceleration : 0f));
+								float downwardAcceleration = hasGravity ? this.GetEffectivePersonalGravityAcceleration() : (effectiveCanFly ? lateralAcceleration : 0f);
+								float minimumJumpRate = canJump ? this.TypeData.ActorSubData.MinimumJumpRate : 0f;
+								bool canTurnAbruptly = effectiveCanFly && this.TypeData.ActorSubData.CanMakeAbruptTurnsWhileFlying;
 								// When movement is blocked by an action stance, everything except
 								// gravity is switched off, so the entity still falls.
-								if (!flag4)
+								if (!canMove)
 								{
-									num41 = 0f;
-									num42 = 0f;
-									if (!flag11)
+									lateralAcceleration = 0f;
+									upwardAcceleration = 0f;
+									if (!hasGravity)
 									{
-										num43 = 0f;
+										downwardAcceleration = 0f;
 									}
-									num44 = 0f;
+									minimumJumpRate = 0f;
 								}
-								float num45 = num41;
+								float lateralDeceleration = lateralAcceleration;
 								if (this.ActorInstanceSubData.IsDucking)
 								{
-									num37 = 0f;
+									targetDeltaX = 0f;
 									if (this.GetEffectiveIsAbleToPowerslide())
 									{
-										num45 *= 0.2f;
+										lateralDeceleration *= 0.2f;
 									}
 									else
 									{
@@ -1500,83 +1500,83 @@ public partial class GameEntity
 										// deceleration, which stops horizontal motion almost at
 										// once. A powerslide keeps 20% of the normal deceleration,
 										// so the entity glides.
-										num45 = 20000f;
+										lateralDeceleration = 20000f;
 									}
 								}
-								if (num37 > 0f)
+								if (targetDeltaX > 0f)
 								{
 									if (this.ActorInstanceSubData.CurrentMovementRateX < 0f)
 									{
 										// A flyer that can turn abruptly drops to 0 when it
 										// reverses. Every other mover brakes at three times the
 										// deceleration until its direction flips.
-										if (flag14)
+										if (canTurnAbruptly)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = 0f;
 										}
 										else
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX += (num45 + num45 + num45) * num35;
+											this.ActorInstanceSubData.CurrentMovementRateX += (lateralDeceleration + lateralDeceleration + lateralDeceleration) * horizontalDeltaTime;
 										}
 									}
-									else if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
+									else if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 									{
-										float num46 = num41;
-										this.ActorInstanceSubData.CurrentMovementRateX -= num46 * num35;
-										if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
+										float num46 = lateralAcceleration;
+										this.ActorInstanceSubData.CurrentMovementRateX -= num46 * horizontalDeltaTime;
+										if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX = num37;
+											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
 										}
 									}
 									else
 									{
-										float num47 = num41;
-										this.ActorInstanceSubData.CurrentMovementRateX += num47 * num35;
-										if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
+										float num47 = lateralAcceleration;
+										this.ActorInstanceSubData.CurrentMovementRateX += num47 * horizontalDeltaTime;
+										if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX = num37;
+											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
 										}
 									}
 								}
-								else if (num37 < 0f)
+								else if (targetDeltaX < 0f)
 								{
 									if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 									{
-										if (flag14)
+										if (canTurnAbruptly)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = 0f;
 										}
 										else
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX -= (num45 + num45 + num45) * num35;
+											this.ActorInstanceSubData.CurrentMovementRateX -= (lateralDeceleration + lateralDeceleration + lateralDeceleration) * horizontalDeltaTime;
 										}
 									}
-									else if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
+									else if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 									{
-										float num48 = num41;
-										this.ActorInstanceSubData.CurrentMovementRateX += num48 * num35;
-										if (this.ActorInstanceSubData.CurrentMovementRateX > num37)
+										float num48 = lateralAcceleration;
+										this.ActorInstanceSubData.CurrentMovementRateX += num48 * horizontalDeltaTime;
+										if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX = num37;
+											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
 										}
 									}
 									else
 									{
-										float num49 = num41;
-										this.ActorInstanceSubData.CurrentMovementRateX -= num49 * num35;
-										if (this.ActorInstanceSubData.CurrentMovementRateX < num37)
+										float num49 = lateralAcceleration;
+										this.ActorInstanceSubData.CurrentMovementRateX -= num49 * horizontalDeltaTime;
+										if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 										{
-											this.ActorInstanceSubData.CurrentMovementRateX = num37;
+											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
 										}
 									}
 								}
-								else if (flag14)
+								else if (canTurnAbruptly)
 								{
 									this.ActorInstanceSubData.CurrentMovementRateX = 0f;
 								}
 								else if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 								{
-									this.ActorInstanceSubData.CurrentMovementRateX -= num45 * num35;
+									this.ActorInstanceSubData.CurrentMovementRateX -= lateralDeceleration * horizontalDeltaTime;
 									if (this.ActorInstanceSubData.CurrentMovementRateX < 0f)
 									{
 										this.ActorInstanceSubData.CurrentMovementRateX = 0f;
@@ -1584,40 +1584,40 @@ public partial class GameEntity
 								}
 								else
 								{
-									this.ActorInstanceSubData.CurrentMovementRateX += num45 * num35;
+									this.ActorInstanceSubData.CurrentMovementRateX += lateralDeceleration * horizontalDeltaTime;
 									if (this.ActorInstanceSubData.CurrentMovementRateX > 0f)
 									{
 										this.ActorInstanceSubData.CurrentMovementRateX = 0f;
 									}
 								}
-								if (num38 > 0f && effectiveCanFly)
+								if (targetDeltaY > 0f && effectiveCanFly)
 								{
-									this.ActorInstanceSubData.CurrentMovementRateY += num43 * num34;
-									if (this.ActorInstanceSubData.CurrentMovementRateY > num38)
+									this.ActorInstanceSubData.CurrentMovementRateY += downwardAcceleration * verticalDeltaTime;
+									if (this.ActorInstanceSubData.CurrentMovementRateY > targetDeltaY)
 									{
-										this.ActorInstanceSubData.CurrentMovementRateY = num38;
+										this.ActorInstanceSubData.CurrentMovementRateY = targetDeltaY;
 									}
 								}
-								else if (num38 < 0f)
+								else if (targetDeltaY < 0f)
 								{
 									// An upward input cancels any downward motion for jumpers and
 									// abrupt flyers before acceleration is applied.
-									if (this.ActorInstanceSubData.CurrentMovementRateY > 0f && (flag14 || flag12))
+									if (this.ActorInstanceSubData.CurrentMovementRateY > 0f && (canTurnAbruptly || canJump))
 									{
 										this.ActorInstanceSubData.CurrentMovementRateY = 0f;
 									}
-									this.ActorInstanceSubData.CurrentMovementRateY -= num42 * num34;
+									this.ActorInstanceSubData.CurrentMovementRateY -= upwardAcceleration * verticalDeltaTime;
 									// The upward speed is kept between the minimum jump rate
-									// (−num44) and the target (num38). For example, with a minimum
-									// of 300 and a target of −800, a speed of −100 becomes −300,
+									// (−minimumJumpRate) and the target (targetDeltaY). For example, with a
+									// minimum of 300 and a target of −800, a speed of −100 becomes −300,
 									// and a speed of −900 becomes −800.
-									if (this.ActorInstanceSubData.CurrentMovementRateY > -num44)
+									if (this.ActorInstanceSubData.CurrentMovementRateY > -minimumJumpRate)
 									{
-										this.ActorInstanceSubData.CurrentMovementRateY = -num44;
+										this.ActorInstanceSubData.CurrentMovementRateY = -minimumJumpRate;
 									}
-									if (this.ActorInstanceSubData.CurrentMovementRateY < num38)
+									if (this.ActorInstanceSubData.CurrentMovementRateY < targetDeltaY)
 									{
-										this.ActorInstanceSubData.CurrentMovementRateY = num38;
+										this.ActorInstanceSubData.CurrentMovementRateY = targetDeltaY;
 									}
 									// The falling origin is moved up to the current Y on every
 									// rising step, so only the drop after the peak counts as a
@@ -1626,13 +1626,13 @@ public partial class GameEntity
 								}
 								else if (effectiveCanFly)
 								{
-									if (flag14)
+									if (canTurnAbruptly)
 									{
 										this.ActorInstanceSubData.CurrentMovementRateY = 0f;
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateY > 0f)
 									{
-										this.ActorInstanceSubData.CurrentMovementRateY -= (num41 + num41) * num34;
+										this.ActorInstanceSubData.CurrentMovementRateY -= (lateralAcceleration + lateralAcceleration) * verticalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateY < 0f)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = 0f;
@@ -1640,7 +1640,7 @@ public partial class GameEntity
 									}
 									else
 									{
-										this.ActorInstanceSubData.CurrentMovementRateY += (num41 + num41) * num34;
+										this.ActorInstanceSubData.CurrentMovementRateY += (lateralAcceleration + lateralAcceleration) * verticalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateY > 0f)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = 0f;
@@ -1663,20 +1663,20 @@ public partial class GameEntity
 										this.ActorInstanceSubData.WasLastStandingOnSolidGround = true;
 									}
 								}
-								else if (num43 > 0f)
+								else if (downwardAcceleration > 0f)
 								{
-									bool flag15 = false;
-									if (this.TypeData.ActorSubData.FloatsInWater && waterType2 != WaterType.None)
+									bool isStandingOnGround = false;
+									if (this.TypeData.ActorSubData.FloatsInWater && waterType != WaterType.None)
 									{
 										// A floater in water probes at an offset of three times
 										// its vertical rate, floored and capped at −5. If water is
 										// found there, it rises at 200; otherwise it holds at 0.
-										int num50 = Mathf.FloorToInt(this.ActorInstanceSubData.CurrentMovementRateY + this.ActorInstanceSubData.CurrentMovementRateY + this.ActorInstanceSubData.CurrentMovementRateY);
-										if (num50 > -5)
+										int waterProbeOffsetY = Mathf.FloorToInt(this.ActorInstanceSubData.CurrentMovementRateY + this.ActorInstanceSubData.CurrentMovementRateY + this.ActorInstanceSubData.CurrentMovementRateY);
+										if (waterProbeOffsetY > -5)
 										{
-											num50 = -5;
+											waterProbeOffsetY = -5;
 										}
-										if (this.CalculateIsInWater(num50) != WaterType.None)
+										if (this.CalculateIsInWater(waterProbeOffsetY) != WaterType.None)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = -200f;
 											this.ActorInstanceSubData.WasLastStandingOnSolidGround = false;
@@ -1696,7 +1696,7 @@ public partial class GameEntity
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = 400f;
 										}
-										this.ActorInstanceSubData.CurrentMovementRateY += num43 * num34;
+										this.ActorInstanceSubData.CurrentMovementRateY += downwardAcceleration * verticalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateY > this.GetEffectiveMaxGravityRate())
 										{
 											this.ActorInstanceSubData.CurrentMovementRateY = this.GetEffectiveMaxGravityRate();
@@ -1705,13 +1705,13 @@ public partial class GameEntity
 									}
 									else
 									{
-										flag15 = true;
+										isStandingOnGround = true;
 										this.ActorInstanceSubData.WasLastStandingOnSolidGround = true;
 										this.ActorInstanceSubData.CurrentMovementRateY = 0f;
 									}
 									// Falling damage is checked on the step of landing, or while
 									// in water.
-									if (flag15 || waterType2 != WaterType.None)
+									if (isStandingOnGround || waterType != WaterType.None)
 									{
 										this.TryToApplyFallingDamage();
 									}
@@ -1735,9 +1735,9 @@ public partial class GameEntity
 							{
 								this.ActorInstanceSubData.LastMovedX = 0.0;
 								this.ActorInstanceSubData.LastMovedY = 0.0;
-								float num51 = this.ActorInstanceSubData.CurrentMovementRateX;
-								float num52 = this.ActorInstanceSubData.CurrentMovementRateY;
-								switch (waterType2)
+								float rateX = this.ActorInstanceSubData.CurrentMovementRateX;
+								float rateY = this.ActorInstanceSubData.CurrentMovementRateY;
+								switch (waterType)
 								{
 								// Liquids slow movement by the type's protection. The divisor for
 								// sinking is smaller when the character is heavy or trying to move
@@ -1749,59 +1749,59 @@ public partial class GameEntity
 										bool isCharacterHeavyOrTryingToMoveDown = this.GetIsCharacterHeavyOrTryingToMoveDown();
 										if (this.GetEffectiveIsAGoodSwimmer())
 										{
-											num51 *= 0.9f;
-											if (flag11)
+											rateX *= 0.9f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown ? 4f : 8f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 4f : 8f);
 												}
 												else
 												{
-													num52 /= 1.1f;
+													rateY /= 1.1f;
 												}
 											}
 											else
 											{
-												num52 *= 0.9f;
+												rateY *= 0.9f;
 											}
 										}
 										else if (this.TypeData.ActorSubData.IsHeavyCharacter)
 										{
-											num51 *= 0.75f;
-											if (flag11)
+											rateX *= 0.75f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown ? 5f : 9f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 5f : 9f);
 												}
 												else
 												{
-													num52 /= 1.1f;
+													rateY /= 1.1f;
 												}
 											}
 											else
 											{
-												num52 *= 0.9f;
+												rateY *= 0.9f;
 											}
 										}
 										else
 										{
-											num51 /= 2f;
-											if (flag11)
+											rateX /= 2f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown ? 6f : 10f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 6f : 10f);
 												}
 												else
 												{
-													num52 /= 1.5f;
+													rateY /= 1.5f;
 												}
 											}
 											else
 											{
-												num52 /= 2f;
+												rateY /= 2f;
 											}
 										}
 									}
@@ -1809,62 +1809,62 @@ public partial class GameEntity
 								case WaterType.Lava:
 									if (!this.TypeData.ActorSubData.IsImmuneToLava)
 									{
-										bool isCharacterHeavyOrTryingToMoveDown2 = this.GetIsCharacterHeavyOrTryingToMoveDown();
+										bool isCharacterHeavyOrTryingToMoveDown = this.GetIsCharacterHeavyOrTryingToMoveDown();
 										if (this.TypeData.ActorSubData.IsAdvancedLavaProtection)
 										{
-											num51 *= 0.75f;
-											if (flag11)
+											rateX *= 0.75f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown2 ? 5f : 9f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 5f : 9f);
 												}
 												else
 												{
-													num52 /= 1.1f;
+													rateY /= 1.1f;
 												}
 											}
 											else
 											{
-												num52 *= 0.9f;
+												rateY *= 0.9f;
 											}
 										}
 										else if (this.TypeData.ActorSubData.IsHeavyCharacter)
 										{
-											num51 /= 2f;
-											if (flag11)
+											rateX /= 2f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown2 ? 10f : 15f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 10f : 15f);
 												}
 												else
 												{
-													num52 /= 2.5f;
+													rateY /= 2.5f;
 												}
 											}
 											else
 											{
-												num52 /= 3f;
+												rateY /= 3f;
 											}
 										}
 										else
 										{
-											num51 /= 4f;
-											if (flag11)
+											rateX /= 4f;
+											if (hasGravity)
 											{
-												if (num52 > 0f)
+												if (rateY > 0f)
 												{
-													num52 /= (isCharacterHeavyOrTryingToMoveDown2 ? 15f : 20f);
+													rateY /= (isCharacterHeavyOrTryingToMoveDown ? 15f : 20f);
 												}
 												else
 												{
-													num52 /= 3f;
+													rateY /= 3f;
 												}
 											}
 											else
 											{
-												num52 /= 4f;
+												rateY /= 4f;
 											}
 										}
 									}
@@ -1872,8 +1872,8 @@ public partial class GameEntity
 								}
 								double x = this.CurrentLocationF.X;
 								double y = this.CurrentLocationF.Y;
-								float num53 = num51 * num35;
-								float num54 = num52 * num34;
+								float moveX = rateX * horizontalDeltaTime;
+								float moveY = rateY * verticalDeltaTime;
 								if (this.TypeData.ActorSubData.SineWaveDisplacementAtMaximumTimeToLive != 0f || this.TypeData.ActorSubData.AdditionalSineWaveDisplacementAtNoRemainingTimeToLive != 0f)
 								{
 									// The sine offset is added on top of normal movement,
@@ -1883,36 +1883,36 @@ public partial class GameEntity
 									if (this.TypeData.ActorSubData.StartingTimeToLive > 0f && this.TypeData.ActorSubData.SineWaveDisplacementPeriod > 0f)
 									{
 										float originalDYForSineMovementCalculation = this.ActorInstanceSubData.OriginalDYForSineMovementCalculation;
-										float num55 = -this.ActorInstanceSubData.OriginalDXForSineMovementCalculation;
-										if (originalDYForSineMovementCalculation != 0f || num55 != 0f)
+										float perpendicularY = -this.ActorInstanceSubData.OriginalDXForSineMovementCalculation;
+										if (originalDYForSineMovementCalculation != 0f || perpendicularY != 0f)
 										{
-											float num56 = Mathf.Abs(originalDYForSineMovementCalculation) + Mathf.Abs(num55);
-											float num57 = originalDYForSineMovementCalculation / num56;
-											float num58 = num55 / num56;
-											float num59 = this.CalculateStartingTimeToLive(this.CurrentChunk);
-											float num60 = num59 - this.ActorInstanceSubData.TimeToLive;
-											float num61 = this.TypeData.ActorSubData.SineWaveDisplacementAtMaximumTimeToLive;
+											float perpendicularLength = Mathf.Abs(originalDYForSineMovementCalculation) + Mathf.Abs(perpendicularY);
+											float unitX = originalDYForSineMovementCalculation / perpendicularLength;
+											float unitY = perpendicularY / perpendicularLength;
+											float startingTimeToLive = this.CalculateStartingTimeToLive(this.CurrentChunk);
+											float elapsedTimeToLive = startingTimeToLive - this.ActorInstanceSubData.TimeToLive;
+											float amplitude = this.TypeData.ActorSubData.SineWaveDisplacementAtMaximumTimeToLive;
 											if (this.TypeData.ActorSubData.AdditionalSineWaveDisplacementAtNoRemainingTimeToLive != 0f)
 											{
 												// The amplitude grows linearly with the share of the
 												// time to live already used. Halfway through, half
 												// of the additional displacement is added.
-												num61 += this.TypeData.ActorSubData.AdditionalSineWaveDisplacementAtNoRemainingTimeToLive * (num60 / num59);
+												amplitude += this.TypeData.ActorSubData.AdditionalSineWaveDisplacementAtNoRemainingTimeToLive * (elapsedTimeToLive / startingTimeToLive);
 											}
 											// The phase is the elapsed time to live divided by the
 											// period, taken as a fraction of a full cycle. With a
 											// period of 0.5 and 0.125 s elapsed, the phase is π/2
 											// and sin = 1, which gives the full amplitude.
-											float num62 = num60 * 6.2831855f;
-											float num63 = num62 / this.TypeData.ActorSubData.SineWaveDisplacementPeriod;
-											float num64 = Mathf.Sin(num63);
-											float num65 = num61 * num64;
-											num53 += num57 * num65;
-											num54 += num58 * num65;
+											float elapsedTimesTwoPi = elapsedTimeToLive * 6.2831855f;
+											float phase = elapsedTimesTwoPi / this.TypeData.ActorSubData.SineWaveDisplacementPeriod;
+											float sine = Mathf.Sin(phase);
+											float offset = amplitude * sine;
+											moveX += unitX * offset;
+											moveY += unitY * offset;
 										}
 									}
 								}
-								this.AddToCurrentLocation((double)num53, (double)num54, CollisionType.WithActor, MovementType.ActorMovement);
+								this.AddToCurrentLocation((double)moveX, (double)moveY, CollisionType.WithActor, MovementType.ActorMovement);
 								if (this.ActorInstanceSubData.LastXPosition == this.CurrentLocation.X)
 								{
 									this.ActorInstanceSubData.AmountOfTimeAtLastXPosition += Game.Instance.GameDeltaTime;
@@ -1927,9 +1927,9 @@ public partial class GameEntity
 								// zero.
 								if (y == this.CurrentLocationF.Y)
 								{
-									num52 = 0f;
+									rateY = 0f;
 									this.ActorInstanceSubData.LastMovedY = 0.0;
-									if (flag12)
+									if (canJump)
 									{
 										if (this.ActorInstanceSubData.TargetMovementDeltaY != 0f)
 										{
@@ -1966,40 +1966,40 @@ public partial class GameEntity
 								// not changed by movement.
 								if (!this.GetHasCondition(OngoingConditionType.ConcentratingOnSpellCrest))
 								{
-									if (num51 > 0f)
+									if (rateX > 0f)
 									{
 										this.ActorInstanceSubData.SetFacing(ActorFacingDirection.East, false);
 									}
-									else if (num51 < 0f)
+									else if (rateX < 0f)
 									{
 										this.ActorInstanceSubData.SetFacing(ActorFacingDirection.West, false);
 									}
 								}
 								this.ActorInstanceSubData.LastMovedX = this.CurrentLocationF.X - x;
 								this.ActorInstanceSubData.LastMovedY = this.CurrentLocationF.Y - y;
-								if (num52 != 0f)
+								if (rateY != 0f)
 								{
-									this.ActorInstanceSubData.LastNonZeroMovedY = (double)num52;
+									this.ActorInstanceSubData.LastNonZeroMovedY = (double)rateY;
 								}
-								if (num51 != 0f)
+								if (rateX != 0f)
 								{
-									this.ActorInstanceSubData.LastNonZeroMovedX = (double)num51;
+									this.ActorInstanceSubData.LastNonZeroMovedX = (double)rateX;
 								}
 								// Downward motion counts as movement for airborne or non-gravity
 								// entities, but not for a gravity entity standing on solid ground.
-								bool flag16 = this.ActorInstanceSubData.LastMovedY > 0.0 && (!flag11 || !this.ActorInstanceSubData.IsStandingOnSolidGround);
-								if (num51 != 0f || num52 < 0f)
+								bool isMovingDown = this.ActorInstanceSubData.LastMovedY > 0.0 && (!hasGravity || !this.ActorInstanceSubData.IsStandingOnSolidGround);
+								if (rateX != 0f || rateY < 0f)
 								{
 									this.ActorInstanceSubData.IsMoving = true;
 								}
 								else
 								{
-									this.ActorInstanceSubData.IsMoving = flag16;
+									this.ActorInstanceSubData.IsMoving = isMovingDown;
 								}
 								if (this.ActorInstanceSubData.IsMoving)
 								{
 									this.ActorInstanceSubData.Stance = ActorImageStance.Moving;
-									if (flag12)
+									if (canJump)
 									{
 										if (this.TypeData.ActorSubData.GetCanBeNPC(true, true))
 										{
@@ -2007,7 +2007,7 @@ public partial class GameEntity
 											{
 												this.ActorInstanceSubData.Stance = ActorImageStance.Jump;
 											}
-											else if (flag16)
+											else if (isMovingDown)
 											{
 												// A falling NPC keeps the Moving stance when it is
 												// moving sideways just above the ground, so small
@@ -2087,7 +2087,7 @@ public partial class GameEntity
 						// A non-player entity that has started moving loses its chunk-entry
 						// invincibility. The server or single player queues this only once, while
 						// no removal is already pending.
-						if (this.PlayerCharacterInstanceSubData == null && Game.Instance.ProcessMode != ProcessMode.MultiplayerClient && this.GetHasCondition(OngoingConditionType.JustEnteredChunkInvincibility) && flag9 && !Game.Instance.GetAreThereAnyPendingAbilityUsesForEntity(this, new AbilityType[]
+						if (this.PlayerCharacterInstanceSubData == null && Game.Instance.ProcessMode != ProcessMode.MultiplayerClient && this.GetHasCondition(OngoingConditionType.JustEnteredChunkInvincibility) && isAIMoving && !Game.Instance.GetAreThereAnyPendingAbilityUsesForEntity(this, new AbilityType[]
 						{
 							AbilityType.RemoveInvincibilityFromNonPlayerEntity
 						}))
@@ -2139,28 +2139,28 @@ public partial class GameEntity
 				}
 				if (this.ParentEntity != null)
 				{
-					int num66 = this.ParentEntity.currentLocation.X;
+					int pieceX = this.ParentEntity.currentLocation.X;
 					// The offset is mirrored only for an actor parent that faces west and is
 					// allowed to flip its image.
 					if (this.ParentEntity.TypeData.Category != GameEntityCategory.Actor || this.ParentEntity.ActorInstanceSubData.Facing == ActorFacingDirection.East || !this.ParentEntity.TypeData.ActorSubData.CanFlipImageBasedOnFacing)
 					{
-						num66 += this.TypeData.ThisExtraPieceLocationOffsetX;
+						pieceX += this.TypeData.ThisExtraPieceLocationOffsetX;
 					}
 					else
 					{
-						num66 -= this.TypeData.ThisExtraPieceLocationOffsetX;
+						pieceX -= this.TypeData.ThisExtraPieceLocationOffsetX;
 					}
-					int num67 = this.ParentEntity.currentLocation.Y + this.TypeData.ThisExtraPieceLocationOffsetY;
+					int pieceY = this.ParentEntity.currentLocation.Y + this.TypeData.ThisExtraPieceLocationOffsetY;
 					// The piece is moved only when its position differs, and with collision
 					// skipped, so it follows the parent exactly.
-					if (this.currentLocation.X != num66 || this.currentLocation.Y != num67)
+					if (this.currentLocation.X != pieceX || this.currentLocation.Y != pieceY)
 					{
-						this.SetCurrentLocation(ZenmevelPoint.Create(num66, num67), CollisionType.SkipCollision, false);
+						this.SetCurrentLocation(ZenmevelPoint.Create(pieceX, pieceY), CollisionType.SkipCollision, false);
 					}
 				}
 				if (this.TypeData.PerFrameNonSimEffectSpawningProfiles != null && this.TypeData.PerFrameNonSimEffectSpawningProfiles.Count > 0 && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer)
 				{
-					bool flag17 = false;
+					bool isOtherPlayersEntity = false;
 					if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient && Game.Instance.RunStatus != RunStatus.GameStart && this.TypeData.CollisionProfile.IsImmuneToMonstersForCollisions)
 					{
 						int stampFromGameEntityID = World.Instance.GetStampFromGameEntityID(this.PrimaryKeyID);
@@ -2169,16 +2169,16 @@ public partial class GameEntity
 						// are skipped.
 						if (stampFromGameEntityID != 0 && stampFromGameEntityID != Game.Instance.LocalPlayerAccount.SlotOnServer + 1)
 						{
-							flag17 = true;
+							isOtherPlayersEntity = true;
 						}
 					}
-					if (!flag17)
+					if (!isOtherPlayersEntity)
 					{
-						int num68 = 1;
+						int passes = 1;
 						// Each charge level adds one more effect-spawning pass per step.
 						if (this.TypeData.Category == GameEntityCategory.Actor && this.ActorInstanceSubData.ChargeLevel > 0)
 						{
-							num68 += this.ActorInstanceSubData.ChargeLevel;
+							passes += this.ActorInstanceSubData.ChargeLevel;
 						}
 						if (this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds == null)
 						{
@@ -2190,23 +2190,23 @@ public partial class GameEntity
 						{
 							this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds.Add(10000f);
 						}
-						for (int num69 = 0; num69 < num68; num69++)
+						for (int pass = 0; pass < passes; pass++)
 						{
-							for (int num70 = 0; num70 < this.TypeData.PerFrameNonSimEffectSpawningProfiles.Count; num70++)
+							for (int profileIndex = 0; profileIndex < this.TypeData.PerFrameNonSimEffectSpawningProfiles.Count; profileIndex++)
 							{
-								NonSimEffectSpawningProfile nonSimEffectSpawningProfile = this.TypeData.PerFrameNonSimEffectSpawningProfiles[num70];
-								float num71 = this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds[num70];
+								NonSimEffectSpawningProfile nonSimEffectSpawningProfile = this.TypeData.PerFrameNonSimEffectSpawningProfiles[profileIndex];
+								float accumulatedSeconds = this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds[profileIndex];
 								if (nonSimEffectSpawningProfile.ShouldStayRelativeToEntity)
 								{
-									nonSimEffectSpawningProfile.CreateEffect(this, this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedX), this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedY), ref num71);
+									nonSimEffectSpawningProfile.CreateEffect(this, this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedX), this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedY), ref accumulatedSeconds);
 								}
 								else
 								{
-									nonSimEffectSpawningProfile.CreateEffect(this.CurrentChunk, this, this.CurrentLocation, this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedX), this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedY), ref num71);
+									nonSimEffectSpawningProfile.CreateEffect(this.CurrentChunk, this, this.CurrentLocation, this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedX), this.ActorInstanceSubData == null ? 0f : ((float)this.ActorInstanceSubData.LastMovedY), ref accumulatedSeconds);
 								}
 								// The accumulator is passed by ref, so it is written back after
 								// every pass.
-								this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds[num70] = num71;
+								this.PerFrameNonSimEffectSpawningProfileAccumulatedSeconds[profileIndex] = accumulatedSeconds;
 							}
 						}
 					}
@@ -2216,7 +2216,7 @@ public partial class GameEntity
 				// request is waiting for a reply.
 				if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this && this.CurrentChunk.GetIsGroundLevelChunk() && (this.CurrentChunk.CurrentWidthInTiles > 4 || this.CurrentChunk.CurrentHeightInTiles > 4) && !Game.Instance.IsClientWaitingForResponseToSentChunkTransitionQueueingAbilityMessage)
 				{
-					ZenmevelRectangle collisionRectangle5 = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
+					ZenmevelRectangle collisionRectangle = this.GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular);
 					ZenmevelRectangle zenmevelRectangle;
 					// The entity is still inside the level while it touches the band that leaves
 					// 128 px at each side. For example, a 2048 px chunk has a band from 128 to
@@ -2225,7 +2225,7 @@ public partial class GameEntity
 					zenmevelRectangle.Y = 0;
 					zenmevelRectangle.Width = this.CurrentChunk.CurrentWidthInPixels - 256;
 					zenmevelRectangle.Height = this.CurrentChunk.CurrentHeightInPixels;
-					if (!collisionRectangle5.IntersectsWith(zenmevelRectangle))
+					if (!collisionRectangle.IntersectsWith(zenmevelRectangle))
 					{
 						// A chunk without metadata can only exit to the world map.
 						if (this.CurrentChunk.Metadata == null)
@@ -2238,9 +2238,9 @@ public partial class GameEntity
 							// world-map side goes outward: to the parent node, or out of the
 							// dungeon from an exit chunk. The other side goes inward to the first
 							// sub-chunk.
-							bool flag18 = this.CurrentLocation.X <= 256;
+							bool isNearLeftEdge = this.CurrentLocation.X <= 256;
 							DungeonNode dungeonNode = null;
-							if (this.CurrentChunk.Metadata.IsWorldMapOnLeft == flag18)
+							if (this.CurrentChunk.Metadata.IsWorldMapOnLeft == isNearLeftEdge)
 							{
 								if (this.CurrentChunk.Metadata.DungeonNode.IsExitChunk)
 								{
@@ -2266,7 +2266,7 @@ public partial class GameEntity
 							}
 							if (dungeonNode != null)
 							{
-								if (this.CurrentChunk.Metadata.IsWorldMapOnLeft == flag18)
+								if (this.CurrentChunk.Metadata.IsWorldMapOnLeft == isNearLeftEdge)
 								{
 									this.TryToUseChunkTransitionAbility(AbilityType.EnterGroundLevelChunkMovingOutward, null, -1, -1, false, false, false);
 								}
