@@ -1207,7 +1207,7 @@ public partial class GameEntity
 							}
 							if (fourDirection != FourDirection.Length)
 							{
-								int windCap = GAME_ENTITY_SERIALIZATION_VERSION;
+								int windCap = 60;
 								if (this.TypeData.CollisionProfile.IsSpellActorForCollisions)
 								{
 									windCap = 800;
@@ -1356,10 +1356,9 @@ public partial class GameEntity
 								GameEntity pursuingTarget = this.ActorInstanceSubData.PursuingTarget;
 								if (pursuingTarget != null && pursuingTarget.CurrentLocation.Y < this.CurrentLocation.Y)
 								{
-									// Guarding applies when the target is higher and within
-									// GAME_ENTITY_SERIALIZATION_VERSION pixels horizontally, and
-									// the two are separated vertically by more than one body
-									// height.
+									// Guarding applies when the target is higher and within 60
+									// pixels horizontally, and the two are separated vertically by
+									// more than one body height.
 									int distanceX = Math.Abs(this.CurrentLocation.X - pursuingTarget.CurrentLocation.X);
 									bool isVerticallyApart = false;
 									if (pursuingTarget.CurrentLocation.Y < this.CurrentLocation.Y - this.TypeData.BaseCollisionWithActorHeight)
@@ -1370,7 +1369,7 @@ public partial class GameEntity
 									{
 										isVerticallyApart = true;
 									}
-									if (distanceX < GAME_ENTITY_SERIALIZATION_VERSION && isVerticallyApart)
+									if (distanceX < 60 && isVerticallyApart)
 									{
 										this.ActorInstanceSubData.aiIsGuarding = true;
 										if (!this.GetHasCondition(OngoingConditionType.JustEnteredChunkInvincibility))
