@@ -1081,13 +1081,13 @@ public partial class GameEntity
 								// The difference is wrapped into [−π, π] so the turn takes the
 								// short way round. For example, a bearing of 3.0 against a heading
 								// of −3.0 gives 6.0, which wraps to −(2π − 6) ≈ −0.283.
-								if (turnRadians > 3.1415926535897931)
+								if (turnRadians > Math.PI)
 								{
-									turnRadians = -(6.2831853071795862 - turnRadians);
+									turnRadians = -(Math.Tau - turnRadians);
 								}
-								else if (turnRadians < -3.1415926535897931)
+								else if (turnRadians < -Math.PI)
 								{
-									turnRadians = 6.2831853071795862 + turnRadians;
+									turnRadians = Math.Tau + turnRadians;
 								}
 								// A positive per-instance override replaces the type's turn rate.
 								// Zero or a negative value keeps the type value.
