@@ -186,7 +186,7 @@ public partial class GameEntity
 		// falling test otherwise.
 		bool falling = CanBeFallingFromAbove && CalculateIsThisFallingFromAboveEntity( ProposedLocation, OtherEntity );
 
-		bool thisMovingDown = this.ActorInstanceSubData != null && this.ActorInstanceSubData.CurrentMovementRateY < 0f;
+		bool thisMovingUp = this.ActorInstanceSubData != null && this.ActorInstanceSubData.CurrentMovementRateY < 0f;
 		
 		PlayerCollisionType myPlayerType = this.CalculatePlayerCollisionType();
 		PlayerCollisionType otherPlayerType = OtherEntity.CalculatePlayerCollisionType();
@@ -195,7 +195,7 @@ public partial class GameEntity
 		PlayerCollisionType bestPlayerType = (int)myPlayerType > (int)otherPlayerType ? myPlayerType : otherPlayerType;
 
 		//collision profile checks
-		if ( !this.TypeData.CollidesWith( OtherEntity.TypeData, this.EffectiveEntityCollisionDepth, OtherEntity.EffectiveEntityCollisionDepth, falling, thisMovingDown, CollisionType, CollisionFlags, bestPlayerType ) )
+		if ( !this.TypeData.CollidesWith( OtherEntity.TypeData, this.EffectiveEntityCollisionDepth, OtherEntity.EffectiveEntityCollisionDepth, falling, thisMovingUp, CollisionType, CollisionFlags, bestPlayerType ) )
 			return false;
 
 		//don't allow entities to collide with themselves or their creators
