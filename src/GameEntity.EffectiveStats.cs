@@ -180,7 +180,7 @@ public partial class GameEntity
 			InventoryItem Item;
 			// Goes through inventory row lists 0 to 3. Each list holds rows of slots, and empty
 			// slots are skipped.
-			for( int RowIndex = 0; RowIndex < 4; RowIndex++ )
+			for( int RowIndex = 0; RowIndex < Inventory.NUMBER_OF_SLOT_ROW_LISTS; RowIndex++ )
 			{
 				Rows = this.Inventory.GetRowListByIndex( RowIndex );
 				for( int j = 0; j < Rows.Count; j++ )
@@ -372,7 +372,7 @@ public partial class GameEntity
 			// tier 1 NPC therefore sees both the level 2 line and the level 3 line.
 			if( Tier <= 1 )
 			{
-				CityStructureTypeData CSTD = CityStructureTypeData.Lookup[25];
+				CityStructureTypeData CSTD = CityStructureTypeData.Lookup[(int) CityStructureType.ResidentialAndStorageTower];
 				Buffer.Add( "\n[#999999]" )
 					.Add( Language.Current.GetValue( "CharacterStats_BuildingNeededForSkillLevel2" ) );
 				Buffer.Add( ": [#ffffff]" ).Add( CSTD.Name );
@@ -386,10 +386,10 @@ public partial class GameEntity
 				Buffer.Add( ": [#ffffff]" ).Add( CSTD.Name );
 			}
 
-			// Buildings for levels 4 and 5 are shown only once game mechanic 1 is unlocked. The
-			// second building is listed only if there is a first one.
+			// Buildings for levels 4 and 5 are shown only once Skill4And5GuardianPowerScrolls is
+			// unlocked. The second building is listed only if there is a first one.
 			if( NPC.FirstDesiredBuildingTypeForProfessionHighTiers != CityStructureType.None &&
-			    GameMechanicTypeData.Lookup[1].IsUnlockedCalculated )
+			    GameMechanicTypeData.Lookup[(int) GameMechanicType.Skill4And5GuardianPowerScrolls].IsUnlockedCalculated )
 			{
 				CityStructureTypeData CSTD =
 					CityStructureTypeData.Lookup[(int) NPC.FirstDesiredBuildingTypeForProfessionHighTiers];
@@ -778,7 +778,7 @@ public partial class GameEntity
 		    CurrentChunk.Metadata.DungeonNode.Dungeon.ParentMissionTypeID == 17 )
 		{
 			if( this.PlayerCharacterInstanceSubData != null ||
-			    GameMechanicTypeData.Lookup[11].IsUnlockedCalculated )
+			    GameMechanicTypeData.Lookup[(int) GameMechanicType.UmbraVortex_EnemiesGetInfiniteJumps].IsUnlockedCalculated )
 				return 1000000;
 		}
 
