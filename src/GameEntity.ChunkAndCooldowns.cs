@@ -87,7 +87,7 @@ public partial class GameEntity
     public void AddToBonusElementalModifierFromOngoingConditions( MagicElement Element, int Value )
     {
         if ( this.BonusElementalModifiersFromOngoingConditions == null )
-            this.BonusElementalModifiersFromOngoingConditions = new int[7];
+            this.BonusElementalModifiersFromOngoingConditions = new int[(int)MagicElement.Length];
         this.BonusElementalModifiersFromOngoingConditions[(int)Element] += Value; 
     }
     #endregion
