@@ -1159,7 +1159,7 @@ public partial class GameEntity {
                                                     Configuration.PermanentRandom.NextInclus(
                                                     this.TypeData.ActorSubData.MinHeightInSkyToShootFor,
                                                     this.TypeData.ActorSubData.MaxHeightInSkyToShootFor ) )
-                                                    * 64;
+                                                    * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
 
                                                 if ( newHeight > minTop &&
                                                     newHeight < maxBottom )
@@ -1271,8 +1271,8 @@ public partial class GameEntity {
                 if ( !entityCanFly )
                     targetPoint.Y = this.CurrentLocation.Y;
 
-                int differenceX = (int)( targetPoint.X - this.CurrentLocation.X );
-                int differenceY = (int)( targetPoint.Y - this.CurrentLocation.Y );
+                int differenceX = targetPoint.X - this.CurrentLocation.X;
+                int differenceY = targetPoint.Y - this.CurrentLocation.Y;
 
                 // Exactly on target, no command is sent, so an existing move is kept.
                 if ( differenceX == 0 && differenceY == 0 ) {
