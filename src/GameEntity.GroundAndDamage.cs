@@ -848,7 +848,7 @@ public partial class GameEntity
                             OngoingCondition shield1 = this.GetOngoingConditionOfTypeForStackingOrNull( recordedDamage.ShieldTypeDoingTheAbsorbing );
                             if ( shield1 != null )
                             {
-                                shield1.CurrentPower -= (int)recordedDamage.DamageAbsorbedByShield;
+                                shield1.CurrentPower -= recordedDamage.DamageAbsorbedByShield;
                                 if ( shield1.CurrentPower <= 0 )
                                     this.RemoveAnyInstancesOfCondition( shield1.TypeData.Type );
                             }
@@ -892,7 +892,7 @@ public partial class GameEntity
                             && difference > 0 )
                         {
                             QueuedAbilityUse use = QueuedAbilityUse.Create( this.PrimaryKeyID, global::Ability.Create( weakspot.TypeData.AbilityToUseWhenDamaged ) );
-                            use.Magnitude = (int)Mathf.CeilToInt( difference );
+                            use.Magnitude = Mathf.CeilToInt( difference );
                             this.CurrentChunk.QueueAbilityUse( use );
                         }
                         //create a floating damage number, maybe
@@ -922,7 +922,7 @@ public partial class GameEntity
                     }
                     if ( this.TypeData.ActorSubData != null
                         && this.PlayerCharacterInstanceSubData != null
-                        && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && (object)Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this )
+                        && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this )
                     {
                         if ( this.TypeData.ActorSubData.HitDamageSoundEffects != null )
                         {
