@@ -1520,8 +1520,7 @@ public partial class GameEntity
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 									{
-										float num46 = lateralAcceleration;
-										this.ActorInstanceSubData.CurrentMovementRateX -= num46 * horizontalDeltaTime;
+										this.ActorInstanceSubData.CurrentMovementRateX -= lateralAcceleration * horizontalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
@@ -1529,8 +1528,7 @@ public partial class GameEntity
 									}
 									else
 									{
-										float num47 = lateralAcceleration;
-										this.ActorInstanceSubData.CurrentMovementRateX += num47 * horizontalDeltaTime;
+										this.ActorInstanceSubData.CurrentMovementRateX += lateralAcceleration * horizontalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
@@ -1552,8 +1550,7 @@ public partial class GameEntity
 									}
 									else if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 									{
-										float num48 = lateralAcceleration;
-										this.ActorInstanceSubData.CurrentMovementRateX += num48 * horizontalDeltaTime;
+										this.ActorInstanceSubData.CurrentMovementRateX += lateralAcceleration * horizontalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateX > targetDeltaX)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
@@ -1561,8 +1558,7 @@ public partial class GameEntity
 									}
 									else
 									{
-										float num49 = lateralAcceleration;
-										this.ActorInstanceSubData.CurrentMovementRateX -= num49 * horizontalDeltaTime;
+										this.ActorInstanceSubData.CurrentMovementRateX -= lateralAcceleration * horizontalDeltaTime;
 										if (this.ActorInstanceSubData.CurrentMovementRateX < targetDeltaX)
 										{
 											this.ActorInstanceSubData.CurrentMovementRateX = targetDeltaX;
