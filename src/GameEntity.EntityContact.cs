@@ -192,7 +192,7 @@ public partial class GameEntity
 		PlayerCollisionType otherPlayerType = OtherEntity.CalculatePlayerCollisionType();
 		// The higher of the two player collision types, by enum value, is the one used for the
 		// profile check.
-		PlayerCollisionType bestPlayerType = (int)myPlayerType > (int)otherPlayerType ? myPlayerType : otherPlayerType;
+		PlayerCollisionType bestPlayerType = myPlayerType > otherPlayerType ? myPlayerType : otherPlayerType;
 
 		//collision profile checks
 		if ( !this.TypeData.CollidesWith( OtherEntity.TypeData, this.EffectiveEntityCollisionDepth, OtherEntity.EffectiveEntityCollisionDepth, falling, thisMovingUp, CollisionType, CollisionFlags, bestPlayerType ) )
