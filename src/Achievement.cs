@@ -30,34 +30,34 @@ public class Achievement
 	public Achievement(AchievementType Type)
 	{
 		this.Type = Type;
-		string text = Type.ToString();
+		string typeName = Type.ToString();
 		// Types named with an "EXP" prefix carry their expansion number before the first
 		// underscore. For example, "EXP2_Something" gives AssociatedExpansion 2. Anything between
 		// "EXP" and the first underscore must parse as an integer, or Convert.ToInt32 throws and
 		// the whole Initialize pass stops.
-		if (text.StartsWith("EXP"))
+		if (typeName.StartsWith("EXP"))
 		{
-			AssociatedExpansion = Convert.ToInt32(text.Split('_')[0].Replace("EXP", ""));
+			AssociatedExpansion = Convert.ToInt32(typeName.Split('_')[0].Replace("EXP", ""));
 		}
 		// Set when the name has no Bronze, Silver or Gold suffix. Level then keeps its default of
 		// Bronze, but the "on" icon is looked up by the "_On" name rather than by level.
-		bool flag = false;
+		bool hasNoLevelSuffix = false;
 		// A trailing single digit after an underscore is treated as a variant index and stripped
 		// before the level suffix is read. For example, "Foo_Gold_2" is read as "Foo_Gold" and
 		// gets Gold. Only one digit is stripped, so "Foo_Gold_12" is not recognised this way and
 		// falls through to the plain suffix checks below.
-		if (text.Length > 2 && char.IsDigit(text[text.Length - 1]) && text[text.Length - 2] == '_')
+		if (typeName.Length > 2 && char.IsDigit(typeName[typeName.Length - 1]) && typeName[typeName.Length - 2] == '_')
 		{
-			string text2 = text.Substring(0, text.Length - 2);
-			if (text2.EndsWith("_Bronze"))
+			string nameWithoutVariant = typeName.Substring(0, typeName.Length - 2);
+			if (nameWithoutVariant.EndsWith("_Bronze"))
 			{
 				Level = AchievementLevel.Bronze;
 			}
-			else if (text2.EndsWith("_Silver"))
+			else if (nameWithoutVariant.EndsWith("_Silver"))
 			{
 				Level = AchievementLevel.Silver;
 			}
-			else if (text2.EndsWith("_Gold"))
+			else if (nameWithoutVariant.EndsWith("_Gold"))
 			{
 				Level = AchievementLevel.Gold;
 			}
@@ -66,24 +66,24 @@ public class Achievement
 				// A name like "KillMonster_1" reaches this branch. "KillMonster" has no level
 				// suffix, so it is treated as level-less even though its last two characters
 				// matched the digit pattern.
-				flag = true;
+				hasNoLevelSuffix = true;
 			}
 		}
-		else if (text.EndsWith("_Bronze"))
+		else if (typeName.EndsWith("_Bronze"))
 		{
 			Level = AchievementLevel.Bronze;
 		}
-		else if (text.EndsWith("_Silver"))
+		else if (typeName.EndsWith("_Silver"))
 		{
 			Level = AchievementLevel.Silver;
 		}
-		else if (text.EndsWith("_Gold"))
+		else if (typeName.EndsWith("_Gold"))
 		{
 			Level = AchievementLevel.Gold;
 		}
 		else
 		{
-			flag = true;
+			hasNoLevelSuffix = true;
 		}
 		ExpansionsStatus expansionStatus = ExpansionsStatus.Available;
 		if (AssociatedExpansion != 0)
@@ -96,14 +96,14 @@ public class Achievement
 			// name and "AchievementType_<Type>_Desc" for the description. Both keys must exist in
 			// every language table, or the lookup returns whatever Language gives for a missing
 			// key.
-			string text3 = "AchievementType_" + text;
-			Name = Language.Current.GetValue(text3);
-			Description = Language.Current.GetValue(text3 + "_Desc");
+			string languageKey = "AchievementType_" + typeName;
+			Name = Language.Current.GetValue(languageKey);
+			Description = Language.Current.GetValue(languageKey + "_Desc");
 			// The icon path joins the enum name and the level name with no separator, so a type
 			// ending in "_Silver" loads "Achievements/<Type>Silver". Types without a level suffix
 			// load "Achievements/<Type>_On" instead. Renaming an enum value therefore also
 			// requires renaming its image files.
-			OnImage = Game.Instance.LoadImage(("Achievements/" + Type + (flag ? "_On" : Level.ToString())), 64, CompressionType.OptionalCompressed, UnityEngine.TextureWrapMode.Clamp);
+			OnImage = Game.Instance.LoadImage(("Achievements/" + Type + (hasNoLevelSuffix ? "_On" : Level.ToString())), 64, CompressionType.OptionalCompressed, UnityEngine.TextureWrapMode.Clamp);
 			OffImage = Game.Instance.LoadImage(("Achievements/" + Type + "_Off"), 64, CompressionType.OptionalCompressed, UnityEngine.TextureWrapMode.Clamp);
 			// LoadImage may return an image whose texture is not loaded yet. Queueing it here
 			// means the icon fills in later rather than staying blank.
@@ -120,7 +120,7 @@ public class Achievement
 		{
 			// The trailing asterisk marks a name that was never localized, and such entries are
 			// hidden from display.
-			Name = text + "*";
+			Name = typeName + "*";
 			IsToBeDisplayed = false;
 		}
 	}
@@ -260,15 +260,15 @@ public class Achievement
 	/// </summary>
 	public static void CheckOnKillCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnKillCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -276,15 +276,15 @@ public class Achievement
 
 	public static void CheckOnDieCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnDieCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -292,15 +292,15 @@ public class Achievement
 
 	public static void CheckOnMissionCompleteCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnMissionCompleteCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -308,15 +308,15 @@ public class Achievement
 
 	public static void CheckOnChunkEntryCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnChunkEntryCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -324,15 +324,15 @@ public class Achievement
 
 	public static void CheckOnSpellCraftedCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnSpellCraftedCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -340,15 +340,15 @@ public class Achievement
 
 	public static void CheckOnGuardianPowerUsedCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnGuardianPowerUsedCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -356,15 +356,15 @@ public class Achievement
 
 	public static void CheckOnEnchantGenerationCompletion()
 	{
-		bool flag = false;
+		bool anyUnlocked = false;
 		foreach (Achievement value in Achievements.Values)
 		{
 			if (value.CheckOnEnchantGenerationCompletion(Game.Instance.GameSettings.AllTimeStatistics))
 			{
-				flag = true;
+				anyUnlocked = true;
 			}
 		}
-		if (flag)
+		if (anyUnlocked)
 		{
 			StatisticSet.SaveAllSetsToDisk();
 		}
@@ -399,67 +399,67 @@ public class Achievement
 		case AchievementType.KillLieutenant_3:
 		case AchievementType.KillLieutenant_5:
 		{
-			int num = 0;
-			int num2 = 0;
+			int requiredCount = 0;
+			int reachedCount = 0;
 			switch (Type)
 			{
 			case AchievementType.KillOverlord_1:
-				num = 1;
-				num2 = StatisticsSet.OverlordsKilled;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.OverlordsKilled;
 				break;
 			case AchievementType.KillOverlord_2:
-				num = 2;
-				num2 = StatisticsSet.OverlordsKilled;
+				requiredCount = 2;
+				reachedCount = StatisticsSet.OverlordsKilled;
 				break;
 			case AchievementType.KillOverlord_3:
-				num = 3;
-				num2 = StatisticsSet.OverlordsKilled;
+				requiredCount = 3;
+				reachedCount = StatisticsSet.OverlordsKilled;
 				break;
 			case AchievementType.KillLieutenant_1:
-				num = 1;
-				num2 = StatisticsSet.LieutenantsKilled;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.LieutenantsKilled;
 				break;
 			case AchievementType.KillLieutenant_3:
-				num = 3;
-				num2 = StatisticsSet.LieutenantsKilled;
+				requiredCount = 3;
+				reachedCount = StatisticsSet.LieutenantsKilled;
 				break;
 			case AchievementType.KillLieutenant_5:
-				num = 5;
-				num2 = StatisticsSet.LieutenantsKilled;
+				requiredCount = 5;
+				reachedCount = StatisticsSet.LieutenantsKilled;
 				break;
 			case AchievementType.KillMiniboss_1:
-				num = 1;
-				num2 = StatisticsSet.MinibossesKilled;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MinibossesKilled;
 				break;
 			case AchievementType.KillMiniboss_10:
-				num = 10;
-				num2 = StatisticsSet.MinibossesKilled;
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MinibossesKilled;
 				break;
 			case AchievementType.KillMiniboss_100:
-				num = 100;
-				num2 = StatisticsSet.MinibossesKilled;
+				requiredCount = 100;
+				reachedCount = StatisticsSet.MinibossesKilled;
 				break;
 			case AchievementType.KillMonster_1:
-				num = 1;
-				num2 = StatisticsSet.MonstersKilled;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MonstersKilled;
 				break;
 			case AchievementType.KillMonster_100:
-				num = 100;
-				num2 = StatisticsSet.MonstersKilled;
+				requiredCount = 100;
+				reachedCount = StatisticsSet.MonstersKilled;
 				break;
 			case AchievementType.KillMonster_1000:
-				num = 1000;
-				num2 = StatisticsSet.MonstersKilled;
+				requiredCount = 1000;
+				reachedCount = StatisticsSet.MonstersKilled;
 				break;
 			case AchievementType.KillMonster_10000:
-				num = 10000;
-				num2 = StatisticsSet.MonstersKilled;
+				requiredCount = 10000;
+				reachedCount = StatisticsSet.MonstersKilled;
 				break;
 			}
-			// num stays 0 only if a type listed in the outer case has no inner case. The num > 0
-			// guard keeps such a type from unlocking on a count of zero. Thresholds are inclusive:
-			// 100 monsters killed unlocks KillMonster_100 on that kill.
-			if (num > 0 && num2 >= num)
+			// requiredCount stays 0 only if a type listed in the outer case has no inner case. The
+			// requiredCount > 0 guard keeps such a type from unlocking on a count of zero. Thresholds
+			// are inclusive: 100 monsters killed unlocks KillMonster_100 on that kill.
+			if (requiredCount > 0 && reachedCount >= requiredCount)
 			{
 				MarkComplete();
 				return true;
@@ -488,32 +488,32 @@ public class Achievement
 		case AchievementType.Die_50:
 		case AchievementType.Die_100:
 		{
-			int num = 0;
-			int num2 = 0;
+			int requiredCount = 0;
+			int reachedCount = 0;
 			switch (Type)
 			{
 			case AchievementType.Die_1:
-				num = 1;
-				num2 = StatisticsSet.TotalDeaths;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.TotalDeaths;
 				break;
 			case AchievementType.Die_5:
-				num = 5;
-				num2 = StatisticsSet.TotalDeaths;
+				requiredCount = 5;
+				reachedCount = StatisticsSet.TotalDeaths;
 				break;
 			case AchievementType.Die_25:
-				num = 25;
-				num2 = StatisticsSet.TotalDeaths;
+				requiredCount = 25;
+				reachedCount = StatisticsSet.TotalDeaths;
 				break;
 			case AchievementType.Die_50:
-				num = 50;
-				num2 = StatisticsSet.TotalDeaths;
+				requiredCount = 50;
+				reachedCount = StatisticsSet.TotalDeaths;
 				break;
 			case AchievementType.Die_100:
-				num = 100;
-				num2 = StatisticsSet.TotalDeaths;
+				requiredCount = 100;
+				reachedCount = StatisticsSet.TotalDeaths;
 				break;
 			}
-			if (num > 0 && num2 >= num)
+			if (requiredCount > 0 && reachedCount >= requiredCount)
 			{
 				MarkComplete();
 				return true;
@@ -576,168 +576,168 @@ public class Achievement
 		case AchievementType.CompleteMission_JourneyToPerfectionUnderground:
 		case AchievementType.MasterMission_JourneyToPerfection:
 		{
-			int num = 0;
-			int num2 = 0;
+			int requiredCount = 0;
+			int reachedCount = 0;
 			switch (Type)
 			{
 			case AchievementType.CompleteMission_1:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_10:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_30:
-				num = 30;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 30;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_50:
-				num = 50;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 50;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_100:
-				num = 100;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 100;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_300:
-				num = 300;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 300;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_500:
-				num = 500;
-				num2 = StatisticsSet.MissionsCompleted;
+				requiredCount = 500;
+				reachedCount = StatisticsSet.MissionsCompleted;
 				break;
 			case AchievementType.CompleteSecretMission:
-				num = 1;
-				num2 = StatisticsSet.SecretMissionsCompleted;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.SecretMissionsCompleted;
 				break;
 			case AchievementType.CompletePowerMission:
-				num = 1;
-				num2 = StatisticsSet.PowerMissionsCompleted;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.PowerMissionsCompleted;
 				break;
 			case AchievementType.CompleteMission_StealthAssassinationInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationInterior);
 				break;
 			case AchievementType.CompleteMission_StealthAssassinationUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationUnderground);
 				break;
 			case AchievementType.MasterMission_StealthAssassination:
-				num = 10;
+				requiredCount = 10;
 				// The Interior and Underground counts are summed. For example, 4 Interior plus 6
 				// Underground gives 10 and unlocks the master achievement.
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationUnderground);
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.StealthAssassinationUnderground);
 				break;
 			case AchievementType.CompleteMission_BuildWindShelter:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BuildWindShelter);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BuildWindShelter);
 				break;
 			case AchievementType.MasterMission_BuildWindShelter:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BuildWindShelter);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BuildWindShelter);
 				break;
 			case AchievementType.CompleteMission_RescueNPCInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCInterior);
 				break;
 			case AchievementType.CompleteMission_RescueNPCUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCUnderground);
 				break;
 			case AchievementType.MasterMission_RescueNPC:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCUnderground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.RescueNPCUnderground);
 				break;
 			case AchievementType.CompleteMission_BossTower:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossTower);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossTower);
 				break;
 			case AchievementType.MasterMission_BossTower:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossTower);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossTower);
 				break;
 			case AchievementType.CompleteMission_Battleground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.Battleground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.Battleground);
 				break;
 			case AchievementType.MasterMission_Battleground:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.Battleground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.Battleground);
 				break;
 			case AchievementType.CompleteMission_BossGangInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangInterior);
 				break;
 			case AchievementType.CompleteMission_BossGangUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangUnderground);
 				break;
 			case AchievementType.MasterMission_BossGang:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangUnderground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.BossGangUnderground);
 				break;
 			case AchievementType.CompleteMission_LavaEscapeInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeInterior);
 				break;
 			case AchievementType.CompleteMission_LavaEscapeUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeUnderground);
 				break;
 			case AchievementType.MasterMission_LavaEscape:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeUnderground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.LavaEscapeUnderground);
 				break;
 			case AchievementType.CompleteMission_UmbraVortexUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.UmbraVortexUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.UmbraVortexUnderground);
 				break;
 			case AchievementType.MasterMission_UmbraVortex:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.UmbraVortexUnderground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.UmbraVortexUnderground);
 				break;
 			case AchievementType.CompleteMission_SurfaceSupplyDepotMeteorStormMission:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.SurfaceSupplyDepotMeteorStormMission);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.SurfaceSupplyDepotMeteorStormMission);
 				break;
 			case AchievementType.MasterMission_SurfaceSupplyDepotMeteorStorm:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.SurfaceSupplyDepotMeteorStormMission);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.SurfaceSupplyDepotMeteorStormMission);
 				break;
 			case AchievementType.CompleteMission_FixTheAnachronismsInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsInterior);
 				break;
 			case AchievementType.CompleteMission_FixTheAnachronismsUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsUnderground);
 				break;
 			case AchievementType.MasterMission_FixTheAnachronisms:
-				num = 10;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsUnderground);
+				requiredCount = 10;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.FixTheAnachronismsUnderground);
 				break;
 			case AchievementType.CompleteMission_JourneyToPerfectionSurface:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionSurface);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionSurface);
 				break;
 			case AchievementType.CompleteMission_JourneyToPerfectionInterior:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionInterior);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionInterior);
 				break;
 			case AchievementType.CompleteMission_JourneyToPerfectionUnderground:
-				num = 1;
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionUnderground);
+				requiredCount = 1;
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionUnderground);
 				break;
 			case AchievementType.MasterMission_JourneyToPerfection:
-				num = 10;
+				requiredCount = 10;
 				// All three variants count toward the master total. For example, 3 Surface plus 3
 				// Interior plus 4 Underground gives 10.
-				num2 = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionSurface) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionUnderground);
+				reachedCount = StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionSurface) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionInterior) + StatisticsSet.MissionsCompletedByType.GetItemForKey(MissionType.JourneyToPerfectionUnderground);
 				break;
 			}
-			if (num > 0 && num2 >= num)
+			if (requiredCount > 0 && reachedCount >= requiredCount)
 			{
 				MarkComplete();
 				return true;
@@ -797,28 +797,28 @@ public class Achievement
 		case AchievementType.CraftASpellOfTier_4:
 		case AchievementType.CraftASpellOfTier_5:
 		{
-			int num = 0;
-			int num2 = 0;
+			int requiredTier = 0;
+			int reachedTier = 0;
 			switch (Type)
 			{
 			case AchievementType.CraftASpellOfTier_1:
-				num = 1;
+				requiredTier = 1;
 				break;
 			case AchievementType.CraftASpellOfTier_2:
-				num = 2;
+				requiredTier = 2;
 				break;
 			case AchievementType.CraftASpellOfTier_3:
-				num = 3;
+				requiredTier = 3;
 				break;
 			case AchievementType.CraftASpellOfTier_4:
-				num = 4;
+				requiredTier = 4;
 				break;
 			case AchievementType.CraftASpellOfTier_5:
-				num = 5;
+				requiredTier = 5;
 				break;
 			}
-			num2 = StatisticsSet.HighestSpellTierCrafted;
-			if (num > 0 && num2 >= num)
+			reachedTier = StatisticsSet.HighestSpellTierCrafted;
+			if (requiredTier > 0 && reachedTier >= requiredTier)
 			{
 				MarkComplete();
 				return true;
@@ -859,21 +859,21 @@ public class Achievement
 		case AchievementType.RaiseForgicianToSkillLevel5:
 		case AchievementType.RaiseTechnozoologistToSkillLevel5:
 		{
-			int num = 0;
-			int num2 = 0;
+			int requiredCount = 0;
+			int reachedCount = 0;
 			switch (Type)
 			{
 			case AchievementType.UseGuardianStrategicPower:
-				num = 1;
-				num2 = StatisticsSet.StrategicGuardianPowersUsed;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.StrategicGuardianPowersUsed;
 				break;
 			case AchievementType.UseGuardianBuffPowerOfTier_1:
-				num = 1;
-				num2 = StatisticsSet.BuffGuardianPowersUsed;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.BuffGuardianPowersUsed;
 				break;
 			case AchievementType.UseGuardianBuffPowerOfTier_5:
 			{
-				num = 1;
+				requiredCount = 1;
 				// Sums uses of every continent-wide temporary buff power whose required profession
 				// tier is 5 or more. Lower-tier buffs are skipped. Lookup is indexed by the enum's
 				// integer value, so it must have an entry for every value up to Length.
@@ -886,72 +886,72 @@ public class Achievement
 						{
 							continue;
 						}
-						num2 += StatisticsSet.GuardianPowerUsesByType.GetItemForKey(guardianPowerType);
+						reachedCount += StatisticsSet.GuardianPowerUsesByType.GetItemForKey(guardianPowerType);
 					}
 				}
 				break;
 			}
 			case AchievementType.UseGuardianBuildingPower:
-				num = 1;
-				num2 = StatisticsSet.BuildingGuardianPowersUsed;
+				requiredCount = 1;
+				reachedCount = StatisticsSet.BuildingGuardianPowersUsed;
 				break;
 			case AchievementType.BuildSettlementToStructureCount_10:
-				num = 10;
+				requiredCount = 10;
 				// This stat holds the largest settlement size recorded when a structure was built.
 				// Because it is a maximum rather than a current count, the unlock is not lost if
 				// structures are removed later.
-				num2 = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
+				reachedCount = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
 				break;
 			case AchievementType.BuildSettlementToStructureCount_20:
-				num = 20;
-				num2 = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
+				requiredCount = 20;
+				reachedCount = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
 				break;
 			case AchievementType.BuildSettlementToStructureCount_30:
-				num = 30;
-				num2 = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
+				requiredCount = 30;
+				reachedCount = StatisticsSet.HighestNumberOfStructuresInASettlementAtTimeOfBuilding;
 				break;
 			case AchievementType.RaiseNPCToSkillLevel2:
-				num = 2;
-				num2 = StatisticsSet.HighestProfessionSkillLevelReached;
+				requiredCount = 2;
+				reachedCount = StatisticsSet.HighestProfessionSkillLevelReached;
 				break;
 			case AchievementType.RaiseNPCToSkillLevel3:
-				num = 3;
-				num2 = StatisticsSet.HighestProfessionSkillLevelReached;
+				requiredCount = 3;
+				reachedCount = StatisticsSet.HighestProfessionSkillLevelReached;
 				break;
 			case AchievementType.RaiseNPCToSkillLevel4:
-				num = 4;
-				num2 = StatisticsSet.HighestProfessionSkillLevelReached;
+				requiredCount = 4;
+				reachedCount = StatisticsSet.HighestProfessionSkillLevelReached;
 				break;
 			case AchievementType.RaiseNPCToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestProfessionSkillLevelReached;
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestProfessionSkillLevelReached;
 				break;
 			case AchievementType.RaiseLumbermancerToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Lumbermancy);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Lumbermancy);
 				break;
 			case AchievementType.RaiseStonebinderToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Stonebinding);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Stonebinding);
 				break;
 			case AchievementType.RaiseAquaurgistToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Aquaurgy);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Aquaurgy);
 				break;
 			case AchievementType.RaiseApothekineticistToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Apothekinesis);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Apothekinesis);
 				break;
 			case AchievementType.RaiseForgicianToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.ForgicalArts);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.ForgicalArts);
 				break;
 			case AchievementType.RaiseTechnozoologistToSkillLevel5:
-				num = 5;
-				num2 = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Technozoology);
+				requiredCount = 5;
+				reachedCount = StatisticsSet.HighestReachedSkillLevelByProfessionType.GetItemForKey(GuardianPowerProfessionType.Technozoology);
 				break;
 			}
-			if (num > 0 && num2 >= num)
+			if (requiredCount > 0 && reachedCount >= requiredCount)
 			{
 				MarkComplete();
 				return true;
@@ -1000,115 +1000,115 @@ public class Achievement
 		case AchievementType.GetLegendaryEnchant_TripleJumpEnchant:
 		case AchievementType.GetLegendaryEnchant_RisktakerEnchant:
 		{
-			EnchantRarity enchantRarity = EnchantRarity.Common;
-			EnchantRarity enchantRarity2 = EnchantRarity.Common;
+			EnchantRarity requiredRarity = EnchantRarity.Common;
+			EnchantRarity reachedRarity = EnchantRarity.Common;
 			switch (Type)
 			{
 			case AchievementType.GetEnchantOfRarity_Uncommon:
-				enchantRarity = EnchantRarity.Uncommon;
-				enchantRarity2 = StatisticsSet.HighestEnchantRarityReached;
+				requiredRarity = EnchantRarity.Uncommon;
+				reachedRarity = StatisticsSet.HighestEnchantRarityReached;
 				break;
 			case AchievementType.GetEnchantOfRarity_Rare:
-				enchantRarity = EnchantRarity.Rare;
-				enchantRarity2 = StatisticsSet.HighestEnchantRarityReached;
+				requiredRarity = EnchantRarity.Rare;
+				reachedRarity = StatisticsSet.HighestEnchantRarityReached;
 				break;
 			case AchievementType.GetEnchantOfRarity_Epic:
-				enchantRarity = EnchantRarity.Epic;
-				enchantRarity2 = StatisticsSet.HighestEnchantRarityReached;
+				requiredRarity = EnchantRarity.Epic;
+				reachedRarity = StatisticsSet.HighestEnchantRarityReached;
 				break;
 			case AchievementType.GetEnchantOfRarity_Legendary:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestEnchantRarityReached;
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestEnchantRarityReached;
 				break;
 			case AchievementType.GetLegendaryEnchant_JumpIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.JumpIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.JumpIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_MovementIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.MovementIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.MovementIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_ManaCostReducingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.ManaCostReducingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.ManaCostReducingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_ShotSpeedIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.ShotSpeedIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.ShotSpeedIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_CooldownDecreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.CooldownDecreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.CooldownDecreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_IncomingDamageDecreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.IncomingDamageDecreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.IncomingDamageDecreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingRedFireDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingRedFireDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingRedFireDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingGreenEarthDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingGreenEarthDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingGreenEarthDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingBlueWaterDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingBlueWaterDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingBlueWaterDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingYellowAirDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingYellowAirDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingYellowAirDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingWhiteLightDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingWhiteLightDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingWhiteLightDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_OutgoingPurpleEntropyDamageIncreasingEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingPurpleEntropyDamageIncreasingEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.OutgoingPurpleEntropyDamageIncreasingEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_AcidGillsEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.AcidGillsEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.AcidGillsEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_FeatherweightEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.FeatherweightEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.FeatherweightEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_StoneLegsEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.StoneLegsEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.StoneLegsEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_MinorCloakOfShadowsEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.MinorCloakOfShadowsEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.MinorCloakOfShadowsEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_PowerslideEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.PowerslideEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.PowerslideEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_DoubleJumpEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.DoubleJumpEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.DoubleJumpEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_TripleJumpEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.TripleJumpEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.TripleJumpEnchant);
 				break;
 			case AchievementType.GetLegendaryEnchant_RisktakerEnchant:
-				enchantRarity = EnchantRarity.Legendary;
-				enchantRarity2 = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.RisktakerEnchant);
+				requiredRarity = EnchantRarity.Legendary;
+				reachedRarity = StatisticsSet.HighestReachedRarityByEnchantType.GetItemForKey(InventoryItemType.RisktakerEnchant);
 				break;
 			}
 			// Relies on EnchantRarity being declared in ascending order from Common to Legendary.
 			// Reordering the enum changes which enchants unlock these achievements. Common is
 			// excluded as a target, so a type with no inner case cannot unlock.
-			if (enchantRarity > EnchantRarity.Common && enchantRarity2 >= enchantRarity)
+			if (requiredRarity > EnchantRarity.Common && reachedRarity >= requiredRarity)
 			{
 				MarkComplete();
 				return true;
@@ -1129,7 +1129,7 @@ public class Achievement
 		// all-time set before this unlock. That decides whether the player sees the message and
 		// whether it joins RecentlyUnlockedAchievements. Moving it below AddAchievement would
 		// change that decision.
-		bool flag = Game.Instance.GameSettings.AllTimeStatistics.Achievements.ContainsKey(Type);
+		bool wasAlreadyRecorded = Game.Instance.GameSettings.AllTimeStatistics.Achievements.ContainsKey(Type);
 		StatisticSet.AddAchievement(Type);
 		// The sound plays on every call, including when the type was already recorded. Callers
 		// avoid that case by returning early when the all-time set already has the type.
@@ -1146,7 +1146,7 @@ public class Achievement
 		}
 		// The on-screen message appends Name directly to the localized "AchievementUnlocked" text.
 		// Any spacing or punctuation between them must come from that string.
-		if (!flag)
+		if (!wasAlreadyRecorded)
 		{
 			// This list is only ever appended to in this class; anything consuming it decides when
 			// to clear it.
