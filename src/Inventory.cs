@@ -44,11 +44,11 @@ public class Inventory
       Buffer.Add( RowList.Count );
       for ( int i = 0; i < RowList.Count; i++ )
       {
-        InventorySlot[] array = RowList[i];
-        for ( int j = 0; j < array.Length; j++ )
+        InventorySlot[] row = RowList[i];
+        for ( int j = 0; j < row.Length; j++ )
         {
           Buffer.AddDelimiter();
-          array[j].SerializeTo( Buffer );
+          row[j].SerializeTo( Buffer );
         }
       }
     }
@@ -71,10 +71,10 @@ public class Inventory
       for ( int i = 0; i < rows; i++ )
       {
         Result.AddRowTo( RowList, -1 ); //just always put them at the end
-        InventorySlot[] array = RowList[i];
-        for ( int j = 0; j < array.Length; j++ )
+        InventorySlot[] row = RowList[i];
+        for ( int j = 0; j < row.Length; j++ )
         {
-          array[j] = InventorySlot.DeserializeFrom( InputBuffer, FromEntitySerializationVersion );
+          row[j] = InventorySlot.DeserializeFrom( InputBuffer, FromEntitySerializationVersion );
         }
       }
     }
@@ -187,11 +187,11 @@ public class Inventory
     public int GetAmountOfItem( InventoryItem InventoryItem )
     {
       if ( InventoryItem == null ) return 0;
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
       int toReturn = 0;
-      for ( int i = 0; i < list.Count; i++ )
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -206,11 +206,11 @@ public class Inventory
 
     public int GetAmountOfItem( InventoryItemType ItemType, MaterialType MaterialType )
     {
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)ItemType] );
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)ItemType] );
       int toReturn = 0;
-      for ( int i = 0; i < list.Count; i++ )
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -225,11 +225,11 @@ public class Inventory
     }
     public int GetAmountsOfItemsThatCanCastThisSpell( AbilityType AbilityType )
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
       int toReturn = 0;
-      for ( int i = 0; i < list.Count; i++ )
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -243,11 +243,11 @@ public class Inventory
     }
     public int GetAmountsOfItemsThatCanCastThisSpell( GameEntityType EntityType )
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
       int toReturn = 0;
-      for ( int i = 0; i < list.Count; i++ )
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -263,10 +263,10 @@ public class Inventory
     public InventoryItem WithdrawOneOfThisItem( InventoryItem InventoryItem )
     {
       if ( InventoryItem == null ) return null;
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -287,10 +287,10 @@ public class Inventory
 
     public InventoryItem WithdrawOneOfThisItem( InventoryItemType ItemType, MaterialType MaterialType )
     {
-      List<InventorySlot[]> list = this.VaultCommoditiesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.VaultCommoditiesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -305,10 +305,10 @@ public class Inventory
     }
     public InventoryItem WithdrawOneOfThisItem( InventoryItemType ItemType, AbilityType AbilityType )
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -323,10 +323,10 @@ public class Inventory
     }
     public InventoryItem FindSlotWithCanBeTriggeredByDoubleJump()
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot slot = row[j];
@@ -344,10 +344,10 @@ public class Inventory
     }
     public InventoryItem FindSlotWithCanBeTriggeredByDoubleTapDirection()
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot slot = row[j];
@@ -366,10 +366,10 @@ public class Inventory
 
     public InventoryItem FindSlotWithCanBeTriggeredByDoubleTapDown()
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot slot = row[j];
@@ -421,10 +421,10 @@ public class Inventory
     }
     public InventorySlot FindSlotWithOneOfThisItem( InventoryItemType ItemType, AbilityType AbilityType )
     {
-      List<InventorySlot[]> list = this.OnHandUsablesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.OnHandUsablesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -609,11 +609,11 @@ public class Inventory
     }
     public int GetCountOfItemWithType( InventoryItemType InventoryItemType )
     {
-      List<InventorySlot[]> list = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
+      List<InventorySlot[]> rowList = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
       int toReturn = 0;
-      for ( int r = 0; r < list.Count; r++ )
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -626,11 +626,11 @@ public class Inventory
     }
     public int GetCountOfItemWithTypeAndAbilityType( InventoryItemType InventoryItemType, AbilityType AbilityType )
     {
-      List<InventorySlot[]> list = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
+      List<InventorySlot[]> rowList = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
       int toReturn = 0;
-      for ( int r = 0; r < list.Count; r++ )
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -644,10 +644,10 @@ public class Inventory
     }
     public bool GetHasItemWithTypeAndAbilityType( InventoryItemType InventoryItemType, AbilityType AbilityType )
     {
-      List<InventorySlot[]> list = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -661,10 +661,10 @@ public class Inventory
     }
     public bool GetHasItemWithTypeAndMaterialType( InventoryItemType InventoryItemType, MaterialType MaterialType )
     {
-      List<InventorySlot[]> list = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = GetRowListRelevantToItemTypeData( InventoryItemTypeData.Lookup[(int)InventoryItemType] );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -678,11 +678,11 @@ public class Inventory
     }
     public bool GetHasAnyItemInCategory( InventoryItemCategory Category )
     {
-      List<InventorySlot[]> list = GetRowListRelevantToCategory( Category );
-      if ( list == null ) return false;
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = GetRowListRelevantToCategory( Category );
+      if ( rowList == null ) return false;
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -695,10 +695,10 @@ public class Inventory
 
     public bool GetHasItemMatching( InventoryItem InventoryItem )
     {
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( InventoryItem.TypeData );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -713,10 +713,10 @@ public class Inventory
     public InventoryItem FindActualItemReferenceFor( AbilityType Ability, InventoryItemType ItemType )
     {
       InventoryItemTypeData itd = InventoryItemTypeData.Lookup[(int)ItemType];
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( itd );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( itd );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -731,10 +731,10 @@ public class Inventory
     }
     public InventoryItem FindActualItemReferenceFor( InventoryItem Item )
     {
-      List<InventorySlot[]> list = this.GetRowListRelevantToItemTypeData( Item.TypeData );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = this.GetRowListRelevantToItemTypeData( Item.TypeData );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
@@ -834,10 +834,10 @@ public class Inventory
     public int GetCountOfCraftingItemsMatching( InventoryItemType ItemType, MaterialType MaterialType )
     {
       int toReturn = 0;
-      List<InventorySlot[]> list = this.VaultCommoditiesSlotRows;
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.VaultCommoditiesSlotRows;
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot otherSlot = row[j];
@@ -884,13 +884,13 @@ public class Inventory
 
     public ZenmevelPoint FindPointWith( InventorySlot Slot )
     {
-      List<InventorySlot[]> list = null;
+      List<InventorySlot[]> rowList = null;
       for ( int l = 0; l < AllInventoryLists.Count; l++ )
       {
-        list = AllInventoryLists[l];
-        for ( int i = 0; i < list.Count; i++ )
+        rowList = AllInventoryLists[l];
+        for ( int i = 0; i < rowList.Count; i++ )
         {
-          InventorySlot[] row = list[i];
+          InventorySlot[] row = rowList[i];
           for ( int j = 0; j < row.Length; j++ )
           {
             InventorySlot slot = row[j];
@@ -903,10 +903,10 @@ public class Inventory
     }
     public ZenmevelPoint FindPointWith( InventoryMode InventoryMode, InventoryItemType ItemType, MaterialType Material )
     {
-      List<InventorySlot[]> list = this.GetRelevantRowList( InventoryMode );
-      for ( int i = 0; i < list.Count; i++ )
+      List<InventorySlot[]> rowList = this.GetRelevantRowList( InventoryMode );
+      for ( int i = 0; i < rowList.Count; i++ )
       {
-        InventorySlot[] row = list[i];
+        InventorySlot[] row = rowList[i];
         for ( int j = 0; j < row.Length; j++ )
         {
           InventorySlot slot = row[j];
@@ -923,10 +923,10 @@ public class Inventory
     public int GetNumberOfPopulatedUsablesSlots()
     {
       int toReturn = 0;
-      List<InventorySlot[]> list = this.GetRelevantRowList( InventoryMode.Usables );
-      for ( int r = 0; r < list.Count; r++ )
+      List<InventorySlot[]> rowList = this.GetRelevantRowList( InventoryMode.Usables );
+      for ( int r = 0; r < rowList.Count; r++ )
       {
-        InventorySlot[] row = list[r];
+        InventorySlot[] row = rowList[r];
         for ( int i = 0; i < row.Length; i++ )
         {
           InventorySlot slot = row[i];
