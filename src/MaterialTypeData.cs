@@ -43,9 +43,9 @@ public class MaterialTypeData
 				}
 				ArcaneIngredientUnlocksByRegionType.Sort( delegate( RefPair<RegionTypeData, int> t1, RefPair<RegionTypeData, int> t2 )
 				{
-						int num = t2.RightItem.CompareTo( t1.RightItem );
-						if ( num != 0 )
-								return num;
+						int comparison = t2.RightItem.CompareTo( t1.RightItem );
+						if ( comparison != 0 )
+								return comparison;
 						return t1.LeftItem.Name.CompareTo( t2.LeftItem.Name );
 				} );
 		}
@@ -77,9 +77,9 @@ public class MaterialTypeData
 		/// </summary>
 		public List<RefPair<RegionTypeData, int>> CalculateConsciousnessShardAmountsByRegionType()
 		{
-				List<RefPair<RegionTypeData, int>> list = new List<RefPair<RegionTypeData, int>>();
+				List<RefPair<RegionTypeData, int>> amounts = new List<RefPair<RegionTypeData, int>>();
 				if ( !IsConsciousnessShard )
-						return list;
+						return amounts;
 				RegionTypeData[] lookup = RegionTypeData.Lookup;
 				for ( int i = 0; i < lookup.Length; i++ )
 				{
@@ -87,17 +87,17 @@ public class MaterialTypeData
 						if ( regionTypeData != null && regionTypeData.ConsciousnessShards != null )
 						{
 								if ( regionTypeData.ConsciousnessShards.GetHasItem( this.Type ) )
-										list.Add( new RefPair<RegionTypeData, int>( regionTypeData, regionTypeData.ConsciousnessShards.GetTotalCountOfItemInListHasItem( this.Type ) ) );
+										amounts.Add( new RefPair<RegionTypeData, int>( regionTypeData, regionTypeData.ConsciousnessShards.GetTotalCountOfItemInListHasItem( this.Type ) ) );
 						}
 				}
-				list.Sort( delegate( RefPair<RegionTypeData, int> t1, RefPair<RegionTypeData, int> t2 )
+				amounts.Sort( delegate( RefPair<RegionTypeData, int> t1, RefPair<RegionTypeData, int> t2 )
 				{
-						int num = t2.RightItem.CompareTo( t1.RightItem );
-						if ( num != 0 )
-								return num;
+						int comparison = t2.RightItem.CompareTo( t1.RightItem );
+						if ( comparison != 0 )
+								return comparison;
 						return t1.LeftItem.Name.CompareTo( t2.LeftItem.Name );
 				} );
-				return list;
+				return amounts;
 		}
 		/// <summary>
 		/// Same ordering as the shard calculation, but searches each region's gem vein list for the
@@ -105,9 +105,9 @@ public class MaterialTypeData
 		/// </summary>
 		public List<RefPair<RegionTypeData, int>> CalculateRawGemAmountsByRegionType()
 		{
-				List<RefPair<RegionTypeData, int>> list = new List<RefPair<RegionTypeData, int>>();
+				List<RefPair<RegionTypeData, int>> amounts = new List<RefPair<RegionTypeData, int>>();
 				if ( !IsRawGem )
-						return list;
+						return amounts;
 				// Types with no vein mapping search for None, which would find no regions.
 				GameEntityType gameEntityType = GameEntityType.None;
 				switch ( this.Type )
@@ -138,17 +138,17 @@ public class MaterialTypeData
 						if ( regionTypeData != null && regionTypeData.GemVeins != null )
 						{
 								if ( regionTypeData.GemVeins.GetHasItem( gameEntityType ) )
-										list.Add( new RefPair<RegionTypeData, int>( regionTypeData, regionTypeData.GemVeins.GetTotalCountOfItemInListHasItem( gameEntityType ) ) );
+										amounts.Add( new RefPair<RegionTypeData, int>( regionTypeData, regionTypeData.GemVeins.GetTotalCountOfItemInListHasItem( gameEntityType ) ) );
 						}
 				}
-				list.Sort( delegate( RefPair<RegionTypeData, int> t1, RefPair<RegionTypeData, int> t2 )
+				amounts.Sort( delegate( RefPair<RegionTypeData, int> t1, RefPair<RegionTypeData, int> t2 )
 				{
-						int num = t2.RightItem.CompareTo( t1.RightItem );
-						if ( num != 0 )
-								return num;
+						int comparison = t2.RightItem.CompareTo( t1.RightItem );
+						if ( comparison != 0 )
+								return comparison;
 						return t1.LeftItem.Name.CompareTo( t2.LeftItem.Name );
 				} );
-				return list;
+				return amounts;
 		}
 		/// <summary>
 		/// Derives every flag of a material from its type in a fixed order: class and kind, then
@@ -160,14 +160,14 @@ public class MaterialTypeData
 				this.Type = Type;
 				// Cleared only for placeholder types; they get no name or description, so
 				// GetMaterialName returns null for them.
-				bool flag = true;
+				bool hasNameAndDescription = true;
 				switch ( this.Type )
 				{
 						case MaterialType.None:
 						case MaterialType.DeprecatedDoNotRemove_MemoryCrystal:
 						case MaterialType.Unused:
 						case MaterialType.Length:
-								flag = false;
+								hasNameAndDescription = false;
 								this.Class = MaterialClass.None;
 								break;
 						case MaterialType.RedRuby:
@@ -430,21 +430,21 @@ public class MaterialTypeData
 								this.MustBeUnlockedBy = UnlockConditionType.ImpossibleToUnlock;
 								break;
 				}
-				if ( flag )
+				if ( hasNameAndDescription )
 				{
 						this.Name = Language.Current.GetValue( "MaterialType_Name_" + this.Type.ToString() );
-						string text = "MaterialType_Desc_" + this.Type.ToString();
+						string descriptionKey = "MaterialType_Desc_" + this.Type.ToString();
 						// Arcane ingredients share one formatted description; a per-type
 						// description key is only reported as unused. The tier shown is at least
 						// 1, so a minimum tier of 0 appears as 1.
 						if ( this.Class == MaterialClass.ArcaneIngredient && !this.IsTierOrb )
 						{
-								Language.Current.LogUselessLocaKeyIfExists( text );
+								Language.Current.LogUselessLocaKeyIfExists( descriptionKey );
 								this.Description = string.Format( Language.Current.GetValue( "MaterialType_Desc_ArcaneIngredient" ), this.Name, ( this.MinimumTierForBeingDropped >= 1 ? this.MinimumTierForBeingDropped : 1 ) );
 						}
 						else
 						{
-								this.Description = Language.Current.GetValue( text );
+								this.Description = Language.Current.GetValue( descriptionKey );
 						}
 						if ( this.Class == MaterialClass.ArcaneIngredient && !this.IsTierOrb )
 						{
@@ -455,10 +455,10 @@ public class MaterialTypeData
 								{
 										this.Description += "\n";
 										this.Description += Language.Current.GetValue( "MaterialType_BestChances" );
-										int num = 0;
-										while ( num < this.ArcaneIngredientUnlocksByRegionType.Count && this.ArcaneIngredientUnlocksByRegionType[ num ].RightItem > 0 )
+										int regionIndex = 0;
+										while ( regionIndex < this.ArcaneIngredientUnlocksByRegionType.Count && this.ArcaneIngredientUnlocksByRegionType[ regionIndex ].RightItem > 0 )
 										{
-												if ( num == 0 )
+												if ( regionIndex == 0 )
 												{
 														this.Description += " [#26ff26]";
 												}
@@ -466,8 +466,8 @@ public class MaterialTypeData
 												{
 														this.Description += "[#ffffff], [#26ff26]";
 												}
-												this.Description += this.ArcaneIngredientUnlocksByRegionType[ num ].LeftItem.Name;
-												num++;
+												this.Description += this.ArcaneIngredientUnlocksByRegionType[ regionIndex ].LeftItem.Name;
+												regionIndex++;
 										}
 										this.Description += "[#ffffff]";
 								}
@@ -483,20 +483,20 @@ public class MaterialTypeData
 						}
 						if ( this.IsRawGem )
 						{
-								List<RefPair<RegionTypeData, int>> list = this.CalculateRawGemAmountsByRegionType();
+								List<RefPair<RegionTypeData, int>> rawGemAmounts = this.CalculateRawGemAmountsByRegionType();
 								this.Description += "\n\n";
 								this.Description = this.Description + Language.Current.GetValue( "MaterialType_CanBeFoundOnlyIn" ) + "\n";
-								int num2 = 0;
-								while ( num2 < list.Count )
+								int gemIndex = 0;
+								while ( gemIndex < rawGemAmounts.Count )
 								{
-										RefPair<RegionTypeData, int> refPair = list[ num2 ];
-										if ( num2 > 0 )
+										RefPair<RegionTypeData, int> gemAmount = rawGemAmounts[ gemIndex ];
+										if ( gemIndex > 0 )
 										{
 												this.Description += "[#ffffff], ";
 										}
 										// Regions with more than one vein or shard are shown in
 										// green, those with exactly one in yellow.
-										if ( refPair.RightItem > 1 )
+										if ( gemAmount.RightItem > 1 )
 										{
 												this.Description += "[#26ff26]";
 										}
@@ -504,25 +504,25 @@ public class MaterialTypeData
 										{
 												this.Description += "[#fffc26]";
 										}
-										this.Description += refPair.LeftItem.Name;
-										num2++;
+										this.Description += gemAmount.LeftItem.Name;
+										gemIndex++;
 								}
 								this.Description += "[#ffffff]";
 						}
 						if ( this.IsConsciousnessShard )
 						{
-								List<RefPair<RegionTypeData, int>> list2 = this.CalculateConsciousnessShardAmountsByRegionType();
+								List<RefPair<RegionTypeData, int>> shardAmounts = this.CalculateConsciousnessShardAmountsByRegionType();
 								this.Description += "\n\n";
 								this.Description = this.Description + Language.Current.GetValue( "MaterialType_CanBeFoundOnlyIn" ) + "\n";
-								int num3 = 0;
-								while ( num3 < list2.Count )
+								int shardIndex = 0;
+								while ( shardIndex < shardAmounts.Count )
 								{
-										RefPair<RegionTypeData, int> refPair2 = list2[ num3 ];
-										if ( num3 > 0 )
+										RefPair<RegionTypeData, int> shardAmount = shardAmounts[ shardIndex ];
+										if ( shardIndex > 0 )
 										{
 												this.Description += "[#ffffff], ";
 										}
-										if ( refPair2.RightItem > 1 )
+										if ( shardAmount.RightItem > 1 )
 										{
 												this.Description += "[#26ff26]";
 										}
@@ -530,8 +530,8 @@ public class MaterialTypeData
 										{
 												this.Description += "[#fffc26]";
 										}
-										this.Description += refPair2.LeftItem.Name;
-										num3++;
+										this.Description += shardAmount.LeftItem.Name;
+										shardIndex++;
 								}
 								this.Description += "[#ffffff]";
 						}
@@ -592,9 +592,9 @@ public class MaterialTypeData
 				// depends on the current language at initialization.
 				MaterialTypeData.SettlementStockpileMaterialTypesSortedAlphabetically.Sort( delegate( MaterialTypeData LeftItem, MaterialTypeData RightItem )
 				{
-						int num = ( LeftItem.Class == MaterialClass.BuildingMaterial ).CompareTo( RightItem.Class == MaterialClass.BuildingMaterial );
-						if ( num != 0 )
-								return num;
+						int comparison = ( LeftItem.Class == MaterialClass.BuildingMaterial ).CompareTo( RightItem.Class == MaterialClass.BuildingMaterial );
+						if ( comparison != 0 )
+								return comparison;
 						// Name is null for types whose constructor skipped localization; those
 						// types end with Class None and never reach this list, so the comparison
 						// always has a name on the left.
@@ -610,10 +610,10 @@ public class MaterialTypeData
 		public static void FillWorkingMaterialTypeDatas( MaterialClass Class, LockedStatus Lock, bool MustCurrentlyBeUsedForCrafting, bool SkipAnythingThatIsImpossibleToUnlock )
 		{
 				MaterialTypeData.workingMaterialTypeDatas.Clear();
-				for ( int num = 0; num < MaterialTypeData.Lookup.Length; num++ )
+				for ( int index = 0; index < MaterialTypeData.Lookup.Length; index++ )
 				{
 						// Every slot is filled by Initialize, so this must not run before it.
-						MaterialTypeData materialTypeData = MaterialTypeData.Lookup[ num ];
+						MaterialTypeData materialTypeData = MaterialTypeData.Lookup[ index ];
 						if ( SkipAnythingThatIsImpossibleToUnlock && materialTypeData.MustBeUnlockedBy == UnlockConditionType.ImpossibleToUnlock )
 								continue;
 						if ( MustCurrentlyBeUsedForCrafting && !materialTypeData.IsUsedForCrafting )
@@ -670,14 +670,14 @@ public class MaterialTypeData
 		}
 		public string GetMaterialDescription()
 		{
-				string text = this.Description;
+				string description = this.Description;
 				if ( !this.GetHasBeenUnlockedInCurrentWorld() && !this.SuppressShowingUnlockConditionToPlayer )
 				{
 						UnlockConditionTypeData unlockConditionTypeData = UnlockConditionTypeData.Lookup[ ( int )this.MustBeUnlockedBy ];
-						string str = text;
-						text = str + "\n\n" + Language.Current.GetValue( "MaterialStatusLocked" ) + "   [#fffc26]" + unlockConditionTypeData.GetName() + "[#ffffff]\n" + unlockConditionTypeData.GetDescription( false );
+						string str = description;
+						description = str + "\n\n" + Language.Current.GetValue( "MaterialStatusLocked" ) + "   [#fffc26]" + unlockConditionTypeData.GetName() + "[#ffffff]\n" + unlockConditionTypeData.GetDescription( false );
 				}
-				return text;
+				return description;
 		}
 		/// <summary>
 		/// Gems take their icon from inventory item entry 6, other materials from entry 2, indexed
