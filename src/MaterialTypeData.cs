@@ -674,8 +674,7 @@ public class MaterialTypeData
 				if ( !this.GetHasBeenUnlockedInCurrentWorld() && !this.SuppressShowingUnlockConditionToPlayer )
 				{
 						UnlockConditionTypeData unlockConditionTypeData = UnlockConditionTypeData.Lookup[ ( int )this.MustBeUnlockedBy ];
-						string str = description;
-						description = str + "\n\n" + Language.Current.GetValue( "MaterialStatusLocked" ) + "   [#fffc26]" + unlockConditionTypeData.GetName() + "[#ffffff]\n" + unlockConditionTypeData.GetDescription( false );
+						description = description + "\n\n" + Language.Current.GetValue( "MaterialStatusLocked" ) + "   [#fffc26]" + unlockConditionTypeData.GetName() + "[#ffffff]\n" + unlockConditionTypeData.GetDescription( false );
 				}
 				return description;
 		}
