@@ -558,11 +558,11 @@ public class MaterialTypeData
 		}
 
 		/// <summary>
-		/// Holds one entry per MaterialType value below 67, indexed by the enum's integer value;
+		/// Holds one entry per MaterialType value below Length, indexed by the enum's integer value;
 		/// Initialize fills every slot, including None, Unused and Length, so callers iterating
 		/// Lookup see those placeholder entries too.
 		/// </summary>
-		public static MaterialTypeData[] Lookup = new MaterialTypeData[ 67 ];
+		public static MaterialTypeData[] Lookup = new MaterialTypeData[ ( int )MaterialType.Length ];
 		public static readonly List<MaterialTypeData> AllArcaneIngredientTypes = new List<MaterialTypeData>();
 		public static readonly List<MaterialTypeData> SettlementStockpileMaterialTypesSortedAlphabetically = new List<MaterialTypeData>();
 		public static bool HasInitialized = false;
@@ -576,10 +576,8 @@ public class MaterialTypeData
 						return;
 				HasInitialized = true;
 				MaterialType materialType = MaterialType.None;
-				// The loop bound must match the Lookup array size; adding material types beyond 67
-				// without raising both would leave them without data and make Lookup indexing
-				// throw.
-				while ( (int)materialType < 67 )
+				// The loop bound must match the Lookup array size, MaterialType.Length.
+				while ( materialType < MaterialType.Length )
 				{
 						MaterialTypeData materialTypeData = new MaterialTypeData( materialType );
 						MaterialTypeData.Lookup[ ( int )materialType ] = materialTypeData;
@@ -679,7 +677,7 @@ public class MaterialTypeData
 				return description;
 		}
 		/// <summary>
-		/// Gems take their icon from inventory item entry 6, other materials from entry 2, indexed
+		/// Gems take their icon from the RawGem item type, other materials from Commodity, indexed
 		/// by the material's enum value; returns null when no animator exists.
 		/// </summary>
 		public IGameImage GetStaticIcon()
@@ -689,11 +687,11 @@ public class MaterialTypeData
 				OtherAnimator otherAnimator = null;
 				if ( this.IsRawGem )
 				{
-						otherAnimator = InventoryItemTypeData.Lookup[ 6 ].IconAnimatorsByBaseMaterial[ ( int )this.Type ];
+						otherAnimator = InventoryItemTypeData.Lookup[ ( int )InventoryItemType.RawGem ].IconAnimatorsByBaseMaterial[ ( int )this.Type ];
 				}
 				else
 				{
-						otherAnimator = InventoryItemTypeData.Lookup[ 2 ].IconAnimatorsByBaseMaterial[ ( int )this.Type ];
+						otherAnimator = InventoryItemTypeData.Lookup[ ( int )InventoryItemType.Commodity ].IconAnimatorsByBaseMaterial[ ( int )this.Type ];
 				}
 				if ( otherAnimator != null )
 				{
