@@ -697,17 +697,17 @@ public class ColorMath
 
         // Both arrays are row-major from the bottom row, as GetPixels returns them. The source
         // index below is computed from that layout.
-        var size1 = TextureToCopyFrom.GetPixels();
-        var size2 = TextureToCopyOver.GetPixels();
+        var sourcePixels = TextureToCopyFrom.GetPixels();
+        var destinationPixels = TextureToCopyOver.GetPixels();
 
         // generals
         var row = 0;
         var column = -1;
-        var cords1 = 0;
-        var cords2 = 0;
-        int size1idx;
+        var sourceRow = 0;
+        var sourceColumn = 0;
+        int sourceIndex;
 
-        for (var i = 0; i < size2.Length; i++)
+        for (var i = 0; i < destinationPixels.Length; i++)
         {
             column++;
             if (column >= TextureToCopyOver.width)
@@ -716,42 +716,42 @@ public class ColorMath
                 row++;
             }
 
-            cords1 = row - OffsetFromBottom;
-            cords2 = column - OffsetFromLeft;
+            sourceRow = row - OffsetFromBottom;
+            sourceColumn = column - OffsetFromLeft;
 
             // Destination pixels outside the offset rectangle of the source are left as they were.
-            if (cords1 < 0 || cords2 < 0 || cords1 >= TextureToCopyFrom.height || cords2 >= TextureToCopyFrom.width)
+            if (sourceRow < 0 || sourceColumn < 0 || sourceRow >= TextureToCopyFrom.height || sourceColumn >= TextureToCopyFrom.width)
                 continue;
 
-            size1idx = cords1 * TextureToCopyFrom.width + cords2;
+            sourceIndex = sourceRow * TextureToCopyFrom.width + sourceColumn;
 
 
             // Source pixels with zero alpha never change the destination, whatever the layer type.
-            if (!(size1[size1idx].a > 0f)) continue;
+            if (!(sourcePixels[sourceIndex].a > 0f)) continue;
             switch (LayerType)
             {
                 case TextureLayerType.Diffuse:
-                    size2[i] = size2[i] * size1[size1idx];
+                    destinationPixels[i] = destinationPixels[i] * sourcePixels[sourceIndex];
                     break;
                 case TextureLayerType.Lerp:
-                    size2[i] = Color.Lerp(size2[i], size1[size1idx], LayerFactor);
+                    destinationPixels[i] = Color.Lerp(destinationPixels[i], sourcePixels[sourceIndex], LayerFactor);
                     break;
                 case TextureLayerType.DiffuseLerp:
-                    size2[i] = size2[i] * Color.Lerp(size2[i], size1[size1idx], LayerFactor);
+                    destinationPixels[i] = destinationPixels[i] * Color.Lerp(destinationPixels[i], sourcePixels[sourceIndex], LayerFactor);
                     break;
                 case TextureLayerType.CopyOver:
                 default:
-                    size2[i] = size1[size1idx];
+                    destinationPixels[i] = sourcePixels[sourceIndex];
                     break;
             }
 
             // Unless partial alpha is allowed, every written pixel becomes opaque, even when the
             // source was translucent.
             if (!AllowPartialAlpha)
-                size2[i].a = 1f;
+                destinationPixels[i].a = 1f;
         }
 
-        TextureToCopyOver.SetPixels(size2);
+        TextureToCopyOver.SetPixels(destinationPixels);
         TextureToCopyOver.Apply();
 
         // Both textures leave here with Bilinear filtering, whatever mode they had on entry.
