@@ -43,10 +43,10 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
       // Rows are the screen height minus 210 pixels of chrome, divided by the 70-pixel button
       // height and capped at 8. For example, at a height of 768 the result is (768 - 210) / 70 = 7
       // rows.
-      int num = (height - 210) / ButtonHeight;
-      if (num > AbsoluteMaxRows)
-        num = AbsoluteMaxRows;
-      return num;
+      int rows = (height - 210) / ButtonHeight;
+      if (rows > AbsoluteMaxRows)
+        rows = AbsoluteMaxRows;
+      return rows;
     }
   }
 
@@ -83,15 +83,15 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
     if (currentItemsPerPage > NumberOfItemsNeeded)
       currentItemsPerPage = NumberOfItemsNeeded;
     int currentNumberOfRows = this.CurrentNumberOfRows;
-    int num1 = 0;
+    int rowInColumn = 0;
     for (int index = 0; index < currentItemsPerPage; ++index)
     {
-      if (num1 == currentNumberOfRows)
+      if (rowInColumn == currentNumberOfRows)
       {
-        num1 = 0;
+        rowInColumn = 0;
         this.EndLayoutColumnAndStartAnother();
       }
-      ++num1;
+      ++rowInColumn;
       this.referenceItems.Add(this.AddCraftingButton(ButtonWidth, ButtonHeight, "", null));
     }
     this.EndUnionedArea();
@@ -137,8 +137,8 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
   {
     // The window is forced hidden on a multiplayer server, at game start, or while a multi-stage
     // process is running.
-    bool flag = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.RunStatus == RunStatus.GameStart || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
-    if (!flag)
+    bool mustHide = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.RunStatus == RunStatus.GameStart || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
+    if (!mustHide)
       return;
     this.ShouldBeDrawnNextGUIFrame = false;
   }
@@ -168,37 +168,37 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
     int currentItemsPerPage = this.CurrentItemsPerPage;
     // With an empty list the page count is 0, so currentPage becomes -1. The start index below is
     // then clamped back to 0, which means no buttons are built.
-    int num1 = Mathf.CeilToInt((float) this.distinctStructureTypesList.Count / (float) currentItemsPerPage);
-    if (this.currentPage >= num1)
-      this.currentPage = num1 - 1;
-    int num2 = this.currentPage * currentItemsPerPage;
-    if (num2 < 0)
-      num2 = 0;
-    this.SetUpControls(this.distinctStructureTypesList.Count - num2);
-    int num3 = this.currentPage - 1;
-    int num4 = this.currentPage + 1;
-    if (num3 >= 0)
+    int pageCount = Mathf.CeilToInt((float) this.distinctStructureTypesList.Count / (float) currentItemsPerPage);
+    if (this.currentPage >= pageCount)
+      this.currentPage = pageCount - 1;
+    int entryIndex = this.currentPage * currentItemsPerPage;
+    if (entryIndex < 0)
+      entryIndex = 0;
+    this.SetUpControls(this.distinctStructureTypesList.Count - entryIndex);
+    int previousPage = this.currentPage - 1;
+    int nextPage = this.currentPage + 1;
+    if (previousPage >= 0)
       this.btnPageBack.IsVisible = true;
     else
       this.btnPageBack.IsVisible = false;
-    if (num4 < num1)
+    if (nextPage < pageCount)
       this.btnPageForward.IsVisible = true;
     else
       this.btnPageForward.IsVisible = false;
     this.btnUpLevel.IsVisible = true;
     this.ToolbarText = this.HeaderText;
-    if (num1 > 1)
+    if (pageCount > 1)
     {
-      this.ToolbarText = string.Concat(new object[] { this.ToolbarText, "    (", this.currentPage + 1, "/", num1, ")" });
+      this.ToolbarText = string.Concat(new object[] { this.ToolbarText, "    (", this.currentPage + 1, "/", pageCount, ")" });
     }
     float x = 0.0f;
     float y = 0.0f;
     string MainText = "";
     for (int index = 0; index < this.referenceItems.Count; ++index)
     {
-      if (num2 < this.distinctStructureTypesList.Count)
+      if (entryIndex < this.distinctStructureTypesList.Count)
       {
-        CityStructureTypeData distinctStructureTypes = this.distinctStructureTypesList[num2];
+        CityStructureTypeData distinctStructureTypes = this.distinctStructureTypesList[entryIndex];
         ZenmevelCraftingButton referenceItem = this.referenceItems[index];
         referenceItem.IsVisible = true;
         MainText = distinctStructureTypes.Name;
@@ -222,20 +222,20 @@ public class ViewCityStructuresWindow : AbstractZenmevelWindow
       }
       // The start index advances in step with the button index, so button i always shows entry
       // (page start + i).
-      ++num2;
+      ++entryIndex;
     }
-    float num6 = 0.0f;
+    float bottomButtonsWidth = 0.0f;
     if (this.btnPageBack.IsVisible)
-      num6 += this.btnPageBack.childBounds.width + 4f;
+      bottomButtonsWidth += this.btnPageBack.childBounds.width + 4f;
     if (this.btnPageForward.IsVisible)
-      num6 += this.btnPageForward.childBounds.width + 4f;
+      bottomButtonsWidth += this.btnPageForward.childBounds.width + 4f;
     if (this.btnUpLevel.IsVisible)
-      num6 += this.btnUpLevel.childBounds.width + 4f;
+      bottomButtonsWidth += this.btnUpLevel.childBounds.width + 4f;
     if (this.btnClose.IsVisible)
-      num6 += this.btnClose.childBounds.width + 4f;
+      bottomButtonsWidth += this.btnClose.childBounds.width + 4f;
     // The window is as wide as the larger of the button grid and the bottom button row.
-    if (num6 > x)
-      x = num6;
+    if (bottomButtonsWidth > x)
+      x = bottomButtonsWidth;
     float y1 = y + (this.btnClose.childBounds.height + 4f);
     this.SetWidth(Mathf.CeilToInt(x));
     this.SetHeight(Mathf.CeilToInt(y1 + 20f));
