@@ -36,13 +36,13 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		this.lblCharacterImage = this.AddLabel(128, 128, "");
 		this.AddLabel(20, 20, "");
 		this.BeginVerticalGroupWithinRow();
-		int num = 300;
-		this.lblCharacterName = this.AddLabel(num, 25, "");
-		this.lblCharacterHealth = this.AddLabel(num, 16, "");
-		this.lblCharacterAttack = this.AddLabel(num, 16, "");
-		this.lblCharacterMana = this.AddLabel(num, 16, "");
-		this.lblAvailableUpgradeStones = this.AddLabel(num, 16, "");
-		this.lblRemainingUpgrades = this.AddLabel(num, 16, "");
+		int labelWidth = 300;
+		this.lblCharacterName = this.AddLabel(labelWidth, 25, "");
+		this.lblCharacterHealth = this.AddLabel(labelWidth, 16, "");
+		this.lblCharacterAttack = this.AddLabel(labelWidth, 16, "");
+		this.lblCharacterMana = this.AddLabel(labelWidth, 16, "");
+		this.lblAvailableUpgradeStones = this.AddLabel(labelWidth, 16, "");
+		this.lblRemainingUpgrades = this.AddLabel(labelWidth, 16, "");
 		this.lblCharacterHealth.SetMouseoverDelegate(delegate
 		{
 			ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("PickNewCharacterMenuTooltip_Health"), TooltipLinePriorityType.Normal);
@@ -64,7 +64,7 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		this.AddLabel(20, 2, "");
 		// The content width is the 128-pixel portrait plus the 20-pixel spacer plus the 300-pixel
 		// stat column, which is 448 pixels.
-		int width = 148 + num;
+		int width = 148 + labelWidth;
 		this.AddLabel(width, 30, Language.Current.GetValue("UpgradeChoice"), BitmapFontType.SommetBlackOutline, 13f);
 		this.btnUpgradeHealth = this.AddButton(width, 116, "", delegate
 		{
@@ -152,13 +152,13 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		}), BitmapFontType.SommetBlackOutline, 13f);
 		// A health multiplier of 1 means no upgrades have been applied. Values below 1 are floored
 		// at 0.
-		int num = currentlyControlledEntity.CharacterInstanceSubData.MaxHealthMultiplier - 1;
-		if (num < 0)
-			num = 0;
-		int num2 = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextHealthMultiplier();
+		int healthUpgradesApplied = currentlyControlledEntity.CharacterInstanceSubData.MaxHealthMultiplier - 1;
+		if (healthUpgradesApplied < 0)
+			healthUpgradesApplied = 0;
+		int stonesNeeded = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextHealthMultiplier();
 		// The cost line is shown in red when the player holds fewer stones than the next upgrade
 		// needs, and in green otherwise.
-		string text = (countOfItemWithTypeAndAbilityType < num2) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen";
+		string costKey = (countOfItemWithTypeAndAbilityType < stonesNeeded) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen";
 		string[] healthParts = new string[10];
 		healthParts[0] = "[#999999]";
 		healthParts[1] = string.Format(Language.Current.GetValue("CharacterStats_Upgrade"), Language.Current.GetValue("CharacterStats_Health"));
@@ -169,12 +169,12 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		// 150 effective plus 100 base shows "150 => 250".
 		healthParts[5] = (currentlyControlledEntity.GetEffectiveMaxStamina(HealthMaxType.Normal) + currentlyControlledEntity.GetEffectiveMaxStamina(HealthMaxType.NoBonusesOrMultipliers)).ToString("#,##0.#");
 		healthParts[6] = "\n";
-		healthParts[7] = string.Format(Language.Current.GetValue(text), num2);
+		healthParts[7] = string.Format(Language.Current.GetValue(costKey), stonesNeeded);
 		healthParts[8] = "\n";
-		healthParts[9] = string.Format(Language.Current.GetValue("CharacterStats_UpgradesApplied"), num);
+		healthParts[9] = string.Format(Language.Current.GetValue("CharacterStats_UpgradesApplied"), healthUpgradesApplied);
 		this.btnUpgradeHealth.SetText(string.Concat(healthParts));
-		num2 = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextMagicalAttackUpgrade();
-		text = ((countOfItemWithTypeAndAbilityType < num2) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen");
+		stonesNeeded = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextMagicalAttackUpgrade();
+		costKey = ((countOfItemWithTypeAndAbilityType < stonesNeeded) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen");
 		string[] attackUpgradeParts = new string[10];
 		attackUpgradeParts[0] = "[#999999]";
 		attackUpgradeParts[1] = string.Format(Language.Current.GetValue("CharacterStats_Upgrade"), Language.Current.GetValue("CharacterStats_Attack"));
@@ -187,12 +187,12 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		floatValue = currentlyControlledEntity.GetEffectiveAttackStrengthPercentage(1) * 100f;
 		attackUpgradeParts[5] = floatValue.ToString("0");
 		attackUpgradeParts[6] = "%\n";
-		attackUpgradeParts[7] = string.Format(Language.Current.GetValue(text), num2);
+		attackUpgradeParts[7] = string.Format(Language.Current.GetValue(costKey), stonesNeeded);
 		attackUpgradeParts[8] = "\n";
 		attackUpgradeParts[9] = string.Format(Language.Current.GetValue("CharacterStats_UpgradesApplied"), currentlyControlledEntity.CharacterInstanceSubData.UpgradedMagicalAttackPoints);
 		this.btnUpgradeAttack.SetText(string.Concat(attackUpgradeParts));
-		num2 = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextMaxManaUpgrade();
-		text = ((countOfItemWithTypeAndAbilityType < num2) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen");
+		stonesNeeded = currentlyControlledEntity.CalculateNumberOfUpgradeStonesNeededForNextMaxManaUpgrade();
+		costKey = ((countOfItemWithTypeAndAbilityType < stonesNeeded) ? "CharacterStats_UpgradeCostRed" : "CharacterStats_UpgradeCostGreen");
 		string[] manaParts = new string[10];
 		manaParts[0] = "[#999999]";
 		manaParts[1] = string.Format(Language.Current.GetValue("CharacterStats_Upgrade"), Language.Current.GetValue("CharacterStats_Mana"));
@@ -202,7 +202,7 @@ public class UpgradeWindow : AbstractZenmevelWindow
 		// The preview adds the mana gained per upgrade point to the current maximum.
 		manaParts[5] = (currentlyControlledEntity.GetEffectiveMaxMana() + currentlyControlledEntity.GetEffectiveManaAddedPerUpgradePoint()).ToString();
 		manaParts[6] = "\n";
-		manaParts[7] = string.Format(Language.Current.GetValue(text), num2);
+		manaParts[7] = string.Format(Language.Current.GetValue(costKey), stonesNeeded);
 		manaParts[8] = "\n";
 		manaParts[9] = string.Format(Language.Current.GetValue("CharacterStats_UpgradesApplied"), currentlyControlledEntity.CharacterInstanceSubData.UpgradedMaxManaPoints);
 		this.btnUpgradeMana.SetText(string.Concat(manaParts));
