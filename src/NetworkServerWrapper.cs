@@ -393,22 +393,22 @@ public sealed class NetworkServerWrapper
       else if (pMessage.Type == NetworkMessageType.C_ReconnectPlayer)
       {
         string[] strArray = pMessage.Message.Split('|');
-        int num = Convert.ToInt32(strArray[0]);
-        bool flag = false;
+        int playerNumber = Convert.ToInt32(strArray[0]);
+        bool isNumberTaken = false;
         foreach (NetworkServerWrapper.NetConnectionData connection in this.connections)
         {
-          if (connection != Connection && connection.PlayerNumber == num)
+          if (connection != Connection && connection.PlayerNumber == playerNumber)
           {
-            flag = true;
+            isNumberTaken = true;
             break;
           }
         }
         // If another connection already holds that player number, the reconnect is replaced by a
         // game-full message and the number is not taken.
-        if (flag)
+        if (isNumberTaken)
           pMessage = NetworkServerWrapper.PlayerMessage.Create(NetworkMessageType.C_LobbyGameIsFull, Compressor.CompressStringGZip(Language.Current.GetValue("InProgress"), true));
         else
-          Connection.PlayerNumber = num;
+          Connection.PlayerNumber = playerNumber;
       }
       // While earlier messages wait in the queue new ones go behind them, so the order a client
       // receives stays the same.
