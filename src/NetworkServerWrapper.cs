@@ -387,8 +387,7 @@ public sealed class NetworkServerWrapper
       if (pMessage.Type == NetworkMessageType.C_LobbyPlayerNumberAssigned)
       {
         string[] strArray = pMessage.Message.Split('|');
-        int num = Convert.ToInt32(strArray[0]);
-        Connection.PlayerNumber = num;
+        Connection.PlayerNumber = Convert.ToInt32(strArray[0]);
       }
       else if (pMessage.Type == NetworkMessageType.C_ReconnectPlayer)
       {
