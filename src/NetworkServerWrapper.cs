@@ -60,7 +60,7 @@ public sealed class NetworkServerWrapper
     {
       if (this.server == null)
         return "";
-      string str = this.server.Statistics.BytesReceived.ToString() + "Bytes Rec, " + (object) this.server.Statistics.BytesSent + "Bytes Sent";
+      string str = this.server.Statistics.BytesReceived.ToString() + "Bytes Rec, " + this.server.Statistics.BytesSent + "Bytes Sent";
       foreach (NetworkServerWrapper.NetConnectionData connection in this.connections)
       {
         str += ", ";
@@ -125,7 +125,7 @@ public sealed class NetworkServerWrapper
     catch
     {
     }
-    this.server = (NetServer) null;
+    this.server = null;
   }
 
   public bool IsTryingToStart
@@ -178,7 +178,7 @@ public sealed class NetworkServerWrapper
       this.server.Start();
       this.isServerRunning = true;
       this.TryingToStartAttemptNumber = -1;
-      ZenmevelGUIManager.Instance.AddLocalMessage(string.Format(Language.Current.GetValue("ServerStarted"), (object) Game.Instance.GameSettings.NetworkPort), ColorMath.White);
+      ZenmevelGUIManager.Instance.AddLocalMessage(string.Format(Language.Current.GetValue("ServerStarted"), Game.Instance.GameSettings.NetworkPort), ColorMath.White);
     }
     catch (Exception ex)
     {
@@ -196,7 +196,7 @@ public sealed class NetworkServerWrapper
           if (netException.Message.Contains("Only one usage of each socket address") || netException.Message.Contains("already in use"))
           {
             this.ShutDown(false);
-            Popup.Instance.Show(Language.Current.GetValue("err_HostInitT"), string.Format(Language.Current.GetValue("err_HostInit1"), (object) Game.Instance.GameSettings.NetworkPort), false, OptOutType.None, (ZenmevelButtonClickDelegate) (() => {}));
+            Popup.Instance.Show(Language.Current.GetValue("err_HostInitT"), string.Format(Language.Current.GetValue("err_HostInit1"), Game.Instance.GameSettings.NetworkPort), false, OptOutType.None, () => {});
             return;
           }
         }
@@ -309,7 +309,7 @@ public sealed class NetworkServerWrapper
 
   private void OnDataReceived(NetworkMessageType Type, string Message, NetConnection Sender)
   {
-    NetworkServerWrapper.NetConnectionData netConnectionData = (NetworkServerWrapper.NetConnectionData) null;
+    NetworkServerWrapper.NetConnectionData netConnectionData = null;
     foreach (NetworkServerWrapper.NetConnectionData connection in this.connections)
     {
       if (connection.Connection == Sender)
@@ -360,7 +360,7 @@ public sealed class NetworkServerWrapper
       catch
       {
       }
-      Connection.Connection = (NetConnection) null;
+      Connection.Connection = null;
     }
     this.connections.Remove(Connection);
     Game.Instance.ServerHasDisconnectedClient(Connection.PlayerNumber, Connection.ConnectionIndex);
