@@ -56,13 +56,13 @@ public class UpdateProgress : AbstractZenmevelWindow
   {
     // Total = finished + waiting; the package being downloaded stays among the waiting until it
     // is written. E.g. 2 done, 1 downloading, 2 more queued shows "2 / 5".
-    int num = Game.Instance.DownloadedUpdates.Count + Game.Instance.UpdatesToDownload.Count;
-    string text = Language.Current.GetValue("UpdatePackages") + (object) Game.Instance.DownloadedUpdates.Count + " / " + (object) num + "\n" + Language.Current.GetValue("UpdatePackageDownload") + (Game.Instance.UpdateWWW == null ? "" : (Game.Instance.UpdateWWW.progress * 100f).ToString("##0") + "%");
+    int totalUpdates = Game.Instance.DownloadedUpdates.Count + Game.Instance.UpdatesToDownload.Count;
+    string progressText = Language.Current.GetValue("UpdatePackages") + (object) Game.Instance.DownloadedUpdates.Count + " / " + (object) totalUpdates + "\n" + Language.Current.GetValue("UpdatePackageDownload") + (Game.Instance.UpdateWWW == null ? "" : (Game.Instance.UpdateWWW.progress * 100f).ToString("##0") + "%");
     // The label is only reset when the text changes, sparing a text update on every frame.
-    if (this.lastLabelText != text)
+    if (this.lastLabelText != progressText)
     {
-      this.lastLabelText = text;
-      this.label.SetText(text, BitmapFontType.SommetLight, 14f);
+      this.lastLabelText = progressText;
+      this.label.SetText(progressText, BitmapFontType.SommetLight, 14f);
     }
     this.CenterWindow();
     return true;
