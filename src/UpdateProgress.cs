@@ -25,7 +25,7 @@ public class UpdateProgress : AbstractZenmevelWindow
     this.CanBeAutoClosed = false;
     // Cancel empties both queues and disposes any running download so that nothing resumes later;
     // HasCanceledUpdate records the choice.
-    this.btnCancel = this.AddButton(200, 26, Language.Current.GetValue("Cancel"), (ZenmevelButtonClickDelegate) (() =>
+    this.btnCancel = this.AddButton(200, 26, Language.Current.GetValue("Cancel"), () =>
     {
       Game.Instance.UpdatesToDownload.Clear();
       Game.Instance.DownloadedUpdates.Clear();
@@ -33,10 +33,10 @@ public class UpdateProgress : AbstractZenmevelWindow
       if (Game.Instance.UpdateWWW != null)
       {
         Game.Instance.UpdateWWW.Dispose();
-        Game.Instance.UpdateWWW = (UnityEngine.WWW) null;
+        Game.Instance.UpdateWWW = null;
       }
       this.ShouldBeDrawnNextGUIFrame = false;
-    }));
+    });
     this.SetFromControls();
     this.CenterWindow();
   }
@@ -57,7 +57,7 @@ public class UpdateProgress : AbstractZenmevelWindow
     // Total = finished + waiting; the package being downloaded stays among the waiting until it
     // is written. E.g. 2 done, 1 downloading, 2 more queued shows "2 / 5".
     int totalUpdates = Game.Instance.DownloadedUpdates.Count + Game.Instance.UpdatesToDownload.Count;
-    string progressText = Language.Current.GetValue("UpdatePackages") + (object) Game.Instance.DownloadedUpdates.Count + " / " + (object) totalUpdates + "\n" + Language.Current.GetValue("UpdatePackageDownload") + (Game.Instance.UpdateWWW == null ? "" : (Game.Instance.UpdateWWW.progress * 100f).ToString("##0") + "%");
+    string progressText = Language.Current.GetValue("UpdatePackages") + Game.Instance.DownloadedUpdates.Count + " / " + totalUpdates + "\n" + Language.Current.GetValue("UpdatePackageDownload") + (Game.Instance.UpdateWWW == null ? "" : (Game.Instance.UpdateWWW.progress * 100f).ToString("##0") + "%");
     // The label is only reset when the text changes, sparing a text update on every frame.
     if (this.lastLabelText != progressText)
     {
