@@ -555,32 +555,32 @@ public class RegionDetailWindow : CustomPositioningWindow
                 // calls.
                 workingGameEntityTypeCounts.Clear();
 
-                RegionDetailWindowEntry entry2 = RegionDetailWindowEntry.Create();
+                RegionDetailWindowEntry hostileEntry = RegionDetailWindowEntry.Create();
                 // With no living, present member, a generic hostile icon and a name without an
                 // entity reference are used.
                 if (repForImage == null)
                 {
-                    entry2.Icon = CommonStrategyAndCityMembers.imgHostileTacticalUnit;
+                    hostileEntry.Icon = CommonStrategyAndCityMembers.imgHostileTacticalUnit;
                     if (unitToShow.WorldStatus == TacticalUnitWorldStatus.Pillaging)
-                        entry2.Name = Language.Current.GetValue("PillagingUnit_Name_DoNotHaveEntityReference");
+                        hostileEntry.Name = Language.Current.GetValue("PillagingUnit_Name_DoNotHaveEntityReference");
                     else
-                        entry2.Name = Language.Current.GetValue("DenyingUnit_Name_DoNotHaveEntityReference");
+                        hostileEntry.Name = Language.Current.GetValue("DenyingUnit_Name_DoNotHaveEntityReference");
                 }
                 else
                 {
-                    entry2.Icon = repForImage.CalculateImageToUseOnWorldMap(true, out entry2.FlipX);
-                    entry2.UseSpecialRenderingForTacticalUnit = true;
-                    entry2.ScaleToApplyToIcon = repForImage.TypeData.ActorSubData.ScaleToShowOnWorldMap;
+                    hostileEntry.Icon = repForImage.CalculateImageToUseOnWorldMap(true, out hostileEntry.FlipX);
+                    hostileEntry.UseSpecialRenderingForTacticalUnit = true;
+                    hostileEntry.ScaleToApplyToIcon = repForImage.TypeData.ActorSubData.ScaleToShowOnWorldMap;
                     if (unitToShow.WorldStatus == TacticalUnitWorldStatus.Pillaging)
-                        entry2.Name = string.Format(Language.Current.GetValue("PillagingUnit_Name_HaveEntityReference"), repForImage.GetEffectiveEntityName());
+                        hostileEntry.Name = string.Format(Language.Current.GetValue("PillagingUnit_Name_HaveEntityReference"), repForImage.GetEffectiveEntityName());
                     else
-                        entry2.Name = string.Format(Language.Current.GetValue("DenyingUnit_Name_HaveEntityReference"), repForImage.GetEffectiveEntityName());
+                        hostileEntry.Name = string.Format(Language.Current.GetValue("DenyingUnit_Name_HaveEntityReference"), repForImage.GetEffectiveEntityName());
                 }
                 if (unitToShow.WorldStatus == TacticalUnitWorldStatus.Pillaging)
-                    entry2.Description = Language.Current.GetValue("PillagingUnit_Description");
+                    hostileEntry.Description = Language.Current.GetValue("PillagingUnit_Description");
                 else
-                    entry2.Description = Language.Current.GetValue("DenyingUnit_Description");
-                toReturn.Add(entry2);
+                    hostileEntry.Description = Language.Current.GetValue("DenyingUnit_Description");
+                toReturn.Add(hostileEntry);
             }
         }
 
@@ -597,14 +597,14 @@ public class RegionDetailWindow : CustomPositioningWindow
             }
         }
 
-        Mission mission3 = GetMissionToShow(overrideShowMissionID, RegionToCheck);
-        if (mission3 != null)
+        Mission mission = GetMissionToShow(overrideShowMissionID, RegionToCheck);
+        if (mission != null)
         {
             // The separator is passed through so the mission row can place its expiration text
             // after the mission name.
-            RegionDetailWindowEntry entry2 = mission3.GetRegionDetailWindowEntry(MissionExpirationSeperator);
-            if (entry2.Icon != null)
-                toReturn.Add(entry2);  
+            RegionDetailWindowEntry missionEntry = mission.GetRegionDetailWindowEntry(MissionExpirationSeperator);
+            if (missionEntry.Icon != null)
+                toReturn.Add(missionEntry);  
         }
 
         if (Game.Instance.ProcessMode == ProcessMode.MultiplayerClient)
