@@ -805,14 +805,14 @@ public class NonSimEffectSpawningProfile
         }
 
         //figure out how we're shooting out from this
-        float MovementDegreeRadians = (float)Mat.AngleBetweenPointsRadiansDouble(0, 0, EmitterMovementX, EmitterMovementY);
+        float MovementRadians = (float)Mat.AngleBetweenPointsRadiansDouble(0, 0, EmitterMovementX, EmitterMovementY);
         float DXPerSecond;
         float DYPerSecond;
-        float NeedsToMoveInDegrees = Configuration.PermanentRandom.NextFloat(this.MinimumSpeed, this.MaximumSpeed);
-        float RotationInDegreesRad;
+        float Speed = Configuration.PermanentRandom.NextFloat(this.MinimumSpeed, this.MaximumSpeed);
+        float DirectionInDegrees;
         // The direction is drawn from MinAngle..MaxAngle, wrapped into 0..360. The randomised
         // emitter movement set just above is not read again after this point.
-        if(NeedsToMoveInDegrees > 0)
+        if(Speed > 0)
         {
             if(EmitterMovementX == 0 && EmitterMovementY == 0)
             {
@@ -832,28 +832,28 @@ public class NonSimEffectSpawningProfile
                 }
             }
 
-            RotationInDegreesRad = Configuration.PermanentRandom.NextFloat(this.MinAngle, this.MaxAngle);
+            DirectionInDegrees = Configuration.PermanentRandom.NextFloat(this.MinAngle, this.MaxAngle);
 
-            while(RotationInDegreesRad < 0)
-                RotationInDegreesRad = 360 + RotationInDegreesRad;
-            while(RotationInDegreesRad > 360)
-                RotationInDegreesRad -= 360;
+            while(DirectionInDegrees < 0)
+                DirectionInDegrees = 360 + DirectionInDegrees;
+            while(DirectionInDegrees > 360)
+                DirectionInDegrees -= 360;
         }
         else
         {   //we're not emitting in this case
-            RotationInDegreesRad = 0;
+            DirectionInDegrees = 0;
         }
 
         if(this.OffsetInFrontOf != 0
             && !SkipTheOffsetInFrontOf)
         {
-            Location.X += Mathf.RoundToInt(this.OffsetInFrontOf * UnityEngine.Mathf.Cos(MovementDegreeRadians));
-            Location.Y += Mathf.RoundToInt(this.OffsetInFrontOf * UnityEngine.Mathf.Sin(MovementDegreeRadians));
+            Location.X += Mathf.RoundToInt(this.OffsetInFrontOf * UnityEngine.Mathf.Cos(MovementRadians));
+            Location.Y += Mathf.RoundToInt(this.OffsetInFrontOf * UnityEngine.Mathf.Sin(MovementRadians));
         }
 
-        // RotationInDegreesRad holds degrees and is converted to radians for Cos and Sin.
-        DXPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Cos((double)RotationInDegreesRad * System.Math.PI / 180.0));
-        DYPerSecond = (float)(NeedsToMoveInDegrees * System.Math.Sin((double)RotationInDegreesRad * System.Math.PI / 180.0));
+        // DirectionInDegrees is converted to radians for Cos and Sin.
+        DXPerSecond = (float)(Speed * System.Math.Cos((double)DirectionInDegrees * System.Math.PI / 180.0));
+        DYPerSecond = (float)(Speed * System.Math.Sin((double)DirectionInDegrees * System.Math.PI / 180.0));
 
         NonSimEffect toReturn = NonSimEffect.Create(
              this.TypeData.Type,
