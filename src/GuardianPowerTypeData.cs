@@ -568,8 +568,7 @@ public class GuardianPowerTypeData
                     // This indexes bits[2] directly, so every enum name in this case list must
                     // have at least three underscore-separated parts. A name with fewer parts
                     // throws IndexOutOfRangeException during Initialize.
-                    string subParam = bits[2];
-                    switch (subParam)
+                    switch (bits[2])
                     {
                         case "Minor":
                             RequiredProfessionTier = 2;
@@ -587,8 +586,7 @@ public class GuardianPowerTypeData
                     GuardianPowerProfessionType profType = GuardianPowerProfessionType.None;
                     int mag = 0;
                     InventoryItemType typeToResemble = InventoryItemType.None;
-                    string subParam2 = bits[1];
-                    switch ( subParam2 )
+                    switch ( bits[1] )
                     {
                         case "JumpIncrease":
                             profType = GuardianPowerProfessionType.Apothekinesis;
