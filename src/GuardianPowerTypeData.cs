@@ -23,10 +23,9 @@ public class GuardianPowerTypeData
     private static readonly List<string> duringInitializeOnly_EnchantPossibilitiesRequestedButNotExisting = new List<string>();
     /// <summary>
     /// This is indexed by the (int) value of GuardianPowerType, from None up to but not including
-    /// Length. The enum must therefore have at most 107 values, or Initialize will overrun the
-    /// array.
+    /// Length.
     /// </summary>
-    public static GuardianPowerTypeData[] Lookup = new GuardianPowerTypeData[107];
+    public static GuardianPowerTypeData[] Lookup = new GuardianPowerTypeData[(int)GuardianPowerType.Length];
     private static bool HasInitialized = false;
 
     public readonly GuardianPowerType Type;
