@@ -865,8 +865,8 @@ public class GuardianPowerTypeData
                 // even when the image came from somewhere other than a 64 load.
                 IconOffsetWithinBackdrop = ZenmevelPoint.Create
                     (
-                    (Int32)(128 - iconSize / 2),
-                    (Int32)(128 - iconSize / 2)
+                    128 - iconSize / 2,
+                    128 - iconSize / 2
                     );
             }
         }
@@ -1027,7 +1027,7 @@ public class GuardianPowerTypeData
         for ( Int32 i = 0; i < CostEntries.Count; i++ )
         {
             GuardianPowerCostEntry entry = CostEntries[i];
-            if (Settlement.CitySubData.GetAmountInStockpile((PlayerAccount)null, entry.MaterialType) < entry.Quantity)
+            if (Settlement.CitySubData.GetAmountInStockpile(null, entry.MaterialType) < entry.Quantity)
             {
                 // With the dev override, shortfalls are ignored, but a replayed stockpile failure
                 // is still returned below.
@@ -1433,7 +1433,7 @@ public class GuardianPowerTypeData
             {
                 GuardianPowerCostEntry costEntry = type.CostEntries[i];
                 Buffer.Add( '\n' ).Add( costEntry.Quantity ).Add( ' ' ).Add( MaterialTypeData.Lookup[( Int32 )costEntry.MaterialType].GetMaterialName() );
-                Int32 hasInStock = Location.CitySubData.GetAmountInStockpile( (PlayerAccount)null, costEntry.MaterialType );
+                Int32 hasInStock = Location.CitySubData.GetAmountInStockpile( null, costEntry.MaterialType );
                 if ( hasInStock < costEntry.Quantity )
                     Buffer.Add( ColorMath.LightRedString );
                 else
