@@ -315,7 +315,7 @@ public partial class Game
                     World.Instance.ServerOnlySendToAllPlayers(NetworkMessageType.C_ChatMessage, Buffer);
                 break;
             case ProcessMode.MultiplayerClient:
-                NetworkClientWrapper.Instance.SendMessageToServer((NetworkMessageType)Game.LAYER_HIDDEN, Buffer.ToString());
+                NetworkClientWrapper.Instance.SendMessageToServer(NetworkMessageType.S_ChatMessage, Buffer.ToString());
                 break;
         }
     }
