@@ -159,7 +159,7 @@ public partial class Game
                             {
                                 // Debug text shown at the screen corner when there is neither a
                                 // map state nor a controlled entity.
-                                renderer.DrawSpriteText("Debug:WouldDrawWorldMapButNotOnWorldMap", VIEWPORT_SCROLL_CUTOFF, VIEWPORT_SCROLL_CUTOFF, MiddlingLightingModelLitFullMax, ColorMath.White, BitmapFontType.SommetBlackOutline, DrawIn.ScreenUnits, DrawLayer.GUI_LowestFreestandingStuff);
+                                renderer.DrawSpriteText("Debug:WouldDrawWorldMapButNotOnWorldMap", 100, 100, 40, ColorMath.White, BitmapFontType.SommetBlackOutline, DrawIn.ScreenUnits, DrawLayer.GUI_LowestFreestandingStuff);
                                 if (Instance.LocalPlayerAccount != null && Instance.LocalPlayerAccount.CurrentlyControlledEntity == null && this.ProcessMode == ProcessMode.SinglePlayer)
                                 {
                                     Instance.LocalPlayerAccount.WorldOwnerOnly_AssignNewEntity(GameEntityType.PlayerJustCreatedAccountIntermediateState, 0, 0, true);
@@ -253,13 +253,13 @@ public partial class Game
                 //figure out the region of the chunk that's actually "visible", with some padding
                 //additionally doing a gross thing wherein we add to the right to guarantee the niche case of 
                 //two tiles on the far right
-                int tileHorizontalStart = (ViewportX - TileCullingDistance) / TileCullingDistance;
+                int tileHorizontalStart = (ViewportX - TileCullingDistance) / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                 if (tileHorizontalStart < 0) tileHorizontalStart = 0;
-                int tileVerticalStart = (ViewportY - TileCullingDistance) / TileCullingDistance;
+                int tileVerticalStart = (ViewportY - TileCullingDistance) / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                 if (tileVerticalStart < 0) tileVerticalStart = 0;
-                int tileHorizontalEnd = (ViewportX + ViewportWidth + 128) / TileCullingDistance;
+                int tileHorizontalEnd = (ViewportX + ViewportWidth + 128) / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                 if (tileHorizontalEnd > chunkToRender.CurrentWidthInTiles) tileHorizontalEnd = chunkToRender.CurrentWidthInTiles;
-                int tileVerticalEnd = (ViewportY + ViewportHeight + 128) / TileCullingDistance;
+                int tileVerticalEnd = (ViewportY + ViewportHeight + 128) / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                 if (tileVerticalEnd > chunkToRender.CurrentHeightInTiles) tileVerticalEnd = chunkToRender.CurrentHeightInTiles;
                 #endregion figure out tile culling bounds limits
 
@@ -277,8 +277,8 @@ public partial class Game
                             chunkToRender.Tiles[i][c].DebugClearHasHadRenderCallFlags();
                         }
                     }
-                    debugRowTest = ZenmevelMouseInput.Instance.WorldPoint.Y / TileCullingDistance;
-                    debugColTest = ZenmevelMouseInput.Instance.WorldPoint.X / TileCullingDistance;
+                    debugRowTest = ZenmevelMouseInput.Instance.WorldPoint.Y / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+                    debugColTest = ZenmevelMouseInput.Instance.WorldPoint.X / Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                     if (debugRowTest >= 0 && debugRowTest < chunkToRender.Tiles.Length && debugColTest >= 0 && chunkToRender.Tiles[0].Length > 0 && debugColTest < chunkToRender.Tiles[0].Length)
                     {
                         DebugTileWithMouseCursorOverIt = chunkToRender.Tiles[debugRowTest][debugColTest];
@@ -384,7 +384,7 @@ public partial class Game
                 bool allowScrollingBackground = this.IsAnySkyTileVisible && chunkToRender.Metadata.DungeonNode.Floor == 0 && Instance.GameSettings.DisableParallaxBackgrounds == false && skyTypeData != null;
                 // Screen Y of one tile below the lowest sky tile. The backdrops' bottom edges sit
                 // on this line.
-                int lastHighestSkyTileScreenY = this.PointToCursor(0, chunkToRender.LastHighestSkyTileY + TileCullingDistance).Y;
+                int lastHighestSkyTileScreenY = this.PointToCursor(0, chunkToRender.LastHighestSkyTileY + Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS).Y;
 
                 if (allowScrollingBackground && chunkToRender.Region.TypeData.Backdrop2 != null)
                 {
@@ -917,7 +917,7 @@ public partial class Game
                     {
                         Tile t = chunkToRender.Tiles[y][x];
                         // In bright chunks, only tiles that use the lighting model get darkness.
-                        if (chunkToRender.LightAmountInt >= VIEWPORT_SCROLL_CUTOFF && t.UsesLightingModel == false)
+                        if (chunkToRender.LightAmountInt >= 100 && t.UsesLightingModel == false)
                             continue;
                         if (t.IsSkippedForLightingPurposes == true)
                             continue;
@@ -1094,8 +1094,8 @@ public partial class Game
                                     else if (tile.GameEntitiesWithCollisionFootprintOnThisTile.Count > 1)
                                         color = ColorMath.Purple;
                                 }
-                                int right = tile.LeftInWorldCoordinates + TileCullingDistance;
-                                int bottom = tile.TopInWorldCoordinates + TileCullingDistance;
+                                int right = tile.LeftInWorldCoordinates + Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+                                int bottom = tile.TopInWorldCoordinates + Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
                                 renderer.DrawLineHorizontal(tile.LeftInWorldCoordinates, right, tile.TopInWorldCoordinates, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                 renderer.DrawLineHorizontal(tile.LeftInWorldCoordinates, right, bottom, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                 renderer.DrawLineVertical(tile.LeftInWorldCoordinates, tile.TopInWorldCoordinates, bottom, 0.5f, color, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);

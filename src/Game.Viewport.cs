@@ -361,7 +361,7 @@ public partial class Game
             GameEntity character = LocalPlayerAccount.CurrentlyControlledEntity;
             int halfViewportWidth = this.viewportWidth >> 1;
 
-            bool isGoingToMove = !(Instance.ActiveKeyBinds[TileCullingDistance] == InputSource.None);
+            bool isGoingToMove = !(Instance.ActiveKeyBinds[(int)KeyBind.Ingame_DoLookAhead_UKB1] == InputSource.None);
 
             float xCenter = this.viewportCenterXActual;
             float yCenter = this.viewportCenterYActual;
