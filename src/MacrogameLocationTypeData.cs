@@ -73,28 +73,26 @@ public class MacrogameLocationTypeData
 
         string originalFileLookup = "MacrogameLocationIcons/";
 
-        // Every icon here and in the constructor passes
-        // MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON (16) as the second LoadImage argument.
-        imgSettlement = Game.Instance.LoadImage(originalFileLookup + "Settlement", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgWindShelter = Game.Instance.LoadImage(originalFileLookup + "WindShelter", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgWindShelterMission = Game.Instance.LoadImage(originalFileLookup + "WindShelterMission", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgBossTower = Game.Instance.LoadImage(originalFileLookup + "BossTower", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgBattlefield = Game.Instance.LoadImage(originalFileLookup + "Battlefield", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgNPC = Game.Instance.LoadImage(originalFileLookup + "NPC", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgNPCGold = Game.Instance.LoadImage(originalFileLookup + "NPCGold", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgStealthAssassination = Game.Instance.LoadImage(originalFileLookup + "StealthAssassination", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgBossGang = Game.Instance.LoadImage(originalFileLookup + "BossGang", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgLavaEscape = Game.Instance.LoadImage(originalFileLookup + "LavaEscape", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgUmbraVortex = Game.Instance.LoadImage(originalFileLookup + "UmbraVortex", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgSupplyDepotMeteorStorm = Game.Instance.LoadImage(originalFileLookup + "SupplyDepotMeteorStorm", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgFixTheAnachronisms = Game.Instance.LoadImage(originalFileLookup + "FixTheAnachronisms", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgJourneyToPerfection = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgSettlement = Game.Instance.LoadImage(originalFileLookup + "Settlement", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgWindShelter = Game.Instance.LoadImage(originalFileLookup + "WindShelter", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgWindShelterMission = Game.Instance.LoadImage(originalFileLookup + "WindShelterMission", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgBossTower = Game.Instance.LoadImage(originalFileLookup + "BossTower", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgBattlefield = Game.Instance.LoadImage(originalFileLookup + "Battlefield", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgNPC = Game.Instance.LoadImage(originalFileLookup + "NPC", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgNPCGold = Game.Instance.LoadImage(originalFileLookup + "NPCGold", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgStealthAssassination = Game.Instance.LoadImage(originalFileLookup + "StealthAssassination", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgBossGang = Game.Instance.LoadImage(originalFileLookup + "BossGang", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgLavaEscape = Game.Instance.LoadImage(originalFileLookup + "LavaEscape", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgUmbraVortex = Game.Instance.LoadImage(originalFileLookup + "UmbraVortex", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgSupplyDepotMeteorStorm = Game.Instance.LoadImage(originalFileLookup + "SupplyDepotMeteorStorm", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgFixTheAnachronisms = Game.Instance.LoadImage(originalFileLookup + "FixTheAnachronisms", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgJourneyToPerfection = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", 16, CompressionType.None, TextureWrapMode.Clamp, false);
         // ScoutEscape, DraconiteDunk and SabotageIcePiratePatrolShip all load the
         // "JourneyToPerfection" file, so these three fields hold that same image.
-        imgScoutEscape = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgDraconiteDunk = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgSabotageIcePiratePatrolShip = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-        imgOceanBuoy = Game.Instance.LoadImage(originalFileLookup + "OceanBuoy", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgScoutEscape = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgDraconiteDunk = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgSabotageIcePiratePatrolShip = Game.Instance.LoadImage(originalFileLookup + "JourneyToPerfection", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+        imgOceanBuoy = Game.Instance.LoadImage(originalFileLookup + "OceanBuoy", 16, CompressionType.None, TextureWrapMode.Clamp, false);
     }
     /// <summary>
     /// Sets the type's localized text and icons. A type with no case throws, so every new enum
@@ -173,8 +171,8 @@ public class MacrogameLocationTypeData
             // "MacrogameLocationIcons/<Type>_Destroyed", for example
             // "MacrogameLocationIcons/EvilOutpost_Normal".
             string rootImageFileLookup = "MacrogameLocationIcons/" + this.Type.ToString() + "_";
-            this.NormalIcon = Game.Instance.LoadImage(rootImageFileLookup + "Normal", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
-            this.DestroyedIcon = Game.Instance.LoadImage(rootImageFileLookup + "Destroyed", MINIMUM_DISTANCE_FROM_ORIGIN_TO_VORTEX_PYLON, CompressionType.None, TextureWrapMode.Clamp, false);
+            this.NormalIcon = Game.Instance.LoadImage(rootImageFileLookup + "Normal", 16, CompressionType.None, TextureWrapMode.Clamp, false);
+            this.DestroyedIcon = Game.Instance.LoadImage(rootImageFileLookup + "Destroyed", 16, CompressionType.None, TextureWrapMode.Clamp, false);
         }
     }
 }
