@@ -983,7 +983,7 @@ public class MainMenu : AbstractZenmevelWindow
                 if (lowestDrawSpot < this.windowBoxBounds.yMax)
                 {
                     float newY = lowestDrawSpot - windowBoxBounds.height;//figure out how much we have to move the window by
-                    if (newY < storyScrollProgressStepPerSecond) newY = storyScrollProgressStepPerSecond;//don't go offscreen
+                    if (newY < 10) newY = 10;//don't go offscreen
                     this.SetPosition(windowBoxBounds.x, newY);//and do so
                 }
             }
@@ -1085,13 +1085,13 @@ public class MainMenu : AbstractZenmevelWindow
 
     protected override void SubclassCustomRender(UnityRenderer R)
     {
-        R.DrawImage(Game.gameLogo, UnityEngine.Mathf.RoundToInt(this.windowBoxBounds.xMax + this.textAreaSpacing + 50), ItemsPerLoadMenuPage, DrawFrom.UpperLeftScreen, DrawLayer.GUI_LowestFreestandingStuff);
+        R.DrawImage(Game.gameLogo, UnityEngine.Mathf.RoundToInt(this.windowBoxBounds.xMax + this.textAreaSpacing + 50), 10, DrawFrom.UpperLeftScreen, DrawLayer.GUI_LowestFreestandingStuff);
 
         if (!LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame)
         {
             int x, y;
-            x = currentControlsDrawOnLeft ? ItemsPerLoadMenuPage : (Game.Instance.ActualWidth  - currentControlsSize.Width - ItemsPerLoadMenuPage);
-            y = Game.Instance.ActualHeight   - currentControlsSize.Height - ItemsPerLoadMenuPage ;
+            x = currentControlsDrawOnLeft ? 10 : (Game.Instance.ActualWidth  - currentControlsSize.Width - 10);
+            y = Game.Instance.ActualHeight   - currentControlsSize.Height - 10 ;
 
             Game.Instance.renderer.Draw9PartSprite(Game.defPanelTextWhite, x, y, currentControlsSize.Width, currentControlsSize.Height, true, DrawIn.ScreenUnits,
                 NonWindowFadeDisplayTypeData.Fade(NonWindowFadeDisplayType.MainMenuDefaultControls, ColorMath.White), DrawLayer.PreGUI_Popups);
