@@ -950,8 +950,8 @@ public class GameEntityTypeData {
     // Collision boxes are clamped to at least 5 half-width and 10 high, so HasCollisionRectangle
     // is always true after finalisation.
     if ( this.BaseCollisionWithActorHalfWidth < 5 ) this.BaseCollisionWithActorHalfWidth = 5;
-    if ( this.BaseCollisionWithActorHeight < EXTERNAL_CONFIGURATION_DATA_SERIALIZATION_VERSION )
-      this.BaseCollisionWithActorHeight = EXTERNAL_CONFIGURATION_DATA_SERIALIZATION_VERSION;
+    if ( this.BaseCollisionWithActorHeight < 10 )
+      this.BaseCollisionWithActorHeight = 10;
 
     // Culling must reach past the object's height; for example a height of 120 gives a culling
     // distance of at least 620 in every direction.
