@@ -122,24 +122,24 @@ public class RegionMap
     // Pixels per frame at 200 per second of game time; at 0.016 s this truncates to 3, and very
     // short frames give 0 and no scroll.
     int scrollAmount = (int) (200f * Game.Instance.GameDeltaTime);
-    if (Game.Instance.ActiveKeyBinds[69] != InputSource.None)
+    if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftWest_UKB1] != InputSource.None)
     {
       // Vectors and click zones are shifted by the same amount so hit areas stay over what is
       // drawn.
       this.vectorLineBatch.MoveAllPointsBy(-scrollAmount, 0);
       this.ShiftAllScreenZones(-scrollAmount, 0);
     }
-    if (Game.Instance.ActiveKeyBinds[70] != InputSource.None)
+    if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftEast_UKB1] != InputSource.None)
     {
       this.vectorLineBatch.MoveAllPointsBy(scrollAmount, 0);
       this.ShiftAllScreenZones(scrollAmount, 0);
     }
-    if (Game.Instance.ActiveKeyBinds[72] != InputSource.None)
+    if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftDown_UKB1] != InputSource.None)
     {
       this.vectorLineBatch.MoveAllPointsBy(0, scrollAmount);
       this.ShiftAllScreenZones(0, scrollAmount);
     }
-    if (Game.Instance.ActiveKeyBinds[71] == InputSource.None)
+    if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Visualizer_ShiftUp_UKB1] == InputSource.None)
       return;
     this.vectorLineBatch.MoveAllPointsBy(0, -scrollAmount);
     this.ShiftAllScreenZones(0, -scrollAmount);
