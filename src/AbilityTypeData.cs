@@ -78,16 +78,16 @@ public partial class AbilityTypeData
     switch (ForTier)
     {
       case 2:
-        list.Add(MaterialTypeData.Lookup[60]);
+        list.Add(MaterialTypeData.Lookup[(int)MaterialType.Tier2Orb]);
         break;
       case 3:
-        list.Add(MaterialTypeData.Lookup[61]);
+        list.Add(MaterialTypeData.Lookup[(int)MaterialType.Tier3Orb]);
         break;
       case 4:
-        list.Add(MaterialTypeData.Lookup[62]);
+        list.Add(MaterialTypeData.Lookup[(int)MaterialType.Tier4Orb]);
         break;
       case 5:
-        list.Add(MaterialTypeData.Lookup[63]);
+        list.Add(MaterialTypeData.Lookup[(int)MaterialType.Tier5Orb]);
         break;
     }
     // The list is ordered by SortIndex, so inherited, added and fixed materials end up interleaved

@@ -119,7 +119,7 @@ public partial class Game
 
                 //figure out the current music type
                 if ( this.RunStatus == RunStatus.GameStart )
-                    this.currentMusicTypeData = MusicTypeData.Lookup[1]; //main menu stuff
+                    this.currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.TitleTheme]; //main menu stuff
                 else if ( this.LocalPlayerAccount != null && this.LocalPlayerAccount.CurrentlyControlledEntity != null )
                 {
                     if ( this.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null ) //we're actually playing in a chunk
@@ -132,9 +132,9 @@ public partial class Game
                     {
                         PlayerWorldMapStatus worldMapStatus = this.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.WorldMapStatus;
                         if ( worldMapStatus == PlayerWorldMapStatus.InDeepSeaShip )
-                            this.currentMusicTypeData = MusicTypeData.Lookup[32];
+                            this.currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.ShipSailingTheme];
                         else
-                            this.currentMusicTypeData = MusicTypeData.Lookup[11];
+                            this.currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.WorldMap];
                         musicIsPaused = this.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.IsWorlMapLocallyPausedNonSim;
                     }
                 }
