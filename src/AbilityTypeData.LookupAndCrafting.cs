@@ -9,8 +9,8 @@ using System;
 public partial class AbilityTypeData
 {
 
-    private static readonly Ability[] NonSimReferenceInstances = new Ability[382];
-    public static AbilityTypeData[] Lookup = new AbilityTypeData[382];
+    private static readonly Ability[] NonSimReferenceInstances = new Ability[(int)AbilityType.Length];
+    public static AbilityTypeData[] Lookup = new AbilityTypeData[(int)AbilityType.Length];
     public readonly static List<AbilityTypeData> SupplyItems = new List<AbilityTypeData>( 2000 );
     private static bool HasInitialized = false;
     private static readonly AbilityTypeCooldownEntry[] EmptyCooldownSet = new AbilityTypeCooldownEntry[0];
@@ -25,9 +25,8 @@ public partial class AbilityTypeData
         HasInitialized = true;
 
         AbilityType index=AbilityType.None;
-        // One entry per AbilityType value from None up to 381; the 382 must match the array sizes
-        // above.
-        while ( (int)index < 382 )
+        // One entry per AbilityType value from None up to 381.
+        while ( index < AbilityType.Length )
         {
             AbilityTypeData data = new AbilityTypeData( index );
             Lookup[(int)index] = data;

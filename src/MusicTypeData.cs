@@ -13,7 +13,7 @@ public class MusicTypeData
     public static List<MusicTypeData> UndergroundBossMusic = new List<MusicTypeData>();
     public static List<MusicTypeData> InteriorBossMusic = new List<MusicTypeData>();
 
-    public static MusicTypeData[] Lookup = new MusicTypeData[40];
+    public static MusicTypeData[] Lookup = new MusicTypeData[(int)MusicType.Length];
     
     private static bool HasInitialized = false;
 
