@@ -86,8 +86,7 @@ public class EscapeMenu : AbstractZenmevelWindow
         // OuterMenu
         for ( int i = 0; i < MenuDisplayControls.Length; i++ )
             MenuDisplayControls[i] = new List<AbstractZenmevelControl>( );
-        // All three lists must exist before anything is added. The array size of 3 has to match
-        // EscapeMenuDisplay.Length, or indexing by display fails.
+        // All three lists must exist before anything is added.
         MenuDisplayControls[(int)EscapeMenuDisplay.OuterMenu].Add( this.controlModeDropdown = this.AddSingleSelect<ControlMode>( buttonLength, 26, ControlModeExtensionMethods.AllControlModes, delegate(ControlMode NewSelection )
         {
             // Write settings to disk only on an actual change, so reselecting the current mode
@@ -536,7 +535,7 @@ public class EscapeMenu : AbstractZenmevelWindow
     /// <summary>
     /// One list per display, indexed by the enum value.
     /// </summary>
-    private List<AbstractZenmevelControl>[] MenuDisplayControls = new List<AbstractZenmevelControl>[3];
+    private List<AbstractZenmevelControl>[] MenuDisplayControls = new List<AbstractZenmevelControl>[(int)EscapeMenuDisplay.Length];
 
     /// <summary>
     /// Starting at construction time means no saving notice appears during the first 10 seconds.

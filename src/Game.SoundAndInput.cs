@@ -214,9 +214,9 @@ public partial class Game {
 	}
 
 	public void ClearKeyDownsForBeginningOfNewStep() {
-		// This loop is fixed at 105 entries rather than using the array lengths, so both key bind
-		// arrays must hold at least 105.
-		for ( int i = 0; i < 105; i++ ) {
+		// This loop runs to KeyBind.Length rather than the array lengths, so both key bind
+		// arrays must hold at least that many.
+		for ( int i = 0; i < (int)KeyBind.Length; i++ ) {
 			// Last step's binds are copied before clearing so a press can be told apart from a
 			// hold by comparing the two arrays.
 			this.KeyBindsActiveLastStep[i] = this.ActiveKeyBinds[i];

@@ -610,9 +610,9 @@ public partial class Game {
     /// All three arrays are sized 105 and are expected to be indexed by key-bind values in the same
     /// range.
     /// </summary>
-    public InputSource[] ActiveKeyBinds = new InputSource[105];
-    public InputSource[] KeyBindsActiveLastStep = new InputSource[105];
-    public InputSource[] DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress = new InputSource[105];
+    public InputSource[] ActiveKeyBinds = new InputSource[(int)KeyBind.Length];
+    public InputSource[] KeyBindsActiveLastStep = new InputSource[(int)KeyBind.Length];
+    public InputSource[] DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress = new InputSource[(int)KeyBind.Length];
     public List<KeyBind> KeyBindsActivatedByGUIAliasLastFrame = new List<KeyBind>();
     public bool CanDoFullInputCheck = true;
     #endregion

@@ -62,7 +62,7 @@ public class GameSettings
 	/// Twenty flags, saved as one comma-separated line. Changing the length changes how many values
 	/// are read back.
 	/// </summary>
-	public bool[] OptOutStatuses = new bool[20];
+	public bool[] OptOutStatuses = new bool[(int)OptOutType.Length];
 	public float EffectiveMaxMinimapWidthPercent = 0.5f;
 	private int maxMinimapWidthPercent = 20;
 	public float EffectiveMaxMinimapHeightPercent = 0.5f;

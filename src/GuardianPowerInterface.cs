@@ -494,7 +494,7 @@ public class GuardianPowerInterface : AbstractZenmevelWindow {
 
         GuardianPowerTypeData data;
         // This walks every power type index from 0 to 106 in the lookup table.
-        for ( GuardianPowerType i = 0 ; (int)i < 107; i++ ) {
+        for ( GuardianPowerType i = 0 ; i < GuardianPowerType.Length; i++ ) {
             data = GuardianPowerTypeData.Lookup[ (int)i ];
             if ( data.IsNotValidPower )
                 continue;

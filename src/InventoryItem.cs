@@ -21,12 +21,12 @@ public class InventoryItem {
         return New;
     }
     public static InventoryItem Create(InventoryItemType Type) {
-        if (Type < 0 || (int)Type >= 51) return null;
+        if (Type < 0 || Type >= InventoryItemType.Length) return null;
         return Create(InventoryItemTypeData.Lookup[(int)Type]);
     }
 
     public static InventoryItem CreateEnchant(InventoryItemType EnchantType) {
-        if (EnchantType < 0 || (int)EnchantType >= 51) return null;
+        if (EnchantType < 0 || EnchantType >= InventoryItemType.Length) return null;
         InventoryItem NewItem = Create(InventoryItemTypeData.Lookup[(int)EnchantType]);
         //if we have automatic OngoingConditionTypes, add those in here.
         //otherwise, they are chosen separately.

@@ -134,7 +134,7 @@ public class ParticlePatternData
         HasInitialized = true;
 
         //First, prefill the registry, so that it has one entry for every possible particle pattern, no matter what.
-        for ( ParticlePattern pp = ParticlePattern.None; (int)pp < 79; pp++ )
+        for ( ParticlePattern pp = ParticlePattern.None; pp < ParticlePattern.Length; pp++ )
         {
             ParticlePatternData data = new ParticlePatternData( pp );
 

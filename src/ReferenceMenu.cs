@@ -123,7 +123,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
 						MacrogameLocation location = Game.Instance.LocalPlayerAccount.GetLocalContinentEvenIfNotInChunk().GetSettlement();
 						if ( location != null )
 							for ( GuardianPowerProfessionType professionType = GuardianPowerProfessionType.Stonebinding;
-								(int)professionType < 7; professionType++ )
+								professionType < GuardianPowerProfessionType.Length; professionType++ )
 							{
 								ProfessionHandler professionHandler = new ProfessionHandler();
 								GuardianPowerProfessionTypeData professionData = GuardianPowerProfessionTypeData.Lookup[(int)professionType];

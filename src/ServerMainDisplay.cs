@@ -283,7 +283,7 @@ public class ServerMainDisplay : AbstractZenmevelWindow
         // Scans condition IDs from KillEnemy_GiantAmoeba_8 up to 88, leaving out
         // ImpossibleToUnlock entries from both totals.
         for ( UnlockConditionType ID = UnlockConditionType.KillEnemy_GiantAmoeba_8;
-            (int)ID < 89;
+            ID < UnlockConditionType.Length;
             ID++ )
         {
             ConditionType = UnlockConditionTypeData.Lookup[(int)ID];

@@ -31,13 +31,13 @@ public class UnlockConditionTypeData
     /// same period would overwrite the earlier one. Initialize reports any period, other than the
     /// skipped one, that is left empty.
     /// </summary>
-    public static UnlockConditionTypeData[] UnlocksByTimePeriod = new UnlockConditionTypeData[10];
+    public static UnlockConditionTypeData[] UnlocksByTimePeriod = new UnlockConditionTypeData[(int)TimePeriod.Length];
 
     /// <summary>
     /// Indexed by (int)UnlockConditionType. Initialize fills only indices from
     /// KillEnemy_GiantAmoeba_8 up to 88, so lower slots stay null and callers null-check entries.
     /// </summary>
-    public static UnlockConditionTypeData[] Lookup = new UnlockConditionTypeData[89];
+    public static UnlockConditionTypeData[] Lookup = new UnlockConditionTypeData[(int)UnlockConditionType.Length];
     private static bool HasInitialized = false;
 
     public UnlockConditionType Type;
@@ -1774,11 +1774,10 @@ public class UnlockConditionTypeData
         if (HasInitialized) return;
         HasInitialized = true;
 
-        // The loop bound 89 matches the length of Lookup.
-        for (UnlockConditionType UTD = UnlockConditionType.KillEnemy_GiantAmoeba_8; (Int32)UTD < 89; UTD++)
+        for (UnlockConditionType UTD = UnlockConditionType.KillEnemy_GiantAmoeba_8; UTD < UnlockConditionType.Length; UTD++)
             Lookup[(Int32)UTD] = new UnlockConditionTypeData(UTD);
 
-        for (TimePeriod TP = TimePeriod.AncientUnknown_WildGardenAge; (Int32)TP < 10; TP++)
+        for (TimePeriod TP = TimePeriod.AncientUnknown_WildGardenAge; TP < TimePeriod.Length; TP++)
         {
             // This period is expected to have no unlock condition, so it is not reported.
             if (TP == TimePeriod.AncientUnknown_WildGardenAge) continue;
