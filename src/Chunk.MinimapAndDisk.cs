@@ -715,7 +715,7 @@ public partial class Chunk
             if (G.TypeData.Category != GameEntityCategory.Actor)
                 continue;
             if (G.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam &&
-                (int) G.TypeData.ActorSubData.MonsterScale >= 2)
+                G.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal)
             {
                 if (G.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
                     continue;
@@ -724,9 +724,7 @@ public partial class Chunk
                 {
                     //look up whether any region type of the excluded time period could create this.  if so, skip
                     bool IsFromThatTimePeriod = false;
-                    // Loops over region types 0..17 of RegionTypeData.Lookup. The 18 must match
-                    // the size of that table.
-                    for (int RT = 0; RT < 18; RT++)
+                    for (int RT = 0; RT < (int)RegionType.Length; RT++)
                     {
                         RegionTypeData RTD = RegionTypeData.Lookup[RT];
                         if (RTD.FromTimePeriod != NotFromTimePeriod)
@@ -753,7 +751,7 @@ public partial class Chunk
             if (G.TypeData.Category != GameEntityCategory.Actor)
                 continue;
             if (G.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam &&
-                ((int) G.TypeData.ActorSubData.MonsterScale >= 2 || (int) G.TypeData.ActorSubData.MonsterSpawnerType > 0))
+                (G.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal || G.TypeData.ActorSubData.MonsterSpawnerType > MonsterSpawnerType.None))
             {
                 if (G.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
                     continue;
@@ -787,7 +785,7 @@ public partial class Chunk
             if (G.TypeData.Category != GameEntityCategory.Actor)
                 continue;
             if (G.TypeData.CollisionProfile.AttackStance == AttackStance.IAmOnTheMonsterTeam &&
-                (int)G.TypeData.ActorSubData.MonsterScale >= 2)
+                G.TypeData.ActorSubData.MonsterScale >= MonsterScale.Normal)
             {
                 if (G.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
                     continue;
@@ -796,7 +794,7 @@ public partial class Chunk
                 {
                     //look up whether any region type of the excluded time period could create this.  if so, skip
                     bool IsFromThatTimePeriod = false;
-                    for (int RT = 0; RT < 18; RT++)
+                    for (int RT = 0; RT < (int)RegionType.Length; RT++)
                     {
                         RegionTypeData RTD = RegionTypeData.Lookup[RT];
                         if (RTD.FromTimePeriod != NotFromTimePeriod)
