@@ -456,7 +456,7 @@ public class ChunkNonGUIHUD
                         image = Game.imgMapLocationIndicatorNPC;
                         requiresExplored = false;
                     }
-                    else if ((int)en.TypeData.ActorSubData.MonsterAllyType > 0
+                    else if (en.TypeData.ActorSubData.MonsterAllyType > MonsterAllyType.None
                         || en.TypeData.ActorSubData.RevealsTheMinimap)
                     {
                         image = Game.imgMapLocationIndicatorNPC;

@@ -146,7 +146,7 @@ public partial class Game
       // Each press steps the log scale up one value. Past value 2 it wraps to Off when the off
       // mode is enabled and to Normal otherwise, and the interface sound switches from "Extend" to
       // "Constrain".
-      if ( ( (int)ZenmevelGUIManager.Instance.CurrentMessageLogScale ) > 2 ) {
+      if ( ZenmevelGUIManager.Instance.CurrentMessageLogScale > MessageLogScale.Full ) {
         if ( Instance.GameSettings.EnableChatLogOffMode )
           ZenmevelGUIManager.Instance.CurrentMessageLogScale = MessageLogScale.Off;
         else
@@ -254,7 +254,7 @@ public partial class Game
     case KeyBind.OpenChunkMap:
       ChunkNonGUIHUD.CurrentMinimapScale += 1;
       // The minimap cycles the same way as the message log, but wraps past value 3 instead of 2.
-      if ( ( (int)ChunkNonGUIHUD.CurrentMinimapScale ) > 3 ) {
+      if ( ChunkNonGUIHUD.CurrentMinimapScale > MinimapScale.Full ) {
         if ( Instance.GameSettings.EnableMinimapOffMode )
           ChunkNonGUIHUD.CurrentMinimapScale = MinimapScale.Off;
         else
