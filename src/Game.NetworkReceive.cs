@@ -85,7 +85,7 @@ public partial class Game {
           if ( account != null ) {
             account.SetIsConnected( true );
             account.SlotOnServer = -1;
-            for ( int slot = 0; slot < 256; slot++ ) {
+            for ( int slot = 0; slot < World.MAX_SLOTS_ON_SERVER; slot++ ) {
               PlayerAccount slotAccount = World.Instance.GetPlayerAccountBySlotOnServer( slot );
               if ( slotAccount == null || !slotAccount.IsConnected ) {
                 account.SlotOnServer = slot;
