@@ -118,7 +118,7 @@ public class ChunkNonGUIHUD
         // rows 1 to 10 for real rows.
         for (int index = 0; index < InventorySlotActiveScreenZones.Length; index++)
         {
-            ZenmevelRawGUIActiveScreenZone[] innerArray = InventorySlotActiveScreenZones[index] = new ZenmevelRawGUIActiveScreenZone[10];
+            ZenmevelRawGUIActiveScreenZone[] innerArray = InventorySlotActiveScreenZones[index] = new ZenmevelRawGUIActiveScreenZone[Inventory.NUMBER_OF_SLOTS_PER_ROW];
             for (int index2 = 0; index2 < innerArray.Length; index2++)
             {
                 ZenmevelRawGUIActiveScreenZone raw = ZenmevelRawGUIActiveScreenZone.Create("ChunkNonGUIHUD\nInventory\n" + index + "_" + index2, true);
@@ -1098,7 +1098,7 @@ public class ChunkNonGUIHUD
     {
         for (int rowOffset = 0; rowOffset < InventorySlotActiveScreenZones.Length; rowOffset++)
         {
-            for (int columnOffset = 0; columnOffset < 10; columnOffset++)
+            for (int columnOffset = 0; columnOffset < Inventory.NUMBER_OF_SLOTS_PER_ROW; columnOffset++)
             {
                 InventorySlotActiveScreenZones[rowOffset][columnOffset].Mark();
             }
@@ -1117,7 +1117,7 @@ public class ChunkNonGUIHUD
     {
         for (int rowOffset = 0; rowOffset < InventorySlotActiveScreenZones.Length; rowOffset++)
         {
-            for (int columnOffset = 0; columnOffset < 10; columnOffset++)
+            for (int columnOffset = 0; columnOffset < Inventory.NUMBER_OF_SLOTS_PER_ROW; columnOffset++)
             {
                 InventorySlotActiveScreenZones[rowOffset][columnOffset].Sweep();
             }
@@ -1146,7 +1146,7 @@ public class ChunkNonGUIHUD
         if (priorNumberAsOffset >= 10)
             priorNumberAsOffset = 0;
 
-        for (int columnOffset = 0; columnOffset < 10; columnOffset++)
+        for (int columnOffset = 0; columnOffset < Inventory.NUMBER_OF_SLOTS_PER_ROW; columnOffset++)
         {
             if (ZoneRow != null)
             {
