@@ -628,8 +628,8 @@ public partial class Chunk
                 Matched = Tiles[CurRow][CurCol];
                 if (Matched.BehaviorType == TileBehaviorType.EntitySeedSurfaceAny || Matched.BehaviorType == TileBehaviorType.EntitySeedSurfaceOrUndergroundAny|| Matched.BehaviorType == TileBehaviorType.EntitySeedUndergroundAny)
                 {
-                    Output.X = Matched.ColumnInChunk * 64 + 32;
-                    Output.Y = Matched.RowInChunk * 64 + 64;
+                    Output.X = Matched.ColumnInChunk * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS + 32;
+                    Output.Y = Matched.RowInChunk * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS + 64;
                     return Output;
                 }
             }

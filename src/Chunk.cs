@@ -1042,8 +1042,8 @@ public partial class Chunk
     {
         CurrentWidthInTiles = Width;
         CurrentHeightInTiles = Height;
-        CurrentWidthInPixels = Width * 64;
-        CurrentHeightInPixels = Height * 64;
+        CurrentWidthInPixels = Width * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
+        CurrentHeightInPixels = Height * Tile.TILE_WIDTH_AND_HEIGHT_IN_PIXELS;
         Tiles = new Tile[CurrentHeightInTiles][];
         for (int RowLoop = 0; RowLoop < CurrentHeightInTiles; RowLoop++)
         {
