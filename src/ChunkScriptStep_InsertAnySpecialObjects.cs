@@ -749,7 +749,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep {
                     // no more than one continent exists, which limits them to the opening
                     // continent of such a game. Each of the 10 containers searches for its own
                     // spot and is skipped on failure.
-                    if ((int)World.Instance.GameStartType >= (int)GameStartType.Normal && World.Instance.AllContinents.Count <= 1)
+                    if (World.Instance.GameStartType >= GameStartType.Normal && World.Instance.AllContinents.Count <= 1)
                     {
                         //on an outpost region at the start of a normal or harder game, add a pile of catchup enchants
                         for (int i = 0; i < 10; i++)

@@ -243,7 +243,7 @@ public class CustomAxisData
         CustomAxisData Target;
 
         //make all the data objects up front
-        for (CustomAxis Type = CustomAxis.None; (int)Type < (int)CustomAxis.Length; Type++)
+        for (CustomAxis Type = CustomAxis.None; Type < CustomAxis.Length; Type++)
         {
             Target = new CustomAxisData(Type);
             Lookup[(int)Type] = Target;

@@ -80,7 +80,7 @@ public class CustomAxisInternalData
         CustomAxisInternalData Target;
 
         //make all the data objects up front
-        for (CustomAxisInternal Type = CustomAxisInternal.None; (int)Type < (int)CustomAxisInternal.Length; Type++)
+        for (CustomAxisInternal Type = CustomAxisInternal.None; Type < CustomAxisInternal.Length; Type++)
         {
             Target = new CustomAxisInternalData(Type);
             Lookup[(int)Type] = Target;
@@ -94,7 +94,7 @@ public class CustomAxisInternalData
     public static void CheckAllAxes()
     {
         CustomAxisInternalData Data;
-        for (CustomAxisInternal Type = CustomAxisInternal.Horizontal; (int)Type < (int)CustomAxisInternal.Length; Type++)
+        for (CustomAxisInternal Type = CustomAxisInternal.Horizontal; Type < CustomAxisInternal.Length; Type++)
         {
             Data = Lookup[(int)Type];
             if (Data != null)

@@ -2391,7 +2391,7 @@ public class Region {
 		// throws, so every addition needs a case.
 		for ( int i = 0; ; i++ ) {
 			FlagToCheck = (RegionFilterType)(1 << i );
-			if ( (int)FlagToCheck >= (int)RegionFilterType.Length ) { break; }
+			if ( FlagToCheck >= RegionFilterType.Length ) { break; }
 			if ( !Filter.Contains( FlagToCheck ) ) { continue; }
 			switch( FlagToCheck ) {
 				case RegionFilterType.IsUnscouted: {
@@ -2459,7 +2459,7 @@ public class Region {
 		RegionFilterType FlagToCheck;
 		for ( int i = 0; ; i++ ) {
 			FlagToCheck = (RegionFilterType)(1 << i );
-			if ( (int)FlagToCheck >= (int)RegionFilterType.Length ) { break; }
+			if ( FlagToCheck >= RegionFilterType.Length ) { break; }
 			if ( !Filter.Contains( FlagToCheck ) ) { continue; }
 			switch( FlagToCheck ) {
 				case RegionFilterType.IsOnSafeTravelNetwork: {

@@ -213,12 +213,12 @@ public class StatisticSet
         StatisticSet stats = Game.Instance.GameSettings.AllTimeStatistics;
         // Rarities are compared as ints, so the enum's numeric order must match rarity order for
         // "highest" to mean anything.
-        if ((int)stats.HighestReachedRarityByEnchantType.GetItemForKey(EnchantType) < (int)EnchantRarity)
+        if (stats.HighestReachedRarityByEnchantType.GetItemForKey(EnchantType) < EnchantRarity)
             stats.HighestReachedRarityByEnchantType.SetItemForKey(EnchantType, EnchantRarity);
 
         // The overall maximum starts at Common, so rarities numbered at or below Common never
         // change it.
-        if ((int)stats.HighestEnchantRarityReached < (int)EnchantRarity)
+        if (stats.HighestEnchantRarityReached < EnchantRarity)
             stats.HighestEnchantRarityReached = EnchantRarity;
         Achievement.CheckOnEnchantGenerationCompletion();
         CheckForNeedingToSaveStatisticsToDisk();

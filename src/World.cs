@@ -1452,7 +1452,7 @@ public class World {
             }
             // If game is not started, we need to skip this
             // Additionally, the players may not have spawned yet on the client
-            if ((int)Game.Instance.RunStatus != (int)RunStatus.GameStart && 
+            if (Game.Instance.RunStatus != RunStatus.GameStart && 
                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null && 
                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null && 
                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.ChunkPrimaryKeyID == ChunkPrimaryKeyID)
