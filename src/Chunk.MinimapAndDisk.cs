@@ -82,7 +82,7 @@ public partial class Chunk
             IsGroundLevel && Metadata.DungeonNode.SubChunks.Count > 0 ? Metadata.DungeonNode.SubChunks[0].ChunkID >= 0 ? ColorMath.LightBlue : ColorMath.LightRed :
             ColorMath.Transparent;
         Color LastTileEntityColor =
-            IsGroundLevel && Metadata.DungeonNode.IsExitChunk ? (Color)ColorMath.White :
+            IsGroundLevel && Metadata.DungeonNode.IsExitChunk ? ColorMath.White :
             IsGroundLevel ? ColorMath.LightBlue :
             ColorMath.Transparent;
 

@@ -101,7 +101,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 				if( ExtraChanceOfDiggingDownward > 0 && Random.Next(0, 100) < ExtraChanceOfDiggingDownward )
 					dir = FourDirection.South;
 				
-				FourDirection firstDir = (FourDirection)dir;
+				FourDirection firstDir = dir;
 				
 				ChunkScriptStampCell next = null;
 				
@@ -132,7 +132,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					
 					// The direction cycles North..West and wraps at Length. This relies on the
 					// enum order North, then South, East and West below Length.
-					dir = (FourDirection)( dir + 1 );
+					dir = dir + 1;
 					if( dir >= FourDirection.Length )
 						dir = FourDirection.North;
 					
@@ -162,7 +162,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					{
 						dir = (FourDirection)Random.Next(0, 4);
 						
-						firstDir = (FourDirection)dir;
+						firstDir = dir;
 						next = null;
 						
 						do
@@ -188,7 +188,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 								next = null;
 							}
 							
-							dir = (FourDirection)( dir + 1 );
+							dir = dir + 1;
 							if( dir >= FourDirection.Length )
 								dir = FourDirection.North;
 							
@@ -300,7 +300,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					break;
 				}
 				
-				FourDirection firstDir = (FourDirection)dir;
+				FourDirection firstDir = dir;
 				
 				ChunkScriptStampCell next = null;
 				
@@ -327,7 +327,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 						next = null;
 					}
 					
-					dir = (FourDirection)( dir + 1 );
+					dir = dir + 1;
 					if( dir >= FourDirection.Length )
 						dir = FourDirection.North;
 					
@@ -350,7 +350,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 					{
 						dir = (FourDirection)Random.Next(0, 4);
 						
-						firstDir = (FourDirection)dir;
+						firstDir = dir;
 						next = null;
 						
 						do
@@ -384,7 +384,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 								next = null;
 							}
 							
-							dir = (FourDirection)( dir + 1 );
+							dir = dir + 1;
 							if( dir >= FourDirection.Length )
 								dir = FourDirection.North;
 							

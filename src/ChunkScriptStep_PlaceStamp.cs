@@ -142,7 +142,7 @@ public class ChunkScriptStep_PlaceStamp : ChunkScriptStep
                                 // collision height so they hang from the tile above.
                                 if ( data.IsSeededFromTopOfCell ) {
                                     ZenmevelPoint pos = Chunk.Tiles[cellY][cellX].CalculateEntityUpperCentralSeedSpot();
-                                    pos.Y += (int)data.BaseCollisionWithActorHeight;
+                                    pos.Y += data.BaseCollisionWithActorHeight;
                                     Chunk.ResultGenerationOnly_AddNewEntity( Type, pos, 1.0f, Random );
                                 } else {
                                     GameEntity entity = Chunk.ResultGenerationOnly_AddNewEntity( Type, Chunk.Tiles[cellY][cellX].CalculateEntityLowerCentralSeedSpot( data.OffsetAboveTileLevelWhenSeeding ), 1.0f, Random );

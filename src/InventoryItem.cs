@@ -186,11 +186,11 @@ public class InventoryItem {
         }
         InventoryItem NewItem;
         if (EntityType != GameEntityType.None)
-            NewItem = CreateEntityTypeRelated((InventoryItemType)Type, EntityType);
+            NewItem = CreateEntityTypeRelated(Type, EntityType);
         else if (!MarkAsIsNicheEnchant)
-            NewItem = CreateAbilityRelated((InventoryItemType)Type, CanBeUsedToPerformAbility);
+            NewItem = CreateAbilityRelated(Type, CanBeUsedToPerformAbility);
         else 
-            NewItem = Create((InventoryItemType)Type);
+            NewItem = Create(Type);
         if (NewItem is null) return null;
 
         if (!MarkAsIsNicheEnchant) {

@@ -41,7 +41,7 @@ public class MacrogameResult
         }
         //2
         if ( this.CityStockpileChangeResults == null )
-            OutputBuffer.AddDelimiterAnd( (int)0 );
+            OutputBuffer.AddDelimiterAnd( 0 );
         else
         {
             OutputBuffer.AddDelimiterAnd( this.CityStockpileChangeResults.Count );

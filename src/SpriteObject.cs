@@ -292,17 +292,17 @@ public class SpriteObject
 		{
 			case TileType.XY: //do both
 				if ( ExtendedDrawWidth != fixedWidth )
-					drawScaleX = ( (float)ExtendedDrawWidth ) / ( (float)fixedWidth );
+					drawScaleX = ExtendedDrawWidth / ( (float)fixedWidth );
 				if ( ExtendedDrawHeight != fixedHeight )
-					drawScaleY = ( (float)ExtendedDrawHeight ) / ( (float)fixedHeight );
+					drawScaleY = ExtendedDrawHeight / ( (float)fixedHeight );
 				break;
 			case TileType.X: //only do X
 				if ( ExtendedDrawWidth != fixedWidth )
-					drawScaleX = ( (float)ExtendedDrawWidth ) / ( (float)fixedWidth );
+					drawScaleX = ExtendedDrawWidth / ( (float)fixedWidth );
 				break;
 			case TileType.Y: //only do Y
 				if ( ExtendedDrawHeight != fixedHeight )
-					drawScaleY = ( (float)ExtendedDrawHeight ) / ( (float)fixedHeight );
+					drawScaleY = ExtendedDrawHeight / ( (float)fixedHeight );
 				break;
 		}
 
@@ -383,8 +383,8 @@ public class SpriteObject
 	/// </summary>
 	public void CalcSizeMeshExtended()
 	{
-		float quadW = (float)ExtendedDrawWidth;
-		float quadH = (float)ExtendedDrawHeight;
+		float quadW = ExtendedDrawWidth;
+		float quadH = ExtendedDrawHeight;
 
 		if ( BasicSkews != null )
 		{

@@ -1203,8 +1203,8 @@ public class UnityRenderer
 
         float HalfThickness = FullThickness / 2.0f;
 
-        float deltaX = (float)(P2X - P1X);
-        float deltaY = (float)(P2Y - P1Y);
+        float deltaX = P2X - P1X;
+        float deltaY = P2Y - P1Y;
 
         float nx, ny;
 

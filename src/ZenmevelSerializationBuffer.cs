@@ -178,7 +178,7 @@ public class ZenmevelSerializationBuffer : IDisposable
             }
             // Floor, not truncation, so negatives keep a positive fraction. Example: -1.25 becomes
             // whole -2 and part 7500, written "-2.7500".
-            float floored = (float) UnityEngine.Mathf.Floor( Item );
+            float floored = UnityEngine.Mathf.Floor( Item );
 
             int wholeNumber = UnityEngine.Mathf.RoundToInt( floored );
             // The fraction is not zero-padded. Example: 1.05 writes "1.500", because the part 500
