@@ -133,7 +133,7 @@ public class AchievementsWindow : AbstractZenmevelWindow
     gridColumnDefinition5.MinimumWidth = descriptionColumnWidth;
     gridColumnDefinition5.MaximumWidth = descriptionColumnWidth;
     this.AddControlToCurrentTab((AbstractZenmevelControl) (this.achievementsSummaryLabel = this.AddLabel(width, 20, "", BitmapFontType.SommetBlackOutline, 13f)));
-    this.closeButton = this.AddButton(200, 26, Language.Current.GetValue("OK"), (ZenmevelButtonClickDelegate) (() => this.ShouldBeDrawnNextGUIFrame = false));
+    this.closeButton = this.AddButton(200, 26, Language.Current.GetValue("OK"), () => this.ShouldBeDrawnNextGUIFrame = false);
     this.SetFromControls();
     // Centering needs the final window bounds, so it runs after SetFromControls.
     label.childBounds.x = this.Bounds.width / 2f - label.childBounds.width / 2f;

@@ -208,9 +208,9 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
                     // Captured in a per-iteration local so each button's click shows its own
                     // recipe and not the last one assigned to data.
                     AbilityTypeData dataForMouseover = data;
-                    button.SetClickDelegate((ZenmevelButtonClickDelegate)(() => {
+                    button.SetClickDelegate(() => {
                         CraftingItemDescriptionWindow.Instance.Show(CraftingWindowType.EquipKnown, dataForMouseover);
-                    }));
+                    });
 
                     if (button.childBounds.xMax > maxX)
                         maxX = button.childBounds.xMax;
@@ -385,26 +385,26 @@ public class CraftingEquipKnownMenu : AbstractZenmevelWindow
             this.BeginRow();
 
             
-            btnPageBack = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageBack"), (ZenmevelButtonClickDelegate)(() => {
+            btnPageBack = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageBack"), () => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingEquipKnownMenu.Instance.SetCurrentPage(CraftingEquipKnownMenu.Instance.currentPage - 1);
-            }));
-            btnPageForward = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageForward"), (ZenmevelButtonClickDelegate)(() => {
+            });
+            btnPageForward = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnPageForward"), () => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingEquipKnownMenu.Instance.SetCurrentPage(CraftingEquipKnownMenu.Instance.currentPage + 1);
-            }));            
-            btnUpLevel = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnUpLevel"), (ZenmevelButtonClickDelegate)(() => {
+            });            
+            btnUpLevel = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnUpLevel"), () => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 CraftingCategoryMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
                 CraftingCategoryMenu.Instance.NeedsPreShow = false;
                 // Returns to the parent category menu on its current page, then hides this window.
                 CraftingCategoryMenu.Instance.SetSectionDisplayButKeepCurrentPage(CraftingEquipKnownMenu.Instance.ParentCategory);
                 CraftingEquipKnownMenu.Instance.ShouldBeDrawnNextGUIFrame = false;
-            }));
-            btnClose = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnClose"), (ZenmevelButtonClickDelegate)(() => {
+            });
+            btnClose = AddButton(150, 26, Language.Current.GetValue("CraftingMen_btnClose"), () => {
                 Game.Instance.PlaySound("TabChange", SoundType.Interface);
                 this.ShouldBeDrawnNextGUIFrame = false;
-            }));
+            });
 
 
             //end

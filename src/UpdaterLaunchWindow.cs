@@ -28,14 +28,14 @@ public class UpdaterLaunchWindow : AbstractZenmevelWindow
     this.ClearAndResetWindowContent();
     Game.Instance.SetUpdaterVariables();
     this.AddLabel(450, 120, Language.Current.GetValue("UpdateLaunchWindowExplanation"));
-    this.AddButton(450, 26, Language.Current.GetValue("UpdateLaunchDownload"), (ZenmevelButtonClickDelegate) (() => Game.Instance.StartUpdateProcess()));
-    this.AddButton(450, 26, Language.Current.GetValue("UpdateLaunchUpdater"), (ZenmevelButtonClickDelegate) (() =>
+    this.AddButton(450, 26, Language.Current.GetValue("UpdateLaunchDownload"), () => Game.Instance.StartUpdateProcess());
+    this.AddButton(450, 26, Language.Current.GetValue("UpdateLaunchUpdater"), () =>
     {
       // Refreshed again on click, since the values may have changed after the window was opened.
       Game.Instance.SetUpdaterVariables();
       Game.Instance.RunExternalUpdater(true);
-    })).SetMouseoverDelegate((ZenmevelControlMouseoverDelegate) (() => ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("UpdatePackageMessage1") + Game.Instance.UpdaterFile + Game.Instance.UpdaterArguments + "\n\n" + Language.Current.GetValue("UpdatePackageMessage2"), TooltipLinePriorityType.Normal)));
-    this.AddButton(450, 26, Language.Current.GetValue("Cancel"), (ZenmevelButtonClickDelegate) (() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true));
+    }).SetMouseoverDelegate(() => ZenmevelGUIManager.Instance.AddLineToNextTooltip(Language.Current.GetValue("UpdatePackageMessage1") + Game.Instance.UpdaterFile + Game.Instance.UpdaterArguments + "\n\n" + Language.Current.GetValue("UpdatePackageMessage2"), TooltipLinePriorityType.Normal));
+    this.AddButton(450, 26, Language.Current.GetValue("Cancel"), () => MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true);
     this.SetFromControls();
     this.CenterWindow();
   }
