@@ -17,9 +17,9 @@ public class AchievementsWindow : AbstractZenmevelWindow
   private readonly ZenmevelButton[] tabButtons = new ZenmevelButton[1];
   private Dictionary<AchievementsWindow.AchievementsWindowTab, List<AbstractZenmevelControl>> tabSpecificControls = new Dictionary<AchievementsWindow.AchievementsWindowTab, List<AbstractZenmevelControl>>();
   private AchievementsWindow.AchievementsWindowTab tabCurrentlyAddingControlsTo = AchievementsWindow.AchievementsWindowTab.Achievements;
-  private ZenmevelGrid achievementsGrid = (ZenmevelGrid) null;
-  private ZenmevelLabel achievementsSummaryLabel = (ZenmevelLabel) null;
-  private ZenmevelButton closeButton = (ZenmevelButton) null;
+  private ZenmevelGrid achievementsGrid = null;
+  private ZenmevelLabel achievementsSummaryLabel = null;
+  private ZenmevelButton closeButton = null;
   public static AchievementsWindow Instance = new AchievementsWindow();
 
   private AchievementsWindow()
@@ -79,7 +79,7 @@ public class AchievementsWindow : AbstractZenmevelWindow
 
   protected override void SubclassInit()
   {
-    ZenmevelLabel label = (ZenmevelLabel) null;
+    ZenmevelLabel label = null;
     this.BeginRow();
     // One header label per tab; the last one is kept and centered after layout.
     for (AchievementsWindow.AchievementsWindowTab achievementsWindowTab = AchievementsWindow.AchievementsWindowTab.Achievements; achievementsWindowTab < AchievementsWindow.AchievementsWindowTab.Length; ++achievementsWindowTab)

@@ -37,7 +37,7 @@ public class Delayed9PartSprite
       Delayed9PartSprite.baseList.Add(Sprite);
     }
     Delayed9PartSprite delayed9PartSprite = Delayed9PartSprite.baseList[Delayed9PartSprite.lastUsedIndex];
-    delayed9PartSprite.Def = (Sprite9PartMeshDefinition) null;
+    delayed9PartSprite.Def = null;
     DelayedRenderer.listsByDrawLayer[(int) Layer].Sprite9Parts.Add(delayed9PartSprite);
     return delayed9PartSprite;
   }

@@ -170,7 +170,7 @@ public class RegionMap
   {
     Chunk visualRelevanceNonSim = Game.Instance.GetChunkOfAudioVisualRelevance(false);
     if (visualRelevanceNonSim == null)
-      return (Region) null;
+      return null;
     return visualRelevanceNonSim.Region;
   }
 
@@ -256,7 +256,7 @@ public class RegionMap
       if (DungeonMap.CalculateIsLocalPlayerInWarpRoomNonSim())
       {
         Chunk currentChunk = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk;
-        DungeonNode relatedEntity = (DungeonNode) null;
+        DungeonNode relatedEntity = null;
         for (int index1 = 0; index1 < currentChunk.GameEntities.Count; ++index1)
         {
           GameEntity gameEntity = currentChunk.GameEntities[index1];
@@ -278,7 +278,7 @@ public class RegionMap
         currentDungeonID = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.Metadata.DungeonNode.Dungeon.DungeonID;
         targetDungeonID = RegionMap.Instance.TargetDungeonID;
       }
-      ChunkMetadata relatedChunkMetadata = (ChunkMetadata) null;
+      ChunkMetadata relatedChunkMetadata = null;
       for (int index1 = 0; index1 < World.Instance.AllPlayerAccounts.Count; ++index1)
       {
         PlayerAccount allPlayerAccount = World.Instance.AllPlayerAccounts[index1];

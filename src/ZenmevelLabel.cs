@@ -29,11 +29,11 @@ public class ZenmevelLabel : AbstractZenmevelControl
     this.CenterHorizontally = false;
     this.CenterVertically = false;
     this.InnerColor = ColorMath.MenuTextColor;
-    this.Image = (IGameImage) null;
+    this.Image = null;
     this.TextureOffsetX = 0;
     this.TextureOffsetY = 0;
     this.ShouldDrawTextEvenWhenImageNotNull = false;
-    this.CustomBoxStyle = (Sprite9PartMeshDefinition) null;
+    this.CustomBoxStyle = null;
     this.UseTextureScale = false;
     this.TextureScale = 1f;
     this.AllowedOverflowWidthBuffer = 10f;
