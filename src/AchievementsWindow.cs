@@ -96,7 +96,7 @@ public class AchievementsWindow : AbstractZenmevelWindow
     // without Steam: 90+2+68+2+190+2+320 = 674.
     int width = completeColumnWidth + 2 + (Steamworks.IsRunning ? completeColumnWidth + 2 : 0) + iconColumnWidth + 2 + nameColumnWidth + 2 + descriptionColumnWidth;
     // 395 is the fixed grid height.
-    this.AddControlToCurrentTab((AbstractZenmevelControl) (this.achievementsGrid = this.AddZenmevelGrid(width, 395)));
+    this.AddControlToCurrentTab(this.achievementsGrid = this.AddZenmevelGrid(width, 395));
     ZenmevelGridRow row1 = this.achievementsGrid.AddRow();
     row1.MinimumHeight = 20;
     row1.MaximumHeight = 60;
@@ -132,7 +132,7 @@ public class AchievementsWindow : AbstractZenmevelWindow
     ZenmevelGridColumnDefinition gridColumnDefinition5 = this.achievementsGrid.AddColumn();
     gridColumnDefinition5.MinimumWidth = descriptionColumnWidth;
     gridColumnDefinition5.MaximumWidth = descriptionColumnWidth;
-    this.AddControlToCurrentTab((AbstractZenmevelControl) (this.achievementsSummaryLabel = this.AddLabel(width, 20, "", BitmapFontType.SommetBlackOutline, 13f)));
+    this.AddControlToCurrentTab(this.achievementsSummaryLabel = this.AddLabel(width, 20, "", BitmapFontType.SommetBlackOutline, 13f));
     this.closeButton = this.AddButton(200, 26, Language.Current.GetValue("OK"), () => this.ShouldBeDrawnNextGUIFrame = false);
     this.SetFromControls();
     // Centering needs the final window bounds, so it runs after SetFromControls.
@@ -253,7 +253,7 @@ public class AchievementsWindow : AbstractZenmevelWindow
         // with the header.
         ZenmevelGridCell cell2 = row.AddCell(achievementStatus.SteamComplete ? Language.Current.GetValue("Yes") : "", BitmapFontType.SommetBlackOutline, 10f);
       }
-      ZenmevelGridCell cell3 = row.AddCell((IGameImage) achievementStatus.Icon);
+      ZenmevelGridCell cell3 = row.AddCell(achievementStatus.Icon);
       ZenmevelGridCell cell4 = row.AddCell(achievementStatus.Achievement.Name, BitmapFontType.SommetBlackOutline, 11f);
       if (achievementStatus.Complete)
         cell4.ForegoundColor = ColorMath.LightGreen;

@@ -20,24 +20,24 @@ public class ChunkScriptStep_SeedFloatingDecorations : ChunkScriptStep
   {
   }
   /// <summary>
-  /// Every attribute is required; a missing one makes the as-cast yield null and .Value throws. The
+  /// Every attribute is required; a missing one makes the lookup yield null and .Value throws. The
   /// flags count as true only when the value is exactly 1.
   /// </summary>
   public override void ReadFromNode(Region Region, DungeonMetadata Dungeon, XmlNode Node)
   {
-    MinimumNumberOfDecorations = Convert.ToInt32((Node.Attributes["minimum_number_of_decorations"] as XmlNode).Value);
-    MaximumNumberOfDecorations = Convert.ToInt32((Node.Attributes["maximum_number_of_decorations"] as XmlNode).Value);
-    MinimumDXPerSecond = Convert.ToInt32((Node.Attributes["minimum_dx_per_second"] as XmlNode).Value);
-    MaximumDXPerSecond = Convert.ToInt32((Node.Attributes["maximum_dx_per_second"] as XmlNode).Value);
-    MinimumDYPerSecond = Convert.ToInt32((Node.Attributes["minimum_dy_per_second"] as XmlNode).Value);
-    MaximumDYPerSecond = Convert.ToInt32((Node.Attributes["maximum_dy_per_second"] as XmlNode).Value);
-    AllowDXInversion = (Convert.ToInt32((Node.Attributes["allow_dx_inversion"] as XmlNode).Value) == 1);
-    AllowDYInversion = (Convert.ToInt32((Node.Attributes["allow_dy_inversion"] as XmlNode).Value) == 1);
-    AllUseSameDirection = (Convert.ToInt32((Node.Attributes["all_use_same_direction"] as XmlNode).Value) == 1);
+    MinimumNumberOfDecorations = Convert.ToInt32(Node.Attributes["minimum_number_of_decorations"].Value);
+    MaximumNumberOfDecorations = Convert.ToInt32(Node.Attributes["maximum_number_of_decorations"].Value);
+    MinimumDXPerSecond = Convert.ToInt32(Node.Attributes["minimum_dx_per_second"].Value);
+    MaximumDXPerSecond = Convert.ToInt32(Node.Attributes["maximum_dx_per_second"].Value);
+    MinimumDYPerSecond = Convert.ToInt32(Node.Attributes["minimum_dy_per_second"].Value);
+    MaximumDYPerSecond = Convert.ToInt32(Node.Attributes["maximum_dy_per_second"].Value);
+    AllowDXInversion = (Convert.ToInt32(Node.Attributes["allow_dx_inversion"].Value) == 1);
+    AllowDYInversion = (Convert.ToInt32(Node.Attributes["allow_dy_inversion"].Value) == 1);
+    AllUseSameDirection = (Convert.ToInt32(Node.Attributes["all_use_same_direction"].Value) == 1);
 
     // target_float_types is comma-separated; each entry is parsed as given, so a space after a
     // comma becomes part of the next name.
-    string[] FloatingDecorationTypeStrings = (Node.Attributes["target_float_types"] as XmlNode).Value.Split(',');
+    string[] FloatingDecorationTypeStrings = Node.Attributes["target_float_types"].Value.Split(',');
     FloatingDecorationTypes = new FloatingDecorationType[FloatingDecorationTypeStrings.Length];
     for (int i = 0; i < FloatingDecorationTypeStrings.Length; i++)
       FloatingDecorationTypes[i] = FloatingDecorationTypeData.ParseFromString(FloatingDecorationTypeStrings[i]);

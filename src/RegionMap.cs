@@ -291,7 +291,7 @@ public class RegionMap
             {
               // Another player in the player's own dungeon is offset 6 px down so the two markers
               // don't overlap; the scale pulses between 0.6 and 1.0.
-              Game.Instance.renderer.DrawImageScaled((IGameImage) Game.imgMapLocationIndicatorOtherPlayer, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY + (relatedChunkMetadata.DungeonNode.Dungeon.DungeonID == currentDungeonID ? 6 : 0), ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
+              Game.Instance.renderer.DrawImageScaled(Game.imgMapLocationIndicatorOtherPlayer, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY + (relatedChunkMetadata.DungeonNode.Dungeon.DungeonID == currentDungeonID ? 6 : 0), ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
               // One marker per other player, on the first zone that matches.
               break;
             }
@@ -304,12 +304,12 @@ public class RegionMap
       ZenmevelRawGUIActiveScreenZone nodeActiveScreenZone = RegionMap.Instance.NodeActiveScreenZones[index];
       if (nodeActiveScreenZone.RelatedEntityID == currentDungeonID)
       {
-        Game.Instance.renderer.DrawImageScaled((IGameImage) Game.imgMapLocationIndicator, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY, ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
+        Game.Instance.renderer.DrawImageScaled(Game.imgMapLocationIndicator, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY, ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
       }
       else
       {
         if (nodeActiveScreenZone.RelatedEntityID == targetDungeonID)
-          Game.Instance.renderer.DrawImageScaled((IGameImage) Game.imgMapLocationIndicatorTarget, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY, ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
+          Game.Instance.renderer.DrawImageScaled(Game.imgMapLocationIndicatorTarget, nodeActiveScreenZone.ScreenRectangle.CenterX, nodeActiveScreenZone.ScreenRectangle.CenterY, ColorMath.White, ShaderType.NormalImmuneToDiffuseOffsets, 0.0f, 0.0f, 0.8f + Mathf.Sin(Game.Instance.NonSimTime * 4f) * 0.2f, DrawFrom.CenterScreen, DrawLayer.GUI_RegionAndDungeonMaps);
       }
     }
     // The title follows the vector batch bounds so it moves with scrolling; it is pushed left to

@@ -126,7 +126,7 @@ public class ZenmevelLabel : AbstractZenmevelControl
 
   public override void RenderNonGUI(UnityRenderer R, DrawLayer DrawLayer, Color DrawColor, Rect ParentBounds, Vector2 EffectiveScrollPosition, Vector3 MousePositionFromTopLeft)
   {
-    DelayedRenderer.RegisterControlForInputInLayer(DrawLayer, (AbstractZenmevelControl) this);
+    DelayedRenderer.RegisterControlForInputInLayer(DrawLayer, this);
     Rect bounds = this.GetBounds(ParentBounds);
     this.lastAdjustedScreenBounds = bounds;
     if (this.CustomBoxStyle != null)
