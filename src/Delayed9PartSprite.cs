@@ -86,10 +86,10 @@ public class Delayed9PartSprite
     // uses up a mesh slot.
     Sprite9PartMesh sprite9PartMesh = Delayed9PartSprite.GetNextSprite9PartMesh();
     sprite9PartMesh.SetFromDefinition(this.Def, this.DiffuseColor, this.X + (float) this.Def.OffsetX, this.Y - (float) this.Def.OffsetY, this.Width, this.Height);
-    if (this.Def.Image == null || !((Object) this.Def.Image.Texture != (Object) null))
+    if (this.Def.Image == null || !(this.Def.Image.Texture != null))
       return;
     Material material = this.Def.Image.GetMaterial(FinalShaderType.Normal);
-    if ((Object) material == (Object) null)
+    if (material == null)
       return;
     // SetPass is skipped when the previous DrawMeshNow used the same image, so consecutive sprites
     // sharing a texture bind the material once.

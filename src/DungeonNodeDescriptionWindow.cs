@@ -49,7 +49,7 @@ public class DungeonNodeDescriptionWindow : AbstractZenmevelWindow
 
 		// The text is rebuilt only when a different node object is shown; the check compares
 		// references.
-		if ((object)this.ItemBeingShown != (object)this.lastItemShown)
+		if (this.ItemBeingShown != this.lastItemShown)
 		{
 			this.FadeInAmount = 0.0f;
 			this.lastItemShown = this.ItemBeingShown;

@@ -85,7 +85,7 @@ public class WindowKeyNavigationMap {
         int preventInfiniteLoops = 100;
         // Keep stepping past empty cells, cells of the same control (a multi-cell span) and hidden
         // controls.
-        while ( foundControl == null || (object)foundControl == (object)initialControl || foundControl.IsVisible == false ) {
+        while ( foundControl == null || foundControl == initialControl || foundControl.IsVisible == false ) {
             this.GetResultingPosition( direction, ref this.CurrentRow, ref this.CurrentColumn );
             foundControl = this.GetCurrentControl();
             preventInfiniteLoops--;
