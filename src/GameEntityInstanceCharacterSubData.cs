@@ -251,8 +251,8 @@ public class GameEntityInstanceCharacterSubData
             return EquipmentSlotType.Legs;
         
         EquipmentSlot slot;
-        // Scans slot indices from Legs up to 5; EquipmentSlots must have at least 6 entries.
-        for (EquipmentSlotType type = EquipmentSlotType.Legs; (int)type < 6; type++)
+        // Scans slot indices from Legs up to the last slot type; EquipmentSlots must have an entry for each.
+        for (EquipmentSlotType type = EquipmentSlotType.Legs; type < EquipmentSlotType.Length; type++)
         {
             slot = this.EquipmentSlots[(int)type];
             if (slot == null || slot.EquippedItem == null)

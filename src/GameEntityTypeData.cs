@@ -1713,10 +1713,10 @@ public class GameEntityTypeData {
       ActualActorOrObjectHeight = Mathf.RoundToInt( ActualActorOrObjectHeight * HeightOnlyScale );
 
     return ZenmevelRectangle.Create(
-      (int)( BaseX - ActualActorOrObjectWidth - CollisionBufferWest ),
-      (int)( BaseY - ActualActorOrObjectHeight - CollisionBufferNorth ),
-      (int)( ActualActorOrObjectWidth + ActualActorOrObjectWidth + CollisionBufferEast + CollisionBufferWest ),
-      (int)( ActualActorOrObjectHeight + CollisionBufferNorth + CollisionBufferSouth ) );
+      BaseX - ActualActorOrObjectWidth - CollisionBufferWest,
+      BaseY - ActualActorOrObjectHeight - CollisionBufferNorth,
+      ActualActorOrObjectWidth + ActualActorOrObjectWidth + CollisionBufferEast + CollisionBufferWest,
+      ActualActorOrObjectHeight + CollisionBufferNorth + CollisionBufferSouth );
   }
 
   /// <summary>

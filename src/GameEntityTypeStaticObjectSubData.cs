@@ -1920,7 +1920,7 @@ public class GameEntityTypeStaticObjectSubData {
 						this.SetInteriorFloorplanScript( TypeData, "DesertHouse" );
 						// Must come after SetInteriorFloorplanScript, which creates InteriorGen.
 						// Index 29 in the style table is set to a huge staircase down.
-						this.InteriorGen.InteriorStyleTypes[29] = InteriorGenerationStyle.HugeStaircaseDown;
+						this.InteriorGen.InteriorStyleTypes[(int)DungeonNodeType.InteriorStairwellDown] = InteriorGenerationStyle.HugeStaircaseDown;
 					break;
 					case GameEntityType.DesertBuilding2:
 						this.SetInteriorFloorplanScript( TypeData, "DesertShop" );
