@@ -369,9 +369,7 @@ public partial class Chunk
             Compressor.CompressStringGZipToFile(FileName + ".tmp", Buffer.ToString());
             if (File.Exists(UncompressedFileName))
                 File.Delete(UncompressedFileName);
-            if (File.Exists(FileName))
-                File.Delete(FileName);
-            File.Move(FileName + ".tmp", FileName);
+            File.Move(FileName + ".tmp", FileName, true);
 
             // The flags are cleared only after a successful write. If access is denied, the
             // section stays dirty and is retried later.

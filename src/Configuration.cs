@@ -61,6 +61,19 @@ public static class Configuration
 	}
 
 	/// <summary>
+	/// Writes the text to a temporary file beside FilePath and only then puts it in FilePath's
+	/// place, so a failed write leaves the old file as it was.
+	/// </summary>
+	public static void ReplaceFileWithText( string FilePath, string Text )
+	{
+		lock ( fileWriteLock )
+		{
+			File.WriteAllText( FilePath + ".tmp", Text );
+			File.Move( FilePath + ".tmp", FilePath, true );
+		}
+	}
+
+	/// <summary>
 	/// Appends a dated entry to the named file in the local application data folder. Logging must
 	/// never raise a new error, so failures are dropped.
 	/// </summary>

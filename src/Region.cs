@@ -87,20 +87,10 @@ public class Region {
 		fileString.Clear();
 		this.interiorData.SerializeTo( fileString, false, this );
 
-		// AppendTextToFile adds to whatever is already there, so the data is written to a fresh
-		// temporary file first, and the old file is only replaced once that write succeeded.
-		string tempFileNamePlusPath = fileNamePlusPath + ".tmp";
-		if ( File.Exists(tempFileNamePlusPath) ) {
-			File.Delete(tempFileNamePlusPath);
-		}
 		// On failure the needs-save flag stays set, so a later pass retries, and the old file is
 		// left in place.
 		try {
-			Configuration.AppendTextToFile( tempFileNamePlusPath, fileString.ToString() );
-			if ( File.Exists(fileNamePlusPath) ) {
-				File.Delete(fileNamePlusPath);
-			}
-			File.Move( tempFileNamePlusPath, fileNamePlusPath );
+			Configuration.ReplaceFileWithText( fileNamePlusPath, fileString.ToString() );
 			this.NeedsInteriorToBeSavedToDisk = false; //if everything went ok, then this is false
 			this.HasInteriorEverBeenSavedToDisk = true;
 		} catch ( UnauthorizedAccessException e) {

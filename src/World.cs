@@ -2364,11 +2364,8 @@ public class World {
         SerializeWorldMetadataTo(OutputBuffer, false);
 
         string FilePath = FullDir + "world.dat";
-        if (File.Exists(FilePath + ".tmp")) File.Delete(FilePath + ".tmp");
         try {
-            Configuration.AppendTextToFile(FilePath + ".tmp", OutputBuffer.ToString());
-            if (File.Exists(FilePath)) File.Delete(FilePath);
-            File.Move(FilePath + ".tmp", FilePath);
+            Configuration.ReplaceFileWithText(FilePath, OutputBuffer.ToString());
             Game.Instance.NeedToSaveWorldToDisk = false;
         } catch (Exception e) {
             UnityEngine.Debug.Log(e);
@@ -2498,11 +2495,8 @@ public class World {
             AllRegions[i].SerializeTo(OutputBuffer, false);
         }
 
-        if (File.Exists(FilePath + ".tmp")) File.Delete(FilePath + ".tmp");
         try {
-            Configuration.AppendTextToFile(FilePath + ".tmp", OutputBuffer.ToString());
-            if (File.Exists(FilePath)) File.Delete(FilePath);
-            File.Move(FilePath + ".tmp", FilePath);
+            Configuration.ReplaceFileWithText(FilePath, OutputBuffer.ToString());
             Game.Instance.NeedToSaveRegionsToDisk = false;
         } catch (UnauthorizedAccessException e) {
             ZenmevelDebugging.ProcessAssertionFailure("The operating system is preventing the game from writing to " + FilePath + "!" + Environment.NewLine + "Reason given: " + e.Message);
