@@ -187,13 +187,13 @@ public static class EntitySimulationProcessRoleExtensionMethods
             switch (Role)
             {
                 case EntitySimulationProcessRole.ProcessAsTargetOnly:
+                case EntitySimulationProcessRole.ProcessMovementUpdatesAndAsTargetOnly:
                 case EntitySimulationProcessRole.ProcessMovementUpdatesAndActorCollisionAndAsTargetOnly:
                 case EntitySimulationProcessRole.SecondarySimulation:
                 case EntitySimulationProcessRole.PrimarySimulation: return true;
 
                 case EntitySimulationProcessRole.DoNotSimulateAtAll:
                 case EntitySimulationProcessRole.ProcessMovementUpdatesOnly:
-                case EntitySimulationProcessRole.ProcessMovementUpdatesAndAsTargetOnly:
                 case EntitySimulationProcessRole.SimulateAIAndTileCollisionOnly:
                 case EntitySimulationProcessRole.SimulateAIAndTileCollisionAndAllowServerToIssueCommandsTargetingThisOnly:
                     return false;
