@@ -98,10 +98,9 @@ public class ChunkScriptStep_SetTileset : ChunkScriptStep
 		{
 			Tileset = Context.CreateNewTileset( this.Name );
 		}
-		// Assigns the step's own list instance, not a copy. The Add calls below therefore grow
-		// this step's LayerPossibilities on every execution, and any tileset holding the same list
-		// sees those additions.
-		Tileset.LayerPossibilities = this.LayerPossibilities;
+		// Gives the tileset a copy of the step's list, so the Add calls below grow only the
+		// tileset's list and each execution starts again from the step's own possibilities.
+		Tileset.LayerPossibilities = this.LayerPossibilities == null ? null : new List<ChunkScriptLayerPossibility>( this.LayerPossibilities );
 		//RANDOM SELECTION:
 		if ( this.ChooseOnlyOneLayerPossibilities != null && this.ChooseOnlyOneLayerPossibilities.Count > 0 )
 		{
