@@ -411,10 +411,10 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 
 			foreach (ChunkScriptStampCell CurCell2 in MapGrid)
 			{
-				// First pass keeps only ladder cells that have a ladder above or a ladder to the
-				// right. The top cell of a column survives only if its right neighbour is a
+				// First pass keeps only ladder cells that have a ladder above or a ladder beside
+				// them. The top cell of a column survives only if a neighbour in its row is a
 				// ladder.
-				if (TileMatches(CurCell2, InteriorLadder) == true && TileMatches(CurCell2.CellAbove, InteriorLadder) == false && TileMatches(CurCell2.CellToRight, InteriorLadder) == false)
+				if (TileMatches(CurCell2, InteriorLadder) == true && TileMatches(CurCell2.CellAbove, InteriorLadder) == false && TileMatches(CurCell2.CellToLeft, InteriorLadder) == false && TileMatches(CurCell2.CellToRight, InteriorLadder) == false)
 				{
 					SetTile(CurCell2, BackgroundWall, true); Delta++;
 				}
@@ -423,15 +423,15 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 		} while (Delta > 0);
 
 
-		// Second pass removes the right-hand ladder of any pair once its left partner has gone. It
-		// repeats until a full scan changes nothing.
+		// Second pass removes a ladder of a pair once its partner has gone, leaving no ladder on
+		// either side of it. It repeats until a full scan changes nothing.
 		do
 		{
 			Delta = 0;
 
 			foreach (ChunkScriptStampCell CurCell2 in MapGrid)
 			{
-				if (TileMatches(CurCell2, InteriorLadder) == true && TileMatches(CurCell2.CellToLeft, InteriorLadder) == false)
+				if (TileMatches(CurCell2, InteriorLadder) == true && TileMatches(CurCell2.CellToLeft, InteriorLadder) == false && TileMatches(CurCell2.CellToRight, InteriorLadder) == false)
 				{
 					SetTile(CurCell2, BackgroundWall, true); Delta++;
 				}

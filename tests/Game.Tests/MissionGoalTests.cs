@@ -194,6 +194,27 @@ public class MissionGoalTests
     }
 
     [Fact]
+    public void ALavaEscapeRoomKeepsTheTwoWideLaddersUpThroughItsFloors()
+    {
+        GameDriver.Start();
+        try
+        {
+            EnterStagingAreaOf( MissionType.LavaEscapeInterior );
+            GoThroughTheDoorInward();
+            Chunk room = Character.CurrentChunk;
+            Assert.Equal( DungeonNodeType.InteriorLavaEscapeRoom, room.Metadata.DungeonNode.NodeType );
+            // An interior ladder is a column of top-solid platforms, climbed by jumping up through it.
+            Func<int, int, bool> isLadder = ( Row, Column ) => room.Tiles[ Row ][ Column ].LayersThatCanIncludeNulls.Any( Layer => Layer != null && Layer.TypeForSerialization == TileLayerType.TopSolidPlatform );
+            Assert.Contains( room.Tiles.SelectMany( Row => Row ), Tile => Tile.ColumnInChunk + 1 < room.CurrentWidthInTiles
+                && isLadder( Tile.RowInChunk, Tile.ColumnInChunk ) && isLadder( Tile.RowInChunk, Tile.ColumnInChunk + 1 ) );
+        }
+        finally
+        {
+            BackToMainMenu();
+        }
+    }
+
+    [Fact]
     public void TheInteractionKeyAtTheVictoryExitOfAJourneyToPerfectionWinsTheMission()
     {
         GameDriver.Start();
