@@ -48,8 +48,8 @@ public partial class GameEntity
 
 
       float rate = GetEffectiveBaseMaximumMovementRate(); //get our actual correct rate first
-      // Holding the "faster" binding divides the rate by 4, so the rate is quartered rather than
-      // increased. For example, a base rate of 8 becomes 2 per axis.
+      // Holding the walk binding divides the rate by 4, so the character walks at a quarter of
+      // its rate. For example, a base rate of 8 becomes 2 per axis.
       if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Walk] != InputSource.None)
         rate /= 4f;
 
