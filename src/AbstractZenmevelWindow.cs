@@ -200,15 +200,13 @@ public abstract class AbstractZenmevelWindow
     }
 
     /// <summary>
-    /// Init runs here before the layout fields are reset. Any row position Init or SubclassInit
-    /// sets is then overwritten with the "no row open" marker, but the controls SubclassInit adds
-    /// are kept.
+    /// Init runs here after the layout fields are reset, so the controls SubclassInit adds are
+    /// placed and measured as on a first show.
     /// </summary>
     public void ClearAndResetWindowContent()
     {
         this.controls.Clear();
         this.freestandingButtons.Clear();
-        this.Init();
         this.controlXMax = 0f;
         this.controlYMax = 0f;
         this.nextRowOfControlsXMin = 0;
@@ -233,6 +231,7 @@ public abstract class AbstractZenmevelWindow
         this.bottomOfUnionedArea_WidthOfCurrentColumn = 0;
         this.bottomOfUnionedArea_HeightOfCurrentRow = 0;
         this.bottomOfUnionedArea_NextRowOfControlsYMinAfterNextEndLayoutColumnAndStartAnother = 0;
+        this.Init();
     }
 
     public bool HasInitialized
