@@ -129,22 +129,21 @@ public class ConfirmPopup : AbstractZenmevelWindow
     public void HandleConfirmClick()
     {
         // Both handlers ignore clicks while hidden, so a callback cannot fire twice. The window
-        // hides after the callback runs, so a callback that calls Show hits the already-open
-        // guard.
+        // hides before the callback runs, so a callback that calls Show opens a follow-up dialog.
         if (!this.ShouldBeDrawnNextGUIFrame)
             return;
+        this.ShouldBeDrawnNextGUIFrame = false;
         if ( ConfirmClickedDelegate != null )
             ConfirmClickedDelegate();
-        this.ShouldBeDrawnNextGUIFrame = false;
     }
 
     public void HandleCancelClick()
     {
         if (!this.ShouldBeDrawnNextGUIFrame)
             return;
+        this.ShouldBeDrawnNextGUIFrame = false;
         if ( CancelClickedDelegate != null )
             CancelClickedDelegate();
-        this.ShouldBeDrawnNextGUIFrame = false;
     }
 
     private WindowKeyNavigationMap GetKeyboardNavigationMap()
