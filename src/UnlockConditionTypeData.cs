@@ -1234,7 +1234,7 @@ public class UnlockConditionTypeData
         {
             if (World.Instance.GetIsConditionUnlocked(UnlockType)) continue;
             UnlockConditionTypeData UCTD = Lookup[(Int32)UnlockType];
-            UCTD.World_NumberKilledSoFar += 50;//HARD CODED 
+            UCTD.World_NumberKilledSoFar++;
             Int32 Remaining = UCTD.NumberToKill - UCTD.World_NumberKilledSoFar;
             if (Remaining > 0 && (SoonestConditionFromResult == -1 || Remaining < SoonestConditionFromResult))
                 SoonestConditionFromResult = Remaining;
