@@ -315,7 +315,7 @@ public partial class AbilityTypeData
     if (C == null || this.CraftingPrerequsite == AbilityType.None)
       return true;
     else
-      return C.GetHighestTierUnlockedForAbilityType(ForPlayerAccount, this.CraftingPrerequsite, this.IsTier1UnlockedForFree) >= this.CraftingPrerequisiteTier;
+      return C.GetHighestTierUnlockedForAbilityType(ForPlayerAccount, this.CraftingPrerequsite, AbilityTypeData.Lookup[(int)this.CraftingPrerequsite].IsTier1UnlockedForFree) >= this.CraftingPrerequisiteTier;
   }
 
   public bool GetHasPrerequisiteBeenUnlockedOnContinent_NonSim()
