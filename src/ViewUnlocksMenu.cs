@@ -135,8 +135,8 @@ public class ViewUnlocksMenu : AbstractZenmevelWindow {
     protected override void SubclassInit() { }
 
     public override void PerformPreGUILogic() {
-        // The window closes itself when the run is not in the Initialized state (unless this is a
-        // multiplayer server) or while a multi-stage process is running.
+        // The window closes itself on a multiplayer server, at game start, or while a multi-stage
+        // process is running.
         bool input = 
             !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart) ||
             Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
